@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class FunTargetManager : MonoBehaviour
+{
+    void Start()
+    {
+        
+    }
+
+    void Update()
+    {
+        
+    }
+}

@@ -1,0 +1,1882 @@
+using DG.Tweening;
+using Newtonsoft.Json;
+using PrintLib;
+using System.Collections;
+using System.Collections.Generic;
+using TMPro;
+using UnityEngine;
+using UnityEngine.Networking;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+/// <summary>
+/// This class drives one round of the wheel draw: it polls the draw time, counts down, collects
+/// bets from the number buttons, submits them, and prints the ticket. It then spins to the result,
+/// checks the win and refreshes the result lists.
+/// </summary>
+[System.Serializable]
+public class GoldenChakriManager : MonoBehaviour
+{
+    public static GoldenChakriManager gcm;
+
+    public List<Image> numberImage;
+    public int predNum = 0;
+    public string bonus;
+
+    public List<GameObject> chipButtons;
+    public List<GameObject> buttonList;
+
+    public Sprite redNumber;
+    public Sprite greenNumber;
+    public Sprite redArrow;
+    public Sprite greenArrow;
+
+    public TMP_Text totalPlayText;
+    public TMP_Text totalWinText;
+    public TMP_Text betInfoText;
+    public TMP_Text timerText;
+    public TMP_Text gameIdText;
+    public TMP_Text balanceText;
+    public Button btnClose;
+
+    public GameObject resultContainer;
+    public GameObject ResBox;
+
+    public GameObject resultContainer2;
+    public GameObject ResBox2;
+
+    public bool isGameStart = false;
+    public bool isRemovePlat = false;
+    public int point = 0;
+    public int playGame = 0;
+    public string slote_id = "";
+    public bool isTimerStart = false;
+    public LocalStorage localStorage;
+    public Variables variables;
+    public WWWForm wWWForm;
+    public List<string> playedList;
+    public List<PlayModel> playedGameList;
+    public int totalPlayCount = 0;
+    public RawImage barcodeImage;
+    public string barcode = "";
+    public string draw_time = "";
+    public string draw_date = "";
+
+    public GameObject AccountDialogBox;
+    public GameObject ReprintDialogBox;
+    public GameObject CancelDialogBox;
+    public GameObject SpinWheelRunner;
+    public GameObject CenterIconImage;
+    public GameObject SpinWheelAnim;
+    public GameObject CenterIconAnim;
+
+    public Transform DialogHolder;
+
+    public Button btnAccountInfo;
+    public Button btnCancelInfo;
+    public Button btnReprintInfo;
+    public Button btnClearIn;
+    public Button btnBet;
+    public Button btnAllClaim;
+
+    public int remain_sec = 0;
+    public Coroutine startTimerCorutine;
+    public Button[] playButtons;
+    private Printer printer;
+    public List<string> printers;
+    public string printersname;
+    public TMP_Text printerNameText;
+
+    private System.DateTime startTime;
+
+    public int selectedValue = 5;
+    public GameObject SpinWheel;
+
+    public bool isPlayedGame = false;
+    public bool isFirstTime = false;
+
+    public TMP_InputField barcodeInput;
+
+    public string gm_id = "8";
+    public Animator lightAnimator;
+    public AudioSource lightAudio;
+
+    private float timer = 0f;
+    public string roomId = "GoldenChakri";
+    public float checkInterval = 3f;
+
+    private NetworkReachability previousReachability;
+
+    void Awake()
+    {
+        // Only the first instance becomes gcm; a later one does not replace it.
+        if (gcm == null)
+        {
+            gcm = this;
+        }
+        // Betting stays disabled from Awake until getDrawTime reports an open round.
+        gameStop();
+    }
+    void Start()
+    {
+        localStorage = new LocalStorage();
+        variables = new Variables();
+        wWWForm = new WWWForm();
+        printer = new Printer();
+        startTime = System.DateTime.Now;
+        btnAccountInfo.onClick.AddListener(btnAccountClicked);
+        btnCancelInfo.onClick.AddListener(btnCancelClicked);
+        btnReprintInfo.onClick.AddListener(btnReprintClicked);
+        btnClearIn.onClick.AddListener(btnResetClicked);
+        btnBet.onClick.AddListener(btnPrintClicked);
+        btnAllClaim.onClick.AddListener(btnAllClaimClicked);
+        btnClose.onClick.AddListener(btnCloseClicked);
+        btnCloseResult.onClick.AddListener(btnCloseResultClicked);
+        btnShowResult.onClick.AddListener(btnResultShowClicked);
+        // The user refresh and barcode-length requests run alongside the draw polling that
+        // gameStart starts.
+        getUserInfoRutine = StartCoroutine(getUserInfo());
+        getBarcodeLenRutine = StartCoroutine(getBarcodeLength());
+        setPrinterName();
+        gameStart();
+    }
+
+    private void btnResultShowClicked()
+    {
+        // The results panel slides to x = 349 to show it and back to x = 651 to hide it, over 0.25
+        // s each way.
+        resultShowObj.transform.DOLocalMove(new Vector3(349, 0, 0), 0.25f);
+    }
+    private void btnCloseResultClicked()
+    {
+        resultShowObj.transform.DOLocalMove(new Vector3(651, 0, 0), 0.25f);
+    }
+
+    public GameSocket gameSocketf;
+
+    public void ConnectionSocket()
+    {
+        gameSocketf = new GameSocket();
+        gameSocketf.ConnectSocket();
+        joinGameRoom();
+    }
+
+    public void joinGameRoom()
+    {
+        print("Join New Room");
+        var js1 = new RoomData
+        {
+            roomId = variables.GAME_NAME,
+            message = variables.GAME_NAME+" JOIN ROOM"
+        };
+        var data = JsonConvert.SerializeObject(js1);
+        // Deserializing without a target type turns the payload into a JSON object, so EmitData
+        // receives that instead of the RoomData instance.
+        var str = JsonConvert.DeserializeObject(data);
+        gameSocketf.EmitData("joinRoom", str);
+    }
+
+    public void btnCloseClicked()
+    {
+        SoundManager.sm.playSound(10);
+        SceneManager.LoadScene("Lobby");
+    }
+    private void btnAllClaimClicked()
+    {
+        SoundManager.sm.playSound(0);
+        StartCoroutine(drawAllClaim());
+    }
+
+    public void setPrinterName()
+    {
+        int count = printer.GetPrinterCount();
+        printers = new List<string>();
+        for (int i = 0; i < count; i++)
+        {
+            string name = printer.GetPrinterName(i);
+            printers.Add(name);
+        }
+        // printersname keeps its previous value when no printer is installed.
+        if (count > 0)
+        {
+            string defaultName = printer.GetDefaultPrinterName();
+            printersname = defaultName;
+        }
+    }
+
+    public Coroutine playGameRutine;
+
+    public void btnClaimClicked()
+    {
+        // The input must match barcodelen exactly. barcodelen defaults to "17" and is replaced by
+        // getBarcodeLength's response. int.Parse throws if that value is not numeric.
+        if (barcodeInput.text != "" && barcodeInput.text.Length == int.Parse(barcodelen))
+        {
+            StartCoroutine(drawClaim());
+        }
+    }
+
+    private void btnPrintClicked()
+    {
+        SoundManager.sm.playSound(0);
+        // The bet button is disabled before the connection check so a second click cannot start
+        // another submit. Only the offline branch re-enables it here. The other rejections leave
+        // it disabled until enableAllButton runs again.
+        btnBet.interactable = false;
+        StartCoroutine(checkInternetConnection((isConnected) => {
+            //handle connection status here
+            if (isConnected)
+            {
+                if (isGameStart)
+                {
+                    // Random.Range with ints excludes the upper bound, so the barcode is always
+                    // nine digits, from 111111111 to 999999998.
+                    int randomBarcode = Random.Range(111111111, 999999999);
+                    barcode = randomBarcode.ToString();
+                    // The list is rebuilt from the current button values, not from the entries
+                    // gathered while clicking. The buttons are the source of truth for what gets
+                    // submitted.
+                    playedGameList.Clear();
+                    playedGameList = new List<PlayModel>();
+                    int sPoints = 0;
+                    PlayerModel users =  localStorage.getUsers();
+                    for (int i = 0; i < playButtons.Length; i++)
+                    {
+                        var playVal = playButtons[i].transform.GetComponent<GLNumButton>().playValue;
+                        if (playVal != 0)
+                        {
+                            string cardName = playButtons[i].transform.GetComponent<GLNumButton>().cardName;
+                            PlayModel objm = new PlayModel();
+                            objm.barcode = barcode;
+                            objm.ur_id = users.ur_id;
+                            objm.gm_id = gm_id;
+                            objm.slote_id = slote_id;
+                            objm.pred_game = cardName;
+                            objm.point = playVal.ToString();
+                            objm.date = draw_date;
+                            objm.time = draw_time;
+                            objm.draw_date = draw_date;
+                            objm.draw_time = draw_time;
+                            playedGameList.Add(objm);
+                            sPoints += playVal;
+                        }
+                    }
+
+                    if (playedGameList.Count > 0)
+                    {
+                        if (sPoints >= totalPlayCount)
+                        {
+                            btnBet.interactable = false;
+                            // The barcode is cleared so the next selection gets a new one in
+                            // addPlayedListForPlay. The list built above already holds this one.
+                            barcode = "";
+                            isGameStart = false;
+                            disableAllButton();
+                            if (getPlayGameRutine != null)
+                            {
+                                StopCoroutine(getPlayGameRutine);
+                            }
+                            getPlayGameRutine = StartCoroutine(playGameNow());
+                        }
+                        else
+                        {
+                            betInfoText.text = "Sorry Insufficient Balance";
+                        }
+                    }
+                    else
+                    {
+                        betInfoText.text = "Please Play Game";
+                    }
+                }
+                else
+                {
+                    betInfoText.text = "Sorry Timer Over";
+                }
+            }
+            else
+            {
+                betInfoText.text = "Slow Internet Connection ! Bet Failed !";
+                btnBet.interactable = true;
+                enableAllButton();
+            }
+        }));
+    }
+
+    public void PrintTicket()
+    {
+        PlayerModel users = localStorage.getUsers();
+        BarcodeGenerator barcodeGenerator = new BarcodeGenerator();
+        // The bets must be non-empty, since index 0 supplies the barcode. The texture is generated
+        // at 500×30 and printed at 40×7 printer units.
+        Texture2D barcodePrint = barcodeGenerator.GenerateBarcode(playedGameList[0].barcode, 500, 30);
+        Debug.Log("Why on earh is this never called?");
+
+        System.DateTime dateTime = System.DateTime.Now;
+        string date = dateTime.ToString("yyyy-MM-dd");
+        string time = dateTime.ToString("HH:mm:ss");
+
+        // The ticket time uses "hh", a 12-hour clock with no AM/PM marker. ReprintTicket adds the
+        // marker.
+        string ticketDatetime = dateTime.ToString("dd-MM-yyyy") + " " + dateTime.ToString("hh:mm:ss");
+
+        int sumPoint = 0;
+        for (int i = 0; i < playedGameList.Count; i++)
+        {
+            int pt = int.Parse(playedGameList[i].point);
+            sumPoint = sumPoint + pt;
+        }
+
+
+        printer.StartDocument();
+        printer.SetPrintPosition(1, 5);
+        printer.SetTextFontFamily("Times New Roman");
+        printer.SetTextFontSize(2.2f);
+        printer.PrintText("For Amusement Only", 0, 0, TextHorizAlignment.Left, TextVertAlignment.Top);
+        printer.SetPrintPosition(1, 9);
+        printer.SetTextFontFamily("Arial");
+        printer.SetTextFontSize(2.7f);
+        printer.SetTextColor(Color.black);
+        printer.SetTextFontStyle(TextFontStyle.Bold);
+        printer.PrintText(variables.GAME_NAMES ?? "", 0, 0, TextHorizAlignment.Left, TextVertAlignment.Top);
+        printer.SetPrintPosition(1, 13);
+        printer.SetTextFontSize(1.8f);
+        printer.SetTextFontStyle(TextFontStyle.Regular);
+        printer.PrintText("PLAYER ID :" + users.userid, 0, 0, TextHorizAlignment.Left, TextVertAlignment.Top);
+        printer.SetPrintPosition(1, 17);
+        printer.SetTextFontSize(1.8f);
+        printer.SetTextFontStyle(TextFontStyle.Regular);
+        printer.PrintText("GAME ID :  " + slote_id, 0, 0, TextHorizAlignment.Left, TextVertAlignment.Top);
+        printer.SetPrintPosition(1, 21);
+        printer.SetTextFontSize(1.8f);
+        printer.SetTextFontStyle(TextFontStyle.Regular);
+        printer.PrintText("DRAW TIME :  " + draw_date+" "+draw_time, 0, 0, TextHorizAlignment.Left, TextVertAlignment.Top);
+        printer.SetPrintPosition(1, 25);
+        printer.SetTextFontSize(1.8f);
+        printer.SetTextFontStyle(TextFontStyle.Regular);
+        printer.PrintText("TICKET TIME :  "+ ticketDatetime, 0, 0, TextHorizAlignment.Left, TextVertAlignment.Top);
+
+        printer.SetPrintPosition(1, 30);
+        printer.SetTextFontSize(1.8f);
+        printer.SetTextFontStyle(TextFontStyle.Bold);
+        printer.PrintText("Total Point :  "+ sumPoint.ToString(), 0, 0, TextHorizAlignment.Left, TextVertAlignment.Top);
+
+        printer.SetPrintPosition(1, 35);
+        printer.SetTextFontSize(1.8f);
+        printer.SetTextFontStyle(TextFontStyle.Bold);
+        printer.PrintText("NO", 0, 0, TextHorizAlignment.Left, TextVertAlignment.Top);
+
+        printer.SetPrintPosition(7, 35);
+        printer.SetTextFontSize(1.8f);
+        printer.SetTextFontStyle(TextFontStyle.Bold);
+        printer.PrintText("PNT", 0, 0, TextHorizAlignment.Left, TextVertAlignment.Top);
+
+        printer.SetPrintPosition(14, 35);
+        printer.SetTextFontSize(1.8f);
+        printer.SetTextFontStyle(TextFontStyle.Bold);
+        printer.PrintText("NO", 0, 0, TextHorizAlignment.Left, TextVertAlignment.Top);
+
+        printer.SetPrintPosition(21, 35);
+        printer.SetTextFontSize(1.8f);
+        printer.SetTextFontStyle(TextFontStyle.Bold);
+        printer.PrintText("PNT", 0, 0, TextHorizAlignment.Left, TextVertAlignment.Top);
+
+
+        printer.SetPrintPosition(28, 35);
+        printer.SetTextFontSize(1.8f);
+        printer.SetTextFontStyle(TextFontStyle.Bold);
+        printer.PrintText("NO", 0, 0, TextHorizAlignment.Left, TextVertAlignment.Top);
+
+        printer.SetPrintPosition(35, 35);
+        printer.SetTextFontSize(1.8f);
+        printer.SetTextFontStyle(TextFontStyle.Bold);
+        printer.PrintText("PNT", 0, 0, TextHorizAlignment.Left, TextVertAlignment.Top);
+
+        int rootPrint = 40;
+        int count = 1;
+        int countY = 0;
+
+
+        // Three number/point pairs fit on each row, matching the header columns at x = 1, 7, 14,
+        // 21, 28, 35. The first number is at x = 1. Resetting count to 0 puts its points at 7.
+        // Each later step adds 7, giving 14, 21, 28 and 35. For example, 7 bets use rows y = 40,
+        // 44 and 48, and the seventh bet sits alone on y = 48.
+        for (int i = 0; i < playedGameList.Count; i++)
+        {
+            if (countY == 3)
+            {
+                countY = 0;
+                rootPrint += 4;
+                count = 1;
+            }
+            printer.SetPrintPosition(count, rootPrint);
+            printer.SetTextFontSize(1.8f);
+            printer.SetTextFontStyle(TextFontStyle.Bold);
+            printer.PrintText(playedGameList[i].pred_game, 0, 0, TextHorizAlignment.Left, TextVertAlignment.Top);
+            // Only the first column starts at 1. Zeroing count here keeps the points columns on
+            // multiples of 7.
+            if (count == 1)
+            {
+                count = 0;
+            }
+            count = count + 7;
+            printer.SetPrintPosition(count, rootPrint);
+            printer.SetTextFontSize(1.8f);
+            printer.SetTextFontStyle(TextFontStyle.Bold);
+            printer.PrintText(playedGameList[i].point, 0, 0, TextHorizAlignment.Left, TextVertAlignment.Top);
+            count = count + 7;
+            countY++;
+        }
+
+        // The barcode image goes 9 units below the last bet row. Its text goes 7 units below that,
+        // and the trailing ".." goes 15 units further down.
+        rootPrint = rootPrint + 9;
+
+        printer.SetPrintPosition(1, rootPrint);
+        printer.PrintTexture(barcodePrint, 40, 7);
+
+        rootPrint = rootPrint + 7;
+        printer.SetPrintPosition(8, rootPrint);
+        printer.SetTextFontSize(2f);
+        printer.SetTextFontStyle(TextFontStyle.Bold);
+        printer.PrintText(playedGameList[0].barcode, 0, 0, TextHorizAlignment.Left, TextVertAlignment.Top);
+
+        rootPrint = rootPrint + 15;
+        printer.SetPrintPosition(5, rootPrint);
+        printer.SetTextFontSize(2f);
+        printer.SetTextFontStyle(TextFontStyle.Bold);
+        printer.PrintText("..", 0, 0, TextHorizAlignment.Left, TextVertAlignment.Top);
+
+        printer.EndDocument();
+
+        barcode = "";
+        // Only date and time change in this loop; they are stamped with the print moment in
+        // yyyy-MM-dd and HH:mm:ss. Every other field is assigned its own value.
+        for (int i = 0; i < playedGameList.Count; i++)
+        {
+            playedGameList[i].barcode = playedGameList[i].barcode;
+            playedGameList[i].ur_id = playedGameList[i].ur_id;
+            playedGameList[i].gm_id = playedGameList[i].gm_id;
+            playedGameList[i].slote_id = playedGameList[i].slote_id;
+            playedGameList[i].pred_game = playedGameList[i].pred_game;
+            playedGameList[i].point = playedGameList[i].point;
+            playedGameList[i].date = date;
+            playedGameList[i].time = time;
+            playedGameList[i].draw_date = draw_date;
+            playedGameList[i].draw_time = draw_time;
+        }
+        btnResetClicked();
+    }
+    private void btnLogoutClicked()
+    {
+        SceneManager.LoadScene("Login");
+    }
+
+    public void closeApp()
+    {
+        SceneManager.LoadScene("Lobby");
+    }
+
+    private void btnResetClicked()
+    {
+        SoundManager.sm.playSound(0);
+        totalPlayCount = 0;
+        barcode = "";
+        playedGameList.Clear();
+        playedGameList = new List<PlayModel>();
+        for (int i = 0; i < playButtons.Length; i++)
+        {
+            playButtons[i].transform.GetComponent<GLNumButton>().clearPlay();
+        }
+        resetCounter();
+        // The balance is reloaded from local storage, which undoes the local deductions made while
+        // placing bets.
+        setPlayerINfo();
+    }
+    private void btnAccountClicked()
+    {
+        SoundManager.sm.playSound(0);
+        GameObject newObj = Instantiate(AccountDialogBox, DialogHolder);
+        newObj.GetComponent<AccountInfo>().setGameID(gm_id);
+    }
+    private void btnReprintClicked()
+    {
+        SoundManager.sm.playSound(0);
+        GameObject newObj = Instantiate(ReprintDialogBox, DialogHolder);
+        newObj.GetComponent<ReprintBox>().setGameID(gm_id,slote_id);
+    }
+    private void btnCancelClicked()
+    {
+        SoundManager.sm.playSound(0);
+        GameObject newObj = Instantiate(CancelDialogBox, DialogHolder);
+        newObj.GetComponent<CancelPrintBox>().setGameID(gm_id, slote_id,isGameStart);
+    }
+    public void setPlayerINfo()
+    {
+        localStorage = new LocalStorage();
+        System.DateTime dateTime = System.DateTime.Now;
+        // draw_date is the terminal's local date in dd-MM-yyyy, not a value from the server.
+        draw_date = dateTime.ToString("dd-MM-yyyy");
+        PlayerModel users = localStorage.getUsers();
+        balanceText.text = users.point;
+        // int.Parse throws if the stored point is not numeric.
+        point = int.Parse(users.point);
+    }
+
+    public void nowRemovePlayGame(int value, string pred)
+    {
+        point += value;
+        totalPlayCount -= value;
+        balanceText.text = point.ToString();
+        removeInPlayedList(pred, value.ToString());
+    }
+
+    public void nowPlayGame(int value, string pred)
+    {
+        addPlayedListForPlay(pred, value.ToString());
+    }
+
+    public void addInPlayedList(string pred)
+    {
+        // Any existing copy of pred is removed before appending, so the most recently played
+        // number is always last.
+        for (int i = 0; i < playedList.Count; i++)
+        {
+            if (playedList[i] == pred)
+            {
+                playedList.RemoveAt(i);
+            }
+        }
+        playedList.Add(pred);
+    }
+
+    public void removeInPlayedList(string pred, string point)
+    {
+        System.DateTime dateTime = System.DateTime.Now;
+        string date = dateTime.ToString("yyyy-MM-dd");
+        string time = dateTime.ToString("HH:mm:ss");
+
+        PlayerModel users = localStorage.getUsers();
+
+        for (int i = 0; i < playedGameList.Count; i++)
+        {
+            if (playedGameList[i].pred_game == pred)
+            {
+                totalPlayCount += int.Parse(point);
+                // An entry whose remaining points reach 0 or below is dropped; otherwise it is
+                // reduced. For example, an entry of 50 with 20 removed becomes 30.
+                int totalp = int.Parse(playedGameList[i].point) - int.Parse(point);
+                if (totalp <= 0)
+                {
+                    playedGameList.RemoveAt(i);
+                }
+                else
+                {
+                    playedGameList[i].barcode = barcode;
+                    playedGameList[i].ur_id = users.ur_id;
+                    playedGameList[i].gm_id = gm_id;
+                    playedGameList[i].slote_id = slote_id;
+                    playedGameList[i].pred_game = pred;
+                    playedGameList[i].point = (int.Parse(playedGameList[i].point) - int.Parse(point)).ToString();
+                    playedGameList[i].date = date;
+                    playedGameList[i].time = time;
+                    playedGameList[i].draw_date = draw_date;
+                    playedGameList[i].draw_time = draw_time;
+                }
+            }
+        }
+        resetCounter();
+    }
+
+    public void addPlayedListForPlay(string pred, string points)
+    {
+        System.DateTime dateTime = System.DateTime.Now;
+        string date = dateTime.ToString("yyyy-MM-dd");
+        string time = dateTime.ToString("HH:mm:ss");
+
+        // This deduction only changes the displayed balance. btnResetClicked reloads the stored
+        // balance and discards it.
+        point -= int.Parse(points);
+        totalPlayCount += int.Parse(points);
+
+        PlayerModel users = localStorage.getUsers();
+        int findIndex = 0;
+        bool isFind = false;
+
+        // Each ticket gets one barcode, created lazily by the first bet placed after a reset or
+        // submit. Later bets reuse it until barcode is cleared.
+        if (barcode == "")
+        {
+            int randomBarcode = Random.Range(111111111, 999999999);
+            barcode = randomBarcode.ToString();
+        }
+
+        // Repeated bets on the same number merge into one entry. For example, 10 points and then 5
+        // points on "7" give a single entry with point "15".
+        for (int i = 0; i < playedGameList.Count; i++)
+        {
+            if (playedGameList[i].pred_game == pred)
+            {
+                isFind = true;
+                findIndex = i;
+                break;
+            }
+
+        }
+
+        if (isFind)
+        {
+            playedGameList[findIndex].barcode = barcode;
+            playedGameList[findIndex].ur_id = users.ur_id;
+            playedGameList[findIndex].gm_id = gm_id;
+            playedGameList[findIndex].slote_id = slote_id;
+            playedGameList[findIndex].pred_game = pred;
+            playedGameList[findIndex].point = (int.Parse(playedGameList[findIndex].point) + int.Parse(points)).ToString();
+            playedGameList[findIndex].date = date;
+            playedGameList[findIndex].time = time;
+            playedGameList[findIndex].draw_date = draw_date;
+            playedGameList[findIndex].draw_time = draw_time;
+        }
+        else
+        {
+            PlayModel objm = new PlayModel();
+            objm.barcode = barcode;
+            objm.ur_id = users.ur_id;
+            objm.gm_id = gm_id;
+            objm.slote_id = slote_id;
+            objm.pred_game = pred;
+            objm.point = points;
+            objm.date = date;
+            objm.time = time;
+            objm.draw_date = draw_date;
+            objm.draw_time = draw_time;
+            playedGameList.Add(objm);
+        }
+
+        balanceText.text = point.ToString();
+        resetCounter();
+    }
+
+    public void resetCounter()
+    {
+        int totalPlays = 0;
+        if (playButtons.Length != 0)
+        {
+            for (int i = 0; i < playButtons.Length; i++)
+            {
+                totalPlays += playButtons[i].transform.GetComponent<GLNumButton>().playValue;
+            }
+        }
+
+        // The total shown is summed from the buttons, not from playedGameList.
+        totalPlayText.text = totalPlays.ToString();
+    }
+
+    public void setSelectedButton()
+    {
+        for (int i = 0; i < chipButtons.Count; i++)
+        {
+            chipButtons[i].transform.GetComponent<GLChipButton>().setSelectedButton();
+        }
+    }
+
+    public Coroutine getUserInfoRutine;
+    IEnumerator getUserInfo()
+    {
+        // Variables, form and storage are recreated so this request starts from a fresh form.
+        variables = new Variables();
+        wWWForm = new WWWForm();
+        localStorage = new LocalStorage();
+        PlayerModel users = localStorage.getUsers();
+        wWWForm.AddField("userid", users.userid);
+        UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getUserByUserid/", wWWForm);
+        yield return www.SendWebRequest();
+        if (www.error != null)
+        {
+            Debug.Log(www.error);
+            if (getUserInfoRutine != null)
+            {
+                StopCoroutine(getUserInfoRutine);
+            }
+        }
+        else
+        {
+            // The server's user record replaces the stored one. setPlayerINfo then shows its
+            // balance, and a blocked user is sent back to Login.
+            PlayerModel users1 = JsonUtility.FromJson<PlayerModel>(www.downloadHandler.text);
+            localStorage.saveUsers(users1);
+            setPlayerINfo();
+            if (getUserInfoRutine != null)
+            {
+                StopCoroutine(getUserInfoRutine);
+            }
+            if (users1.is_blocked == "1")
+            {
+                SceneManager.LoadScene("Login");
+            }
+        }
+    }
+
+    public Coroutine spingWheelAnimRutine;
+
+    private IEnumerator getRewinRes()
+    {
+        PlayerModel users = localStorage.getUsers();
+        wWWForm.AddField("ur_id", users.ur_id);
+        wWWForm.AddField("gm_id", gm_id);
+        wWWForm.AddField("slote_id", slote_id);
+        UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getRewinRes/", wWWForm);
+        yield return www.SendWebRequest();
+        if (www.error != null)
+        {
+            print(www.error);
+        } else
+        {
+            print(www.downloadHandler.text);
+            Response re = JsonUtility.FromJson<Response>(www.downloadHandler.text);
+            // "waiting" means the draw has no result yet. The request is re-sent immediately, with
+            // no delay between polls.
+            if (re.code == "waiting")
+            {
+                StartCoroutine(getRewinRes());
+            }
+            else
+            {
+                if (spingWheelAnimRutine != null)
+                {
+                    StopCoroutine(spingWheelAnimRutine);
+                }
+                // re.code carries the drawn digit and re.extaData the multiplier code. Both are
+                // passed on to drive the wheel.
+                spingWheelAnimRutine = StartCoroutine(startWheelAnimSpin(re.code, re.extaData, slote_id));
+            }
+        }
+    }
+
+    public Image arrowImage;
+    public bool isArrowAnimate;
+    public bool isNumberAnimate;
+    public GameObject ArrowAnim;
+    public Button btnShowResult;
+    public Button btnCloseResult;
+    public GameObject resultShowObj;
+
+    private IEnumerator startWheelAnimSpin(string resss,string extra,string sl_id)
+    {
+        SoundManager.sm.playSound(15);
+        yield return new WaitForSeconds(0f);
+        SpinWheelAnim.SetActive(true);
+        ArrowAnim.SetActive(true);
+        CenterIconAnim.SetActive(true);
+        string animationName = "";
+        // The bool names must match the Animator's parameters exactly, including "tree" for 3. A
+        // result outside "0"–"9" leaves the name empty.
+        if (resss == "0")
+        {
+            animationName = "zero";
+        }
+        else if (resss == "1")
+        {
+            animationName = "one";
+        }
+        else if(resss == "2")
+        {
+            animationName = "two";
+        }
+        else if (resss == "3")
+        {
+            animationName = "tree";
+        }
+        else if (resss == "4")
+        {
+            animationName = "four";
+        }
+        else if (resss == "5")
+        {
+            animationName = "five";
+        }
+        else if (resss == "6")
+        {
+            animationName = "six";
+        }
+        else if (resss == "7")
+        {
+            animationName = "seven";
+        }
+        else if (resss == "8")
+        {
+            animationName = "eight";
+        }
+        else if (resss == "9")
+        {
+            animationName = "nine";
+        }
+
+        SpinWheelAnim.transform.GetComponent<Animator>().SetBool(animationName, true);
+        // Multiplier codes "2" and "4" show exIcon; anything else shows normalIcon.
+        if (extra == "2")
+        {
+            CenterIconImage.transform.GetComponent<Image>().sprite = exIcon;
+        }
+        else if (extra == "4")
+        {
+            CenterIconImage.transform.GetComponent<Image>().sprite = exIcon;
+        }
+        else
+        {
+            CenterIconImage.transform.GetComponent<Image>().sprite = normalIcon;
+        }
+
+        // A zero-duration rotate sets the wheel's resting angle at once. It is what remains
+        // visible after the spin animation objects are hidden.
+        float angle = float.Parse(spinAngle[int.Parse(resss)]);
+        SpinWheelRunner.transform.DORotate(new Vector3(0, 0, angle), 0f);
+        // Timeline after the spin starts: the result shows at 7 s and the number blinks for 5 s.
+        // At 8 s the wheel animation hides and the results and balance refresh. The coroutine ends
+        // at 9 s.
+        yield return new WaitForSeconds(7f);
+        CenterIconAnim.SetActive(false);
+        isNumberAnimate = true;
+        StartCoroutine(startNumberAnimation(int.Parse(resss)));
+        StartCoroutine(startWaitTimer());
+        StartCoroutine(checkWin(sl_id));
+        yield return new WaitForSeconds(1f);
+        SpinWheelAnim.SetActive(false);
+        ArrowAnim.SetActive(false);
+        if (getResultRutine != null)
+        {
+            StopCoroutine(getResultRutine);
+        }
+        getResultRutine = StartCoroutine(getResults());
+
+        if (getResult2Rutine != null)
+        {
+            StopCoroutine(getResult2Rutine);
+        }
+        getResult2Rutine = StartCoroutine(getResults2());
+        
+        if (getUserInfoRutine != null)
+        {
+            StopCoroutine(getUserInfoRutine);
+        }
+        getUserInfoRutine = StartCoroutine(getUserInfo());
+        yield return new WaitForSeconds(1f);
+        StopCoroutine(spingWheelAnimRutine);
+    }
+
+    /// <summary>
+    /// Wheel angles indexed by result digit, stored as strings and parsed with float.Parse.
+    /// </summary>
+    public List<string> spinAngle;
+
+    IEnumerator startNumberAnimation(int res)
+    {
+        Image numberImages = numberImage[res];
+       
+        int n= 0;
+        bool isTriger = false;
+        // The sprite toggles every 0.3 s while isNumberAnimate is set, about 16 toggles in
+        // startWaitTimer's 5 s. The loop then leaves the number red and exits.
+        while (n < 1)
+        {
+            if (isNumberAnimate)
+            {
+                
+                if (isTriger)
+                {
+                    isTriger = false;
+                    numberImages.sprite = greenNumber;
+                }
+                else
+                {
+                    isTriger = true;
+                    numberImages.sprite = redNumber;
+                }
+            }
+            else
+            {
+               
+                numberImages.sprite = redNumber;
+                n = 2;
+            }
+           
+            yield return new WaitForSeconds(.3f);
+        }
+        StopCoroutine(startNumberAnimation(res));
+    }
+
+    IEnumerator startWaitTimer()
+    {
+        yield return new WaitForSeconds(5f);
+        isNumberAnimate = false;
+        StopCoroutine(startWaitTimer());
+    }
+
+    public Sprite exIcon;
+    public Sprite normalIcon;
+
+    private IEnumerator checkWin(string sl_id)
+    {
+        PlayerModel users = localStorage.getUsers();
+        wWWForm.AddField("ur_id", users.ur_id);
+        wWWForm.AddField("gm_id", gm_id);
+        wWWForm.AddField("slote_id", sl_id);
+        UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "checkWin/", wWWForm);
+        yield return www.SendWebRequest();
+        if (www.error != null)
+        {
+            print(www.error);
+        }
+        else
+        {
+
+            Response re = JsonUtility.FromJson<Response>(www.downloadHandler.text);
+            print("Win Text:- " + re.code);
+            totalWinText.text = re.code;
+            if (getUserInfoRutine != null)
+            {
+                StopCoroutine(getUserInfoRutine);
+            }
+            getUserInfoRutine = StartCoroutine(getUserInfo());
+        }
+    }
+
+    public void setTotalWins(string totalWin)
+    {
+        totalWinText.text = totalWin;
+    }
+
+    public Coroutine getResult2Rutine;
+    public void getResultss()
+    {
+        if (getResultRutine != null)
+        {
+            StopCoroutine(getResultRutine);
+        }
+        getResultRutine = StartCoroutine(getResults());
+        if (getResult2Rutine != null)
+        {
+            StopCoroutine(getResult2Rutine);
+        }
+        getResult2Rutine = StartCoroutine(getResults2());
+    }
+
+    public Coroutine getResultRutine;
+    private IEnumerator getResults()
+    {
+        wWWForm.AddField("gm_id", gm_id);
+        wWWForm.AddField("record", "10");
+        UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getResults/", wWWForm);
+        yield return www.SendWebRequest();
+        if (www.error != null)
+        {
+            print(www.error);
+            if (getResultRutine != null)
+            {
+                StopCoroutine(getResultRutine);
+            }
+        }
+        else
+        {
+            // JsonUtility cannot parse a top-level array, so the response is wrapped as the
+            // gameResultData field.
+            GameResultModel game = JsonUtility.FromJson<GameResultModel>("{\"gameResultData\":" + www.downloadHandler.text + "}");
+            // Destroy is deferred to the end of the frame, so childCount and GetChild(i) stay
+            // stable while this loop runs.
+            for (int i = 0; i < resultContainer.transform.childCount; i++)
+            {
+                Destroy(resultContainer.transform.GetChild(i).gameObject);
+            }
+
+            for (int i = 0; i < game.gameResultData.Length; i++)
+            {
+                GameObject newObj = Instantiate(ResBox, resultContainer.transform);
+                // An empty ex shows as "X"; otherwise the multiplier is prefixed, so ex "2" shows
+                // "2X".
+                if (game.gameResultData[i].ex == "")
+                {
+                    newObj.transform.GetComponent<GLResBox>().setResult(game.gameResultData[i].result_no, "X", game.gameResultData[i].date_g);
+                }
+                else
+                {
+                    newObj.transform.GetComponent<GLResBox>().setResult(game.gameResultData[i].result_no, game.gameResultData[i].ex + "X", game.gameResultData[i].date_g);
+                }
+
+                // isFirstTime is reset by gameStart. Only the first load after that snaps the
+                // wheel, instantly, to the angle of the first result in the list.
+                if (!isFirstTime)
+                {
+                    isFirstTime = true;
+                    if (i == 0)
+                    {
+                        // spinAngle is indexed by the result digit. It needs an entry for every
+                        // digit the server can return, and each entry must parse as a float.
+                        float angle = float.Parse(spinAngle[int.Parse(game.gameResultData[0].result_no)]);
+                        SpinWheelRunner.transform.DORotate(new Vector3(0, 0, angle), 0f);
+                    }
+                }
+            }
+
+            if (getResultRutine != null)
+            {
+                StopCoroutine(getResultRutine);
+            }
+        }
+    }
+
+    private IEnumerator getResults2()
+    {
+        wWWForm.AddField("gm_id", gm_id);
+        // This fills the second panel with 20 records, against 10 for getResults.
+        wWWForm.AddField("record", "20");
+        UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getResults/", wWWForm);
+        yield return www.SendWebRequest();
+        if (www.error != null)
+        {
+            print(www.error);
+            if (getResult2Rutine != null)
+            {
+                StopCoroutine(getResult2Rutine);
+            }
+        }
+        else
+        {
+            GameResultModel game = JsonUtility.FromJson<GameResultModel>("{\"gameResultData\":" + www.downloadHandler.text + "}");
+            for (int i = 0; i < resultContainer2.transform.childCount; i++)
+            {
+                Destroy(resultContainer2.transform.GetChild(i).gameObject);
+            }
+
+            for (int i = 0; i < game.gameResultData.Length; i++)
+            {
+                GameObject newObj = Instantiate(ResBox2, resultContainer2.transform);
+                if (game.gameResultData[i].ex == "")
+                {
+                    newObj.transform.GetComponent<GLNResBox>().setResult(game.gameResultData[i].result_no, "X", game.gameResultData[i].date_g);
+                }
+                else
+                {
+                    newObj.transform.GetComponent<GLNResBox>().setResult(game.gameResultData[i].result_no, game.gameResultData[i].ex + "X", game.gameResultData[i].date_g);
+                }
+            }
+
+            if (getResult2Rutine != null)
+            {
+                StopCoroutine(getResult2Rutine);
+            }
+        }
+    }
+
+    public Coroutine getDrawTimeRutine;
+    private IEnumerator getDrawTime()
+    {
+        wWWForm.AddField("gm_id", gm_id);
+        UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getDrawTime/", wWWForm);
+        yield return www.SendWebRequest();
+        if (www.error != null)
+        {
+            print(www.error);
+            if (getDrawTimeRutine != null)
+            {
+                StopCoroutine(getDrawTimeRutine);
+            }
+        }
+        else
+        {
+            print(www.downloadHandler.text);
+            DrawModel draw = JsonUtility.FromJson<DrawModel>(www.downloadHandler.text);
+            // An empty draw_time means no round is available yet, and the request is retried every
+            // 0.5 s. "not_start" also retries, and shows "Game Closed" meanwhile.
+            if (draw.draw_time == "")
+            {
+                yield return new WaitForSeconds(0.5f);
+                if (getDrawTimeRutine != null)
+                {
+                    StopCoroutine(getDrawTimeRutine);
+                }
+                getDrawTimeRutine = StartCoroutine(getDrawTime());
+            }
+            else if (draw.draw_time == "not_start")
+            {
+                yield return new WaitForSeconds(0.5f);
+                timerText.text = "Game Closed";
+                if (getDrawTimeRutine != null)
+                {
+                    StopCoroutine(getDrawTimeRutine);
+                }
+                getDrawTimeRutine = StartCoroutine(getDrawTime());
+            }
+            else
+            {
+                // A real draw time opens betting and starts the countdown. int.Parse throws if
+                // remain_sec is not numeric.
+                slote_id = draw.slote_id;
+                gameIdText.text = slote_id;
+                remain_sec = int.Parse(draw.remain_sec);
+                isGameStart = true;
+                draw_time = draw.draw_time;
+                enableAllButton();
+                if (startTimerCorutine != null)
+                {
+                    StopCoroutine(startTimerCorutine);
+                }
+                startTimerCorutine = StartCoroutine(startTimer());
+            }
+        }
+    }
+
+    public void disableAllButton()
+    {
+        btnBet.interactable = false;
+        for (int i = 0; i < playButtons.Length; i++)
+        {
+            playButtons[i].interactable = false;
+        }
+    }
+    public void enableAllButton()
+    {
+        btnBet.interactable = true;
+        for (int i = 0; i < playButtons.Length; i++)
+        {
+            playButtons[i].interactable = true;
+        }
+    }
+    private IEnumerator startTimer()
+    {
+        if (getDrawTimeRutine != null)
+        {
+            StopCoroutine(getDrawTimeRutine);
+        }
+        // The starting value is copied because remain_sec is decremented inside the loop and
+        // cannot bound it.
+        int final_sec = remain_sec;
+        // remain_sec counts down while i counts up. The loop runs final_sec + 1 times and displays
+        // final_sec down to 0.
+        for (int i = 0; i <= final_sec; i++)
+        {
+            if (remain_sec <= 9)
+            {
+                timerText.text = "0" + remain_sec.ToString();
+            }
+            else
+            {
+                timerText.text = remain_sec.ToString();
+            }
+            remain_sec--;
+
+            // The check runs after the decrement, so betting locks right after "16" is shown. If
+            // remain_sec arrives at 15 or less, the buttons are disabled on the first tick and
+            // betting never opens in that round.
+            if(remain_sec <= 15)
+            {
+                disableAllButton();
+                isGameStart = false;
+                lightAnimator.SetBool("lightOn", true);
+                lightAudio.Play();
+            }
+
+            // This is reached after "11" is shown. It drops any selection that was placed but not
+            // submitted.
+            if (remain_sec == 10)
+            {
+                btnResetClicked();
+            }
+
+            // The wait is skipped on the second-to-last pass, so "01" is overwritten by "00" in
+            // the same frame. The whole countdown therefore lasts final_sec seconds. For example,
+            // with final_sec = 3 the display shows 03, waits 1 s, shows 02, waits 1 s, shows 01
+            // then 00 at once, waits 1 s, and ends.
+            if (i != final_sec - 1)
+            {
+                yield return new WaitForSeconds(1f);
+            }
+        }
+        if (startTimerCorutine != null)
+        {
+            StopCoroutine(startTimerCorutine);
+        }
+        lightAnimator.SetBool("lightOn", false);
+        // StartCoroutine runs getRewinRes up to its first yield at once, so it adds the current
+        // slote_id to the form before getDrawTime on the next lines can replace it with the next
+        // round's slot.
+        StartCoroutine(getRewinRes());
+        if (getDrawTimeRutine != null)
+        {
+            StopCoroutine(getDrawTimeRutine);
+        }
+        getDrawTimeRutine = StartCoroutine(getDrawTime());
+    }
+
+    public Coroutine getPlayGameRutine;
+    private IEnumerator playGameNow()
+    {
+        isGameStart = false;
+        betInfoText.text = "Please Wait For Bet Submit";
+        // The bets are serialized and added to the form before btnResetClicked below empties
+        // playedGameList. Moving the reset above this line would send an empty array.
+        string printData = JsonConvert.SerializeObject(playedGameList.ToArray());
+        print("printData:"+printData);
+        wWWForm.AddField("playData", printData);
+        print(variables.baseUrl + variables.userClient + "playGameNows/");
+        // This clears the selection and reloads the balance from local storage while the request
+        // is in flight. The payload was already captured above.
+        btnResetClicked();
+        UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "playGameNows", wWWForm);
+        yield return www.SendWebRequest();
+        if (www.error != null)
+        {
+            Debug.Log(www.error);
+            if (playGameRutine != null)
+            {
+                StopCoroutine(playGameRutine);
+            }
+        }
+        else
+        {
+            Debug.Log(www.downloadHandler.text);
+            // On success, re.message is passed as the barcode, re.extaData as the slot and
+            // re.extraInfo as the date. The printed ticket is rebuilt from the server's stored
+            // record through getPrintInfo.
+            Response re = JsonUtility.FromJson<Response>(www.downloadHandler.text);
+            if (re.code == "success")
+            {
+                // isGameStart is only restored on success. After a network error it stays false
+                // and the buttons stay disabled.
+                isGameStart = true;
+                betInfoText.text = "Bet Submit Success";
+                btnResetClicked();
+                enableAllButton();
+                if (getPrintRutine != null)
+                {
+                    StopCoroutine(getPrintRutine);
+                }
+                getPrintRutine = StartCoroutine(getPrintInfo(re.message, re.extaData, re.extraInfo));
+                if (playGameRutine != null)
+                {
+                    StopCoroutine(playGameRutine);
+                }
+            }
+            else
+            {
+                betInfoText.text = "Slow Internet Connection ! Bet Failed !";
+                btnBet.interactable = true;
+                enableAllButton();
+            }
+        }
+    }
+
+    public Coroutine getPrintRutine;
+    private IEnumerator getPrintInfo(string bar_codes, string slote_ids, string p_dates)
+    {
+        PlayerModel users = localStorage.getUsers();
+        wWWForm.AddField("gm_id", gm_id);
+        wWWForm.AddField("bar_code", bar_codes);
+        wWWForm.AddField("slote_id", slote_ids);
+        wWWForm.AddField("p_date", p_dates);
+        wWWForm.AddField("ur_id", users.ur_id);
+        UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getDrawRePrint/", wWWForm);
+        yield return www.SendWebRequest();
+        if (www.error != null)
+        {
+            print(www.error);
+            if (getPrintRutine != null)
+            {
+                StopCoroutine(getPrintRutine);
+            }
+        }
+        else
+        {
+            ReprintTicket(www.downloadHandler.text);
+            if (getPrintRutine != null)
+            {
+                StopCoroutine(getPrintRutine);
+            }
+        }
+    }
+
+    public void sgetUserInfo()
+    {
+        if (getUserInfoRutine != null)
+        {
+            StopCoroutine(getUserInfoRutine);
+        }
+        getUserInfoRutine = StartCoroutine(getUserInfo());
+    }
+
+    private IEnumerator drawAllClaim()
+    {
+        PlayerModel users = localStorage.getUsers();
+        wWWForm.AddField("gm_id", gm_id);
+        wWWForm.AddField("ur_id", users.ur_id);
+        UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "drawClaimAll/", wWWForm);
+        yield return www.SendWebRequest();
+        if (www.error != null)
+        {
+            print(www.error);
+        }
+        else
+        {
+            Response re = JsonUtility.FromJson<Response>(www.downloadHandler.text);
+            if (re.code == "success")
+            {
+                // After a successful claim, the win total is zeroed and the balance is re-fetched
+                // from the server.
+                totalWinText.text = "0";
+                if (getUserInfoRutine != null)
+                {
+                    StopCoroutine(getUserInfoRutine);
+                }
+                getUserInfoRutine = StartCoroutine(getUserInfo());
+                openPopup("All", "All Claim Success !", "", "");
+            }
+        }
+    }
+    private IEnumerator drawClaim()
+    {
+        PlayerModel users = localStorage.getUsers();
+        wWWForm.AddField("bar_code", barcodeInput.text);
+        wWWForm.AddField("ur_id", users.ur_id);
+        UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "drawClaim/", wWWForm); 
+        yield return www.SendWebRequest();
+        if (www.error != null)
+        {
+            print(www.error);
+        }
+        else
+        {
+            
+            Response re = JsonUtility.FromJson<Response>(www.downloadHandler.text);
+            barcodeInput.text = "";
+            string message = "";
+            // A code outside these six leaves the message empty.
+            if (re.code == "success")
+            {
+                totalWinText.text = "0";
+                sgetUserInfo();
+                message = "Wining Point : " + re.message;
+            }
+            else if (re.code == "exist")
+            {
+                message = "Barcode Already Claimed";
+            }
+            else if (re.code == "invalid")
+            {
+                message = "Invalid Barcode.. try another";
+            }
+            else if (re.code == "waiting")
+            {
+                message = "Waiting For Result";
+            }
+             else if (re.code == "loss")
+            {
+                message = "Better luck Next time..";
+            }
+             else if (re.code == "cancel")
+            {
+                message = "Ticket Cancel";
+            }
+            // A win uses the Win popup. Any other outcome uses the Claim popup, with re.message as
+            // the prize and re.extaData as the date.
+            if (re.code == "success")
+            {
+                openPopup("Win", message, "", "");
+            }
+            else
+            {
+                openPopup("Claim", message,re.message,re.extaData);
+            }
+
+        }
+    }
+
+    public void closeGame()
+    {
+        Destroy(this.gameObject);
+    }
+
+    
+
+    public void ReprintTicket(string printData)
+    {
+        // JsonUtility cannot parse a top-level array, so the server's array is wrapped as the
+        // betInfoModels field. The first record supplies the barcode, slot and dates, so the
+        // response must hold at least one record.
+        betInfoModelList bankInfoModels = JsonUtility.FromJson<betInfoModelList>("{\"betInfoModels\":" + printData + "}");
+        PlayerModel users = localStorage.getUsers();
+
+        BarcodeGenerator barcodeGenerator = new BarcodeGenerator();
+        Texture2D barcodePrint = barcodeGenerator.GenerateBarcode(bankInfoModels.betInfoModels[0].bar_code, 500, 30);
+        Debug.Log("Why on earh is this never called?");
+
+        // DateTime.Parse uses the current culture, so p_date and p_time must be in a format that
+        // culture accepts. Otherwise it throws.
+        System.DateTime noww = System.DateTime.Parse(bankInfoModels.betInfoModels[0].p_date);
+        System.DateTime noww2 = System.DateTime.Parse(bankInfoModels.betInfoModels[0].p_time);
+        // The ticket shows a 12-hour time with an AM/PM marker, taken from the server's p_time.
+        string ticketDatetime = noww.ToString("dd-MM-yyyy") + " " + noww2.ToString("hh:mm:ss tt");
+
+        int sumPoint = 0;
+        for (int i = 0; i < bankInfoModels.betInfoModels.Length; i++)
+        {
+            int pt = int.Parse(bankInfoModels.betInfoModels[i].point);
+            sumPoint = sumPoint + pt;
+        }
+
+        printer.StartDocument();
+        printer.SetPrintPosition(1, 5);
+        printer.SetTextFontFamily("Times New Roman");
+        printer.SetTextFontSize(2.2f);
+        printer.PrintText("For Amusement Only", 0, 0, TextHorizAlignment.Left, TextVertAlignment.Top);
+        printer.SetPrintPosition(1, 9);
+        printer.SetTextFontFamily("Arial");
+        printer.SetTextFontSize(2.7f);
+        printer.SetTextColor(Color.black);
+        printer.SetTextFontStyle(TextFontStyle.Bold);
+        printer.PrintText(variables.GAME_NAMES ?? "", 0, 0, TextHorizAlignment.Left, TextVertAlignment.Top);
+        printer.SetPrintPosition(1, 13);
+        printer.SetTextFontSize(1.8f);
+        printer.SetTextFontStyle(TextFontStyle.Regular);
+        printer.PrintText("PLAYER ID :" + users.userid, 0, 0, TextHorizAlignment.Left, TextVertAlignment.Top);
+        printer.SetPrintPosition(1, 17);
+        printer.SetTextFontSize(1.8f);
+        printer.SetTextFontStyle(TextFontStyle.Regular);
+        printer.PrintText("GAME ID :  " + bankInfoModels.betInfoModels[0].slote_id, 0, 0, TextHorizAlignment.Left, TextVertAlignment.Top);
+        printer.SetPrintPosition(1, 21);
+        printer.SetTextFontSize(1.8f);
+        printer.SetTextFontStyle(TextFontStyle.Regular);
+        printer.PrintText("GAME NAME : FUN TARGET", 0, 0, TextHorizAlignment.Left, TextVertAlignment.Top);
+        printer.SetPrintPosition(1, 25);
+        printer.SetTextFontSize(1.8f);
+        printer.SetTextFontStyle(TextFontStyle.Regular);
+        printer.PrintText("DRAW TIME :  " + bankInfoModels.betInfoModels[0].p_date_time, 0, 0, TextHorizAlignment.Left, TextVertAlignment.Top);
+
+        printer.SetPrintPosition(1, 30);
+        printer.SetTextFontSize(1.8f);
+        printer.SetTextFontStyle(TextFontStyle.Regular);
+        printer.PrintText("TICKET TIME :  " + ticketDatetime, 0, 0, TextHorizAlignment.Left, TextVertAlignment.Top);
+
+
+        printer.SetPrintPosition(1, 35);
+        printer.SetTextFontSize(1.8f);
+        printer.SetTextFontStyle(TextFontStyle.Bold);
+        printer.PrintText("Total Point :  " + sumPoint.ToString(), 0, 0, TextHorizAlignment.Left, TextVertAlignment.Top);
+
+
+        printer.SetPrintPosition(1, 40);
+        printer.SetTextFontSize(1.8f);
+        printer.SetTextFontStyle(TextFontStyle.Bold);
+        printer.PrintText("NO", 0, 0, TextHorizAlignment.Left, TextVertAlignment.Top);
+
+        printer.SetPrintPosition(7, 40);
+        printer.SetTextFontSize(1.8f);
+        printer.SetTextFontStyle(TextFontStyle.Bold);
+        printer.PrintText("PNT", 0, 0, TextHorizAlignment.Left, TextVertAlignment.Top);
+
+        printer.SetPrintPosition(14, 40);
+        printer.SetTextFontSize(1.8f);
+        printer.SetTextFontStyle(TextFontStyle.Bold);
+        printer.PrintText("NO", 0, 0, TextHorizAlignment.Left, TextVertAlignment.Top);
+
+        printer.SetPrintPosition(21, 40);
+        printer.SetTextFontSize(1.8f);
+        printer.SetTextFontStyle(TextFontStyle.Bold);
+        printer.PrintText("PNT", 0, 0, TextHorizAlignment.Left, TextVertAlignment.Top);
+
+
+        printer.SetPrintPosition(28, 40);
+        printer.SetTextFontSize(1.8f);
+        printer.SetTextFontStyle(TextFontStyle.Bold);
+        printer.PrintText("NO", 0, 0, TextHorizAlignment.Left, TextVertAlignment.Top);
+
+        printer.SetPrintPosition(35, 40);
+        printer.SetTextFontSize(1.8f);
+        printer.SetTextFontStyle(TextFontStyle.Bold);
+        printer.PrintText("PNT", 0, 0, TextHorizAlignment.Left, TextVertAlignment.Top);
+
+
+        // The header here has an extra GAME NAME line, so every row below it sits 5 units lower
+        // than in PrintTicket. The grid starts at 45 instead of 40.
+        int rootPrint = 45;
+        int count = 1;
+        int countY = 0;
+
+
+        for (int i = 0; i < bankInfoModels.betInfoModels.Length; i++)
+        {
+            if (countY == 3)
+            {
+                countY = 0;
+                rootPrint += 4;
+                count = 1;
+            }
+            printer.SetPrintPosition(count, rootPrint);
+            printer.SetTextFontSize(1.8f);
+            printer.SetTextFontStyle(TextFontStyle.Bold);
+            printer.PrintText(bankInfoModels.betInfoModels[i].pred_game, 0, 0, TextHorizAlignment.Left, TextVertAlignment.Top);
+            if (count == 1)
+            {
+                count = 0;
+            }
+            count = count + 7;
+            printer.SetPrintPosition(count, rootPrint);
+            printer.SetTextFontSize(1.8f);
+            printer.SetTextFontStyle(TextFontStyle.Bold);
+            printer.PrintText(bankInfoModels.betInfoModels[i].point, 0, 0, TextHorizAlignment.Left, TextVertAlignment.Top);
+            count = count + 7;
+            countY++;
+        }
+
+        rootPrint = rootPrint + 9;
+
+        printer.SetPrintPosition(1, rootPrint);
+        printer.PrintTexture(barcodePrint, 40, 7);
+
+        rootPrint = rootPrint + 7;
+        printer.SetPrintPosition(8, rootPrint);
+        printer.SetTextFontSize(2f);
+        printer.SetTextFontStyle(TextFontStyle.Bold);
+        printer.PrintText(bankInfoModels.betInfoModels[0].bar_code, 0, 0, TextHorizAlignment.Left, TextVertAlignment.Top);
+
+        rootPrint = rootPrint + 15;
+        printer.SetPrintPosition(5, rootPrint);
+        printer.SetTextFontSize(2f);
+        printer.SetTextFontStyle(TextFontStyle.Bold);
+        printer.PrintText("..", 0, 0, TextHorizAlignment.Left, TextVertAlignment.Top);
+
+        printer.EndDocument();
+        // Every ticket printed through this path ends by reloading the scene, which resets all
+        // state on this object. This includes the print after each successful bet submit.
+        RestartGame();
+    }
+
+    public void TotalPrintTicket(string dateFrom, string dateTo, string totalPlay,string totalWin, string comm,string net,string netTotal)
+    {
+        PlayerModel users = localStorage.getUsers();
+
+        printer.StartDocument();
+        printer.SetPrintPosition(1, 5);
+        printer.SetTextFontFamily("Times New Roman");
+        printer.SetTextFontSize(2.2f);
+        printer.PrintText("For Amusement Only", 0, 0, TextHorizAlignment.Left, TextVertAlignment.Top);
+        printer.SetPrintPosition(1, 9);
+        printer.SetTextFontFamily("Arial");
+        printer.SetTextFontSize(2.7f);
+        printer.SetTextColor(Color.black);
+        printer.SetTextFontStyle(TextFontStyle.Bold);
+        printer.PrintText(variables.GAME_NAMES ?? "", 0, 0, TextHorizAlignment.Left, TextVertAlignment.Top);
+
+        printer.SetPrintPosition(1, 13);
+        printer.SetTextFontFamily("Arial");
+        printer.SetTextFontSize(2.7f);
+        printer.SetTextColor(Color.black);
+        printer.SetTextFontStyle(TextFontStyle.Bold);
+        printer.PrintText("Fun Target Game", 0, 0, TextHorizAlignment.Left, TextVertAlignment.Top);
+
+        printer.SetPrintPosition(1, 17);
+        printer.SetTextFontSize(1.8f);
+        printer.SetTextFontStyle(TextFontStyle.Regular);
+        printer.PrintText("PLAYER ID :" + users.userid, 0, 0, TextHorizAlignment.Left, TextVertAlignment.Top);
+
+        printer.SetPrintPosition(1, 21);
+        printer.SetTextFontSize(1.8f);
+        printer.SetTextFontStyle(TextFontStyle.Regular);
+        printer.PrintText("From Date :  " + dateFrom, 0, 0, TextHorizAlignment.Left, TextVertAlignment.Top);
+
+        printer.SetPrintPosition(1, 25);
+        printer.SetTextFontSize(1.8f);
+        printer.SetTextFontStyle(TextFontStyle.Regular);
+        printer.PrintText("To Date :  " + dateTo, 0, 0, TextHorizAlignment.Left, TextVertAlignment.Top);
+
+        printer.SetPrintPosition(1, 30);
+        printer.SetTextFontSize(1.8f);
+        printer.SetTextFontStyle(TextFontStyle.Regular);
+        printer.PrintText("Sales Point :  "+ totalPlay, 0, 0, TextHorizAlignment.Left, TextVertAlignment.Top);
+
+        printer.SetPrintPosition(1, 35);
+        printer.SetTextFontSize(1.8f);
+        printer.SetTextFontStyle(TextFontStyle.Bold);
+        printer.PrintText("Win Point :  "+ totalWin, 0, 0, TextHorizAlignment.Left, TextVertAlignment.Top);
+
+        printer.SetPrintPosition(1, 40);
+        printer.SetTextFontSize(1.8f);
+        printer.SetTextFontStyle(TextFontStyle.Bold);
+        printer.PrintText("Net Total :  " + netTotal, 0, 0, TextHorizAlignment.Left, TextVertAlignment.Top);
+
+        printer.SetPrintPosition(1, 45);
+        printer.SetTextFontSize(1.8f);
+        printer.SetTextFontStyle(TextFontStyle.Bold);
+        printer.PrintText("Comm Point :  " + comm, 0, 0, TextHorizAlignment.Left, TextVertAlignment.Top);
+
+        printer.SetPrintPosition(1, 50);
+        printer.SetTextFontSize(1.8f);
+        printer.SetTextFontStyle(TextFontStyle.Bold);
+        printer.PrintText("NTP Point :  "+ net, 0, 0, TextHorizAlignment.Left, TextVertAlignment.Top);
+
+        printer.SetPrintPosition(1, 65);
+        printer.SetTextFontSize(1.8f);
+        printer.SetTextFontStyle(TextFontStyle.Bold);
+        printer.PrintText("..", 0, 0, TextHorizAlignment.Left, TextVertAlignment.Top);
+        printer.EndDocument();
+    }
+
+    private void OnApplicationFocus(bool focus)
+    {
+        // Regaining focus reloads the whole scene. Losing focus stops the countdown and drops any
+        // selection that was not submitted.
+        if (focus)
+        {
+            print("Come in ");
+            RestartGame();
+        }
+        else
+        {
+            print("Come Out ");
+            if (startTimerCorutine != null)
+            {
+                StopCoroutine(startTimerCorutine);
+            }
+            btnResetClicked();
+        }
+    }
+
+    public void gameStop()
+    {
+        disableAllButton();
+        isGameStart = false;
+        // The flag is cleared so the next gameStart call runs in full.
+        isGameNowStop = false;
+        btnResetClicked();
+        if (startTimerCorutine != null)
+        {
+            StopCoroutine(startTimerCorutine);
+        }
+    }
+    public bool isGameNowStop = false;
+    public void gameStart()
+    {
+        // isGameNowStop makes repeated gameStart calls no-ops until gameStop clears it. This
+        // prevents a second polling chain from starting.
+        if (!isGameNowStop)
+        {
+            isGameNowStop = true;
+            isFirstTime = false;
+            btnResetClicked();
+            if (startTimerCorutine != null)
+            {
+                StopCoroutine(startTimerCorutine);
+            }
+            remain_sec = 0;
+            if (getDrawTimeRutine != null)
+            {
+                StopCoroutine(getDrawTimeRutine);
+            }
+            if (getResultRutine != null)
+            {
+                StopCoroutine(getResultRutine);
+            }
+            getDrawTimeRutine = StartCoroutine(getDrawTime());
+            getResultRutine = StartCoroutine(getResults());
+            if (getResult2Rutine != null)
+            {
+                StopCoroutine(getResult2Rutine);
+            }
+            getResult2Rutine = StartCoroutine(getResults2());
+        }
+    }
+
+    public void logOut(string message)
+    {
+        Response re = JsonUtility.FromJson<Response>(message);
+        PlayerModel user = localStorage.getUsers();
+
+        string s_userId = user.userid;
+        string s_deviceId = SystemInfo.deviceUniqueIdentifier;
+
+        // The message carries a user id in code and a device id in message. Only a message for
+        // this user from a different device sends the terminal to Login.
+        if (s_userId == re.code && s_deviceId != re.message)
+        {
+            SceneManager.LoadScene("Login");
+        }
+
+    }
+
+    IEnumerator checkInternetConnection(System.Action<bool> action)
+    {
+        // Any error on this request counts as offline. The callback runs exactly once.
+        WWW www = new WWW("http://google.com");
+        yield return www;
+        if (www.error != null)
+        {
+            action(false);
+        }
+        else
+        {
+            action(true);
+        }
+    }
+
+    [SerializeField]
+    public Coroutine getBarcodeLenRutine;
+
+    /// <summary>
+    /// This default is used until the server's barcode length arrives.
+    /// </summary>
+    [SerializeField]
+    public string barcodelen = "17";
+    private IEnumerator getBarcodeLength()
+    {
+        PlayerModel users = localStorage.getUsers();
+        wWWForm.AddField("userid", users.userid);
+        UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getBarcodeLen/", wWWForm);
+        yield return www.SendWebRequest();
+        if (www.error != null)
+        {
+            Debug.Log(www.error);
+            if (getBarcodeLenRutine != null)
+            {
+                StopCoroutine(getBarcodeLenRutine);
+            }
+        }
+        else
+        {
+            Response res= JsonUtility.FromJson<Response>(www.downloadHandler.text);
+            // The server's code becomes the required claim barcode length.
+            barcodelen = res.code;
+            if (getBarcodeLenRutine != null)
+            {
+                StopCoroutine(getBarcodeLenRutine);
+            }
+        }
+    }
+
+    public void RestartGame()
+    {
+        SceneManager.LoadScene(SceneManager.GetActiveScene().buildIndex);
+    }
+
+    public void openInternetPopup()
+    {
+        InternetPopupInfo.SetActive(true);
+        InternetPopupImg.DOFade(0.5f, .25f);
+        NetPopup.transform.DOScale(new Vector3(1, 1), 0.3f).SetEase(Ease.OutQuad);
+    }
+
+    public void openInternetPopupBet()
+    {
+    }
+
+    public void btnOkBetButtonClicked()
+    {
+        StartCoroutine(closeInternetPoupBet());
+    }
+    private IEnumerator closeInternetPoupBet()
+    {
+        NetPopupBet.transform.DOScale(new Vector3(0, 0), 0.3f).SetEase(Ease.InQuad);
+        InternetPopupBetImg.DOFade(0, 0.1f);
+        yield return new WaitForSeconds(0.5f);
+        InternetPopupBetInfo.SetActive(false);
+    }
+    public void btnOkButtonClicked()
+    {
+        StartCoroutine(closeInternetPoup());
+    }
+    private IEnumerator closeInternetPoup()
+    {
+        NetPopup.transform.DOScale(new Vector3(0, 0), 0.3f).SetEase(Ease.InQuad);
+        InternetPopupImg.DOFade(0, 0.1f);
+        // The 0.5 s wait lets the 0.3 s scale-out finish before the popup is deactivated.
+        yield return new WaitForSeconds(0.5f);
+        InternetPopupInfo.SetActive(false);
+    }
+
+    [Header("[-- IMAGE --]")]
+    [SerializeField] public Image PopupImg;
+    [SerializeField] public Image InternetPopupImg;
+    [SerializeField] public Image InternetPopupBetImg;
+
+    [Header("[-- TEXT --]")]
+    [SerializeField] public TMP_Text winMessage;
+    [SerializeField] public TMP_Text ClaimMessage;
+    [SerializeField] public TMP_Text prizeValue;
+    [SerializeField] public TMP_Text dateTime;
+
+    [SerializeField] public GameObject PopupInfo;
+    [SerializeField] public GameObject InternetPopupInfo;
+    [SerializeField] public GameObject InternetPopupBetInfo;
+    [SerializeField] public GameObject NetPopup;
+    [SerializeField] public GameObject NetPopupBet;
+    [SerializeField] public GameObject AllClaim;
+    [SerializeField] public GameObject DrawCliam;
+    [SerializeField] public GameObject WinBoxInfo;
+    [SerializeField] public GameObject prizeValueOBJ;
+    [SerializeField] public GameObject dateTimeOBJ;
+    public void openPopup(string info, string message, string prizeval, string datetime)
+    {
+        StartCoroutine(claimAnimation(info, message, prizeval, datetime));
+    }
+    private IEnumerator claimAnimation(string info, string message, string prizeval, string datetime)
+    {
+        PopupInfo.SetActive(true);
+        PopupImg.DOFade(0.5f, .25f);
+        // "All" and "Win" use their own boxes. Any other info uses the claim box, with its prize
+        // and date rows hidden when empty.
+        if (info == "All")
+        {
+            AllClaim.transform.DOScale(new Vector3(1, 1), 0.3f).SetEase(Ease.OutQuad);
+        }
+        else if (info == "Win")
+        {
+            WinBoxInfo.transform.DOScale(new Vector3(1, 1), 0.3f).SetEase(Ease.OutQuad);
+            winMessage.text = message;
+        }
+        else
+        {
+            if (prizeval == "")
+            {
+                prizeValueOBJ.SetActive(false);
+            }
+            else
+            {
+                prizeValueOBJ.SetActive(true);
+            }
+
+            if (datetime == "")
+            {
+                dateTimeOBJ.SetActive(false);
+            }
+            else
+            {
+                dateTimeOBJ.SetActive(true);
+            }
+
+            ClaimMessage.text = message;
+            prizeValue.text = prizeval;
+            dateTime.text = datetime;
+
+            DrawCliam.transform.DOScale(new Vector3(1, 1), 0.3f).SetEase(Ease.OutQuad);
+        }
+            // The popup stays up for 2 s.
+            yield return new WaitForSeconds(2f);
+        if (info == "All")
+        {
+            AllClaim.transform.DOScale(new Vector3(0, 0), 0.3f).SetEase(Ease.InQuad);
+        }
+        else if (info == "Win")
+        {
+            WinBoxInfo.transform.DOScale(new Vector3(0, 0), 0.3f).SetEase(Ease.InQuad);
+        }
+        else
+        {
+            DrawCliam.transform.DOScale(new Vector3(0, 0), 0.3f).SetEase(Ease.InQuad);
+            prizeValue.text = "";
+            dateTime.text = "";
+        }
+        PopupImg.DOFade(0, 0.1f);
+        // The 0.5 s wait outlasts the 0.3 s scale and 0.1 s fade, so the popup is deactivated only
+        // after it has shrunk.
+        yield return new WaitForSeconds(0.5f);
+        prizeValueOBJ.SetActive(false);
+        dateTimeOBJ.SetActive(false);
+        PopupInfo.SetActive(false);
+    }
+}

@@ -1,0 +1,55 @@
+using System.Collections.Generic;
+using System.Collections.Generic;
+using UnityEngine;
+using Newtonsoft.Json;
+
+public class Test : MonoBehaviour
+{
+    public List<testModel> testLists;
+    public int no;
+    // Start is called before the first frame update
+    void Start()
+    {
+        testLists = new List<testModel>();
+        for(int i=0;i<10;i++) {
+            testModel t = new testModel();
+            t.id = i.ToString();
+            t.name = "Name "+i.ToString();
+            t.age = "Age "+i.ToString();
+            t.hobby = "Hobby "+i.ToString();
+            testLists.Add(t);
+        }
+        // The same list is turned into a generic JSON object and, separately, read back through
+        // JsonUtility to compare both libraries.
+        string jsonString = JsonConvert.SerializeObject(testLists);
+        object d = JsonConvert.DeserializeObject(jsonString);
+
+        // JsonUtility cannot read a bare JSON array, so the array is wrapped in an object whose
+        // key matches the testModels field.
+        testModelList myTestList = JsonUtility.FromJson<testModelList>("{\"testModels\":"+jsonString+"}");
+
+        print(jsonString);
+        print(d);
+        // Index 0 exists because the loop above always adds ten items.
+        print(myTestList.testModels[0].age);
+    }
+
+    // Update is called once per frame
+    void Update()
+    {
+        
+    }
+}
+
+[System.Serializable]
+public class testModel {
+    public string id;
+    public string name;
+    public string age;
+    public string hobby;
+}
+
+[System.Serializable]
+public class testModelList {
+    public testModel[] testModels;
+}
