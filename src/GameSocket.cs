@@ -233,9 +233,10 @@ public class GameSocket : MonoBehaviour
 
 
     /// <summary>
-    /// The numbers after the address are given to the SocketIO constructor.
+    /// The address comes from the setting GAME_SOCKET_URL, else the one written here. The numbers
+    /// after the address are given to the SocketIO constructor.
     /// </summary>
-    public SocketIO socket = new SocketIO("ws://203.0.113.10:3001/socket.io/?EIO=4&transport=websocket",30000,300000);
+    public SocketIO socket = new SocketIO(System.Environment.GetEnvironmentVariable("GAME_SOCKET_URL") ?? "ws://203.0.113.10:3001/socket.io/?EIO=4&transport=websocket",30000,300000);
 
     // Update is called once per frame
     void Update()

@@ -4,7 +4,7 @@ using UnityEngine;
 /// Thin wrapper over PlayerPrefs; every setter calls Save so a value survives a crash or forced
 /// quit right after the change.
 /// </summary>
-public class LocalStorage
+public partial class LocalStorage
 {
     public void saveSound(string option)
     {
@@ -30,42 +30,6 @@ public class LocalStorage
     {
         PlayerPrefs.SetString("masterpass", option);
         PlayerPrefs.Save();
-    }
-    /// <summary>
-    /// Only the exact string "yes" counts as on, so a missing key or any other value reads as off.
-    /// </summary>
-    public bool getSound()
-    {
-        if(PlayerPrefs.GetString("sound") == "yes")
-        {
-            return true;
-        }else
-        {
-            return false;
-        }
-    }
-    public bool getPrint()
-    {
-        if(PlayerPrefs.GetString("print") == "yes")
-        {
-            return true;
-        }else
-        {
-            return false;
-        }
-    }
-    /// <summary>
-    /// A missing or empty "prints" value falls back to "1".
-    /// </summary>
-    public string getPrints()
-    {
-        if(PlayerPrefs.HasKey("prints") && PlayerPrefs.GetString("prints") != "")
-        {
-            return PlayerPrefs.GetString("prints");
-        }else
-        {
-            return "1";
-        }
     }
 
     public string getLastGame()
@@ -97,34 +61,6 @@ public class LocalStorage
         }else
         {
             return "";
-        }
-    }
-    /// <summary>
-    /// Writes the same JSON to both "users" and "user_to", so the claim user always starts equal to
-    /// the logged-in user.
-    /// </summary>
-    public void saveUsers(PlayerModel userModel)
-    {
-        string jsonData = JsonUtility.ToJson(userModel);
-        PlayerPrefs.SetString("users", jsonData);
-        PlayerPrefs.SetString("user_to", jsonData);
-        PlayerPrefs.Save();
-    }
-
-    /// <summary>
-    /// With no saved user this returns an empty model whose fields are null, so callers posting
-    /// ur_id send null.
-    /// </summary>
-    public PlayerModel getUsers()
-    {
-        if (PlayerPrefs.HasKey("users"))
-        {
-            string jsonData = PlayerPrefs.GetString("users");
-            return JsonUtility.FromJson<PlayerModel>(jsonData);
-        }
-        else
-        {
-            return new PlayerModel();
         }
     }
     /// <summary>
@@ -166,18 +102,4 @@ public class LocalStorage
             return new MacModel();
         }
     }
-    /// <summary>
-    /// Clears both user keys but leaves sound, print, lastGame, masterpass and mac settings in
-    /// place.
-    /// </summary>
-    public void logOut()
-    {
-        PlayerPrefs.DeleteKey("users");
-        PlayerPrefs.DeleteKey("user_to");
-        PlayerPrefs.Save();
-    }
-}
-public class PlayerModel
-{
-    public string ur_id, token, prnt_crdt, crdt, name, phone;
 }

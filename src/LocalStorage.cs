@@ -29,7 +29,7 @@ public class PrintModel
     public string item;
     public string point;
 }
-public class LocalStorage
+public partial class LocalStorage
 {
     public void saveUsers(PlayerModel playerdata)
     {
@@ -113,14 +113,6 @@ public class LocalStorage
     public int getProfilePic()
     {
         return PlayerPrefs.GetInt("profilepic");
-    }
-    public void saveSound(string sound)
-    {
-        PlayerPrefs.SetString("sound", sound);
-    }
-    public void savePrint(string print)
-    {
-        PlayerPrefs.SetString("print", print);
     }
     public void saveEndDate(string dates)
     {

@@ -5,7 +5,7 @@ using DG.Tweening;
 using UnityEngine.SceneManagement;
 using TMPro;
 using PrintLib;
-using Models;
+
 using Newtonsoft.Json;
 using UnityEngine.Networking;
 using UnityEngine.UI;

@@ -1,0 +1,178 @@
+using TMPro;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+public class SrNumButtons : MonoBehaviour, IPointerClickHandler
+{
+    [Header("[-- VERIABLES --]")]
+    [SerializeField] public string cardName;
+    [SerializeField] private int oldPlay;
+    [SerializeField] public int playValue;
+
+    [Header("[-- BUTTONS --]")]
+    [SerializeField] private Button btnNumber;
+
+    [Header("[-- TEXT --]")]
+    [SerializeField] private TMP_Text playValueText;
+
+    void Start()
+    {
+        btnNumber.onClick.AddListener(cardButtonClicked);
+    }
+
+    public void cardButtonClicked()
+    { }
+
+    /// <summary>
+    /// Adds one selected chip to this number's stake while the round is open. The balance must
+    /// cover the chip and the stake may not exceed 5000; for example, a 4900 stake plus a 200 chip
+    /// is refused with "Bet Limit Over".
+    /// </summary>
+    public void PlayNo()
+    {
+        SoundManager.sm.playSound(12);
+        if (SoratManager.sm.isGameStart)
+        {
+            if (SoratManager.sm.point >= SoratManager.sm.selectedValue)
+            {
+                if ((playValue + SoratManager.sm.selectedValue) <= 5000)
+                {
+                    playValue = playValue + SoratManager.sm.selectedValue;
+                    SoratManager.sm.point = SoratManager.sm.point - SoratManager.sm.selectedValue;
+                    playValueText.text = playValue.ToString();
+                    // Each accepted stake change calls resetCounter on the manager.
+                    SoratManager.sm.resetCounter();
+                }
+                else
+                {
+                    SoratManager.sm.betInfoText.text = "Bet Limit Over";
+                }
+            }
+            else
+            {
+                SoratManager.sm.betInfoText.text = "Insufficient Balance";
+            }
+        }
+    }
+
+    /// <summary>
+    /// Takes one selected chip back off the stake and returns it to the balance. Nothing happens if
+    /// the stake is smaller than the chip, so a 50 stake cannot be reduced with a 100 chip.
+    /// </summary>
+    public void RemoveNo()
+    {
+        SoundManager.sm.playSound(12);
+        if (SoratManager.sm.isGameStart)
+        {
+            if (playValue >= SoratManager.sm.selectedValue)
+            {
+                playValue = playValue - SoratManager.sm.selectedValue;
+                SoratManager.sm.point = SoratManager.sm.point + SoratManager.sm.selectedValue;
+                if (playValue > 0)
+                {
+                    playValueText.text = playValue.ToString();
+                }
+                else
+                {
+                    // A zero stake shows an empty label rather than "0".
+                    playValueText.text = "";
+                }
+                SoratManager.sm.resetCounter();
+            }
+        }
+    }
+
+    /// <summary>
+    /// Places last round's stake again. oldPlay is cleared before the checks, so a repeat can be
+    /// tried only once, even when it is refused for low balance or a closed round.
+    /// </summary>
+    public void playRepeat()
+    {
+        if (oldPlay > 0)
+        {
+            int p = oldPlay;
+            oldPlay = 0;
+            if (SoratManager.sm.isGameStart)
+            {
+                if (SoratManager.sm.point >= p)
+                {
+                    // The repeated amount is added to any current stake and does not go through
+                    // the 5000 limit check.
+                    playValue = playValue + p;
+                    SoratManager.sm.point = SoratManager.sm.point - p;
+                    playValueText.text = playValue.ToString();
+                    SoratManager.sm.resetCounter();
+                }
+                else
+                {
+                    SoratManager.sm.betInfoText.text = "Insufficient Balance";
+                }
+            }
+        }
+    }
+
+    /// <summary>
+    /// Doubles the current stake by charging it again; for example, 300 becomes 600 and costs 300.
+    /// The 5000 limit is not checked here.
+    /// </summary>
+    public void playDouble()
+    {
+        int p = playValue;
+        if ((playValue > 0) && (SoratManager.sm.isGameStart))
+        {
+            if (SoratManager.sm.point >= p)
+            {
+                playValue = playValue + p;
+                SoratManager.sm.point = SoratManager.sm.point - p;
+                playValueText.text = playValue.ToString();
+                SoratManager.sm.resetCounter();
+            }
+            else
+            {
+                SoratManager.sm.betInfoText.text = "Insufficient Balance";
+            }
+        }
+    }
+
+    /// <summary>
+    /// Ends a round by saving the stake into oldPlay for playRepeat, then clearing it.
+    /// </summary>
+    public void clearPlay()
+    {
+        oldPlay = playValue;
+        playValue = 0;
+        playValueText.text = "";
+    }
+
+    /// <summary>
+    /// Clears both the stake and the saved stake, so playRepeat has nothing to place.
+    /// </summary>
+    public void resetPlay()
+    {
+        oldPlay = 0;
+        playValue = 0;
+        playValueText.text = "";
+    }
+
+    /// <summary>
+    /// A left click adds a chip and a right click removes one, but only while the button is
+    /// interactable.
+    /// </summary>
+    void IPointerClickHandler.OnPointerClick(PointerEventData eventData)
+    {
+        if (btnNumber.interactable)
+        {
+            if (eventData.button == PointerEventData.InputButton.Left)
+            {
+                print("Left Button Clicked " + cardName);
+                PlayNo();
+            }
+            if (eventData.button == PointerEventData.InputButton.Right)
+            {
+                print("Right Button Clicked " + cardName);
+                RemoveNo();
+            }
+        }
+    }
+}

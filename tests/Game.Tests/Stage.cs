@@ -1,0 +1,87 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Net.Sockets;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>The server stand-in on a free port, and the engine pointed at it, as the start commands do.</summary>
+public static class Stage
+{
+    public const int DrawSeconds = 16;
+    public static readonly string Root = FindRoot();
+    static Process server;
+    static readonly object gate = new object();
+
+    static string FindRoot()
+    {
+        var d = new DirectoryInfo(AppContext.BaseDirectory);
+        while (!Directory.Exists(Path.Combine(d.FullName, "stubs", "server"))) d = d.Parent;
+        return d.FullName;
+    }
+
+    public static string Temp(string name)
+    {
+        string dir = Path.Combine(Path.GetTempPath(), "game-tests-" + Environment.ProcessId, name);
+        Directory.CreateDirectory(dir);
+        return dir;
+    }
+
+    /// <summary>Starts the server once for the run.</summary>
+    public static void Start()
+    {
+        lock (gate)
+        {
+            if (server != null) return;
+            var l = new TcpListener(System.Net.IPAddress.Loopback, 0);
+            l.Start();
+            int port = ((System.Net.IPEndPoint)l.LocalEndpoint).Port;
+            l.Stop();
+            var psi = new ProcessStartInfo("node", "server.js") { WorkingDirectory = Path.Combine(Root, "stubs", "server"), RedirectStandardOutput = true };
+            psi.Environment["PORT"] = port.ToString();
+            psi.Environment["DRAW_SECONDS"] = DrawSeconds.ToString();
+            server = Process.Start(psi);
+            server.OutputDataReceived += (s, e) => { };
+            server.BeginOutputReadLine();
+            AppDomain.CurrentDomain.ProcessExit += (s, e) => { try { server.Kill(); } catch (Exception) { } };
+            Environment.SetEnvironmentVariable("HTTP_PROXY", "http://127.0.0.1:" + port);
+            Environment.SetEnvironmentVariable("NO_PROXY", "127.0.0.1,localhost");
+            Environment.SetEnvironmentVariable("GAME_SOCKET_URL", $"ws://127.0.0.1:{port}/socket.io/?EIO=4&transport=websocket");
+            Environment.SetEnvironmentVariable("GAME_DATA_DIR", Temp("data"));
+            Environment.SetEnvironmentVariable("GAME_PRINT_DIR", Temp("prints"));
+            Environment.SetEnvironmentVariable("GAME_DEVICE_ID", "test-device");
+            for (int i = 0; i < 100; i++)
+            {
+                try { using var c = new TcpClient("127.0.0.1", port); return; }
+                catch (SocketException) { System.Threading.Thread.Sleep(100); }
+            }
+            throw new Exception("server stand-in did not start");
+        }
+    }
+
+    /// <summary>Loads a scene as the player does, with the server running.</summary>
+    public static void Load(string scene)
+    {
+        Start();
+        SceneFiles.Load(scene);
+        Runtime.Step();
+    }
+
+    public static bool Shows(string path, string text, float seconds = 10) => Driver.WaitFor(() => Driver.Text(path) == text, seconds);
+
+    public static bool InScene(string scene, float seconds = 10) => Driver.WaitFor(() => SceneManager.GetActiveScene().name == scene, seconds);
+
+    /// <summary>Logs in from the Login scene and waits for the Lobby.</summary>
+    public static void LogIn(string userid, string password)
+    {
+        Load("Login");
+        Driver.Type("LoginManager/userid", userid);
+        Driver.Type("LoginManager/password", password);
+        Driver.Click("LoginManager/btnLogin");
+        Assert.True(InScene("Lobby"), "the lobby did not load");
+        Runtime.Step();
+    }
+}
