@@ -104,6 +104,7 @@ public class BNumButtons : MonoBehaviour, IPointerClickHandler
                 if (BullRaceManager.brm.point >= oldPlays)
                 {
                     playValue = playValue + oldPlays;
+                    BullRaceManager.brm.point = BullRaceManager.brm.point - oldPlays;
                     playValueText.text = "" + playValue;
                     BullRaceManager.brm.resetCounter();
                 }
@@ -128,6 +129,7 @@ public class BNumButtons : MonoBehaviour, IPointerClickHandler
             if (BullRaceManager.brm.point >= playss)
             {
                 playValue = playValue + playss;
+                BullRaceManager.brm.point = BullRaceManager.brm.point - playss;
                 playValueText.text = "" + playValue;
                 BullRaceManager.brm.resetCounter();
             }

@@ -1267,9 +1267,9 @@ public class BullRaceManager : MonoBehaviour
             if (w.error != null)
             {
                 Debug.Log(w.error);
-                if (getUserInfoRutine != null)
+                if (getBarcodeLenRutine != null)
                 {
-                    StopCoroutine(getUserInfoRutine);
+                    StopCoroutine(getBarcodeLenRutine);
                 }
             }
             else
@@ -1281,7 +1281,7 @@ public class BullRaceManager : MonoBehaviour
 
                 // StopCoroutine with a null Coroutine throws; this line has no null check, unlike
                 // the others.
-                StopCoroutine(getUserInfoRutine);
+                StopCoroutine(getBarcodeLenRutine);
 
             }
         }
