@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Net.Sockets;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -83,5 +84,41 @@ public static class Stage
         Driver.Click("LoginManager/btnLogin");
         Assert.True(InScene("Lobby"), "the lobby did not load");
         Runtime.Step();
+    }
+
+    /// <summary>Logs in and opens a game from its Lobby button.</summary>
+    public static void OpenFromLobby(string userid, string button, string scene)
+    {
+        LogIn(userid, "pass1");
+        Driver.Click("Lobby/" + button);
+        Assert.True(InScene(scene), scene + " did not load");
+        Runtime.Step();
+    }
+
+    /// <summary>The seconds a "mm:ss" countdown text shows, or -1.</summary>
+    public static int Seconds(string timerPath)
+    {
+        var parts = (Driver.Text(timerPath) ?? "").Split(':');
+        return parts.Length == 2 && int.TryParse(parts[0], out int m) && int.TryParse(parts[1], out int s) ? m * 60 + s : -1;
+    }
+
+    /// <summary>Waits until the countdown shows at least the given seconds (a draw open for bets).</summary>
+    public static void WaitOpen(string timerPath, int atLeast = 13)
+    {
+        Assert.True(Driver.WaitFor(() => Seconds(timerPath) >= atLeast, DrawSeconds * 2 + 5), "betting did not open");
+    }
+
+    public static void SetPrint(bool on) => PlayerPrefs.SetString("print", on ? "yes" : "no");
+
+    /// <summary>The tickets the printer stand-in wrote, oldest first.</summary>
+    public static string[] Prints() =>
+        Directory.GetFiles(Environment.GetEnvironmentVariable("GAME_PRINT_DIR")).OrderBy(f => File.GetLastWriteTimeUtc(f)).ThenBy(f => f).ToArray();
+
+    /// <summary>Posts a form straight to the server stand-in, as another client would.</summary>
+    public static string Post(string endpoint, params (string key, string value)[] fields)
+    {
+        var form = new System.Net.Http.FormUrlEncodedContent(fields.Select(f => new System.Collections.Generic.KeyValuePair<string, string>(f.key, f.value)));
+        using var http = new System.Net.Http.HttpClient(new System.Net.Http.HttpClientHandler { Proxy = new System.Net.WebProxy(Environment.GetEnvironmentVariable("HTTP_PROXY")) });
+        return http.PostAsync("http://starwin.example/Api/WebServiceModule/" + endpoint + "/", form).Result.Content.ReadAsStringAsync().Result;
     }
 }
