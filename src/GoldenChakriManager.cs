@@ -1225,9 +1225,9 @@ public class GoldenChakriManager : MonoBehaviour
         if (www.error != null)
         {
             Debug.Log(www.error);
-            if (playGameRutine != null)
+            if (getPlayGameRutine != null)
             {
-                StopCoroutine(playGameRutine);
+                StopCoroutine(getPlayGameRutine);
             }
         }
         else
@@ -1250,9 +1250,9 @@ public class GoldenChakriManager : MonoBehaviour
                     StopCoroutine(getPrintRutine);
                 }
                 getPrintRutine = StartCoroutine(getPrintInfo(re.message, re.extaData, re.extraInfo));
-                if (playGameRutine != null)
+                if (getPlayGameRutine != null)
                 {
-                    StopCoroutine(playGameRutine);
+                    StopCoroutine(getPlayGameRutine);
                 }
             }
             else
