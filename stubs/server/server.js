@@ -7,6 +7,7 @@
 // games.json (gm_id, roomId, flag = checkGamePlayInfo key, play = its "yes"/"no", choices,
 // multipliers = possible ex values, empty = always ""). Files are read once at start.
 // Env: PORT (3001), DRAW_SECONDS (60), USERS_FILE, GAMES_FILE (default: the files beside this one).
+// Stand-in only (tests, manual runs): POST /stand-in/set with flag=<checkGamePlayInfo key>&play=yes|no sets a game's flag.
 'use strict';
 const http = require('http');
 const fs = require('fs');
@@ -255,6 +256,14 @@ const api = {
   },
 };
 
+// Stand-in only: POST /stand-in/set (see the top of this file).
+function standInSet(f) {
+  const g = games.find((x) => x.flag === f.flag);
+  if (!g || !f.play) return resp('failed');
+  g.play = f.play;
+  return resp('success');
+}
+
 // ---- HTTP + socket.io on one port ----
 const server = http.createServer();
 const io = new Server(server, { cors: { origin: '*' } });
@@ -268,7 +277,7 @@ server.prependListener('request', (req) => {
 server.on('request', (req, res) => {
   const pathname = new URL(req.url, 'http://x').pathname;
   if (pathname.startsWith('/socket.io/')) return; // socket.io answers these
-  const m = /^\/Api\/WebServiceModule\/([A-Za-z]+)\/?$/.exec(pathname);
+  const m = /^\/Api\/WebServiceModule\/([A-Za-z]+)\/?$/.exec(pathname) || /^\/stand-in\/(set)$/.exec(pathname);
   if (req.method !== 'POST' || !m) {
     if (req.method === 'GET') { res.writeHead(200, { 'Content-Type': 'text/html' }); res.end('<html><body>ok</body></html>'); return; }
     res.writeHead(404, { 'Content-Type': 'text/plain' }); res.end('not found'); return;
@@ -277,7 +286,7 @@ server.on('request', (req, res) => {
   let body = '';
   req.on('data', (c) => { body += c; });
   req.on('end', () => {
-    const handler = api[endpoint];
+    const handler = pathname.startsWith('/stand-in/') ? standInSet : api[endpoint];
     if (!handler) { console.log(`${endpoint} -> 404`); res.writeHead(404, { 'Content-Type': 'text/plain' }); res.end('not found'); return; }
     advance();
     const form = Object.fromEntries(new URLSearchParams(body)); // a repeated key keeps its last value
