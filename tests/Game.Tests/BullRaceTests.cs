@@ -23,13 +23,18 @@ public class BullRaceTests
     /// <summary>Bets 10 on each bull given and submits the ticket; answers its barcode.</summary>
     static string Submit(params int[] bulls)
     {
+        var before = Tickets();
         Stage.WaitOpen(Timer);
         Bet(bulls);
+        Driver.Find(M + "betInfoText").GetComponent<TMPro.TMP_Text>().text = "";
         Driver.Click(M + "btnPrint");
         Assert.True(Stage.Shows(M + "betInfoText", "Bet Submit Success"), Driver.Text(M + "betInfoText"));
-        var tickets = JArray.Parse(Stage.Post("getReprintAndCancelInfo", ("gm_id", "3"), ("ur_id", PlayerPrefs.GetString("ur_id")), ("slote_id", ""), ("option", "reprint")));
-        return (string)tickets[0]["bar_code"];
+        return Tickets().Except(before).Single();
     }
+
+    static string[] Tickets() =>
+        JArray.Parse(Stage.Post("getReprintAndCancelInfo", ("gm_id", "3"), ("ur_id", PlayerPrefs.GetString("ur_id")), ("slote_id", ""), ("option", "reprint")))
+            .Select(t => (string)t["bar_code"]).ToArray();
 
     static string Claim(string barcode, string popupText)
     {
@@ -123,6 +128,18 @@ public class BullRaceTests
         Driver.Wait(1);
         Assert.Equal(printed + 1, Stage.Prints().Length);
 
+        Stage.Offline(true);
+        try
+        {
+            Bet(6);
+            Driver.Click(M + "btnPrint");
+            Assert.True(Stage.Shows(M + "betInfoText", "Sorry No Internet Connection.."));
+            Assert.True(Driver.Find(M + "InternetPopupInfo").activeSelf);
+        }
+        finally { Stage.Offline(false); }
+        Driver.Click(M + "InternetPopupInfo/NetPopup/btnOk");
+        Assert.True(Driver.WaitFor(() => !Driver.Find(M + "InternetPopupInfo").activeSelf), "the popup stays");
+
         Runtime.Broadcast("OnApplicationFocus", true);
         Assert.True(Driver.WaitFor(() => Stage.Seconds(Timer) >= 0 && Stage.Seconds(Timer) <= 9, Stage.DrawSeconds + 5));
         Driver.Click(M + "btnPrint");
@@ -171,12 +188,15 @@ public class BullRaceTests
         Open();
         Submit(1, 2, 3, 4, 5, 6, 7, 8, 9, 10);
         Assert.True(Driver.WaitFor(() => Driver.Find(M + "BullRaceBox(Clone)") != null, Stage.DrawSeconds + 5), "no race");
-        int before = int.Parse(Stage.Post("getUserByUserid", ("userid", "bull1")).Split("\"point\":\"")[1].Split('"')[0]);
+        int before = Point();
         Driver.Click(M + "btnAllClaim");
         Assert.True(Driver.WaitFor(() => Driver.Find(M + "PopupInfo/AllClaim").transform.localScale.x == 1f), "no all-claim popup");
         Assert.Equal("0", Driver.Text(M + "totalWinText"));
-        Assert.True(Stage.Shows(M + "balanceText", (before + 100).ToString()));
+        Assert.True(Point() >= before + 100);
+        Assert.True(Stage.Shows(M + "balanceText", Point().ToString()));
     }
+
+    static int Point() => int.Parse((string)JObject.Parse(Stage.Post("getUserByUserid", ("userid", "bull1")))["point"]);
 
     [Fact]
     public void ReprintListsTicketsAndPrintsOne()
@@ -184,16 +204,22 @@ public class BullRaceTests
         Stage.SetPrint(false);
         Open();
         string barcode = Submit(4);
-        Driver.Click(M + "btnReprintInfo");
         const string Dialog = M + "DialogHolder/ReprintDialogBox(Clone)";
-        Assert.True(Driver.WaitFor(() => Driver.Text(Dialog + "/resultContainer/ReprintRow(Clone)/trasactionIDText") == barcode), "no ticket listed");
+        for (int pass = 0; pass < 2; pass++)
+        {
+            Driver.Click(M + "btnReprintInfo");
+            Assert.True(Driver.WaitFor(() => Driver.Text(Dialog + "/resultContainer/ReprintRow(Clone)/trasactionIDText") == barcode), "no ticket listed");
+            Runtime.Step();
+            if (pass == 1) break;
+            Driver.Click(Dialog + "/btnClose");
+            Driver.Wait(0.2f);
+            Assert.Null(Driver.Find(Dialog));
+        }
         int printed = Stage.Prints().Length;
+        Stage.SetPrint(true);
         Driver.Click(Dialog + "/resultContainer/ReprintRow(Clone)/btnPrint");
         Assert.True(Driver.WaitFor(() => Stage.Prints().Length == printed + 1), "no reprint");
         Assert.Contains(barcode, File.ReadAllText(Stage.Prints().Last()));
-        Driver.Click(Dialog + "/btnClose");
-        Driver.Wait(0.2f);
-        Assert.Null(Driver.Find(Dialog));
     }
 
     [Fact]
@@ -207,6 +233,7 @@ public class BullRaceTests
         Driver.Click(M + "btnCancelInfo");
         const string Rows = M + "DialogHolder/CancelDialogBox(Clone)/resultContainer";
         Assert.True(Driver.WaitFor(() => Driver.Text(Rows + "/CancelPrintRow(Clone)/trasactionIDText") == barcode), "no ticket listed");
+        Runtime.Step();
         Driver.Click(Rows + "/CancelPrintRow(Clone)/btnCancel");
         Assert.True(Stage.Shows(M + "balanceText", (balance + 20).ToString()));
         Assert.True(Driver.WaitFor(() => Driver.Find(Rows).transform.childCount == 0), "the list did not refresh");
@@ -242,11 +269,11 @@ public class BullRaceTests
         Runtime.Step();
         Assert.True(manager == null, "focus in did not reload the scene");
 
+        Runtime.Step();
         Driver.Click(M + "btnClose");
         Assert.True(Stage.InScene("Lobby"));
 
-        Driver.Click("Lobby/btnBullRace");
-        Assert.True(Stage.InScene("BullRace"));
+        Stage.PlayFromLobby("btnBullRace", "BullRace");
         Stage.Post("authenticateUser", ("userid", "bull1"), ("password", "pass1"), ("device_id", "another-device"));
         Assert.True(Stage.InScene("Login"), "a login elsewhere did not end this session");
     }

@@ -12,7 +12,7 @@ using Xunit;
 /// <summary>The server stand-in on a free port, and the engine pointed at it, as the start commands do.</summary>
 public static class Stage
 {
-    public const int DrawSeconds = 16;
+    public const int DrawSeconds = 20;
     public static readonly string Root = FindRoot();
     static Process server;
     static readonly object gate = new object();
@@ -78,6 +78,7 @@ public static class Stage
     /// <summary>Logs in from the Login scene and waits for the Lobby.</summary>
     public static void LogIn(string userid, string password)
     {
+        Dpoch.SocketIO.SocketIO.CloseAll();
         Load("Login");
         Driver.Type("LoginManager/userid", userid);
         Driver.Type("LoginManager/password", password);
@@ -90,6 +91,15 @@ public static class Stage
     public static void OpenFromLobby(string userid, string button, string scene)
     {
         LogIn(userid, "pass1");
+        PlayFromLobby(button, scene);
+    }
+
+    /// <summary>Clicks a game's button in the Lobby once its flags have arrived.</summary>
+    public static void PlayFromLobby(string button, string scene)
+    {
+        var lm = Lobby.lm;
+        Assert.True(Driver.WaitFor(() => new[] { lm.BullRaceInfo, lm.SoratGameInfo, lm.FruitGameInfo, lm.HorseRaceInfo, lm.FunTargetTimerInfo,
+            lm.FunTargetInfo, lm.SpinToWinInfo, lm.RashiFalGameInfo }.Contains("yes")), "the game flags did not arrive");
         Driver.Click("Lobby/" + button);
         Assert.True(InScene(scene), scene + " did not load");
         Runtime.Step();
@@ -102,10 +112,10 @@ public static class Stage
         return parts.Length == 2 && int.TryParse(parts[0], out int m) && int.TryParse(parts[1], out int s) ? m * 60 + s : -1;
     }
 
-    /// <summary>Waits until the countdown shows at least the given seconds (a draw open for bets).</summary>
+    /// <summary>Waits until the countdown shows at least the given seconds, past the draw's first seconds (a draw open for bets).</summary>
     public static void WaitOpen(string timerPath, int atLeast = 13)
     {
-        Assert.True(Driver.WaitFor(() => Seconds(timerPath) >= atLeast, DrawSeconds * 2 + 5), "betting did not open");
+        Assert.True(Driver.WaitFor(() => Seconds(timerPath) >= atLeast && Seconds(timerPath) <= DrawSeconds - 3, DrawSeconds * 2 + 5), "betting did not open");
     }
 
     public static void SetPrint(bool on) => PlayerPrefs.SetString("print", on ? "yes" : "no");
@@ -120,5 +130,12 @@ public static class Stage
         var form = new System.Net.Http.FormUrlEncodedContent(fields.Select(f => new System.Collections.Generic.KeyValuePair<string, string>(f.key, f.value)));
         using var http = new System.Net.Http.HttpClient(new System.Net.Http.HttpClientHandler { Proxy = new System.Net.WebProxy(Environment.GetEnvironmentVariable("HTTP_PROXY")) });
         return http.PostAsync("http://starwin.example/Api/WebServiceModule/" + endpoint + "/", form).Result.Content.ReadAsStringAsync().Result;
+    }
+
+    /// <summary>Makes the server stand-in's connectivity page fail (or answer again).</summary>
+    public static void Offline(bool on)
+    {
+        using var http = new System.Net.Http.HttpClient();
+        http.PostAsync(Environment.GetEnvironmentVariable("HTTP_PROXY") + "/stand-in/offline?on=" + (on ? "1" : "0"), null).Result.Dispose();
     }
 }

@@ -41,6 +41,7 @@ namespace Dpoch.SocketIO
         /// <param name="unused">Kept for the original signature; the library's own ping handling is used.</param>
         public SocketIO(string url, int connectTimeout = 30000, int unused = 0)
         {
+            lock (made) made.Add(this);
             var source = new Uri(url);
             bool secure = source.Scheme == "wss" || source.Scheme == "https";
             var baseUri = new UriBuilder(secure ? "https" : "http", source.Host, source.Port).Uri;
@@ -111,6 +112,20 @@ namespace Dpoch.SocketIO
         {
             if (!handlers.TryGetValue(ev, out var list)) handlers[ev] = list = new List<Action<SocketIOEvent>>();
             list.Add(handler);
+        }
+
+        static readonly List<SocketIO> made = new List<SocketIO>();
+
+        /// <summary>Closes every socket made so far and drops its handlers, as a new start of the player would (the tests' runs).</summary>
+        public static void CloseAll()
+        {
+            SocketIO[] list;
+            lock (made) { list = made.ToArray(); made.Clear(); }
+            foreach (var s in list)
+            {
+                s.handlers.Clear();
+                _ = s.client.DisconnectAsync();
+            }
         }
 
         /// <summary>Starts connecting in the background and returns at once.</summary>
