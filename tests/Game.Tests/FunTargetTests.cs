@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Net.Http;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -20,12 +19,7 @@ public class FunTargetTests
 
     static void OpenGame()
     {
-        // the Lobby's button opens the game once the server's game flags have come
-        Stage.LogIn("golden1", "pass1");
-        Assert.True(Driver.WaitFor(() => Lobby.lm.FunTargetInfo == "yes"), "the game is not flagged open");
-        Driver.Click("Lobby/btnGoldenChakriGame");
-        Assert.True(Stage.InScene("FunTarget"), "FunTarget did not load");
-        Runtime.Step();
+        Stage.OpenFromLobby("golden1", "btnGoldenChakriGame", "FunTarget");
         Assert.True(Driver.WaitFor(() => Driver.Text(M + "gameIdText") != "" && Seconds() >= 0), "no draw shown");
     }
 
@@ -63,12 +57,6 @@ public class FunTargetTests
         string text = Driver.Text(M + popupText);
         Driver.Find(M + popupText).GetComponent<TMPro.TMP_Text>().text = "";
         return text;
-    }
-
-    static void Offline(bool on)
-    {
-        using var http = new HttpClient(new HttpClientHandler { UseProxy = false });
-        http.PostAsync(Environment.GetEnvironmentVariable("HTTP_PROXY") + "/stand-in/offline?on=" + (on ? "1" : "0"), null).Result.EnsureSuccessStatusCode();
     }
 
     [Fact]
@@ -136,14 +124,14 @@ public class FunTargetTests
         int printed = Stage.Prints().Length;
         WaitOpen(Lock + 4);
 
-        Offline(true);
+        Stage.Offline(true);
         try
         {
             Bet(1, 8);
             Driver.Click(M + "btnBet");
             Assert.True(Stage.Shows(M + "betInfoText", "Slow Internet Connection ! Bet Failed !"), Driver.Text(M + "betInfoText"));
         }
-        finally { Offline(false); }
+        finally { Stage.Offline(false); }
         Assert.Equal("5", Driver.Text(M + "num8/playValueText"));
         Assert.True(GoldenChakriManager.gcm.btnBet.interactable);
 
