@@ -834,9 +834,9 @@ public class GreenChakriManager : MonoBehaviour
         if (www.error != null)
         {
             Debug.Log(www.error);
-            if (getUserInfoRutine != null)
+            if (getBarcodeLenRutine != null)
             {
-                StopCoroutine(getUserInfoRutine);
+                StopCoroutine(getBarcodeLenRutine);
             }
         }
         else
@@ -846,7 +846,7 @@ public class GreenChakriManager : MonoBehaviour
 
             barcodelen = res.code;
 
-            StopCoroutine(getUserInfoRutine);
+            StopCoroutine(getBarcodeLenRutine);
         }
 
     }
@@ -1244,9 +1244,9 @@ public class GreenChakriManager : MonoBehaviour
         if (www.error != null)
         {
             Debug.Log(www.error);
-            if (playGameRutine != null)
+            if (getPlayGameRutine != null)
             {
-                StopCoroutine(playGameRutine);
+                StopCoroutine(getPlayGameRutine);
             }
         }
         else
@@ -1270,9 +1270,9 @@ public class GreenChakriManager : MonoBehaviour
 
                 getPrintRutine = StartCoroutine(getPrintInfo(res.message, res.extaData, res.extraInfo));
 
-                if (playGameRutine != null)
+                if (getPlayGameRutine != null)
                 {
-                    StopCoroutine(playGameRutine);
+                    StopCoroutine(getPlayGameRutine);
                 }
 
             }
