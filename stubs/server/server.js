@@ -7,6 +7,7 @@
 // games.json (gm_id, roomId, flag = checkGamePlayInfo key, play = its "yes"/"no", choices,
 // multipliers = possible ex values, empty = always ""). Files are read once at start.
 // Env: PORT (3001), DRAW_SECONDS (60), USERS_FILE, GAMES_FILE (default: the files beside this one).
+// Test switch: POST /stand-in/offline?on=1 makes the connectivity page (any other GET) answer 503 until ?on=0.
 'use strict';
 const http = require('http');
 const fs = require('fs');
@@ -29,6 +30,7 @@ const devices = {};   // ur_id -> device id of the latest login
 const tickets = [];   // {bar_code, ur_id, gm_id, slote_id, bets, total, state, win, p_date, p_time, draw_date, draw_time}
 let grstId = 0;
 let btrId = 0;
+let offline = false; // the test switch above
 
 // ---- helpers ----
 const pad = (n) => String(n).padStart(2, '0');
@@ -268,9 +270,13 @@ server.prependListener('request', (req) => {
 server.on('request', (req, res) => {
   const pathname = new URL(req.url, 'http://x').pathname;
   if (pathname.startsWith('/socket.io/')) return; // socket.io answers these
+  if (req.method === 'POST' && pathname === '/stand-in/offline') {
+    offline = new URL(req.url, 'http://x').searchParams.get('on') === '1';
+    res.writeHead(200, { 'Content-Type': 'text/plain' }); res.end(String(offline)); return;
+  }
   const m = /^\/Api\/WebServiceModule\/([A-Za-z]+)\/?$/.exec(pathname);
   if (req.method !== 'POST' || !m) {
-    if (req.method === 'GET') { res.writeHead(200, { 'Content-Type': 'text/html' }); res.end('<html><body>ok</body></html>'); return; }
+    if (req.method === 'GET') { res.writeHead(offline ? 503 : 200, { 'Content-Type': 'text/html' }); res.end('<html><body>ok</body></html>'); return; }
     res.writeHead(404, { 'Content-Type': 'text/plain' }); res.end('not found'); return;
   }
   const endpoint = m[1];
