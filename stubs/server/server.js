@@ -8,6 +8,7 @@
 // multipliers = possible ex values, empty = always ""). Files are read once at start.
 // Env: PORT (3001), DRAW_SECONDS (60), USERS_FILE, GAMES_FILE (default: the files beside this one).
 // Test switch: POST /stand-in/offline?on=1 makes the connectivity page (any other GET) answer 503 until ?on=0.
+// Test switch: POST /stand-in/block?userid=U&on=1 sets that user's is_blocked to "1" ("0" with ?on=0).
 'use strict';
 const http = require('http');
 const fs = require('fs');
@@ -273,6 +274,11 @@ server.on('request', (req, res) => {
   if (req.method === 'POST' && pathname === '/stand-in/offline') {
     offline = new URL(req.url, 'http://x').searchParams.get('on') === '1';
     res.writeHead(200, { 'Content-Type': 'text/plain' }); res.end(String(offline)); return;
+  }
+  if (req.method === 'POST' && pathname === '/stand-in/block') {
+    const q = new URL(req.url, 'http://x').searchParams, u = users.find((x) => x.userid === q.get('userid'));
+    if (u) u.is_blocked = q.get('on') === '1' ? '1' : '0';
+    res.writeHead(200, { 'Content-Type': 'text/plain' }); res.end(String(!!u)); return;
   }
   const m = /^\/Api\/WebServiceModule\/([A-Za-z]+)\/?$/.exec(pathname);
   if (req.method !== 'POST' || !m) {
