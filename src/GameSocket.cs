@@ -95,6 +95,7 @@ public class GameSocket : MonoBehaviour
                     HorseRaceManager.hrm.nowGameStart(j);
                 }
             }
+            else if(j.roomId == "ColorGame" && ColorPeductionManager.cpm != null) { ColorPeductionManager.cpm.nowGameStart(j); }
         });
 
         // Sends the remaining seconds along with the slot, draw date and draw time so the open
@@ -121,6 +122,7 @@ public class GameSocket : MonoBehaviour
                     HorseRaceManager.hrm.changeTimer(j.sec,j.slote_id,j.draw_date,j.draw_time);
                 }
             }
+            else if(j.roomId == "ColorGame" && ColorPeductionManager.cpm != null) { ColorPeductionManager.cpm.changeTimer(j.sec,j.slote_id,j.draw_date,j.draw_time); }
         });
 
         socket.On("GameEnd",(SocketIOEvent ev) =>
@@ -146,6 +148,7 @@ public class GameSocket : MonoBehaviour
                     HorseRaceManager.hrm.gameEnd(j);
                 }
             }
+            else if(j.roomId == "ColorGame" && ColorPeductionManager.cpm != null) { ColorPeductionManager.cpm.gameEnd(j); }
         });
 
         socket.On("GameResult",(SocketIOEvent ev) =>
@@ -172,6 +175,7 @@ public class GameSocket : MonoBehaviour
                     HorseRaceManager.hrm.updateResult(j);
                 }
             }
+            else if(j.roomId == "ColorGame" && ColorPeductionManager.cpm != null) { ColorPeductionManager.cpm.updateResult(j); }
         });
 
         // The forced logout goes to the first open manager in this order, not by roomId, so only
@@ -198,6 +202,7 @@ public class GameSocket : MonoBehaviour
                     HorseRaceManager.hrm.logOut(data.message);
                 }
             }
+            else if(ColorPeductionManager.cpm != null) { ColorPeductionManager.cpm.logOut(data.message); }
         });
 
         socket.On("chatSend",(SocketIOEvent ev) =>
