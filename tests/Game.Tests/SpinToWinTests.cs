@@ -15,16 +15,8 @@ public class SpinToWinTests
     static void Open()
     {
         Stage.LogIn("spin1", "pass1");
-        FromLobby();
+        Stage.PlayFromLobby("btnColorPreductionGame", "SpinToWin");
         Assert.True(Driver.WaitFor(() => Driver.Text(M + "gameIdText") != ""), "no draw shown");
-    }
-
-    /// <summary>The Lobby's button, once the Lobby knows the game's flag (checkGamePlayInfo).</summary>
-    static void FromLobby()
-    {
-        Assert.True(Driver.WaitFor(() => Lobby.lm != null && Lobby.lm.SpinToWinInfo == "yes"), "the game stays flagged off");
-        Driver.Click("Lobby/btnColorPreductionGame");
-        Assert.True(Stage.InScene("SpinToWin"), "SpinToWin did not load");
     }
 
     /// <summary>Waits until betting is open and the board takes bets.</summary>
@@ -287,7 +279,7 @@ public class SpinToWinTests
         Driver.Click(M + "btnClose");
         Assert.True(Stage.InScene("Lobby"));
 
-        FromLobby();
+        Stage.PlayFromLobby("btnColorPreductionGame", "SpinToWin");
         Stage.Post("authenticateUser", ("userid", "spin1"), ("password", "pass1"), ("device_id", "another-device"));
         Assert.True(Stage.InScene("Login"), "a login elsewhere did not end this session");
 
