@@ -15,21 +15,9 @@ public class HorseRaceTests
     // Animator bools of HorseRaceAnimation, by result - 1 ("Tree" is the code's spelling)
     static readonly string[] Horses = { "One", "Two", "Tree", "Four", "Five", "Six", "Seven", "Eight", "Nine", "Ten", "Eleven", "Twelve" };
 
-    /// <summary>Stage.OpenFromLobby, but the click waits for the Lobby's checkGamePlayInfo answer (before it the game reads "no").</summary>
-    static void Open()
-    {
-        Stage.LogIn("horse1", "pass1");
-        Assert.True(Driver.WaitFor(() => Lobby.lm.HorseRaceInfo == "yes"), "the game is not flagged yes");
-        Driver.Click("Lobby/btnHorseRaceGame");
-        Assert.True(Stage.InScene("HorseRace"), "HorseRace did not load");
-        Runtime.Step();
-    }
+    static void Open() => Stage.OpenFromLobby("horse1", "btnHorseRaceGame", "HorseRace");
+    static void WaitOpen() => Stage.WaitOpen(Timer, 14);
     static bool Enabled() => Driver.Find(M + "horse1").GetComponent<Button>().interactable;
-
-    /// <summary>Betting open: the countdown (the socket's Timer also writes it) at 14 s or more, and the
-    /// horses enabled, which only the scene's own getDrawTime does after the local countdown ends.</summary>
-    static void WaitOpen() => Assert.True(Driver.WaitFor(() => Stage.Seconds(Timer) >= 14 && Enabled(), Stage.DrawSeconds * 2 + 5), "betting did not open");
-
     static int Balance() => int.Parse(Driver.Text(M + "balanceText"));
     static int ServerPoint() => int.Parse((string)JObject.Parse(Stage.Post("getUserByUserid", ("userid", "horse1")))["point"]);
     static string NewestBarcode() =>
@@ -156,6 +144,20 @@ public class HorseRaceTests
         Driver.Wait(1);
         Assert.Equal(prints + 1, Stage.Prints().Length);
 
+        // the connectivity page fails: the no-internet popup, closed by its OK
+        Bet(3);
+        Stage.Offline(true);
+        try
+        {
+            Driver.Click(M + "btnPrint");
+            Assert.True(Stage.Shows(Info, "Sorry No Internet Connection.."));
+        }
+        finally { Stage.Offline(false); }
+        Assert.True(Driver.Find(M + "InternetPopupInfo").activeSelf);
+        Driver.Click(M + "InternetPopupInfo/NetPopup/btnOk");
+        Assert.True(Driver.WaitFor(() => !Driver.Find(M + "InternetPopupInfo").activeSelf), "the popup stayed");
+
+        Driver.Click(M + "btnReset");
         Driver.Click(M + "btnPrint");
         Assert.True(Stage.Shows(Info, "Please Play Game"));
     }
@@ -163,7 +165,10 @@ public class HorseRaceTests
     [Fact]
     public void DrawEndShowsTheRaceMultiplierAndWinThenClaimsAndReloads()
     {
-        Open();
+        // open the game at a draw's start: a race of the draw before would reload the scene in the middle of this one's
+        Stage.LogIn("horse1", "pass1");
+        while (int.Parse((string)JObject.Parse(Stage.Post("getDrawTime", ("gm_id", "6")))["remain_sec"]) < Stage.DrawSeconds - 1) Driver.Wait(0.5f);
+        Stage.PlayFromLobby("btnHorseRaceGame", "HorseRace");
         Stage.SetPrint(false);
         WaitOpen();
         string slot = Driver.Text(M + "gameIdText"), drawTime = Driver.Text(M + "drawTimeText");
@@ -177,12 +182,12 @@ public class HorseRaceTests
         Claim(low, "PopupInfo/DrawCliam/ClaimMessage", "Waiting For Result");
 
         // the draw's end: the win of this draw (from the socket's result), as the server settled it
-        Assert.True(Driver.WaitFor(() => Driver.Text(M + "totalWinText") != "", 20), "no win shown");
+        Assert.True(Driver.WaitFor(() => Driver.Text(M + "gameIdText") != slot, Stage.DrawSeconds + 5), "the draw did not end");
         var res = JObject.Parse(Stage.Post("getRewinRes", ("ur_id", "10"), ("gm_id", "6"), ("slote_id", slot)));
         int result = int.Parse((string)res["code"]);
         string ex = (string)res["message"];
         int mult = ex == "" ? 1 : int.Parse(ex);
-        Assert.Equal((2 * 10 * 12 * mult).ToString(), Driver.Text(M + "totalWinText"));
+        Assert.True(Stage.Shows(M + "totalWinText", (2 * 10 * 12 * mult).ToString()), "win " + Driver.Text(M + "totalWinText"));
 
         // the race: the winning horse's animation
         string box = M + "BullRaceBox(Clone)/";
@@ -304,10 +309,7 @@ public class HorseRaceTests
         Driver.Click(M + "btnClose");
         Assert.True(Stage.InScene("Lobby"));
         Runtime.Step();
-        Assert.True(Driver.WaitFor(() => Lobby.lm.HorseRaceInfo == "yes"));
-        Driver.Click("Lobby/btnHorseRaceGame");
-        Assert.True(Stage.InScene("HorseRace"));
-        Runtime.Step();
+        Stage.PlayFromLobby("btnHorseRaceGame", "HorseRace");
         Stage.Post("authenticateUser", ("userid", "horse1"), ("password", "pass1"), ("device_id", "other-device"));
         Assert.True(Stage.InScene("Login"), "NewLogin did not log out");
 
