@@ -69,7 +69,7 @@ public class HorseRaceTests
         Assert.True(Driver.WaitFor(() => Stage.Seconds(Timer) <= 10, 8));
         Assert.True(Stage.Shows(Info, "No More Bet Please"));
         Assert.True(Driver.WaitFor(() => Driver.Text(M + "horse1/playValueText") == ""));
-        Assert.False(Driver.Find(M + "horse1").GetComponent<Button>().interactable);
+        Assert.False(Enabled());
         Driver.Click(M + "btnPrint");
         Assert.True(Stage.Shows(Info, "Sorry Timer Over"));
 
