@@ -1377,13 +1377,13 @@ public class RashiFalManager : MonoBehaviour
         if (www.error != null)
         {
             Debug.Log(www.error);
-            if (getUserInfoRutine != null) StopCoroutine(getUserInfoRutine);
+            if (getBarcodeLenRutine != null) StopCoroutine(getBarcodeLenRutine);
         }
         else
         {
             Response response = JsonUtility.FromJson<Response>(www.downloadHandler.text);
             barcodelen = response.code;
-            StopCoroutine(getUserInfoRutine);
+            StopCoroutine(getBarcodeLenRutine);
         }
     }
 
