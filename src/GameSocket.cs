@@ -94,6 +94,8 @@ public class GameSocket : MonoBehaviour
                 if(HorseRaceManager.hrm != null) {
                     HorseRaceManager.hrm.nowGameStart(j);
                 }
+            } else if(j.roomId == "RashiFal" && RashiFalManager.sfm != null) {
+                RashiFalManager.sfm.nowGameStart(j);
             }
         });
 
@@ -120,6 +122,8 @@ public class GameSocket : MonoBehaviour
                 if(HorseRaceManager.hrm != null) {
                     HorseRaceManager.hrm.changeTimer(j.sec,j.slote_id,j.draw_date,j.draw_time);
                 }
+            } else if(j.roomId == "RashiFal" && RashiFalManager.sfm != null) {
+                RashiFalManager.sfm.changeTimer(j.sec,j.slote_id,j.draw_date,j.draw_time);
             }
         });
 
@@ -145,6 +149,8 @@ public class GameSocket : MonoBehaviour
                 if(HorseRaceManager.hrm != null) {
                     HorseRaceManager.hrm.gameEnd(j);
                 }
+            } else if(j.roomId == "RashiFal" && RashiFalManager.sfm != null) {
+                RashiFalManager.sfm.gameEnd(j);
             }
         });
 
@@ -171,6 +177,8 @@ public class GameSocket : MonoBehaviour
                 if(HorseRaceManager.hrm != null) {
                     HorseRaceManager.hrm.updateResult(j);
                 }
+            } else if(j.roomId == "RashiFal" && RashiFalManager.sfm != null) {
+                RashiFalManager.sfm.updateResult(j);
             }
         });
 
@@ -197,6 +205,8 @@ public class GameSocket : MonoBehaviour
                 if(HorseRaceManager.hrm != null) {
                     HorseRaceManager.hrm.logOut(data.message);
                 }
+            } else if(RashiFalManager.sfm != null) {
+                RashiFalManager.sfm.logOut(data.message);
             }
         });
 
