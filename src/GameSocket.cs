@@ -94,6 +94,8 @@ public class GameSocket : MonoBehaviour
                 if(HorseRaceManager.hrm != null) {
                     HorseRaceManager.hrm.nowGameStart(j);
                 }
+            } else if(j.roomId == "RashiFal" && RashiFalManager.sfm != null) {
+                RashiFalManager.sfm.nowGameStart(j);
             }
             else if(j.roomId == "ColorGame" && ColorPeductionManager.cpm != null) { ColorPeductionManager.cpm.nowGameStart(j); }
         });
@@ -121,6 +123,8 @@ public class GameSocket : MonoBehaviour
                 if(HorseRaceManager.hrm != null) {
                     HorseRaceManager.hrm.changeTimer(j.sec,j.slote_id,j.draw_date,j.draw_time);
                 }
+            } else if(j.roomId == "RashiFal" && RashiFalManager.sfm != null) {
+                RashiFalManager.sfm.changeTimer(j.sec,j.slote_id,j.draw_date,j.draw_time);
             }
             else if(j.roomId == "ColorGame" && ColorPeductionManager.cpm != null) { ColorPeductionManager.cpm.changeTimer(j.sec,j.slote_id,j.draw_date,j.draw_time); }
         });
@@ -147,6 +151,8 @@ public class GameSocket : MonoBehaviour
                 if(HorseRaceManager.hrm != null) {
                     HorseRaceManager.hrm.gameEnd(j);
                 }
+            } else if(j.roomId == "RashiFal" && RashiFalManager.sfm != null) {
+                RashiFalManager.sfm.gameEnd(j);
             }
             else if(j.roomId == "ColorGame" && ColorPeductionManager.cpm != null) { ColorPeductionManager.cpm.gameEnd(j); }
         });
@@ -174,6 +180,8 @@ public class GameSocket : MonoBehaviour
                 if(HorseRaceManager.hrm != null) {
                     HorseRaceManager.hrm.updateResult(j);
                 }
+            } else if(j.roomId == "RashiFal" && RashiFalManager.sfm != null) {
+                RashiFalManager.sfm.updateResult(j);
             }
             else if(j.roomId == "ColorGame" && ColorPeductionManager.cpm != null) { ColorPeductionManager.cpm.updateResult(j); }
         });
@@ -201,6 +209,8 @@ public class GameSocket : MonoBehaviour
                 if(HorseRaceManager.hrm != null) {
                     HorseRaceManager.hrm.logOut(data.message);
                 }
+            } else if(RashiFalManager.sfm != null) {
+                RashiFalManager.sfm.logOut(data.message);
             }
             else if(ColorPeductionManager.cpm != null) { ColorPeductionManager.cpm.logOut(data.message); }
         });
