@@ -96,8 +96,9 @@ public class GameSocket : MonoBehaviour
                 }
             } else if(j.roomId == "RashiFal" && RashiFalManager.sfm != null) {
                 RashiFalManager.sfm.nowGameStart(j);
+            } else if(j.roomId == "ColorGame" && ColorPeductionManager.cpm != null) {
+                ColorPeductionManager.cpm.nowGameStart(j);
             }
-            else if(j.roomId == "ColorGame" && ColorPeductionManager.cpm != null) { ColorPeductionManager.cpm.nowGameStart(j); }
         });
 
         // Sends the remaining seconds along with the slot, draw date and draw time so the open
@@ -125,8 +126,9 @@ public class GameSocket : MonoBehaviour
                 }
             } else if(j.roomId == "RashiFal" && RashiFalManager.sfm != null) {
                 RashiFalManager.sfm.changeTimer(j.sec,j.slote_id,j.draw_date,j.draw_time);
+            } else if(j.roomId == "ColorGame" && ColorPeductionManager.cpm != null) {
+                ColorPeductionManager.cpm.changeTimer(j.sec,j.slote_id,j.draw_date,j.draw_time);
             }
-            else if(j.roomId == "ColorGame" && ColorPeductionManager.cpm != null) { ColorPeductionManager.cpm.changeTimer(j.sec,j.slote_id,j.draw_date,j.draw_time); }
         });
 
         socket.On("GameEnd",(SocketIOEvent ev) =>
@@ -153,8 +155,9 @@ public class GameSocket : MonoBehaviour
                 }
             } else if(j.roomId == "RashiFal" && RashiFalManager.sfm != null) {
                 RashiFalManager.sfm.gameEnd(j);
+            } else if(j.roomId == "ColorGame" && ColorPeductionManager.cpm != null) {
+                ColorPeductionManager.cpm.gameEnd(j);
             }
-            else if(j.roomId == "ColorGame" && ColorPeductionManager.cpm != null) { ColorPeductionManager.cpm.gameEnd(j); }
         });
 
         socket.On("GameResult",(SocketIOEvent ev) =>
@@ -182,8 +185,9 @@ public class GameSocket : MonoBehaviour
                 }
             } else if(j.roomId == "RashiFal" && RashiFalManager.sfm != null) {
                 RashiFalManager.sfm.updateResult(j);
+            } else if(j.roomId == "ColorGame" && ColorPeductionManager.cpm != null) {
+                ColorPeductionManager.cpm.updateResult(j);
             }
-            else if(j.roomId == "ColorGame" && ColorPeductionManager.cpm != null) { ColorPeductionManager.cpm.updateResult(j); }
         });
 
         // The forced logout goes to the first open manager in this order, not by roomId, so only
@@ -211,8 +215,9 @@ public class GameSocket : MonoBehaviour
                 }
             } else if(RashiFalManager.sfm != null) {
                 RashiFalManager.sfm.logOut(data.message);
+            } else if(ColorPeductionManager.cpm != null) {
+                ColorPeductionManager.cpm.logOut(data.message);
             }
-            else if(ColorPeductionManager.cpm != null) { ColorPeductionManager.cpm.logOut(data.message); }
         });
 
         socket.On("chatSend",(SocketIOEvent ev) =>
