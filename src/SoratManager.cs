@@ -1885,16 +1885,16 @@ public class SoratManager : MonoBehaviour
         if (www.error != null)
         {
             Debug.Log(www.error);
-            if (getUserInfoRutine != null)
+            if (getBarcodeLenRutine != null)
             {
-                StopCoroutine(getUserInfoRutine);
+                StopCoroutine(getBarcodeLenRutine);
             }
             yield break;
         }
         Response response = JsonUtility.FromJson<Response>(www.downloadHandler.text);
         // code carries the claim barcode length. It stays "17" until this answer arrives.
         barcodelen = response.code;
-        StopCoroutine(getUserInfoRutine);
+        StopCoroutine(getBarcodeLenRutine);
     }
 
     public void RestartGame()
