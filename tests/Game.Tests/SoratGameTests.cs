@@ -215,6 +215,7 @@ public class SoratGameTests
         string one = Submit(1);
         string two = Submit(2);
         string both = Submit(1, 2);
+        string slot = Driver.Text(M + "gameIdText");
         Assert.Equal("Waiting For Result", Claim(one, ClaimText));
         Assert.Equal("Invalid Barcode.. try another", Claim("99999999999999999", ClaimText));
 
@@ -233,8 +234,11 @@ public class SoratGameTests
         Assert.Equal(mult + "x", Driver.Text(M + "resType").ToLowerInvariant());
         Assert.True(Stage.Shows(M + "resultContainer/ResBox(Clone)/drawTime", (string)result["date_g"]));
         Assert.Equal("symbol-" + winner, Sprite("resultContainer/ResBox(Clone)/resImage"));
-        // two winning tickets of 10 points: each pays 10 x 2 symbols x the multiplier
-        Assert.True(Stage.Shows(M + "totalWinText", (40 * mult).ToString()), Driver.Text(M + "totalWinText"));
+        // the user's win in the draw: two winning tickets of 10 points here, each paying 10 x 2 symbols x the multiplier,
+        // and any other ticket of this user in the same draw
+        string win = (string)JObject.Parse(Stage.Post("checkWin", ("ur_id", UrId), ("gm_id", "4"), ("slote_id", slot)))["code"];
+        Assert.True(int.Parse(win) >= 40 * mult);
+        Assert.True(Stage.Shows(M + "totalWinText", win), Driver.Text(M + "totalWinText"));
 
         string won = winner == "1" ? one : two, lost = winner == "1" ? two : one;
         int balance = ServerPoint();
