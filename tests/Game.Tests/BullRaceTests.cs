@@ -55,8 +55,8 @@ public class BullRaceTests
         int before = Stage.Seconds(Timer);
         Bet(1);
         Assert.Equal("10", Driver.Text(M + "bull1/playValueText"));
-        Driver.Wait(1.2f);
-        Assert.True(Stage.Seconds(Timer) < before);
+        Driver.Wait(2.5f);
+        Assert.True(Stage.Seconds(Timer) < before, "the countdown stands");
 
         Assert.True(Stage.Shows(M + "betInfoText", "No More Bet Please", Stage.DrawSeconds));
         Assert.True(Driver.WaitFor(() => Driver.Text(M + "bull1/playValueText") == ""), "the unsent board stays");

@@ -13,14 +13,10 @@ public class SoratGameTests
     const string Timer = M + "timerText";
     const string ClaimText = "PopupInfo/DrawCliam/ClaimMessage";
 
-    /// <summary>Logs in and opens the game from its Lobby button once the Lobby has read the game's flag.</summary>
+    /// <summary>Logs in and opens the game from its Lobby button.</summary>
     static void Open()
     {
-        Stage.LogIn("sorat1", "pass1");
-        Assert.True(Driver.WaitFor(() => Lobby.lm.SoratGameInfo == "yes"), "the lobby did not read the game's flag");
-        Driver.Click("Lobby/btnSoratGame");
-        Assert.True(Stage.InScene("SoratGame"), "SoratGame did not load");
-        Runtime.Step();
+        Stage.OpenFromLobby("sorat1", "btnSoratGame", "SoratGame");
         Assert.True(Driver.WaitFor(() => Driver.Text(M + "gameIdText") != "" && Stage.Seconds(Timer) >= 0), "no draw shown");
     }
 
@@ -339,9 +335,7 @@ public class SoratGameTests
         Driver.Click(M + "btnClose");
         Assert.True(Stage.InScene("Lobby"));
 
-        Assert.True(Driver.WaitFor(() => Lobby.lm.SoratGameInfo == "yes"));
-        Driver.Click("Lobby/btnSoratGame");
-        Assert.True(Stage.InScene("SoratGame"));
+        Stage.PlayFromLobby("btnSoratGame", "SoratGame");
         Stage.Post("authenticateUser", ("userid", "sorat1"), ("password", "pass1"), ("device_id", "another-device"));
         Assert.True(Stage.InScene("Login"), "a login elsewhere did not end this session");
 
