@@ -12,14 +12,10 @@ public class FruitGameTests
     const string Timer = M + "timerText";
     const string ClaimText = "PopupInfo/DrawCliam/ClaimMessage";
 
-    /// <summary>Logs in and opens the game from its Lobby button once the Lobby has read the game's flag.</summary>
+    /// <summary>Logs in and opens the game from its Lobby button.</summary>
     static void Open()
     {
-        Stage.LogIn("fruit1", "pass1");
-        Assert.True(Driver.WaitFor(() => Lobby.lm.FruitGameInfo == "yes"), "the lobby did not read the game's flag");
-        Driver.Click("Lobby/btnFruitGame");
-        Assert.True(Stage.InScene("FruitGame"), "FruitGame did not load");
-        Runtime.Step();
+        Stage.OpenFromLobby("fruit1", "btnFruitGame", "FruitGame");
         Assert.True(Driver.WaitFor(() => Driver.Text(M + "gameIdText") != "" && Stage.Seconds(Timer) >= 0), "no draw shown");
     }
 
@@ -302,9 +298,7 @@ public class FruitGameTests
         Driver.Click(M + "btnClose");
         Assert.True(Stage.InScene("Lobby"));
 
-        Assert.True(Driver.WaitFor(() => Lobby.lm.FruitGameInfo == "yes"));
-        Driver.Click("Lobby/btnFruitGame");
-        Assert.True(Stage.InScene("FruitGame"));
+        Stage.PlayFromLobby("btnFruitGame", "FruitGame");
         Stage.Post("authenticateUser", ("userid", "fruit1"), ("password", "pass1"), ("device_id", "another-device"));
         Assert.True(Stage.InScene("Login"), "a login elsewhere did not end this session");
 
