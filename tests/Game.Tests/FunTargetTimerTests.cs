@@ -174,7 +174,10 @@ public class FunTargetTimerTests
         Claim("12345678901234567", "Invalid Barcode.. try another");
         Driver.Click(G + "btnAllClaim");
         Assert.True(Driver.WaitFor(() => Driver.Find(G + "PopupInfo/AllClaim").transform.localScale.x == 1), "no claim-all popup");
-        Assert.True(Stage.Shows(G + "balanceText", (balance + 200 * m).ToString()));
+        // claim all pays every unclaimed win of green1 in this game, other tests' included
+        int point = int.Parse(Field(Stage.Post("getUserByUserid", ("userid", "green1")), "point"));
+        Assert.True(point >= balance + 200 * m);
+        Assert.True(Stage.Shows(G + "balanceText", point.ToString()));
         Claim(all, "Barcode Already Claimed");
     }
 

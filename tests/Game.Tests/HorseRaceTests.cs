@@ -21,7 +21,7 @@ public class HorseRaceTests
     static int Balance() => int.Parse(Driver.Text(M + "balanceText"));
     static int ServerPoint() => int.Parse((string)JObject.Parse(Stage.Post("getUserByUserid", ("userid", "horse1")))["point"]);
     static string NewestBarcode() =>
-        (string)JArray.Parse(Stage.Post("getReprintAndCancelInfo", ("gm_id", "6"), ("ur_id", "10"), ("slote_id", ""), ("option", "reprint")))[0]["bar_code"];
+        (string)JArray.Parse(Stage.Post("getReprintAndCancelInfo", ("gm_id", "6"), ("ur_id", "10"), ("slote_id", ""), ("option", "reprint"))).FirstOrDefault()?["bar_code"] ?? "";
     static float Scale(string path) => Driver.Find(path).transform.localScale.x;
 
     static void Bet(params int[] horses)
@@ -31,8 +31,10 @@ public class HorseRaceTests
 
     static string Submit()
     {
+        string before = NewestBarcode();
         Driver.Click(M + "btnPrint");
-        Assert.True(Stage.Shows(Info, "Bet Submit Success"), "submit: " + Driver.Text(Info));
+        // with printing on the scene reloads at once, often before the success text can be seen
+        Assert.True(Driver.WaitFor(() => Driver.Text(Info) == "Bet Submit Success" || NewestBarcode() != before), "submit: " + Driver.Text(Info));
         return NewestBarcode();
     }
 

@@ -187,7 +187,9 @@ public class RashiFalTests
         Driver.Click(M + "btnAllClaim");
         Assert.True(Driver.WaitFor(() => Driver.Find(M + "PopupInfo/AllClaim").transform.localScale.x == 1f), "no all-claim popup");
         Assert.Equal("0", Driver.Text(M + "totalWinText"));
-        Assert.True(Stage.Shows(M + "balanceText", (balance + 2 * win).ToString()));
+        // claim all pays every unclaimed win of rashi1 in this game, other tests' included
+        Assert.True(ServerPoint() >= balance + 2 * win);
+        Assert.True(Stage.Shows(M + "balanceText", ServerPoint().ToString()));
     }
 
     [Fact]

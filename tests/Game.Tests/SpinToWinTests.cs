@@ -197,7 +197,8 @@ public class SpinToWinTests
         Driver.Click(M + "btnAllClaim");
         Assert.True(Driver.WaitFor(() => Driver.Find(M + "PopupInfo/AllClaim").transform.localScale.x == 1f), "no all-claim popup");
         Assert.Equal("0", Driver.Text(M + "totalWinText"));
-        Assert.True(Stage.Shows(M + "balanceText", (before + 100 * mult).ToString()));
+        Assert.True(ServerPoint() >= before + 100 * mult);
+        Assert.True(Stage.Shows(M + "balanceText", ServerPoint().ToString()));
         Assert.Equal("Barcode Already Claimed", Claim(all, "PopupInfo/DrawCliam/ClaimMessage"));
     }
 
