@@ -34,13 +34,6 @@ public class FruitGameTests
 
     static int ServerPoint() => int.Parse((string)JObject.Parse(Stage.Post("getUserByUserid", ("userid", "fruit1")))["point"]);
 
-    /// <summary>The server stand-in's test switch: while on, the connectivity page answers 503.</summary>
-    static void Offline(bool on)
-    {
-        using var http = new HttpClient(new HttpClientHandler { UseProxy = false });
-        http.PostAsync(Environment.GetEnvironmentVariable("HTTP_PROXY") + "/stand-in/offline?on=" + (on ? "1" : "0"), null).Result.EnsureSuccessStatusCode();
-    }
-
     /// <summary>Bets the selected chip on each fruit given and submits the ticket; answers its barcode.</summary>
     static string Submit(params int[] fruits)
     {
@@ -147,18 +140,18 @@ public class FruitGameTests
 
         // printing off: "Bet Submit Success" and no ticket; then no bets; no connectivity
         Stage.SetPrint(false);
-        Assert.True(Driver.WaitFor(() => Open(FruitGameManager.fgm, 11)), "betting did not reopen");
+        Assert.True(Driver.WaitFor(() => Open(FruitGameManager.fgm, 11), Stage.DrawSeconds + 5), "betting did not reopen");
         Submit(0);
         Driver.Wait(0.5f);
         Assert.Equal(printed + 1, Stage.Prints().Length);
-        Offline(true);
+        Stage.Offline(true);
         try
         {
             Driver.Click(M + "btnPrint");
             Assert.True(Stage.Shows(M + "betInfoText", "Sorry No Internet Connection.."));
             Assert.True(Driver.Find(M + "InternetPopupInfo").activeSelf);
         }
-        finally { Offline(false); }
+        finally { Stage.Offline(false); }
         Driver.Click(M + "InternetPopupInfo/NetPopup/btnOk");
         Assert.True(Driver.WaitFor(() => !Driver.Find(M + "InternetPopupInfo").activeSelf), "the no-internet popup stays");
         Driver.Click(M + "btnPrint");

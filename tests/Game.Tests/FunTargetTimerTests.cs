@@ -145,7 +145,7 @@ public class FunTargetTimerTests
 
         // the wheel stops on the result, then the list, the win and the next draw
         var wheel = Driver.Find(G + "SpinWheelAnim");
-        Assert.True(Driver.WaitFor(() => wheel.activeSelf, 20), "the wheel did not spin");
+        Assert.True(Driver.WaitFor(() => wheel.activeSelf, Stage.DrawSeconds), "the wheel did not spin");
         string turned = wheel.GetComponent<Animator>().parameters.Single(p => p.Value is true).Key;
         string icon = Driver.Find(G + "CenterIconAnim/CenterIconImage").GetComponent<Image>().sprite.name;
         Assert.True(Driver.WaitFor(() => !wheel.activeSelf, 10));

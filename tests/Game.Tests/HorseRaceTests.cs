@@ -32,9 +32,11 @@ public class HorseRaceTests
     static string Submit()
     {
         string before = NewestBarcode();
+        Driver.Find(Info).GetComponent<TMPro.TMP_Text>().text = ""; // not the previous ticket's answer
         Driver.Click(M + "btnPrint");
         // with printing on the scene reloads at once, often before the success text can be seen
         Assert.True(Driver.WaitFor(() => Driver.Text(Info) == "Bet Submit Success" || NewestBarcode() != before), "submit: " + Driver.Text(Info));
+        Assert.True(Driver.WaitFor(() => NewestBarcode() != before), "the server holds no new ticket");
         return NewestBarcode();
     }
 
@@ -68,7 +70,7 @@ public class HorseRaceTests
         Assert.True(Driver.WaitFor(() => Stage.Seconds(Timer) < s, 3), "the countdown does not run");
 
         // the lock: message, board cleared and disabled, submit refused
-        Assert.True(Driver.WaitFor(() => Stage.Seconds(Timer) <= 10, 8));
+        Assert.True(Driver.WaitFor(() => Stage.Seconds(Timer) <= 10, Stage.DrawSeconds));
         Assert.True(Stage.Shows(Info, "No More Bet Please"));
         Assert.True(Driver.WaitFor(() => Driver.Text(M + "horse1/playValueText") == ""));
         Assert.False(Enabled());
@@ -76,7 +78,7 @@ public class HorseRaceTests
         Assert.True(Stage.Shows(Info, "Sorry Timer Over"));
 
         // 00:00: the next draw's countdown
-        Assert.True(Driver.WaitFor(() => Driver.Text(M + "gameIdText") != slot && Stage.Seconds(Timer) >= 13, 15), "no next draw");
+        Assert.True(Driver.WaitFor(() => Driver.Text(M + "gameIdText") != slot && Stage.Seconds(Timer) >= 13, Stage.DrawSeconds), "no next draw");
     }
 
     [Fact]

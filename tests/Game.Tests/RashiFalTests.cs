@@ -29,8 +29,9 @@ public class RashiFalTests
     /// <summary>Bets 10 on each sign given and submits the ticket (in the open draw, right after an earlier submit); answers its barcode.</summary>
     static string Submit(params int[] signs)
     {
-        if (!(R.isGameStart && R.playButtons[0].interactable)) WaitOpen();
+        if (!(R.isGameStart && R.playButtons[0].interactable && R.remain_sec >= 16)) WaitOpen();
         Bet(signs);
+        Driver.Find(M + "betInfoText").GetComponent<TMPro.TMP_Text>().text = ""; // not the previous ticket's answer
         Driver.Click(M + "btnPrint");
         Assert.True(Stage.Shows(M + "betInfoText", "Bet Submit Success"), Driver.Text(M + "betInfoText"));
         return (string)Tickets()[0]["bar_code"];

@@ -6,13 +6,6 @@ using Xunit;
 
 public class ShellTests
 {
-    /// <summary>The server stand-in's test switch: while on, the connectivity page answers 503.</summary>
-    static void Offline(bool on)
-    {
-        using var http = new HttpClient(new HttpClientHandler { UseProxy = false });
-        http.PostAsync(Environment.GetEnvironmentVariable("HTTP_PROXY") + "/stand-in/offline?on=" + (on ? "1" : "0"), null).Result.EnsureSuccessStatusCode();
-    }
-
     [Fact]
     public void MainShowsLoginProbesClosesPopupsAndLogsIn()
     {
@@ -30,18 +23,18 @@ public class ShellTests
         {
             Assert.True(Driver.WaitFor(() => output.ToString().Contains("internet Connected.."), 5));
             Assert.False(gms.isTimeToCheckInternet);
-            Offline(true);
+            Stage.Offline(true);
             Assert.True(Driver.WaitFor(() => gms.isTimeToCheckInternet, 8), "no GameStop on the loss");
             int lost = output.ToString().Split("internet Not Connect..").Length;
             Assert.True(Driver.WaitFor(() => output.ToString().Split("internet Not Connect..").Length > lost, 5), "the probe stopped");
             Assert.True(gms.isTimeToCheckInternet);
-            Offline(false);
+            Stage.Offline(false);
             Assert.True(Driver.WaitFor(() => !gms.isTimeToCheckInternet, 8), "no GameStart on the return");
         }
         finally
         {
             Console.SetOut(console);
-            Offline(false);
+            Stage.Offline(false);
         }
 
         // the internet popups' OK buttons close them (nothing in code opens the bet popup: it is shown as an opener would)

@@ -42,17 +42,11 @@ public class SoratGameTests
 
     static string Sprite(string path) => Driver.Find(M + path).GetComponent<Image>().sprite.name;
 
-    /// <summary>The server stand-in's test switch: while on, the connectivity page answers 503.</summary>
-    static void Offline(bool on)
-    {
-        using var http = new HttpClient(new HttpClientHandler { UseProxy = false });
-        http.PostAsync(Environment.GetEnvironmentVariable("HTTP_PROXY") + "/stand-in/offline?on=" + (on ? "1" : "0"), null).Result.EnsureSuccessStatusCode();
-    }
-
     /// <summary>Bets the selected chip on each symbol given and submits the ticket; answers its barcode.</summary>
     static string Submit(params int[] symbols)
     {
         foreach (int s in symbols) Driver.Click(M + "symbol" + s);
+        Driver.Find(M + "betInfoText").GetComponent<TMPro.TMP_Text>().text = ""; // not the previous ticket's answer
         Driver.Click(M + "btnPrint");
         Assert.True(Stage.Shows(M + "betInfoText", "Bet Submit Success"), Driver.Text(M + "betInfoText"));
         var tickets = JArray.Parse(Stage.Post("getReprintAndCancelInfo", ("gm_id", "4"), ("ur_id", UrId), ("slote_id", ""), ("option", "reprint")));
@@ -183,13 +177,13 @@ public class SoratGameTests
         Driver.Wait(0.5f);
         Assert.Equal(printed + 1, Stage.Prints().Length);
         Driver.Click(M + "symbol2");
-        Offline(true);
+        Stage.Offline(true);
         try
         {
             Driver.Click(M + "btnPrint");
             Assert.True(Stage.Shows(M + "betInfoText", "Slow Internet Connection ! Bet Failed !"));
         }
-        finally { Offline(false); }
+        finally { Stage.Offline(false); }
         Assert.True(SoratManager.sm.btnPrint.interactable);
         Driver.Click(M + "btnReset");
         Driver.Click(M + "btnPrint");

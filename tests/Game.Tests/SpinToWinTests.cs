@@ -59,12 +59,6 @@ public class SpinToWinTests
 
     static int ServerPoint() => int.Parse((string)JObject.Parse(Stage.Post("getUserByUserid", ("userid", "spin1")))["point"]);
 
-    static void Offline(bool on)
-    {
-        using var http = new HttpClient(new HttpClientHandler { UseProxy = false });
-        http.PostAsync(Environment.GetEnvironmentVariable("HTTP_PROXY") + "/stand-in/offline?on=" + (on ? "1" : "0"), null).Result.EnsureSuccessStatusCode();
-    }
-
     [Fact]
     public void OpenShowsBalanceDrawAndCountdownThenLocks()
     {
@@ -142,12 +136,12 @@ public class SpinToWinTests
         Assert.True(Driver.WaitFor(() => Stage.Seconds(Timer) >= 0 && Stage.Seconds(Timer) <= 9, Stage.DrawSeconds + 5));
         try
         {
-            Offline(true);
+            Stage.Offline(true);
             Driver.Click(M + "btnPrint");
             Assert.True(Stage.Shows(M + "betInfoText", "Sorry No Internet Connection.."));
             Assert.True(Driver.Find(M + "InternetPopupInfo").activeSelf);
         }
-        finally { Offline(false); }
+        finally { Stage.Offline(false); }
         Driver.Click(M + "InternetPopupInfo/NetPopup/btnOk");
         Assert.True(Driver.WaitFor(() => !Driver.Find(M + "InternetPopupInfo").activeSelf), "the popup stays");
         Driver.Click(M + "btnPrint");

@@ -12,7 +12,7 @@ using Xunit;
 /// <summary>The server stand-in on a free port, and the engine pointed at it, as the start commands do.</summary>
 public static class Stage
 {
-    public const int DrawSeconds = 20;
+    public const int DrawSeconds = 30;
     public static readonly string Root = FindRoot();
     static Process server;
     static readonly object gate = new object();
@@ -135,7 +135,7 @@ public static class Stage
     /// <summary>Makes the server stand-in's connectivity page fail (or answer again).</summary>
     public static void Offline(bool on)
     {
-        using var http = new System.Net.Http.HttpClient();
-        http.PostAsync(Environment.GetEnvironmentVariable("HTTP_PROXY") + "/stand-in/offline?on=" + (on ? "1" : "0"), null).Result.Dispose();
+        using var http = new System.Net.Http.HttpClient(new System.Net.Http.HttpClientHandler { UseProxy = false });
+        http.PostAsync(Environment.GetEnvironmentVariable("HTTP_PROXY") + "/stand-in/offline?on=" + (on ? "1" : "0"), null).Result.EnsureSuccessStatusCode();
     }
 }
