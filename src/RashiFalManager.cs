@@ -5,7 +5,6 @@ using DG.Tweening;
 using UnityEngine.SceneManagement;
 using TMPro;
 using PrintLib;
-
 using Newtonsoft.Json;
 using UnityEngine.Networking;
 using UnityEngine.UI;
