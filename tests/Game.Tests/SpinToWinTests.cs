@@ -37,12 +37,15 @@ public class SpinToWinTests
     /// <summary>Submit, once the countdown shows at least atLeast seconds.</summary>
     static string SubmitFrom(int atLeast, params int[] numbers)
     {
+        string[] answers = { "Bet Submit Success", "Please Play Game", "Sorry Timer Over", "Sorry No Internet Connection.." };
         WaitBetting(atLeast);
         Driver.Click(M + "chip10");
         Bet(numbers);
+        Assert.Equal((10 * numbers.Length).ToString(), Driver.Text(M + "totalPlayText"));
         Driver.Find(M + "betInfoText").GetComponent<TMPro.TMP_Text>().text = "";
         Driver.Click(M + "btnPrint");
-        Assert.True(Stage.Shows(M + "betInfoText", "Bet Submit Success"), Driver.Text(M + "betInfoText"));
+        Assert.True(Driver.WaitFor(() => answers.Contains(Driver.Text(M + "betInfoText"))), "no answer");
+        Assert.Equal("Bet Submit Success", Driver.Text(M + "betInfoText"));
         var tickets = JArray.Parse(Stage.Post("getReprintAndCancelInfo", ("gm_id", "9"), ("ur_id", PlayerPrefs.GetString("ur_id")), ("slote_id", ""), ("option", "reprint")));
         return (string)tickets[0]["bar_code"];
     }
