@@ -36,15 +36,7 @@ public class BullRaceTests
         JArray.Parse(Stage.Post("getReprintAndCancelInfo", ("gm_id", "3"), ("ur_id", PlayerPrefs.GetString("ur_id")), ("slote_id", ""), ("option", "reprint")))
             .Select(t => (string)t["bar_code"]).ToArray();
 
-    static string Claim(string barcode, string popupText)
-    {
-        Driver.Type(M + "claimBox/barcodeInput", barcode);
-        Driver.Click(M + "claimBox/btnClaim");
-        Assert.True(Driver.WaitFor(() => Driver.Text(M + popupText) != ""), "no claim answer");
-        string text = Driver.Text(M + popupText);
-        Driver.Find(M + popupText).GetComponent<TMPro.TMP_Text>().text = "";
-        return text;
-    }
+    static string Claim(string barcode, string popupText) => Stage.Claim(M, barcode, popupText);
 
     [Fact]
     public void OpenShowsBalanceDrawAndCountdownThenLocks()
@@ -196,7 +188,7 @@ public class BullRaceTests
         Assert.True(Stage.Shows(M + "balanceText", Point().ToString()));
     }
 
-    static int Point() => int.Parse((string)JObject.Parse(Stage.Post("getUserByUserid", ("userid", "bull1")))["point"]);
+    static int Point() => Stage.Point("bull1");
 
     [Fact]
     public void ReprintListsTicketsAndPrintsOne()

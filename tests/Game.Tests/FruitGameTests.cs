@@ -32,7 +32,7 @@ public class FruitGameTests
 
     static string UrId => PlayerPrefs.GetString("ur_id");
 
-    static int ServerPoint() => int.Parse((string)JObject.Parse(Stage.Post("getUserByUserid", ("userid", "fruit1")))["point"]);
+    static int ServerPoint() => Stage.Point("fruit1");
 
     /// <summary>Bets the selected chip on each fruit given and submits the ticket; answers its barcode.</summary>
     static string Submit(params int[] fruits)
@@ -45,15 +45,7 @@ public class FruitGameTests
         return (string)tickets[0]["bar_code"];
     }
 
-    static string Claim(string barcode, string popupText)
-    {
-        Driver.Type(M + "claimBox/barcodeInput", barcode);
-        Driver.Click(M + "claimBox/btnClaim");
-        Assert.True(Driver.WaitFor(() => Driver.Text(M + popupText) != ""), "no claim answer");
-        string text = Driver.Text(M + popupText);
-        Driver.Find(M + popupText).GetComponent<TMPro.TMP_Text>().text = "";
-        return text;
-    }
+    static string Claim(string barcode, string popupText) => Stage.Claim(M, barcode, popupText);
 
     [Fact]
     public void OpenShowsBalanceDrawAndCountdownThenLocks()

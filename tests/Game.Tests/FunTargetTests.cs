@@ -47,17 +47,9 @@ public class FunTargetTests
     }
 
     /// <summary>The user's balance on the server.</summary>
-    static int ServerPoint() => int.Parse((string)JObject.Parse(Stage.Post("getUserByUserid", ("userid", "golden1")))["point"]);
+    static int ServerPoint() => Stage.Point("golden1");
 
-    static string Claim(string barcode, string popupText)
-    {
-        Driver.Type(M + "claimBox/barcodeInput", barcode);
-        Driver.Click(M + "claimBox/btnClaim");
-        Assert.True(Driver.WaitFor(() => Driver.Text(M + popupText) != ""), "no claim answer");
-        string text = Driver.Text(M + popupText);
-        Driver.Find(M + popupText).GetComponent<TMPro.TMP_Text>().text = "";
-        return text;
-    }
+    static string Claim(string barcode, string popupText) => Stage.Claim(M, barcode, popupText);
 
     [Fact]
     public void OpenShowsBalanceDrawAndCountdownThenLocks()

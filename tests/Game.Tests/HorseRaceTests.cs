@@ -19,7 +19,7 @@ public class HorseRaceTests
     static void WaitOpen() => Stage.WaitOpen(Timer, 14);
     static bool Enabled() => Driver.Find(M + "horse1").GetComponent<Button>().interactable;
     static int Balance() => int.Parse(Driver.Text(M + "balanceText"));
-    static int ServerPoint() => int.Parse((string)JObject.Parse(Stage.Post("getUserByUserid", ("userid", "horse1")))["point"]);
+    static int ServerPoint() => Stage.Point("horse1");
     static string NewestBarcode() =>
         (string)JArray.Parse(Stage.Post("getReprintAndCancelInfo", ("gm_id", "6"), ("ur_id", "10"), ("slote_id", ""), ("option", "reprint"))).FirstOrDefault()?["bar_code"] ?? "";
     static float Scale(string path) => Driver.Find(path).transform.localScale.x;

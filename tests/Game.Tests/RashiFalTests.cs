@@ -40,17 +40,9 @@ public class RashiFalTests
     static JArray Tickets() =>
         JArray.Parse(Stage.Post("getReprintAndCancelInfo", ("gm_id", "10"), ("ur_id", PlayerPrefs.GetString("ur_id")), ("slote_id", ""), ("option", "reprint")));
 
-    static int ServerPoint() => int.Parse((string)JObject.Parse(Stage.Post("getUserByUserid", ("userid", "rashi1")))["point"]);
+    static int ServerPoint() => Stage.Point("rashi1");
 
-    static string Claim(string barcode, string popupText)
-    {
-        Driver.Type(M + "claimBox/barcodeInput", barcode);
-        Driver.Click(M + "claimBox/btnClaim");
-        Assert.True(Driver.WaitFor(() => Driver.Text(M + popupText) != ""), "no claim answer");
-        string text = Driver.Text(M + popupText);
-        Driver.Find(M + popupText).GetComponent<TMPro.TMP_Text>().text = "";
-        return text;
-    }
+    static string Claim(string barcode, string popupText) => Stage.Claim(M, barcode, popupText);
 
     [Fact]
     public void OpenShowsBalanceDrawAndCountdownThenLocks()

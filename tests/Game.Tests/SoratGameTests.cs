@@ -38,7 +38,7 @@ public class SoratGameTests
 
     static string UrId => PlayerPrefs.GetString("ur_id");
 
-    static int ServerPoint() => int.Parse((string)JObject.Parse(Stage.Post("getUserByUserid", ("userid", "sorat1")))["point"]);
+    static int ServerPoint() => Stage.Point("sorat1");
 
     static string Sprite(string path) => Driver.Find(M + path).GetComponent<Image>().sprite.name;
 
@@ -53,15 +53,7 @@ public class SoratGameTests
         return (string)tickets[0]["bar_code"];
     }
 
-    static string Claim(string barcode, string popupText)
-    {
-        Driver.Type(M + "claimBox/barcodeInput", barcode);
-        Driver.Click(M + "claimBox/btnClaim");
-        Assert.True(Driver.WaitFor(() => Driver.Text(M + popupText) != ""), "no claim answer");
-        string text = Driver.Text(M + popupText);
-        Driver.Find(M + popupText).GetComponent<TMPro.TMP_Text>().text = "";
-        return text;
-    }
+    static string Claim(string barcode, string popupText) => Stage.Claim(M, barcode, popupText);
 
     [Fact]
     public void OpenShowsBalanceDrawAndCountdownThenLocks()

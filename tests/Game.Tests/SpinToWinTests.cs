@@ -50,17 +50,9 @@ public class SpinToWinTests
         return (string)tickets[0]["bar_code"];
     }
 
-    static string Claim(string barcode, string popupText)
-    {
-        Driver.Type(M + "claimBox/barcodeInput", barcode);
-        Driver.Click(M + "claimBox/btnClaim");
-        Assert.True(Driver.WaitFor(() => Driver.Text(M + popupText) != ""), "no claim answer");
-        string text = Driver.Text(M + popupText);
-        Driver.Find(M + popupText).GetComponent<TMPro.TMP_Text>().text = "";
-        return text;
-    }
+    static string Claim(string barcode, string popupText) => Stage.Claim(M, barcode, popupText);
 
-    static int ServerPoint() => int.Parse((string)JObject.Parse(Stage.Post("getUserByUserid", ("userid", "spin1")))["point"]);
+    static int ServerPoint() => Stage.Point("spin1");
 
     [Fact]
     public void OpenShowsBalanceDrawAndCountdownThenLocks()

@@ -138,4 +138,18 @@ public static class Stage
         using var http = new System.Net.Http.HttpClient(new System.Net.Http.HttpClientHandler { UseProxy = false });
         http.PostAsync(Environment.GetEnvironmentVariable("HTTP_PROXY") + "/stand-in/offline?on=" + (on ? "1" : "0"), null).Result.EnsureSuccessStatusCode();
     }
+
+    /// <summary>The user's balance on the server.</summary>
+    public static int Point(string userid) => int.Parse((string)Newtonsoft.Json.Linq.JObject.Parse(Post("getUserByUserid", ("userid", userid)))["point"]);
+
+    /// <summary>Types a barcode into a game's claim box and claims it; answers the popup's text, then clears it for the next claim.</summary>
+    public static string Claim(string manager, string barcode, string popupText)
+    {
+        Driver.Type(manager + "claimBox/barcodeInput", barcode);
+        Driver.Click(manager + "claimBox/btnClaim");
+        Assert.True(Driver.WaitFor(() => Driver.Text(manager + popupText) != ""), "no claim answer");
+        string text = Driver.Text(manager + popupText);
+        Driver.Find(manager + popupText).GetComponent<TMPro.TMP_Text>().text = "";
+        return text;
+    }
 }
