@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Net.Http;
+using System.Runtime.InteropServices;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -214,16 +215,19 @@ public class LobbyTests
         Runtime.QuitRequested = false;
     }
 
+    [DllImport("user32.dll")]
+    static extern IntPtr GetActiveWindow();
+
+    [DllImport("user32.dll")]
+    static extern bool IsIconic(IntPtr handle);
+
     [Fact]
-    public void MinimizeFailsWithoutStoppingThePlayer()
+    public void MinimizeMinimizesTheWindowAndKeepsTheLobby()
     {
         Stage.LogIn("lobby1", "pass1");
-        var console = Console.Out;
-        var seen = new StringWriter();
-        Console.SetOut(seen);
-        try { Driver.Click("Lobby/btnMinimize"); }
-        finally { Console.SetOut(console); }
-        Assert.Contains("user32", seen.ToString());
+        Assert.False(IsIconic(GetActiveWindow()));
+        Driver.Click("Lobby/btnMinimize");
+        Assert.True(IsIconic(GetActiveWindow()));
         Driver.Wait(0.3f);
         Assert.False(Runtime.QuitRequested);
         Assert.Equal("Lobby", SceneManager.GetActiveScene().name);
