@@ -389,8 +389,8 @@ public class BullRaceManager : MonoBehaviour
     private void btnPrintClicked()
     {
         SoundManager.sm.playSound(0);
-        // The print button stays disabled until playGameNow finishes, or until the connectivity
-        // check fails.
+        // The print button stays disabled until playGameNow finishes, or until the submit is
+        // refused or the connectivity check fails.
         btnPrint.interactable = false;
 
 
@@ -453,16 +453,19 @@ public class BullRaceManager : MonoBehaviour
                         else
                         {
                             betInfoText.text = "Sorry Insufficient Balance";
+                            btnPrint.interactable = true;
                         }
                     }
                     else
                     {
                         betInfoText.text = "Please Play Game";
+                        btnPrint.interactable = true;
                     }
                 }
                 else
                 {
                     betInfoText.text = "Sorry Timer Over";
+                    btnPrint.interactable = true;
                 }
             }
             else

@@ -327,8 +327,8 @@ public class ColorPeductionManager : MonoBehaviour
     {
         SoundManager.sm.playSound(0);
         btnPrint.interactable = false;
-        // Print stays disabled until the connectivity check returns. It is re-enabled here only on
-        // the no-connection path; the submit path restores it when the server answers.
+        // Print stays disabled until the connectivity check returns. It is re-enabled here on the
+        // no-connection and refusal paths; the submit path restores it when the server answers.
         StartCoroutine(checkInternetConnection(isConnected =>
         {
             if (isConnected)
@@ -384,12 +384,15 @@ public class ColorPeductionManager : MonoBehaviour
                             return;
                         }
                         betInfoText.text = "Sorry Insufficient Balance";
+                        btnPrint.interactable = true;
                         return;
                     }
                     betInfoText.text = "Please Play Game";
+                    btnPrint.interactable = true;
                     return;
                 }
                 betInfoText.text = "Sorry Timer Over";
+                btnPrint.interactable = true;
                 return;
             }
             openInternetPopup();

@@ -364,6 +364,7 @@ public class FruitGameManager : MonoBehaviour
                         if (totalBal < totalPlayCount)
                         {
                             betInfoText.text = "Sorry Insufficient Balance";
+                            btnPrint.interactable = true;
                         }
                         else
                         {
@@ -387,11 +388,13 @@ public class FruitGameManager : MonoBehaviour
                     else
                     {
                         betInfoText.text = "Please Play Game";
+                        btnPrint.interactable = true;
                     }
                 }
                 else
                 {
                     betInfoText.text = "Sorry Timer Over";
+                    btnPrint.interactable = true;
                 }
             }
             else

@@ -220,8 +220,7 @@ public class GoldenChakriManager : MonoBehaviour
     {
         SoundManager.sm.playSound(0);
         // The bet button is disabled before the connection check so a second click cannot start
-        // another submit. Only the offline branch re-enables it here. The other rejections leave
-        // it disabled until enableAllButton runs again.
+        // another submit. The offline branch and the other rejections re-enable it here.
         btnBet.interactable = false;
         StartCoroutine(checkInternetConnection((isConnected) => {
             //handle connection status here
@@ -281,16 +280,19 @@ public class GoldenChakriManager : MonoBehaviour
                         else
                         {
                             betInfoText.text = "Sorry Insufficient Balance";
+                            btnBet.interactable = true;
                         }
                     }
                     else
                     {
                         betInfoText.text = "Please Play Game";
+                        btnBet.interactable = true;
                     }
                 }
                 else
                 {
                     betInfoText.text = "Sorry Timer Over";
+                    btnBet.interactable = true;
                 }
             }
             else

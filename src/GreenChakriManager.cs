@@ -322,11 +322,13 @@ public class GreenChakriManager : MonoBehaviour
                         else
                         {
                             betInfoText.text = "Sorry Insufficient Balance";
+                            btnBet.interactable = true;
                         }
                     }
                     else
                     {
                         betInfoText.text = "Please Play Game";
+                        btnBet.interactable = true;
                     }
 
 
@@ -334,6 +336,7 @@ public class GreenChakriManager : MonoBehaviour
                 else
                 {
                     betInfoText.text = "Sorry Timer Over";
+                    btnBet.interactable = true;
                 }
             }
             else

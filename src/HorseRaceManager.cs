@@ -384,7 +384,7 @@ public class HorseRaceManager : MonoBehaviour
 
     /// <summary>
     /// Validates and submits the current chips as one ticket. The print button stays disabled for
-    /// the whole check, and only the no-internet branch turns it back on here.
+    /// the whole check; every branch that does not submit turns it back on here.
     /// </summary>
     private void btnPrintClicked()
     {
@@ -446,9 +446,8 @@ public class HorseRaceManager : MonoBehaviour
                         }
                         else
                         {
-                            // The early returns on the refusal paths leave btnPrint
-                            // non-interactable until something else turns it back on.
                             betInfoText.text = "Sorry Insufficient Balance";
+                            btnPrint.interactable = true;
                             return;
                         }
 
@@ -456,12 +455,14 @@ public class HorseRaceManager : MonoBehaviour
                     else
                     {
                         betInfoText.text = "Please Play Game";
+                        btnPrint.interactable = true;
                         return;
                     }
                 }
                 else
                 {
                     betInfoText.text = "Sorry Timer Over";
+                    btnPrint.interactable = true;
                     return;
                 }
             }

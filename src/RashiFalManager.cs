@@ -461,16 +461,19 @@ public class RashiFalManager : MonoBehaviour
                         else
                         {
                             betInfoText.text = "Sorry Insufficient Balance";
+                            btnPrint.interactable = true;
                         }
                     }
                     else
                     {
                         betInfoText.text = "Please Play Game";
+                        btnPrint.interactable = true;
                     }
                 }
                 else
                 {
                     betInfoText.text = "Sorry Timer Over";
+                    btnPrint.interactable = true;
                 }
             }
             else

@@ -596,16 +596,19 @@ public class SoratManager : MonoBehaviour
                         else
                         {
                             betInfoText.text = "Sorry Insufficient Balance";
+                            btnPrint.interactable = true;
                         }
                     }
                     else
                     {
                         betInfoText.text = "Please Play Game";
+                        btnPrint.interactable = true;
                     }
                 }
                 else
                 {
                     betInfoText.text = "Sorry Timer Over";
+                    btnPrint.interactable = true;
                 }
             }
             else

@@ -137,10 +137,10 @@ public class BullRaceTests
         Driver.Click(M + "btnPrint");
         Assert.True(Stage.Shows(M + "betInfoText", "Sorry Timer Over"));
 
-        Runtime.Broadcast("OnApplicationFocus", true);
         Stage.WaitOpen(Timer);
         Driver.Click(M + "btnPrint");
         Assert.True(Stage.Shows(M + "betInfoText", "Please Play Game"));
+        Submit(6);
     }
 
     [Fact]

@@ -150,10 +150,10 @@ public class FruitGameTests
         Assert.True(Stage.Shows(M + "betInfoText", "Please Play Game"));
 
         Assert.True(Driver.WaitFor(() => Stage.Seconds(Timer) >= 0 && Stage.Seconds(Timer) <= 9, Stage.DrawSeconds + 5));
-        Runtime.Broadcast("OnApplicationFocus", true);
-        Driver.Wait(0.3f);
         Driver.Click(M + "btnPrint");
         Assert.True(Stage.Shows(M + "betInfoText", "Sorry Timer Over"));
+        WaitOpen();
+        Submit(0);
     }
 
     [Fact]

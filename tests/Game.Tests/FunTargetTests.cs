@@ -141,6 +141,7 @@ public class FunTargetTests
         Assert.True(Driver.WaitFor(Open), "betting closed");
         Driver.Click(M + "btnBet");
         Assert.True(Stage.Shows(M + "betInfoText", "Please Play Game"));
+        Submit(1);
     }
 
     [Fact]

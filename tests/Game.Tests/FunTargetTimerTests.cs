@@ -117,6 +117,8 @@ public class FunTargetTimerTests
 
         Stage.SetPrint(false); // this game prints every ticket, whatever the setting
         int before = int.Parse(Driver.Text(G + "balanceText"));
+        Driver.Click(G + "btnBet");
+        Assert.True(Stage.Shows(G + "betInfoText", "Please Play Game"));
         string low = Submit(10, 0, 1, 2, 3, 4);
         string ticket = File.ReadAllText(Stage.Prints().Last());
         Assert.Contains("GAME NAME :  FUN TARGET TIMER", ticket);
@@ -130,8 +132,6 @@ public class FunTargetTimerTests
         string all = Submit(10, 0, 1, 2, 3, 4, 5, 6, 7, 8, 9);
         Stage.SetPrint(true);
         Claim(low, "Waiting For Result");
-        Driver.Click(G + "btnBet");
-        Assert.True(Stage.Shows(G + "betInfoText", "Please Play Game"));
         Driver.Click(G + "chip5");
         Driver.Click(G + "num5");
         Assert.Equal("5", Driver.Text(G + "num5/playValueText"));

@@ -164,6 +164,9 @@ public class HorseRaceTests
         Driver.Click(M + "btnReset");
         Driver.Click(M + "btnPrint");
         Assert.True(Stage.Shows(Info, "Please Play Game"));
+        WaitOpen();
+        Bet(3);
+        Submit();
     }
 
     [Fact]

@@ -137,6 +137,7 @@ public class RashiFalTests
         WaitOpen();
         Driver.Click(M + "btnPrint");
         Assert.True(Stage.Shows(M + "betInfoText", "Please Play Game"));
+        Submit(1);
     }
 
     [Fact]

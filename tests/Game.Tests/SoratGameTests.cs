@@ -182,10 +182,10 @@ public class SoratGameTests
         Assert.True(Stage.Shows(M + "betInfoText", "Please Play Game"));
 
         Assert.True(Driver.WaitFor(() => Stage.Seconds(Timer) >= 0 && Stage.Seconds(Timer) <= 9, Stage.DrawSeconds + 5));
-        Runtime.Broadcast("OnApplicationFocus", true);
-        Driver.Wait(0.3f);
         Driver.Click(M + "btnPrint");
         Assert.True(Stage.Shows(M + "betInfoText", "Sorry Timer Over"));
+        WaitOpen();
+        Submit(1);
     }
 
     [Fact]

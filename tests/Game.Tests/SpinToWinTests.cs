@@ -142,10 +142,10 @@ public class SpinToWinTests
         Driver.Click(M + "btnPrint");
         Assert.True(Stage.Shows(M + "betInfoText", "Sorry Timer Over"));
 
-        Runtime.Broadcast("OnApplicationFocus", true);
         WaitBetting();
         Driver.Click(M + "btnPrint");
         Assert.True(Stage.Shows(M + "betInfoText", "Please Play Game"));
+        Submit(1);
     }
 
     [Fact]
