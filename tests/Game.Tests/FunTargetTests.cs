@@ -197,6 +197,11 @@ public class FunTargetTests
         Assert.True(Driver.WaitFor(() => Driver.Text(M + "balanceText") == ServerPoint().ToString()), "the balance did not follow");
         Assert.True(ServerPoint() >= balance + 100 * mult);
         Assert.Equal("Barcode Already Claimed", Claim(all, "PopupInfo/DrawCliam/ClaimMessage"));
+
+        // the next spin: the wheel's animator was reset when it was hidden, so it holds that draw's flag alone
+        Assert.True(Driver.WaitFor(() => wheel.activeSelf, Stage.DrawSeconds + 5), "no second spin");
+        var next = JArray.Parse(Stage.Post("getResults", ("gm_id", "8"), ("record", "1")))[0];
+        Assert.Equal(new[] { flags[int.Parse((string)next["result_no"])] }, wheel.GetComponent<Animator>().parameters.Where(p => p.Value is true).Select(p => p.Key));
     }
 
     [Fact]

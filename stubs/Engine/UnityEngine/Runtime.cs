@@ -59,7 +59,7 @@ namespace UnityEngine
             return null;
         }
 
-        /// <summary>Sends Awake, OnEnable and OnDisable to the scripts under go as their active state now asks.</summary>
+        /// <summary>Sends Awake, OnEnable and OnDisable to the scripts under go as their active state now asks, and resets the inactive Animators.</summary>
         internal static void RefreshActivation(GameObject go)
         {
             if (building > 0 || go == null) return;
@@ -72,6 +72,9 @@ namespace UnityEngine
                 if (active && mb.enabled && !mb.enabledCalled) { mb.enabledCalled = true; Call(mb, "OnEnable"); }
                 else if ((!active || !mb.enabled) && mb.enabledCalled) { mb.enabledCalled = false; Call(mb, "OnDisable"); }
             }
+            // as in Unity, an Animator whose object goes inactive goes back to its default parameters and state
+            foreach (var animator in go.GetComponentsInChildren<Animator>(true))
+                if (!animator.gameObject.activeInHierarchy) animator.parameters.Clear();
         }
 
         internal static void DestroyNow(Object obj)
