@@ -136,7 +136,7 @@ namespace UnityEngine
                     case WaitForSeconds w: waitingOn = w; waitUntil = Time.time + w.seconds; return;
                     case WaitForEndOfFrame _: endOfFrame = true; waitingOn = Runtime.NextFrame; return;
                     case Coroutine c: waitingOn = c; if (!c.done) return; break;
-                    case AsyncOperation op: waitingOn = op; if (!op.isDone) return; break;
+                    case AsyncOperation op: waitingOn = op; return; // as in Unity, resumed at a later frame even when already done
                     case IEnumerator e: stack.Push(e); break;
                     default: waitingOn = Runtime.NextFrame; return;
                 }
