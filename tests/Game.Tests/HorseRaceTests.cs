@@ -37,6 +37,8 @@ public class HorseRaceTests
         // with printing on the scene reloads at once, often before the success text can be seen
         Assert.True(Driver.WaitFor(() => Driver.Text(Info) == "Bet Submit Success" || NewestBarcode() != before), "submit: " + Driver.Text(Info));
         Assert.True(Driver.WaitFor(() => NewestBarcode() != before), "the server holds no new ticket");
+        // the server may hold the ticket a frame before the player has its answer and turns print back on
+        Assert.True(Driver.WaitFor(() => Driver.Find(M + "btnPrint").GetComponent<Button>().interactable), "print stays off");
         return NewestBarcode();
     }
 
