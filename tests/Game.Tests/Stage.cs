@@ -118,6 +118,9 @@ public static class Stage
         Assert.True(Driver.WaitFor(() => Seconds(timerPath) >= atLeast && Seconds(timerPath) <= DrawSeconds - 3, DrawSeconds * 2 + 5), "betting did not open");
     }
 
+    /// <summary>The field names a script's form holds, as its next post would send them.</summary>
+    public static string[] FormKeys(WWWForm form) => form.fields.Select(f => f.Key).ToArray();
+
     public static void SetPrint(bool on) => PlayerPrefs.SetString("print", on ? "yes" : "no");
 
     /// <summary>The tickets the printer stand-in wrote, oldest first.</summary>
