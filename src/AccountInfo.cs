@@ -179,6 +179,7 @@ public class AccountInfo : MonoBehaviour
     IEnumerator getAccountInfo(string dateFromss, string dateToss)
     {
         PlayerModel playerModel = localStorage.getUsers();
+        wWWForm = new WWWForm();
         wWWForm.AddField("gm_id", gm_id);
         wWWForm.AddField("ur_id", playerModel.ur_id);
         wWWForm.AddField("date_from", dateFromss);
@@ -215,5 +216,6 @@ public class AccountInfo : MonoBehaviour
             netTotal = t.ToString();
 
         }
+        www.Dispose();
     }
 }

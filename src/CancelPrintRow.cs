@@ -50,6 +50,7 @@ public class CancelPrintRow : MonoBehaviour
     IEnumerator drawCancel()
     {
         PlayerModel playerdata = localStorage.getUsers();
+        wWWForm = new WWWForm();
         wWWForm.AddField("gm_id", gm_id);
         wWWForm.AddField("ur_id", playerdata.ur_id);
         wWWForm.AddField("bar_code", trasactionID);

@@ -55,7 +55,7 @@ public class ChangePassword : MonoBehaviour
             lblMessage.text = "New Password & Confirm Password Not Match!";
             return;
         }
-        if (playerdata.password != oldPassword.text)
+        if (playerdata.password != LocalStorage.PasswordHash(oldPassword.text))
         {
             lblMessage.text = "Old Password Password Not Match!";
             return;
@@ -66,6 +66,7 @@ public class ChangePassword : MonoBehaviour
     IEnumerator changePassword()
     {
         PlayerModel playerdata = localStorage.getUsers();
+        wWWForm = new WWWForm();
         wWWForm.AddField("ur_id", playerdata.ur_id);
         wWWForm.AddField("password",newPassword.text);
         using (UnityWebRequest w = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "changePassword/", wWWForm))
@@ -74,6 +75,8 @@ public class ChangePassword : MonoBehaviour
             if (w.error != null)
             {
                 print(w.error);
+                btnChangePassword.interactable = true;
+                lblMessage.text = "Change Password Failed !";
             }
             else
             {

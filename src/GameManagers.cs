@@ -97,19 +97,18 @@ public class GameManagers : MonoBehaviour
     }
 
     /// <summary>
-    /// Starts a new connectivity check every checkInterval seconds (3 by default), stopping any
-    /// unfinished check first so only one request runs at a time.
+    /// Starts a new connectivity check every checkInterval seconds (3 by default) when the last one
+    /// has finished, so only one request runs at a time and a slow answer still reaches its test.
     /// </summary>
     void Update()
     {
         timer += Time.deltaTime;
         if (timer >= checkInterval)
         {
-            if (internetConnectionCorutine != null)
+            if (internetConnectionCorutine == null)
             {
-                StopCoroutine(internetConnectionCorutine);
+                internetConnectionCorutine = StartCoroutine(CheckInternetCon());
             }
-            internetConnectionCorutine = StartCoroutine(CheckInternetCon());
             timer = 0f;
         }
     }
@@ -148,6 +147,8 @@ public class GameManagers : MonoBehaviour
                 StopCoroutine(internetConnectionCorutine);
             }
         }
+        www.Dispose();
+        internetConnectionCorutine = null;
     }
 
     /// <summary>

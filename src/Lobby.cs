@@ -411,6 +411,7 @@ using PrintLib;
         IEnumerator getUserInfo()
         {
             PlayerModel userInfo = localStorage.getUsers();
+            wWWForm = new WWWForm();
             wWWForm.AddField("userid", userInfo.userid);
 
             UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getUserByUserid/", wWWForm);
@@ -432,6 +433,7 @@ using PrintLib;
                 }
                 
             }
+            www.Dispose();
         }
 
 
@@ -439,6 +441,7 @@ using PrintLib;
          IEnumerator getLobbyMessage()
         {
             PlayerModel userInfo = localStorage.getUsers();
+            wWWForm = new WWWForm();
             wWWForm.AddField("userid", userInfo.userid);
 
             UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getLobbyMessage/", wWWForm);
@@ -455,6 +458,7 @@ using PrintLib;
                 lobbyMessageText.text = resInfo;
                 
             }
+            www.Dispose();
         }
 
 
@@ -510,6 +514,7 @@ using PrintLib;
         {
             string deviceID = SystemInfo.deviceUniqueIdentifier;
             PlayerModel userInfo = localStorage.getUsers();
+            wWWForm = new WWWForm();
             wWWForm.AddField("ur_id", ur_id);
             wWWForm.AddField("device_id", deviceID);
 
@@ -530,6 +535,7 @@ using PrintLib;
                 }
                 
             }
+            www.Dispose();
         }
 
 
@@ -603,6 +609,7 @@ using PrintLib;
 
     IEnumerator checkGameStartInfo()
         {
+            wWWForm = new WWWForm();
             wWWForm.AddField("device_id", SystemInfo.deviceUniqueIdentifier);
             
 
@@ -627,6 +634,7 @@ using PrintLib;
                 RashiFalGameInfo = resInfo.rashiFalGame;
 
             }
+            www.Dispose();
         }
 
 

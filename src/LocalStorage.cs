@@ -31,6 +31,14 @@ public class PrintModel
 }
 public partial class LocalStorage
 {
+    /// <summary>The password is saved only as this hash (hex SHA-256), never as it was typed.</summary>
+    public static string PasswordHash(string password)
+    {
+        using (var sha = System.Security.Cryptography.SHA256.Create())
+        {
+            return System.BitConverter.ToString(sha.ComputeHash(System.Text.Encoding.UTF8.GetBytes(password ?? ""))).Replace("-", "").ToLowerInvariant();
+        }
+    }
     public void saveUsers(PlayerModel playerdata)
     {
         PlayerPrefs.SetString("ur_id", playerdata.ur_id);
@@ -42,7 +50,7 @@ public partial class LocalStorage
         PlayerPrefs.SetString("name", playerdata.name);
         PlayerPrefs.SetString("role", playerdata.role);
         PlayerPrefs.SetString("userid", playerdata.userid);
-        PlayerPrefs.SetString("password", playerdata.password);
+        PlayerPrefs.SetString("password", PasswordHash(playerdata.password));
         PlayerPrefs.SetString("point", playerdata.point);
         PlayerPrefs.SetString("comm_balance", playerdata.comm_balance);
         PlayerPrefs.SetString("comm_per", playerdata.comm_per);

@@ -43,7 +43,6 @@
             {
                 PlayerModel user = localStorage.getUsers();
                 userid.text = user.userid;
-                password.text = user.password;
             }
 
 
@@ -94,6 +93,7 @@
 
         IEnumerator userAuthenticate()
         {
+            wWWForm = new WWWForm();
             wWWForm.AddField("userid", userid.text);
             wWWForm.AddField("password", password.text);
             wWWForm.AddField("device_id", SystemInfo.deviceUniqueIdentifier);
@@ -106,6 +106,7 @@
             if (www.error != null)
             {
                 print(www.error);
+                message.text = www.error;
             }
             else
             {
@@ -161,6 +162,7 @@
 
         IEnumerator getUserInfo()
         {
+            wWWForm = new WWWForm();
             wWWForm.AddField("userid", userid.text);
 
             UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getUserByUserid/", wWWForm);
@@ -179,6 +181,7 @@
                 yield return new WaitForSeconds(0.5f);
                 SceneManager.LoadScene("Lobby");
             }
+            www.Dispose();
         }
 
 

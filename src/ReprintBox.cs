@@ -26,8 +26,6 @@ public class ReprintBox : MonoBehaviour
     // Start is called before the first frame update
     void Start()
     {
-        // A fresh form is built on Start and fields are appended, so running the request twice on
-        // this object would send duplicate fields.
         wWWForm = new WWWForm();
         variables = new Variables();
         localStorage = new LocalStorage();
@@ -57,6 +55,7 @@ public class ReprintBox : MonoBehaviour
     {
         PlayerModel userModel = localStorage.getUsers();
 
+        wWWForm = new WWWForm();
         wWWForm.AddField("gm_id", gm_id);
         wWWForm.AddField("ur_id", userModel.ur_id);
 
@@ -87,6 +86,7 @@ public class ReprintBox : MonoBehaviour
     {
         PlayerModel userModel = localStorage.getUsers();
 
+        wWWForm = new WWWForm();
         wWWForm.AddField("gm_id", gm_id);
         wWWForm.AddField("ur_id", userModel.ur_id);
         wWWForm.AddField("slote_id", slote_id);

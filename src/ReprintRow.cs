@@ -105,6 +105,7 @@ public class ReprintRow : MonoBehaviour
     {
         PlayerModel userModel = localStorage.getUsers();
 
+        wWWForm = new WWWForm();
         wWWForm.AddField("gm_id", gm_id);
         wWWForm.AddField("ur_id", userModel.ur_id);
         wWWForm.AddField("bar_code", trasactionID);

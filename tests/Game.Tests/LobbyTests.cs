@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Net.Http;
 using System.Runtime.InteropServices;
 using Newtonsoft.Json.Linq;
@@ -43,6 +44,10 @@ public class LobbyTests
         Assert.Equal("10000", Driver.Text("Lobby/balanceText"));
         Assert.Equal("lobby1", Driver.Text("Lobby/useridText"));
         Assert.Equal("Ticket Printer", Driver.Text("Lobby/printerNameText"));
+        // the login check every 3 s posts a form of its own fields alone
+        Driver.Wait(3.5f);
+        var keys = Stage.FormKeys(Lobby.lm.wWWForm);
+        Assert.Equal(keys.Distinct().Count(), keys.Length);
     }
 
     [Fact]
@@ -123,6 +128,16 @@ public class LobbyTests
         Try("pass1", "n", "", "Confirm Password Required !");
         Try("pass1", "n", "m", "New Password & Confirm Password Not Match!");
         Try("wrong", "n", "n", "Old Password Password Not Match!");
+        // a request that fails says so and lets the user try again
+        Stage.Fail("changePassword", true);
+        try
+        {
+            Driver.Type(Pass + "/oldPassword", "pass1");
+            Driver.Click(Pass + "/btnChangePassword");
+            Assert.True(Stage.Shows(Pass + "/lblMessage", "Change Password Failed !"));
+            Assert.True(Driver.Find(Pass + "/btnChangePassword").GetComponent<Button>().interactable);
+        }
+        finally { Stage.Fail("changePassword", false); }
         Driver.Click(Pass + "/btnClose");
         Runtime.Step();
         Assert.Null(Driver.Find(Pass));
@@ -175,6 +190,12 @@ public class LobbyTests
         Assert.True(Stage.Shows(Account + "/totalPlayText", "40"));
         Assert.Equal("0", Driver.Text(Account + "/totalWinText"));
         Assert.Equal("40", Driver.Text(Account + "/totalText"));
+        // a second search posts its own dates alone
+        Driver.Type(Account + "/dateFroms", DateTime.Today.ToString("dd-MM-yyyy"));
+        Driver.Click(Account + "/btnSearch");
+        Driver.Wait(0.5f);
+        var keys = Stage.FormKeys(Driver.Find(Account).GetComponent<AccountInfo>().wWWForm);
+        Assert.Equal(keys.Distinct().Count(), keys.Length);
 
         PlayerPrefs.SetString("print", "no");
         string before = Printed();

@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -8,12 +9,13 @@ public class LoginTests
     {
         Stage.LogIn("player1", "pass1");
         Assert.Equal("player1", PlayerPrefs.GetString("userid"));
+        Assert.NotEqual("pass1", PlayerPrefs.GetString("password"));
 
-        // a saved login fills the boxes at the next start
+        // a saved login fills the userid at the next start; the password is not kept to fill its box
         Stage.Load("Login");
         Runtime.Step();
         Assert.Equal("player1", Driver.Text("LoginManager/userid"));
-        Assert.Equal("pass1", Driver.Text("LoginManager/password"));
+        Assert.Equal("", Driver.Text("LoginManager/password"));
     }
 
     [Fact]
@@ -37,6 +39,9 @@ public class LoginTests
         Try("nobody", "x", "User Not Found !");
         Try("blocked1", "pass3", "Your Account Blocked By Admin !");
         Try("waiting1", "pass4", "Contact Office !");
+        // each answer came from a form of that try's fields alone
+        var keys = Stage.FormKeys(Driver.Find("LoginManager").GetComponent<LoginManager>().wWWForm);
+        Assert.Equal(keys.Distinct().Count(), keys.Length);
     }
 
     [Fact]

@@ -30,6 +30,9 @@ public class ShellTests
             Assert.True(gms.isTimeToCheckInternet);
             Stage.Offline(false);
             Assert.True(Driver.WaitFor(() => !gms.isTimeToCheckInternet, 8), "no GameStart on the return");
+            // a page that fails only after 4 s (longer than the probe's 3 s) is still seen as lost
+            Stage.Offline(true, 4000);
+            Assert.True(Driver.WaitFor(() => gms.isTimeToCheckInternet, 12), "no GameStop on a slow loss");
         }
         finally
         {
