@@ -530,8 +530,7 @@ public class BullRaceManager : MonoBehaviour
 
         PlayerModel userInfo = localStorage.getUsers();
 
-        // wWWForm is one shared form for every request in this class and AddField appends, so each
-        // request also carries all fields added by earlier requests.
+        wWWForm = new WWWForm();
         wWWForm.AddField("gm_id", gm_id);
         wWWForm.AddField("ur_id", userInfo.ur_id);
 
@@ -730,8 +729,7 @@ public class BullRaceManager : MonoBehaviour
         isGameStart = false;
         betInfoText.text = "Please Wait For Bet Submit";
         var jsonData = JsonConvert.SerializeObject(playedGameList.ToArray());
-        // playData is appended to the shared form, so the bet post also carries gm_id, ur_id and
-        // other fields left there by earlier requests.
+        wWWForm = new WWWForm();
         wWWForm.AddField("playData", jsonData);
 
         print(variables.baseUrl + variables.userClient + "playGameNows/");
@@ -795,6 +793,7 @@ public class BullRaceManager : MonoBehaviour
 
         PlayerModel userInfo = localStorage.getUsers();
 
+        wWWForm = new WWWForm();
         wWWForm.AddField("gm_id", gm_id);
         wWWForm.AddField("bar_code", bar_codes);
         wWWForm.AddField("slote_id", slotes_id);
@@ -1224,6 +1223,7 @@ public class BullRaceManager : MonoBehaviour
 
         PlayerModel userInfo = localStorage.getUsers();
 
+        wWWForm = new WWWForm();
         wWWForm.AddField("userid", userInfo.userid);
 
         UnityWebRequest w = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getUserByUserid/", wWWForm);
@@ -1262,6 +1262,7 @@ public class BullRaceManager : MonoBehaviour
 
         PlayerModel userInfo = localStorage.getUsers();
 
+        wWWForm = new WWWForm();
         wWWForm.AddField("userid", userInfo.userid);
 
         UnityWebRequest w = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getBarcodeLen/", wWWForm);
@@ -1306,6 +1307,7 @@ public class BullRaceManager : MonoBehaviour
 
     IEnumerator getResults()
     {
+        wWWForm = new WWWForm();
         wWWForm.AddField("gm_id", gm_id);
         wWWForm.AddField("record", "8");
 
@@ -1486,6 +1488,7 @@ public class BullRaceManager : MonoBehaviour
 
     IEnumerator getDrawTime()
     {
+        wWWForm = new WWWForm();
         wWWForm.AddField("gm_id", gm_id);
 
         UnityWebRequest w = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getDrawTime/", wWWForm);
@@ -1627,6 +1630,7 @@ public class BullRaceManager : MonoBehaviour
 
         PlayerModel userInfo = localStorage.getUsers();
 
+        wWWForm = new WWWForm();
         wWWForm.AddField("ur_id", userInfo.ur_id);
         wWWForm.AddField("gm_id", gm_id);
         wWWForm.AddField("slote_id", slote_id);
@@ -1679,6 +1683,7 @@ public class BullRaceManager : MonoBehaviour
 
         PlayerModel userInfo = localStorage.getUsers();
 
+        wWWForm = new WWWForm();
         wWWForm.AddField("ur_id", userInfo.ur_id);
         wWWForm.AddField("gm_id", gm_id);
         wWWForm.AddField("slote_id", sl_id);
@@ -1720,6 +1725,7 @@ public class BullRaceManager : MonoBehaviour
 
         PlayerModel userInfo = localStorage.getUsers();
 
+        wWWForm = new WWWForm();
         wWWForm.AddField("bar_code", barcodeInput.text);
         wWWForm.AddField("ur_id", userInfo.ur_id);
 
