@@ -432,10 +432,9 @@ public class BullRaceManager : MonoBehaviour
 
                     if (playedGameList.Count > 0)
                     {
-                        // totalpoint is the sum of the points on the play buttons; totalPlayCount
-                        // is the running count kept by addPlayedListForPlay and
-                        // removeInPlayedList.
-                        if (totalpoint >= totalPlayCount)
+                        // totalpoint is the sum of the points on the play buttons; the saved
+                        // balance must cover it.
+                        if (int.Parse(userInfo.point) >= totalpoint)
                         {
                             // Betting is locked and the buttons disabled before the request
                             // starts, so a second tap cannot send the same bets twice while this
