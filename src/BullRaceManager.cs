@@ -607,8 +607,7 @@ public class BullRaceManager : MonoBehaviour
         {
             if (playedGameList[i].pred_game == pred)
             {
-                // totalPlayCount is increased here even though points are being removed.
-                totalPlayCount += int.Parse(point);
+                totalPlayCount -= int.Parse(point);
                 // When the removal would leave zero or less, the entry is dropped entirely.
                 if ((int.Parse(playedGameList[i].point) - int.Parse(point)) <= 0)
                 {
