@@ -1498,10 +1498,12 @@ public class BullRaceManager : MonoBehaviour
             if (w.error != null)
             {
                 print(w.error);
+                yield return new WaitForSeconds(0.5f);
                 if (getDrawTimeRutine != null)
                 {
                     StopCoroutine(getDrawTimeRutine);
                 }
+                getDrawTimeRutine = StartCoroutine(getDrawTime());
             }
             else
             {
