@@ -1618,7 +1618,7 @@ public class BullRaceManager : MonoBehaviour
             StopCoroutine(startTimerCorutine);
         }
         // When the countdown ends the result is polled and the next draw time is fetched at once.
-        StartCoroutine(getRewinRes());
+        StartCoroutine(getRewinRes(slote_id));
         if (getDrawTimeRutine != null)
         {
             StopCoroutine(getDrawTimeRutine);
@@ -1628,7 +1628,7 @@ public class BullRaceManager : MonoBehaviour
 
     }
 
-    IEnumerator getRewinRes()
+    IEnumerator getRewinRes(string sl_id)
     {
 
         PlayerModel userInfo = localStorage.getUsers();
@@ -1636,7 +1636,7 @@ public class BullRaceManager : MonoBehaviour
         wWWForm = new WWWForm();
         wWWForm.AddField("ur_id", userInfo.ur_id);
         wWWForm.AddField("gm_id", gm_id);
-        wWWForm.AddField("slote_id", slote_id);
+        wWWForm.AddField("slote_id", sl_id);
 
         UnityWebRequest w = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getRewinRes/", wWWForm);
         {
@@ -1652,7 +1652,7 @@ public class BullRaceManager : MonoBehaviour
                 // A "waiting" code polls again right away, with no delay between requests.
                 if (resInfo.code == "waiting")
                 {
-                    StartCoroutine(getRewinRes());
+                    StartCoroutine(getRewinRes(sl_id));
                 }
                 else
                 {
