@@ -90,8 +90,8 @@ public class BNumButtons : MonoBehaviour, IPointerClickHandler
 
 
     /// <summary>
-    /// Re-places the stake saved by clearPlay once. The saved value is zeroed first, so a second
-    /// call does nothing even when the balance was short.
+    /// Re-places the stake saved by clearPlay once, if the bet stays at most 5000. The saved value
+    /// is zeroed first, so a second call does nothing even when the balance was short.
     /// </summary>
     public void playRepeat()
     {
@@ -103,10 +103,17 @@ public class BNumButtons : MonoBehaviour, IPointerClickHandler
             {
                 if (BullRaceManager.brm.point >= oldPlays)
                 {
-                    playValue = playValue + oldPlays;
-                    BullRaceManager.brm.point = BullRaceManager.brm.point - oldPlays;
-                    playValueText.text = "" + playValue;
-                    BullRaceManager.brm.resetCounter();
+                    if (playValue + oldPlays <= 5000)
+                    {
+                        playValue = playValue + oldPlays;
+                        BullRaceManager.brm.point = BullRaceManager.brm.point - oldPlays;
+                        playValueText.text = "" + playValue;
+                        BullRaceManager.brm.resetCounter();
+                    }
+                    else
+                    {
+                        BullRaceManager.brm.betInfoText.text = "Bet Limit Over";
+                    }
                 }
                 else
                 {
@@ -119,7 +126,8 @@ public class BNumButtons : MonoBehaviour, IPointerClickHandler
     }
 
     /// <summary>
-    /// Adds the current bet again, doubling it, if the balance covers the extra amount.
+    /// Adds the current bet again, doubling it, if the balance covers the extra amount and the bet
+    /// stays at most 5000.
     /// </summary>
     public void playDouble()
     {
@@ -128,10 +136,17 @@ public class BNumButtons : MonoBehaviour, IPointerClickHandler
         {
             if (BullRaceManager.brm.point >= playss)
             {
-                playValue = playValue + playss;
-                BullRaceManager.brm.point = BullRaceManager.brm.point - playss;
-                playValueText.text = "" + playValue;
-                BullRaceManager.brm.resetCounter();
+                if (playValue + playss <= 5000)
+                {
+                    playValue = playValue + playss;
+                    BullRaceManager.brm.point = BullRaceManager.brm.point - playss;
+                    playValueText.text = "" + playValue;
+                    BullRaceManager.brm.resetCounter();
+                }
+                else
+                {
+                    BullRaceManager.brm.betInfoText.text = "Bet Limit Over";
+                }
             }
             else
             {
