@@ -1393,8 +1393,6 @@ public class BullRaceManager : MonoBehaviour
                 SoundManager.sm.playSound(6);
             }
         }
-        slote_id = slot_ids;
-
         draw_date = draw_dates;
         draw_time = draw_times;
         // sec is total seconds; 75 shows as 01:15.
@@ -1402,13 +1400,12 @@ public class BullRaceManager : MonoBehaviour
         int seconds = int.Parse(sec) % 60;
         string displaySec = minutes.ToString("00") + ":" + seconds.ToString("00");
 
-        // This condition can never be true, because slote_id was assigned slot_ids a few lines
-        // above.
         if (slote_id != slot_ids)
         {
             slote_id = slot_ids;
             gameIdText.text = slote_id;
         }
+        slote_id = slot_ids;
         // At exactly 10 seconds the play buttons are also disabled; below 10 only the flag is
         // cleared, and from 11 up betting reopens.
         if (sec == "10")
