@@ -533,7 +533,7 @@ public class BullRaceManager : MonoBehaviour
         wWWForm.AddField("gm_id", gm_id);
         wWWForm.AddField("ur_id", userInfo.ur_id);
 
-        UnityWebRequest w = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "drawClaimAll/", wWWForm);
+        using (UnityWebRequest w = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "drawClaimAll/", wWWForm))
         {
             yield return w.SendWebRequest();
             if (w.error != null)
@@ -734,7 +734,7 @@ public class BullRaceManager : MonoBehaviour
         // The board is cleared before the post is sent; the bets being submitted already live in
         // jsonData, so the reset does not change what is posted.
         btnResetClicked();
-        UnityWebRequest w = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "playGameNows", wWWForm);
+        using (UnityWebRequest w = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "playGameNows", wWWForm))
         {
             yield return w.SendWebRequest();
             if (w.error != null)
@@ -801,7 +801,7 @@ public class BullRaceManager : MonoBehaviour
         wWWForm.AddField("p_date", pdate);
         wWWForm.AddField("ur_id", userInfo.ur_id);
 
-        UnityWebRequest w = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getDrawRePrint/", wWWForm);
+        using (UnityWebRequest w = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getDrawRePrint/", wWWForm))
         {
             yield return w.SendWebRequest();
             if (w.error != null)
@@ -1227,7 +1227,7 @@ public class BullRaceManager : MonoBehaviour
         wWWForm = new WWWForm();
         wWWForm.AddField("userid", userInfo.userid);
 
-        UnityWebRequest w = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getUserByUserid/", wWWForm);
+        using (UnityWebRequest w = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getUserByUserid/", wWWForm))
         {
             yield return w.SendWebRequest();
             if (w.error != null)
@@ -1266,7 +1266,7 @@ public class BullRaceManager : MonoBehaviour
         wWWForm = new WWWForm();
         wWWForm.AddField("userid", userInfo.userid);
 
-        UnityWebRequest w = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getBarcodeLen/", wWWForm);
+        using (UnityWebRequest w = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getBarcodeLen/", wWWForm))
         {
             yield return w.SendWebRequest();
             if (w.error != null)
@@ -1312,7 +1312,7 @@ public class BullRaceManager : MonoBehaviour
         wWWForm.AddField("gm_id", gm_id);
         wWWForm.AddField("record", "8");
 
-        UnityWebRequest w = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getResults/", wWWForm);
+        using (UnityWebRequest w = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getResults/", wWWForm))
         {
             yield return w.SendWebRequest();
             if (w.error != null)
@@ -1489,7 +1489,7 @@ public class BullRaceManager : MonoBehaviour
         wWWForm = new WWWForm();
         wWWForm.AddField("gm_id", gm_id);
 
-        UnityWebRequest w = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getDrawTime/", wWWForm);
+        using (UnityWebRequest w = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getDrawTime/", wWWForm))
         {
             yield return w.SendWebRequest();
             if (w.error != null)
@@ -1635,7 +1635,7 @@ public class BullRaceManager : MonoBehaviour
         wWWForm.AddField("gm_id", gm_id);
         wWWForm.AddField("slote_id", sl_id);
 
-        UnityWebRequest w = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getRewinRes/", wWWForm);
+        using (UnityWebRequest w = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getRewinRes/", wWWForm))
         {
             yield return w.SendWebRequest();
             if (w.error != null)
@@ -1688,7 +1688,7 @@ public class BullRaceManager : MonoBehaviour
         wWWForm.AddField("gm_id", gm_id);
         wWWForm.AddField("slote_id", sl_id);
 
-        UnityWebRequest w = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "checkWin/", wWWForm);
+        using (UnityWebRequest w = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "checkWin/", wWWForm))
         {
             yield return w.SendWebRequest();
             if (w.error != null)
@@ -1729,7 +1729,7 @@ public class BullRaceManager : MonoBehaviour
         wWWForm.AddField("bar_code", barcodeInput.text);
         wWWForm.AddField("ur_id", userInfo.ur_id);
 
-        UnityWebRequest w = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "drawClaim/", wWWForm);
+        using (UnityWebRequest w = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "drawClaim/", wWWForm))
         {
             yield return w.SendWebRequest();
             if (w.error != null)
