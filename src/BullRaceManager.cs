@@ -273,7 +273,7 @@ public class BullRaceManager : MonoBehaviour
         if (!isGameNowStop)
         {
             isGameNowStop = true;
-            isFirstTime = false;
+            isFirstTime = true;
             btnResetClicked();
             if (startTimerCorutine != null)
             {
