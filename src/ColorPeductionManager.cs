@@ -427,6 +427,7 @@ public class ColorPeductionManager : MonoBehaviour
     private IEnumerator drawAllClaim()
     {
         PlayerModel user = localStorage.getUsers();
+        wWWForm = new WWWForm();
         wWWForm.AddField("gm_id", gm_id);
         wWWForm.AddField("ur_id", user.ur_id);
         UnityWebRequest w = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "drawClaimAll/", wWWForm);
@@ -620,6 +621,7 @@ public class ColorPeductionManager : MonoBehaviour
         betInfoText.text = "Please Wait For Bet Submit";
         // The whole batch goes as one JSON array in the playData form field.
         string playData = JsonConvert.SerializeObject(playedGameList.ToArray());
+        wWWForm = new WWWForm();
         wWWForm.AddField("playData", playData);
         print(variables.baseUrl + variables.userClient + "playGameNows/");
         btnResetClicked();
@@ -678,6 +680,7 @@ public class ColorPeductionManager : MonoBehaviour
     private IEnumerator getPrintInfo(string bar_codes, string slotes_id, string pdate)
     {
         PlayerModel user = localStorage.getUsers();
+        wWWForm = new WWWForm();
         wWWForm.AddField("gm_id", gm_id);
         wWWForm.AddField("bar_code", bar_codes);
         wWWForm.AddField("slote_id", slotes_id);
@@ -1041,6 +1044,7 @@ public class ColorPeductionManager : MonoBehaviour
     private IEnumerator getUserInfo()
     {
         PlayerModel user = localStorage.getUsers();
+        wWWForm = new WWWForm();
         wWWForm.AddField("userid", user.userid);
         UnityWebRequest w = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getUserByUserid/", wWWForm);
         yield return w.SendWebRequest();
@@ -1085,6 +1089,7 @@ public class ColorPeductionManager : MonoBehaviour
 
     private IEnumerator getResults()
     {
+        wWWForm = new WWWForm();
         wWWForm.AddField("gm_id", gm_id);
         // Asks for the last 5 results.
         wWWForm.AddField("record", "5");
@@ -1347,6 +1352,7 @@ public class ColorPeductionManager : MonoBehaviour
     private IEnumerator checkWin(string sl_id)
     {
         PlayerModel user = localStorage.getUsers();
+        wWWForm = new WWWForm();
         wWWForm.AddField("ur_id", user.ur_id);
         wWWForm.AddField("gm_id", gm_id);
         wWWForm.AddField("slote_id", sl_id);
@@ -1382,6 +1388,7 @@ public class ColorPeductionManager : MonoBehaviour
     private IEnumerator drawClaim()
     {
         PlayerModel user = localStorage.getUsers();
+        wWWForm = new WWWForm();
         wWWForm.AddField("bar_code", barcodeInput.text);
         wWWForm.AddField("ur_id", user.ur_id);
         UnityWebRequest w = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "drawClaim/", wWWForm);
@@ -1437,6 +1444,7 @@ public class ColorPeductionManager : MonoBehaviour
 
     private IEnumerator getDrawTime()
     {
+        wWWForm = new WWWForm();
         wWWForm.AddField("gm_id", gm_id);
         UnityWebRequest w = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getDrawTime/", wWWForm);
         yield return w.SendWebRequest();
@@ -1547,6 +1555,7 @@ public class ColorPeductionManager : MonoBehaviour
     private IEnumerator getRewinRes()
     {
         PlayerModel user = localStorage.getUsers();
+        wWWForm = new WWWForm();
         wWWForm.AddField("ur_id", user.ur_id);
         wWWForm.AddField("gm_id", gm_id);
         wWWForm.AddField("slote_id", slote_id);
@@ -1635,6 +1644,7 @@ public class ColorPeductionManager : MonoBehaviour
     private IEnumerator getBarcodeLength()
     {
         PlayerModel user = localStorage.getUsers();
+        wWWForm = new WWWForm();
         wWWForm.AddField("userid", user.userid);
         UnityWebRequest w = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getBarcodeLen/", wWWForm);
         yield return w.SendWebRequest();
