@@ -368,9 +368,9 @@ public class ColorPeductionManager : MonoBehaviour
                     }
                     if (playedGameList.Count > 0)
                     {
-                        // Submits only when the total of chips on the buttons is at least the
-                        // running play count. Otherwise it reports insufficient balance.
-                        if (totalPoints >= totalPlayCount)
+                        // Submits only when the saved balance covers the total of chips on the
+                        // buttons. Otherwise it reports insufficient balance.
+                        if (int.Parse(user.point) >= totalPoints)
                         {
                             btnPrint.interactable = false;
                             barcode = "";
