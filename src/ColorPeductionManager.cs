@@ -490,7 +490,7 @@ public class ColorPeductionManager : MonoBehaviour
 
     /// <summary>
     /// Lowers the stake on pred by point and drops the entry once it reaches zero or less.
-    /// totalPlayCount grows on both add and remove.
+    /// totalPlayCount falls by the same amount.
     /// </summary>
     public void removeInPlayedList(string pred, string point)
     {
@@ -502,7 +502,7 @@ public class ColorPeductionManager : MonoBehaviour
         {
             if (playedGameList[i].pred_game == pred)
             {
-                totalPlayCount += int.Parse(point);
+                totalPlayCount -= int.Parse(point);
                 // Removes the entry when the new stake would be zero or negative, so no zero-point
                 // bet is submitted.
                 if (int.Parse(playedGameList[i].point) - int.Parse(point) <= 0)
