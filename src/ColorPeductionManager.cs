@@ -630,6 +630,9 @@ public class ColorPeductionManager : MonoBehaviour
         if (w.error != null)
         {
             Debug.Log(w.error);
+            betInfoText.text = "Slow Internet Connection ! Bet Failed !";
+            btnPrint.interactable = true;
+            enableAllButton();
             if (getPlayGameRutine != null)
             {
                 StopCoroutine(getPlayGameRutine);
