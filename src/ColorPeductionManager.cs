@@ -1454,10 +1454,12 @@ public class ColorPeductionManager : MonoBehaviour
         if (w.error != null)
         {
             print(w.error);
+            yield return new WaitForSeconds(0.5f);
             if (getDrawTimeRutine != null)
             {
                 StopCoroutine(getDrawTimeRutine);
             }
+            getDrawTimeRutine = StartCoroutine(getDrawTime());
         }
         else
         {
