@@ -1549,7 +1549,7 @@ public class ColorPeductionManager : MonoBehaviour
         }
         // When the countdown ends, the result poll and the next draw-time poll are started
         // together.
-        StartCoroutine(getRewinRes());
+        StartCoroutine(getRewinRes(slote_id));
         if (getDrawTimeRutine != null)
         {
             StopCoroutine(getDrawTimeRutine);
@@ -1557,13 +1557,13 @@ public class ColorPeductionManager : MonoBehaviour
         getDrawTimeRutine = StartCoroutine(getDrawTime());
     }
 
-    private IEnumerator getRewinRes()
+    private IEnumerator getRewinRes(string sl_id)
     {
         PlayerModel user = localStorage.getUsers();
         wWWForm = new WWWForm();
         wWWForm.AddField("ur_id", user.ur_id);
         wWWForm.AddField("gm_id", gm_id);
-        wWWForm.AddField("slote_id", slote_id);
+        wWWForm.AddField("slote_id", sl_id);
         UnityWebRequest w = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getRewinRes/", wWWForm);
         yield return w.SendWebRequest();
         if (w.error != null)
@@ -1578,7 +1578,7 @@ public class ColorPeductionManager : MonoBehaviour
             // once until it does.
             if (response.code == "waiting")
             {
-                StartCoroutine(getRewinRes());
+                StartCoroutine(getRewinRes(sl_id));
             }
             else
             {
@@ -1592,7 +1592,7 @@ public class ColorPeductionManager : MonoBehaviour
                 {
                     multiplier = int.Parse(response.message);
                 }
-                spinScrollRutine = StartCoroutine(resultScrollAnimation(int.Parse(response.code), multiplier, slote_id));
+                spinScrollRutine = StartCoroutine(resultScrollAnimation(int.Parse(response.code), multiplier, sl_id));
                 if (sowResultRutine != null)
                 {
                     StopCoroutine(sowResultRutine);
