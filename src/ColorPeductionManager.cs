@@ -202,7 +202,7 @@ public class ColorPeductionManager : MonoBehaviour
         if (!isGameNowStop)
         {
             isGameNowStop = true;
-            isFirstTime = false;
+            isFirstTime = true;
             btnResetClicked();
             if (startTimerCorutine != null)
             {
