@@ -430,7 +430,7 @@ public class ColorPeductionManager : MonoBehaviour
         wWWForm = new WWWForm();
         wWWForm.AddField("gm_id", gm_id);
         wWWForm.AddField("ur_id", user.ur_id);
-        UnityWebRequest w = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "drawClaimAll/", wWWForm);
+        using UnityWebRequest w = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "drawClaimAll/", wWWForm);
         yield return w.SendWebRequest();
         if (w.error != null)
         {
@@ -625,7 +625,7 @@ public class ColorPeductionManager : MonoBehaviour
         wWWForm.AddField("playData", playData);
         print(variables.baseUrl + variables.userClient + "playGameNows/");
         btnResetClicked();
-        UnityWebRequest w = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "playGameNows", wWWForm);
+        using UnityWebRequest w = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "playGameNows", wWWForm);
         yield return w.SendWebRequest();
         if (w.error != null)
         {
@@ -689,7 +689,7 @@ public class ColorPeductionManager : MonoBehaviour
         wWWForm.AddField("slote_id", slotes_id);
         wWWForm.AddField("p_date", pdate);
         wWWForm.AddField("ur_id", user.ur_id);
-        UnityWebRequest w = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getDrawRePrint/", wWWForm);
+        using UnityWebRequest w = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getDrawRePrint/", wWWForm);
         yield return w.SendWebRequest();
         if (w.error != null)
         {
@@ -1049,7 +1049,7 @@ public class ColorPeductionManager : MonoBehaviour
         PlayerModel user = localStorage.getUsers();
         wWWForm = new WWWForm();
         wWWForm.AddField("userid", user.userid);
-        UnityWebRequest w = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getUserByUserid/", wWWForm);
+        using UnityWebRequest w = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getUserByUserid/", wWWForm);
         yield return w.SendWebRequest();
         if (w.error != null)
         {
@@ -1096,7 +1096,7 @@ public class ColorPeductionManager : MonoBehaviour
         wWWForm.AddField("gm_id", gm_id);
         // Asks for the last 5 results.
         wWWForm.AddField("record", "5");
-        UnityWebRequest w = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getResults/", wWWForm);
+        using UnityWebRequest w = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getResults/", wWWForm);
         yield return w.SendWebRequest();
         if (w.error != null)
         {
@@ -1359,7 +1359,7 @@ public class ColorPeductionManager : MonoBehaviour
         wWWForm.AddField("ur_id", user.ur_id);
         wWWForm.AddField("gm_id", gm_id);
         wWWForm.AddField("slote_id", sl_id);
-        UnityWebRequest w = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "checkWin/", wWWForm);
+        using UnityWebRequest w = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "checkWin/", wWWForm);
         yield return w.SendWebRequest();
         if (w.error != null)
         {
@@ -1394,7 +1394,7 @@ public class ColorPeductionManager : MonoBehaviour
         wWWForm = new WWWForm();
         wWWForm.AddField("bar_code", barcodeInput.text);
         wWWForm.AddField("ur_id", user.ur_id);
-        UnityWebRequest w = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "drawClaim/", wWWForm);
+        using UnityWebRequest w = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "drawClaim/", wWWForm);
         yield return w.SendWebRequest();
         if (w.error != null)
         {
@@ -1449,7 +1449,7 @@ public class ColorPeductionManager : MonoBehaviour
     {
         wWWForm = new WWWForm();
         wWWForm.AddField("gm_id", gm_id);
-        UnityWebRequest w = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getDrawTime/", wWWForm);
+        using UnityWebRequest w = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getDrawTime/", wWWForm);
         yield return w.SendWebRequest();
         if (w.error != null)
         {
@@ -1564,7 +1564,7 @@ public class ColorPeductionManager : MonoBehaviour
         wWWForm.AddField("ur_id", user.ur_id);
         wWWForm.AddField("gm_id", gm_id);
         wWWForm.AddField("slote_id", sl_id);
-        UnityWebRequest w = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getRewinRes/", wWWForm);
+        using UnityWebRequest w = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getRewinRes/", wWWForm);
         yield return w.SendWebRequest();
         if (w.error != null)
         {
@@ -1651,7 +1651,7 @@ public class ColorPeductionManager : MonoBehaviour
         PlayerModel user = localStorage.getUsers();
         wWWForm = new WWWForm();
         wWWForm.AddField("userid", user.userid);
-        UnityWebRequest w = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getBarcodeLen/", wWWForm);
+        using UnityWebRequest w = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getBarcodeLen/", wWWForm);
         yield return w.SendWebRequest();
         if (w.error != null)
         {
