@@ -78,10 +78,17 @@ public class CPNumberButton : MonoBehaviour, IPointerClickHandler
             {
                 if (ColorPeductionManager.cpm.point >= plays)
                 {
-                    playValue = playValue + plays;
-                    playValueText.text = playValue.ToString();
-                    ColorPeductionManager.cpm.point -= plays;
-                    ColorPeductionManager.cpm.resetCounter();
+                    if (playValue + plays <= 5000)
+                    {
+                        playValue = playValue + plays;
+                        playValueText.text = playValue.ToString();
+                        ColorPeductionManager.cpm.point -= plays;
+                        ColorPeductionManager.cpm.resetCounter();
+                    }
+                    else
+                    {
+                        ColorPeductionManager.cpm.betInfoText.text = "Bet Limit Over";
+                    }
                 }
                 else
                 {
@@ -100,10 +107,17 @@ public class CPNumberButton : MonoBehaviour, IPointerClickHandler
             {
                 if (ColorPeductionManager.cpm.point >= plays)
                 {
-                    playValue = playValue + plays;
-                    ColorPeductionManager.cpm.point -= plays;
-                    playValueText.text = playValue.ToString();
-                    ColorPeductionManager.cpm.resetCounter();
+                    if (playValue + plays <= 5000)
+                    {
+                        playValue = playValue + plays;
+                        ColorPeductionManager.cpm.point -= plays;
+                        playValueText.text = playValue.ToString();
+                        ColorPeductionManager.cpm.resetCounter();
+                    }
+                    else
+                    {
+                        ColorPeductionManager.cpm.betInfoText.text = "Bet Limit Over";
+                    }
                 }
                 else
                 {
