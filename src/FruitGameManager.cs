@@ -460,6 +460,7 @@ public class FruitGameManager : MonoBehaviour
     private IEnumerator drawAllClaim()
     {
         PlayerModel players = localStorage.getUsers();
+        wWWForm = new WWWForm();
         wWWForm.AddField("gm_id", gm_id);
         wWWForm.AddField("ur_id", players.ur_id);
 
@@ -685,6 +686,7 @@ public class FruitGameManager : MonoBehaviour
 
 
 
+        wWWForm = new WWWForm();
         // The bet list is serialized into the form here, before btnResetClicked below clears
         // playedGameList. Moving the reset above this line would submit an empty list.
         wWWForm.AddField("playData", JsonConvert.SerializeObject(playedGameList.ToArray()));
@@ -754,6 +756,7 @@ public class FruitGameManager : MonoBehaviour
     private IEnumerator getPrintInfo(string bar_codes, string slotes_id, string pdate)
     {
         PlayerModel players = localStorage.getUsers();
+        wWWForm = new WWWForm();
         wWWForm.AddField("gm_id", gm_id);
         wWWForm.AddField("bar_code", bar_codes);
         wWWForm.AddField("slote_id", slotes_id);
@@ -1215,6 +1218,7 @@ public class FruitGameManager : MonoBehaviour
     private IEnumerator getUserInfo()
     {
         PlayerModel players = localStorage.getUsers();
+        wWWForm = new WWWForm();
         wWWForm.AddField("userid", players.userid);
 
         UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getUserByUserid/", wWWForm);
@@ -1265,6 +1269,7 @@ public class FruitGameManager : MonoBehaviour
 
     private IEnumerator getResults()
     {
+        wWWForm = new WWWForm();
         wWWForm.AddField("gm_id", gm_id);
         wWWForm.AddField("record", "20");
 
@@ -1560,6 +1565,7 @@ public class FruitGameManager : MonoBehaviour
     {
         PlayerModel players = localStorage.getUsers();
 
+        wWWForm = new WWWForm();
         wWWForm.AddField("ur_id", players.ur_id);
         wWWForm.AddField("gm_id", gm_id);
         wWWForm.AddField("slote_id", sl_id);
@@ -1606,6 +1612,7 @@ public class FruitGameManager : MonoBehaviour
     {
         PlayerModel players = localStorage.getUsers();
 
+        wWWForm = new WWWForm();
         wWWForm.AddField("bar_code", barcodeInput.text);
         wWWForm.AddField("ur_id", players.ur_id);
 
@@ -1670,6 +1677,7 @@ public class FruitGameManager : MonoBehaviour
     {
 
 
+        wWWForm = new WWWForm();
         wWWForm.AddField("gm_id", gm_id);
 
         UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getDrawTime/", wWWForm);
@@ -1820,6 +1828,7 @@ public class FruitGameManager : MonoBehaviour
     {
         PlayerModel players = localStorage.getUsers();
 
+        wWWForm = new WWWForm();
         wWWForm.AddField("ur_id", players.ur_id);
         wWWForm.AddField("gm_id", gm_id);
         wWWForm.AddField("slote_id", slote_id);
@@ -1923,6 +1932,7 @@ public class FruitGameManager : MonoBehaviour
     private IEnumerator getBarcodeLength()
     {
         PlayerModel players = localStorage.getUsers();
+        wWWForm = new WWWForm();
         wWWForm.AddField("userid", players.userid);
 
         UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getBarcodeLen/", wWWForm);
