@@ -361,7 +361,7 @@ public class FruitGameManager : MonoBehaviour
 
                     if (playedGameList.Count > 0)
                     {
-                        if (totalBal < totalPlayCount)
+                        if (int.Parse(players.point) < totalBal)
                         {
                             betInfoText.text = "Sorry Insufficient Balance";
                             btnPrint.interactable = true;
