@@ -534,8 +534,8 @@ public class FruitGameManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Taking chips back credits totalPlayCount with the removed amount. An entry is dropped once
-    /// its remaining points reach zero or below.
+    /// Taking chips back lowers totalPlayCount by the removed amount. An entry is dropped once its
+    /// remaining points reach zero or below.
     /// </summary>
     public void removeInPlayedList(string pred, string point)
     {
@@ -548,7 +548,7 @@ public class FruitGameManager : MonoBehaviour
         {
             if (playedGameList[i].pred_game == pred)
             {
-                totalPlayCount = totalPlayCount + int.Parse(point);
+                totalPlayCount = totalPlayCount - int.Parse(point);
 
                 if (int.Parse(playedGameList[i].point) - int.Parse(point) <= 0)
                 {
