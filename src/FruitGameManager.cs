@@ -702,6 +702,9 @@ public class FruitGameManager : MonoBehaviour
         if (www.error != null)
         {
             Debug.Log(www.error);
+            betInfoText.text = "Slow Internet Connection ! Bet Failed !";
+            btnPrint.interactable = true;
+            enableAllButton();
             if (getPlayGameRutine != null)
             {
                 StopCoroutine(getPlayGameRutine);
