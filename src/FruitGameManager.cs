@@ -1689,10 +1689,12 @@ public class FruitGameManager : MonoBehaviour
         if (www.error != null)
         {
             print(www.error);
+            yield return new WaitForSeconds(0.5f);
             if (getDrawTimeRutine != null)
             {
                 StopCoroutine(getDrawTimeRutine);
             }
+            getDrawTimeRutine = StartCoroutine(getDrawTime());
         }
         else
         {
