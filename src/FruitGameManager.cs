@@ -1315,9 +1315,9 @@ public class FruitGameManager : MonoBehaviour
                     resImage.sprite = resImageList[int.Parse(result.gameResultData[j].result_no)];
                     numImage.sprite = numImageList[int.Parse(result.gameResultData[j].result_no)];
                     res.text = result.gameResultData[j].result_no;
-                    // An empty multiplier is shown as 1X with the first multiplier sprite.
+                    // An empty or "0" multiplier is shown as 1X with the first multiplier sprite.
                     // Otherwise sprite index is ex - 1, so a multiplier of 1 maps to index 0.
-                    if (result.gameResultData[j].ex == "")
+                    if (result.gameResultData[j].ex == "" || result.gameResultData[j].ex == "0")
                     {
                         resType.text = "1X";
                         exImage.sprite = exImageList[0];
