@@ -1820,7 +1820,7 @@ public class FruitGameManager : MonoBehaviour
 
         // When the countdown finishes, the round's result is fetched and the next draw's timing is
         // requested at the same time.
-        StartCoroutine(getRewinRes());
+        StartCoroutine(getRewinRes(slote_id));
 
         if (getDrawTimeRutine != null)
         {
@@ -1829,14 +1829,14 @@ public class FruitGameManager : MonoBehaviour
         getDrawTimeRutine = StartCoroutine(getDrawTime());
     }
 
-    private IEnumerator getRewinRes()
+    private IEnumerator getRewinRes(string sl_id)
     {
         PlayerModel players = localStorage.getUsers();
 
         wWWForm = new WWWForm();
         wWWForm.AddField("ur_id", players.ur_id);
         wWWForm.AddField("gm_id", gm_id);
-        wWWForm.AddField("slote_id", slote_id);
+        wWWForm.AddField("slote_id", sl_id);
 
         UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getRewinRes/", wWWForm);
         yield return www.SendWebRequest(); // wait they will get response from server
@@ -1854,7 +1854,7 @@ public class FruitGameManager : MonoBehaviour
             // away, with no delay between attempts.
             if (response.code == "waiting")
             {
-                StartCoroutine(getRewinRes());
+                StartCoroutine(getRewinRes(sl_id));
             }
             else
             {
@@ -1869,7 +1869,7 @@ public class FruitGameManager : MonoBehaviour
                 {
                     ex = int.Parse(response.message);
                 }
-                spinScrollRutine = StartCoroutine(resultScrollAnimation(int.Parse(response.code), ex, slote_id));
+                spinScrollRutine = StartCoroutine(resultScrollAnimation(int.Parse(response.code), ex, sl_id));
                 if (sowResultRutine != null)
                 {
                     StopCoroutine(sowResultRutine);
