@@ -1392,7 +1392,6 @@ public class FruitGameManager : MonoBehaviour
 
         }
 
-        slote_id = slot_ids;
         draw_date = draw_dates;
         draw_time = draw_times;
 
@@ -1407,6 +1406,7 @@ public class FruitGameManager : MonoBehaviour
             slote_id = slot_ids;
             gameIdText.text = slote_id;
         }
+        slote_id = slot_ids;
         // Betting closes at exactly 10 seconds left, and the play buttons are disabled only on
         // that tick. Above 10 betting is open; below 10 it stays closed.
         if (sec == "10")
