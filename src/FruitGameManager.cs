@@ -177,7 +177,7 @@ public class FruitGameManager : MonoBehaviour
         // do nothing until the game is stopped.
         if(!isGameNowStop){
             isGameNowStop=true;
-            isFirstTime = false;
+            isFirstTime = true;
             btnResetClicked();
             if (startTimerCorutine != null)
             {
