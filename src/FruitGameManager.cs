@@ -464,7 +464,7 @@ public class FruitGameManager : MonoBehaviour
         wWWForm.AddField("gm_id", gm_id);
         wWWForm.AddField("ur_id", players.ur_id);
 
-        UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "drawClaimAll/", wWWForm);
+        using UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "drawClaimAll/", wWWForm);
         yield return www.SendWebRequest(); // wait they will get response from server
 
         if (www.error != null)
@@ -696,7 +696,7 @@ public class FruitGameManager : MonoBehaviour
         // empty while the submit is in flight.
         btnResetClicked();
 
-        UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "playGameNows", wWWForm);
+        using UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "playGameNows", wWWForm);
         yield return www.SendWebRequest(); // wait they will get response from server
 
         if (www.error != null)
@@ -766,7 +766,7 @@ public class FruitGameManager : MonoBehaviour
         wWWForm.AddField("p_date", pdate);
         wWWForm.AddField("ur_id", players.ur_id);
 
-        UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getDrawRePrint/", wWWForm);
+        using UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getDrawRePrint/", wWWForm);
         yield return www.SendWebRequest(); // wait they will get response from server
 
         if (www.error != null)
@@ -1224,7 +1224,7 @@ public class FruitGameManager : MonoBehaviour
         wWWForm = new WWWForm();
         wWWForm.AddField("userid", players.userid);
 
-        UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getUserByUserid/", wWWForm);
+        using UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getUserByUserid/", wWWForm);
         yield return www.SendWebRequest(); // wait they will get response from server
 
         if (www.error != null)
@@ -1276,7 +1276,7 @@ public class FruitGameManager : MonoBehaviour
         wWWForm.AddField("gm_id", gm_id);
         wWWForm.AddField("record", "20");
 
-        UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getResults/", wWWForm);
+        using UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getResults/", wWWForm);
         yield return www.SendWebRequest(); // wait they will get response from server
 
         if (www.error != null)
@@ -1574,7 +1574,7 @@ public class FruitGameManager : MonoBehaviour
         wWWForm.AddField("slote_id", sl_id);
 
 
-        UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "checkWin/", wWWForm);
+        using UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "checkWin/", wWWForm);
         yield return www.SendWebRequest(); // wait they will get response from server
 
         if (www.error != null)
@@ -1619,7 +1619,7 @@ public class FruitGameManager : MonoBehaviour
         wWWForm.AddField("bar_code", barcodeInput.text);
         wWWForm.AddField("ur_id", players.ur_id);
 
-        UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "drawClaim/", wWWForm);
+        using UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "drawClaim/", wWWForm);
         yield return www.SendWebRequest(); // wait they will get response from server
 
         if (www.error != null)
@@ -1683,7 +1683,7 @@ public class FruitGameManager : MonoBehaviour
         wWWForm = new WWWForm();
         wWWForm.AddField("gm_id", gm_id);
 
-        UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getDrawTime/", wWWForm);
+        using UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getDrawTime/", wWWForm);
         yield return www.SendWebRequest(); // wait they will get response from server
 
         if (www.error != null)
@@ -1838,7 +1838,7 @@ public class FruitGameManager : MonoBehaviour
         wWWForm.AddField("gm_id", gm_id);
         wWWForm.AddField("slote_id", sl_id);
 
-        UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getRewinRes/", wWWForm);
+        using UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getRewinRes/", wWWForm);
         yield return www.SendWebRequest(); // wait they will get response from server
 
         if (www.error != null)
@@ -1940,7 +1940,7 @@ public class FruitGameManager : MonoBehaviour
         wWWForm = new WWWForm();
         wWWForm.AddField("userid", players.userid);
 
-        UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getBarcodeLen/", wWWForm);
+        using UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getBarcodeLen/", wWWForm);
         yield return www.SendWebRequest(); // wait they will get response from server
 
         if (www.error != null)
