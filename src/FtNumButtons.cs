@@ -97,12 +97,19 @@ public class FtNumButtons : MonoBehaviour, IPointerClickHandler
             {
                 if (FruitGameManager.fgm.point >= p)
                 {
-                    // The repeated amount is added to any current stake and does not go through
-                    // the 5000 limit check.
-                    playValue = playValue + p;
-                    FruitGameManager.fgm.point = FruitGameManager.fgm.point - p;
-                    playValueText.text = playValue.ToString();
-                    FruitGameManager.fgm.resetCounter();
+                    // The repeated amount is added to any current stake while the stake stays at
+                    // most 5000.
+                    if ((playValue + p) <= 5000)
+                    {
+                        playValue = playValue + p;
+                        FruitGameManager.fgm.point = FruitGameManager.fgm.point - p;
+                        playValueText.text = playValue.ToString();
+                        FruitGameManager.fgm.resetCounter();
+                    }
+                    else
+                    {
+                        FruitGameManager.fgm.betInfoText.text = "Bet Limit Over";
+                    }
                 }
                 else
                 {
@@ -114,7 +121,7 @@ public class FtNumButtons : MonoBehaviour, IPointerClickHandler
 
     /// <summary>
     /// Doubles the current stake by charging it again; for example, 300 becomes 600 and costs 300.
-    /// The 5000 limit is not checked here.
+    /// A stake that would pass 5000 is refused with "Bet Limit Over".
     /// </summary>
     public void playDouble()
     {
@@ -123,10 +130,17 @@ public class FtNumButtons : MonoBehaviour, IPointerClickHandler
         {
             if (FruitGameManager.fgm.point >= p)
             {
-                playValue = playValue + p;
-                FruitGameManager.fgm.point = FruitGameManager.fgm.point - p;
-                playValueText.text = playValue.ToString();
-                FruitGameManager.fgm.resetCounter();
+                if ((playValue + p) <= 5000)
+                {
+                    playValue = playValue + p;
+                    FruitGameManager.fgm.point = FruitGameManager.fgm.point - p;
+                    playValueText.text = playValue.ToString();
+                    FruitGameManager.fgm.resetCounter();
+                }
+                else
+                {
+                    FruitGameManager.fgm.betInfoText.text = "Bet Limit Over";
+                }
             }
             else
             {
