@@ -328,7 +328,7 @@ public class ColorPeductionManager : MonoBehaviour
         SoundManager.sm.playSound(0);
         btnPrint.interactable = false;
         // Print stays disabled until the connectivity check returns. It is re-enabled here on the
-        // no-connection and refusal paths; the submit path restores it when the server answers.
+        // no-connection and refusal paths; the submit path restores it when its request ends.
         StartCoroutine(checkInternetConnection(isConnected =>
         {
             if (isConnected)
