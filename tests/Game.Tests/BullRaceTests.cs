@@ -44,6 +44,13 @@ public class BullRaceTests
         Open();
         Assert.Equal(PlayerPrefs.GetString("point"), Driver.Text(M + "balanceText"));
         Stage.WaitOpen(Timer);
+        // the shell restarts the game when the connection is back; a draw-time request lost then is asked again
+        var brm = BullRaceManager.brm;
+        brm.variables.baseUrl = "http://127.0.0.1:1/Api/";
+        brm.gameStop();
+        brm.gameStart();
+        brm.variables.baseUrl = new Variables().baseUrl;
+        Assert.True(Driver.WaitFor(() => brm.playButtons[0].interactable, 3), "the draw time was not asked again");
         int before = Stage.Seconds(Timer);
         Bet(1);
         Assert.Equal("10", Driver.Text(M + "bull1/playValueText"));
@@ -60,7 +67,7 @@ public class BullRaceTests
     public void ChipsAndBetsFollowTheBalanceAndLimits()
     {
         Open();
-        Stage.WaitOpen(Timer, 12);
+        Stage.WaitOpen(Timer, 15);
         var brm = BullRaceManager.brm;
         int point = brm.point;
         Driver.Click(M + "chip50");
@@ -97,6 +104,14 @@ public class BullRaceTests
         Assert.Equal("0", Driver.Text(M + "totalPlayText"));
         Assert.Equal("", Driver.Text(M + "bull3/playValueText"));
         Assert.Equal(point, brm.point);
+
+        // claim all refreshes the balance with bets on the board; print refuses a board the balance does not cover
+        Bet(4, 4, 4);
+        Driver.Click(M + "btnAllClaim");
+        Assert.True(Driver.WaitFor(() => brm.point >= Stage.Point("bull1")), "no balance refresh");
+        Bet(5, 5, 5, 5, 5, 6, 6, 6, 6, 6);
+        Driver.Click(M + "btnPrint");
+        Assert.True(Stage.Shows(M + "betInfoText", "Sorry Insufficient Balance"), Driver.Text(M + "betInfoText"));
     }
 
     [Fact]
@@ -116,6 +131,14 @@ public class BullRaceTests
         Assert.True(Stage.Shows(M + "balanceText", (balance - 30).ToString()));
 
         Stage.SetPrint(false);
+        Stage.WaitOpen(Timer);
+        var brm = BullRaceManager.brm;
+        brm.variables.baseUrl = "http://127.0.0.1:1/Api/"; // the submit fails at network level
+        Bet(5);
+        Driver.Click(M + "btnPrint");
+        Assert.True(Stage.Shows(M + "betInfoText", "Slow Internet Connection ! Bet Failed !"), Driver.Text(M + "betInfoText"));
+        brm.variables.baseUrl = new Variables().baseUrl;
+        Assert.True(Driver.WaitFor(() => brm.btnPrint.interactable && brm.playButtons[4].interactable && brm.isGameStart), "betting did not reopen");
         Submit(5);
         Driver.Wait(1);
         Assert.Equal(printed + 1, Stage.Prints().Length);
@@ -141,6 +164,8 @@ public class BullRaceTests
         Driver.Click(M + "btnPrint");
         Assert.True(Stage.Shows(M + "betInfoText", "Please Play Game"));
         Submit(6);
+        var keys = Stage.FormKeys(BullRaceManager.brm.wWWForm);
+        Assert.Equal(keys.Distinct().Count(), keys.Length);
     }
 
     [Fact]
