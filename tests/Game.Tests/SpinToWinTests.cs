@@ -62,6 +62,13 @@ public class SpinToWinTests
         // getDrawTime's countdown shows plain seconds, the socket's Timer minutes and seconds
         Assert.True(Driver.WaitFor(() => int.TryParse(Driver.Text(Timer), out _)), "no countdown from getDrawTime");
         WaitBetting();
+        // the shell restarts the game when the connection is back; a draw-time request lost then is asked again
+        var cpm = ColorPeductionManager.cpm;
+        cpm.variables.baseUrl = "http://127.0.0.1:1/Api/";
+        cpm.gameStop();
+        cpm.gameStart();
+        cpm.variables.baseUrl = new Variables().baseUrl;
+        Assert.True(Driver.WaitFor(() => cpm.playButtons[0].interactable, 3), "the draw time was not asked again");
         string draw = Driver.Text(M + "gameIdText");
         Bet(1);
         Assert.Equal("5", Driver.Text(M + "num1/playValueText")); // the default chip
@@ -77,7 +84,7 @@ public class SpinToWinTests
     public void ChipsAndBetsFollowTheBalanceAndLimits()
     {
         Open();
-        WaitBetting();
+        WaitBetting(15);
         var cpm = ColorPeductionManager.cpm;
         int point = cpm.point;
         Driver.Click(M + "chip50");
@@ -104,6 +111,14 @@ public class SpinToWinTests
         Assert.Equal("0", Driver.Text(M + "totalPlayText"));
         Assert.Equal("", Driver.Text(M + "num3/playValueText"));
         Assert.Equal(point, cpm.point);
+
+        // claim all refreshes the balance with bets on the board; print refuses a board the balance does not cover
+        Bet(4, 4, 4, 4, 4, 4);
+        Driver.Click(M + "btnAllClaim");
+        Assert.True(Driver.WaitFor(() => cpm.point >= ServerPoint()), "no balance refresh");
+        for (int i = 0; i < 20; i++) Bet(5 + i % 5);
+        Driver.Click(M + "btnPrint");
+        Assert.True(Stage.Shows(M + "betInfoText", "Sorry Insufficient Balance"), Driver.Text(M + "betInfoText"));
     }
 
     [Fact]
@@ -124,6 +139,14 @@ public class SpinToWinTests
         Assert.True(Stage.Shows(M + "balanceText", (balance - 30).ToString()));
 
         Stage.SetPrint(false);
+        WaitBetting();
+        var cpm = ColorPeductionManager.cpm;
+        cpm.variables.baseUrl = "http://127.0.0.1:1/Api/"; // the submit fails at network level
+        Bet(5);
+        Driver.Click(M + "btnPrint");
+        Assert.True(Stage.Shows(M + "betInfoText", "Slow Internet Connection ! Bet Failed !"), Driver.Text(M + "betInfoText"));
+        cpm.variables.baseUrl = new Variables().baseUrl;
+        Assert.True(Driver.WaitFor(() => cpm.btnPrint.interactable && cpm.playButtons[5].interactable && cpm.isGameStart), "betting did not reopen");
         Submit(5);
         Assert.True(Stage.Shows(M + "balanceText", (balance - 40).ToString()));
         Assert.Equal(printed + 1, Stage.Prints().Length);
@@ -146,6 +169,8 @@ public class SpinToWinTests
         Driver.Click(M + "btnPrint");
         Assert.True(Stage.Shows(M + "betInfoText", "Please Play Game"));
         Submit(1);
+        var keys = Stage.FormKeys(ColorPeductionManager.cpm.wWWForm);
+        Assert.Equal(keys.Distinct().Count(), keys.Length);
     }
 
     [Fact]
