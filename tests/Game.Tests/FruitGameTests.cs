@@ -57,6 +57,13 @@ public class FruitGameTests
         Assert.Equal((string)draw["draw_time"], Driver.Text(M + "drawTimeText"));
 
         WaitOpen(12);
+        // the shell restarts the game when the connection is back; a draw-time request lost then is asked again
+        var fgm = FruitGameManager.fgm;
+        fgm.variables.baseUrl = "http://127.0.0.1:1/Api/";
+        fgm.gameStop();
+        fgm.gameStart();
+        fgm.variables.baseUrl = new Variables().baseUrl;
+        Assert.True(Driver.WaitFor(() => fgm.playButtons[0].interactable, 3), "the draw time was not asked again");
         int before = Stage.Seconds(Timer);
         Driver.Click(M + "fruit1");
         Assert.Equal("10", Driver.Text(M + "fruit1/playValueText"));
@@ -75,7 +82,7 @@ public class FruitGameTests
     public void ChipsAndBetsFollowTheBalanceAndLimits()
     {
         Open();
-        WaitOpen(12);
+        WaitOpen(16);
         var fgm = FruitGameManager.fgm;
         int point = fgm.point;
         Driver.Click(M + "chip50");
@@ -102,6 +109,16 @@ public class FruitGameTests
         Assert.Equal("0", Driver.Text(M + "totalPlayText"));
         Assert.Equal("", Driver.Text(M + "fruit1/playValueText"));
         Assert.Equal(point, fgm.point);
+
+        // a ticket spends half the balance; claim all refreshes it with bets on the board; print refuses what it does not cover
+        string ticket = Submit(1, 1, 1, 1, 1);
+        for (int i = 0; i < 3; i++) Driver.Click(M + "fruit0");
+        Driver.Click(M + "btnAllClaim");
+        Assert.True(Driver.WaitFor(() => fgm.point == ServerPoint()), "no balance refresh");
+        for (int i = 0; i < 5; i++) Driver.Click(M + "fruit1");
+        Driver.Click(M + "btnPrint");
+        Assert.True(Stage.Shows(M + "betInfoText", "Sorry Insufficient Balance"), Driver.Text(M + "betInfoText"));
+        Stage.Post("drawCancel", ("gm_id", "5"), ("ur_id", UrId), ("bar_code", ticket));
     }
 
     [Fact]
@@ -109,9 +126,16 @@ public class FruitGameTests
     {
         Stage.SetPrint(true);
         Open();
-        WaitOpen(14);
+        WaitOpen(16);
         int balance = ServerPoint();
         int printed = Stage.Prints().Length;
+        var fgm = FruitGameManager.fgm;
+        fgm.variables.baseUrl = "http://127.0.0.1:1/Api/"; // the submit fails at network level
+        Driver.Click(M + "fruit0");
+        Driver.Click(M + "btnPrint");
+        Assert.True(Stage.Shows(M + "betInfoText", "Slow Internet Connection ! Bet Failed !"), Driver.Text(M + "betInfoText"));
+        fgm.variables.baseUrl = new Variables().baseUrl;
+        Assert.True(Driver.WaitFor(() => fgm.btnPrint.interactable && fgm.playButtons[0].interactable && fgm.isGameStart), "betting did not reopen");
         // printing on: the ticket is printed, then the scene reloads (often in the frame that showed "Bet Submit Success")
         Driver.Click(M + "chip50");
         Driver.Click(M + "fruit0");
@@ -154,6 +178,8 @@ public class FruitGameTests
         Assert.True(Stage.Shows(M + "betInfoText", "Sorry Timer Over"));
         WaitOpen();
         Submit(0);
+        var keys = Stage.FormKeys(FruitGameManager.fgm.wWWForm);
+        Assert.Equal(keys.Distinct().Count(), keys.Length);
     }
 
     [Fact]
