@@ -273,7 +273,7 @@ public class BullRaceManager : MonoBehaviour
         if (!isGameNowStop)
         {
             isGameNowStop = true;
-            isFirstTime = false;
+            isFirstTime = true;
             btnResetClicked();
             if (startTimerCorutine != null)
             {
@@ -432,10 +432,9 @@ public class BullRaceManager : MonoBehaviour
 
                     if (playedGameList.Count > 0)
                     {
-                        // totalpoint is the sum of the points on the play buttons; totalPlayCount
-                        // is the running count kept by addPlayedListForPlay and
-                        // removeInPlayedList.
-                        if (totalpoint >= totalPlayCount)
+                        // totalpoint is the sum of the points on the play buttons; the saved
+                        // balance must cover it.
+                        if (int.Parse(userInfo.point) >= totalpoint)
                         {
                             // Betting is locked and the buttons disabled before the request
                             // starts, so a second tap cannot send the same bets twice while this
@@ -530,12 +529,11 @@ public class BullRaceManager : MonoBehaviour
 
         PlayerModel userInfo = localStorage.getUsers();
 
-        // wWWForm is one shared form for every request in this class and AddField appends, so each
-        // request also carries all fields added by earlier requests.
+        wWWForm = new WWWForm();
         wWWForm.AddField("gm_id", gm_id);
         wWWForm.AddField("ur_id", userInfo.ur_id);
 
-        UnityWebRequest w = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "drawClaimAll/", wWWForm);
+        using (UnityWebRequest w = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "drawClaimAll/", wWWForm))
         {
             yield return w.SendWebRequest();
             if (w.error != null)
@@ -609,8 +607,7 @@ public class BullRaceManager : MonoBehaviour
         {
             if (playedGameList[i].pred_game == pred)
             {
-                // totalPlayCount is increased here even though points are being removed.
-                totalPlayCount += int.Parse(point);
+                totalPlayCount -= int.Parse(point);
                 // When the removal would leave zero or less, the entry is dropped entirely.
                 if ((int.Parse(playedGameList[i].point) - int.Parse(point)) <= 0)
                 {
@@ -730,20 +727,22 @@ public class BullRaceManager : MonoBehaviour
         isGameStart = false;
         betInfoText.text = "Please Wait For Bet Submit";
         var jsonData = JsonConvert.SerializeObject(playedGameList.ToArray());
-        // playData is appended to the shared form, so the bet post also carries gm_id, ur_id and
-        // other fields left there by earlier requests.
+        wWWForm = new WWWForm();
         wWWForm.AddField("playData", jsonData);
 
         print(variables.baseUrl + variables.userClient + "playGameNows/");
         // The board is cleared before the post is sent; the bets being submitted already live in
         // jsonData, so the reset does not change what is posted.
         btnResetClicked();
-        UnityWebRequest w = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "playGameNows", wWWForm);
+        using (UnityWebRequest w = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "playGameNows", wWWForm))
         {
             yield return w.SendWebRequest();
             if (w.error != null)
             {
                 Debug.Log(w.error);
+                betInfoText.text = "Slow Internet Connection ! Bet Failed !";
+                btnPrint.interactable = true;
+                enableAllButton();
                 if (getPlayGameRutine != null)
                 {
                     StopCoroutine(getPlayGameRutine);
@@ -795,13 +794,14 @@ public class BullRaceManager : MonoBehaviour
 
         PlayerModel userInfo = localStorage.getUsers();
 
+        wWWForm = new WWWForm();
         wWWForm.AddField("gm_id", gm_id);
         wWWForm.AddField("bar_code", bar_codes);
         wWWForm.AddField("slote_id", slotes_id);
         wWWForm.AddField("p_date", pdate);
         wWWForm.AddField("ur_id", userInfo.ur_id);
 
-        UnityWebRequest w = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getDrawRePrint/", wWWForm);
+        using (UnityWebRequest w = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getDrawRePrint/", wWWForm))
         {
             yield return w.SendWebRequest();
             if (w.error != null)
@@ -1224,9 +1224,10 @@ public class BullRaceManager : MonoBehaviour
 
         PlayerModel userInfo = localStorage.getUsers();
 
+        wWWForm = new WWWForm();
         wWWForm.AddField("userid", userInfo.userid);
 
-        UnityWebRequest w = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getUserByUserid/", wWWForm);
+        using (UnityWebRequest w = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getUserByUserid/", wWWForm))
         {
             yield return w.SendWebRequest();
             if (w.error != null)
@@ -1262,9 +1263,10 @@ public class BullRaceManager : MonoBehaviour
 
         PlayerModel userInfo = localStorage.getUsers();
 
+        wWWForm = new WWWForm();
         wWWForm.AddField("userid", userInfo.userid);
 
-        UnityWebRequest w = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getBarcodeLen/", wWWForm);
+        using (UnityWebRequest w = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getBarcodeLen/", wWWForm))
         {
             yield return w.SendWebRequest();
             if (w.error != null)
@@ -1306,10 +1308,11 @@ public class BullRaceManager : MonoBehaviour
 
     IEnumerator getResults()
     {
+        wWWForm = new WWWForm();
         wWWForm.AddField("gm_id", gm_id);
         wWWForm.AddField("record", "8");
 
-        UnityWebRequest w = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getResults/", wWWForm);
+        using (UnityWebRequest w = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getResults/", wWWForm))
         {
             yield return w.SendWebRequest();
             if (w.error != null)
@@ -1390,8 +1393,6 @@ public class BullRaceManager : MonoBehaviour
                 SoundManager.sm.playSound(6);
             }
         }
-        slote_id = slot_ids;
-
         draw_date = draw_dates;
         draw_time = draw_times;
         // sec is total seconds; 75 shows as 01:15.
@@ -1399,13 +1400,12 @@ public class BullRaceManager : MonoBehaviour
         int seconds = int.Parse(sec) % 60;
         string displaySec = minutes.ToString("00") + ":" + seconds.ToString("00");
 
-        // This condition can never be true, because slote_id was assigned slot_ids a few lines
-        // above.
         if (slote_id != slot_ids)
         {
             slote_id = slot_ids;
             gameIdText.text = slote_id;
         }
+        slote_id = slot_ids;
         // At exactly 10 seconds the play buttons are also disabled; below 10 only the flag is
         // cleared, and from 11 up betting reopens.
         if (sec == "10")
@@ -1486,18 +1486,21 @@ public class BullRaceManager : MonoBehaviour
 
     IEnumerator getDrawTime()
     {
+        wWWForm = new WWWForm();
         wWWForm.AddField("gm_id", gm_id);
 
-        UnityWebRequest w = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getDrawTime/", wWWForm);
+        using (UnityWebRequest w = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getDrawTime/", wWWForm))
         {
             yield return w.SendWebRequest();
             if (w.error != null)
             {
                 print(w.error);
+                yield return new WaitForSeconds(0.5f);
                 if (getDrawTimeRutine != null)
                 {
                     StopCoroutine(getDrawTimeRutine);
                 }
+                getDrawTimeRutine = StartCoroutine(getDrawTime());
             }
             else
             {
@@ -1612,7 +1615,7 @@ public class BullRaceManager : MonoBehaviour
             StopCoroutine(startTimerCorutine);
         }
         // When the countdown ends the result is polled and the next draw time is fetched at once.
-        StartCoroutine(getRewinRes());
+        StartCoroutine(getRewinRes(slote_id));
         if (getDrawTimeRutine != null)
         {
             StopCoroutine(getDrawTimeRutine);
@@ -1622,16 +1625,17 @@ public class BullRaceManager : MonoBehaviour
 
     }
 
-    IEnumerator getRewinRes()
+    IEnumerator getRewinRes(string sl_id)
     {
 
         PlayerModel userInfo = localStorage.getUsers();
 
+        wWWForm = new WWWForm();
         wWWForm.AddField("ur_id", userInfo.ur_id);
         wWWForm.AddField("gm_id", gm_id);
-        wWWForm.AddField("slote_id", slote_id);
+        wWWForm.AddField("slote_id", sl_id);
 
-        UnityWebRequest w = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getRewinRes/", wWWForm);
+        using (UnityWebRequest w = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getRewinRes/", wWWForm))
         {
             yield return w.SendWebRequest();
             if (w.error != null)
@@ -1645,7 +1649,7 @@ public class BullRaceManager : MonoBehaviour
                 // A "waiting" code polls again right away, with no delay between requests.
                 if (resInfo.code == "waiting")
                 {
-                    StartCoroutine(getRewinRes());
+                    StartCoroutine(getRewinRes(sl_id));
                 }
                 else
                 {
@@ -1679,11 +1683,12 @@ public class BullRaceManager : MonoBehaviour
 
         PlayerModel userInfo = localStorage.getUsers();
 
+        wWWForm = new WWWForm();
         wWWForm.AddField("ur_id", userInfo.ur_id);
         wWWForm.AddField("gm_id", gm_id);
         wWWForm.AddField("slote_id", sl_id);
 
-        UnityWebRequest w = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "checkWin/", wWWForm);
+        using (UnityWebRequest w = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "checkWin/", wWWForm))
         {
             yield return w.SendWebRequest();
             if (w.error != null)
@@ -1720,10 +1725,11 @@ public class BullRaceManager : MonoBehaviour
 
         PlayerModel userInfo = localStorage.getUsers();
 
+        wWWForm = new WWWForm();
         wWWForm.AddField("bar_code", barcodeInput.text);
         wWWForm.AddField("ur_id", userInfo.ur_id);
 
-        UnityWebRequest w = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "drawClaim/", wWWForm);
+        using (UnityWebRequest w = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "drawClaim/", wWWForm))
         {
             yield return w.SendWebRequest();
             if (w.error != null)

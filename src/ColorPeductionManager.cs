@@ -202,7 +202,7 @@ public class ColorPeductionManager : MonoBehaviour
         if (!isGameNowStop)
         {
             isGameNowStop = true;
-            isFirstTime = false;
+            isFirstTime = true;
             btnResetClicked();
             if (startTimerCorutine != null)
             {
@@ -328,7 +328,7 @@ public class ColorPeductionManager : MonoBehaviour
         SoundManager.sm.playSound(0);
         btnPrint.interactable = false;
         // Print stays disabled until the connectivity check returns. It is re-enabled here on the
-        // no-connection and refusal paths; the submit path restores it when the server answers.
+        // no-connection and refusal paths; the submit path restores it when its request ends.
         StartCoroutine(checkInternetConnection(isConnected =>
         {
             if (isConnected)
@@ -368,9 +368,9 @@ public class ColorPeductionManager : MonoBehaviour
                     }
                     if (playedGameList.Count > 0)
                     {
-                        // Submits only when the total of chips on the buttons is at least the
-                        // running play count. Otherwise it reports insufficient balance.
-                        if (totalPoints >= totalPlayCount)
+                        // Submits only when the saved balance covers the total of chips on the
+                        // buttons. Otherwise it reports insufficient balance.
+                        if (int.Parse(user.point) >= totalPoints)
                         {
                             btnPrint.interactable = false;
                             barcode = "";
@@ -427,9 +427,10 @@ public class ColorPeductionManager : MonoBehaviour
     private IEnumerator drawAllClaim()
     {
         PlayerModel user = localStorage.getUsers();
+        wWWForm = new WWWForm();
         wWWForm.AddField("gm_id", gm_id);
         wWWForm.AddField("ur_id", user.ur_id);
-        UnityWebRequest w = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "drawClaimAll/", wWWForm);
+        using UnityWebRequest w = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "drawClaimAll/", wWWForm);
         yield return w.SendWebRequest();
         if (w.error != null)
         {
@@ -489,7 +490,7 @@ public class ColorPeductionManager : MonoBehaviour
 
     /// <summary>
     /// Lowers the stake on pred by point and drops the entry once it reaches zero or less.
-    /// totalPlayCount grows on both add and remove.
+    /// totalPlayCount falls by the same amount.
     /// </summary>
     public void removeInPlayedList(string pred, string point)
     {
@@ -501,7 +502,7 @@ public class ColorPeductionManager : MonoBehaviour
         {
             if (playedGameList[i].pred_game == pred)
             {
-                totalPlayCount += int.Parse(point);
+                totalPlayCount -= int.Parse(point);
                 // Removes the entry when the new stake would be zero or negative, so no zero-point
                 // bet is submitted.
                 if (int.Parse(playedGameList[i].point) - int.Parse(point) <= 0)
@@ -620,14 +621,18 @@ public class ColorPeductionManager : MonoBehaviour
         betInfoText.text = "Please Wait For Bet Submit";
         // The whole batch goes as one JSON array in the playData form field.
         string playData = JsonConvert.SerializeObject(playedGameList.ToArray());
+        wWWForm = new WWWForm();
         wWWForm.AddField("playData", playData);
         print(variables.baseUrl + variables.userClient + "playGameNows/");
         btnResetClicked();
-        UnityWebRequest w = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "playGameNows", wWWForm);
+        using UnityWebRequest w = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "playGameNows", wWWForm);
         yield return w.SendWebRequest();
         if (w.error != null)
         {
             Debug.Log(w.error);
+            betInfoText.text = "Slow Internet Connection ! Bet Failed !";
+            btnPrint.interactable = true;
+            enableAllButton();
             if (getPlayGameRutine != null)
             {
                 StopCoroutine(getPlayGameRutine);
@@ -678,12 +683,13 @@ public class ColorPeductionManager : MonoBehaviour
     private IEnumerator getPrintInfo(string bar_codes, string slotes_id, string pdate)
     {
         PlayerModel user = localStorage.getUsers();
+        wWWForm = new WWWForm();
         wWWForm.AddField("gm_id", gm_id);
         wWWForm.AddField("bar_code", bar_codes);
         wWWForm.AddField("slote_id", slotes_id);
         wWWForm.AddField("p_date", pdate);
         wWWForm.AddField("ur_id", user.ur_id);
-        UnityWebRequest w = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getDrawRePrint/", wWWForm);
+        using UnityWebRequest w = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getDrawRePrint/", wWWForm);
         yield return w.SendWebRequest();
         if (w.error != null)
         {
@@ -1041,8 +1047,9 @@ public class ColorPeductionManager : MonoBehaviour
     private IEnumerator getUserInfo()
     {
         PlayerModel user = localStorage.getUsers();
+        wWWForm = new WWWForm();
         wWWForm.AddField("userid", user.userid);
-        UnityWebRequest w = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getUserByUserid/", wWWForm);
+        using UnityWebRequest w = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getUserByUserid/", wWWForm);
         yield return w.SendWebRequest();
         if (w.error != null)
         {
@@ -1085,10 +1092,11 @@ public class ColorPeductionManager : MonoBehaviour
 
     private IEnumerator getResults()
     {
+        wWWForm = new WWWForm();
         wWWForm.AddField("gm_id", gm_id);
         // Asks for the last 5 results.
         wWWForm.AddField("record", "5");
-        UnityWebRequest w = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getResults/", wWWForm);
+        using UnityWebRequest w = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getResults/", wWWForm);
         yield return w.SendWebRequest();
         if (w.error != null)
         {
@@ -1347,10 +1355,11 @@ public class ColorPeductionManager : MonoBehaviour
     private IEnumerator checkWin(string sl_id)
     {
         PlayerModel user = localStorage.getUsers();
+        wWWForm = new WWWForm();
         wWWForm.AddField("ur_id", user.ur_id);
         wWWForm.AddField("gm_id", gm_id);
         wWWForm.AddField("slote_id", sl_id);
-        UnityWebRequest w = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "checkWin/", wWWForm);
+        using UnityWebRequest w = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "checkWin/", wWWForm);
         yield return w.SendWebRequest();
         if (w.error != null)
         {
@@ -1382,9 +1391,10 @@ public class ColorPeductionManager : MonoBehaviour
     private IEnumerator drawClaim()
     {
         PlayerModel user = localStorage.getUsers();
+        wWWForm = new WWWForm();
         wWWForm.AddField("bar_code", barcodeInput.text);
         wWWForm.AddField("ur_id", user.ur_id);
-        UnityWebRequest w = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "drawClaim/", wWWForm);
+        using UnityWebRequest w = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "drawClaim/", wWWForm);
         yield return w.SendWebRequest();
         if (w.error != null)
         {
@@ -1437,16 +1447,19 @@ public class ColorPeductionManager : MonoBehaviour
 
     private IEnumerator getDrawTime()
     {
+        wWWForm = new WWWForm();
         wWWForm.AddField("gm_id", gm_id);
-        UnityWebRequest w = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getDrawTime/", wWWForm);
+        using UnityWebRequest w = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getDrawTime/", wWWForm);
         yield return w.SendWebRequest();
         if (w.error != null)
         {
             print(w.error);
+            yield return new WaitForSeconds(0.5f);
             if (getDrawTimeRutine != null)
             {
                 StopCoroutine(getDrawTimeRutine);
             }
+            getDrawTimeRutine = StartCoroutine(getDrawTime());
         }
         else
         {
@@ -1536,7 +1549,7 @@ public class ColorPeductionManager : MonoBehaviour
         }
         // When the countdown ends, the result poll and the next draw-time poll are started
         // together.
-        StartCoroutine(getRewinRes());
+        StartCoroutine(getRewinRes(slote_id));
         if (getDrawTimeRutine != null)
         {
             StopCoroutine(getDrawTimeRutine);
@@ -1544,13 +1557,14 @@ public class ColorPeductionManager : MonoBehaviour
         getDrawTimeRutine = StartCoroutine(getDrawTime());
     }
 
-    private IEnumerator getRewinRes()
+    private IEnumerator getRewinRes(string sl_id)
     {
         PlayerModel user = localStorage.getUsers();
+        wWWForm = new WWWForm();
         wWWForm.AddField("ur_id", user.ur_id);
         wWWForm.AddField("gm_id", gm_id);
-        wWWForm.AddField("slote_id", slote_id);
-        UnityWebRequest w = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getRewinRes/", wWWForm);
+        wWWForm.AddField("slote_id", sl_id);
+        using UnityWebRequest w = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getRewinRes/", wWWForm);
         yield return w.SendWebRequest();
         if (w.error != null)
         {
@@ -1564,7 +1578,7 @@ public class ColorPeductionManager : MonoBehaviour
             // once until it does.
             if (response.code == "waiting")
             {
-                StartCoroutine(getRewinRes());
+                StartCoroutine(getRewinRes(sl_id));
             }
             else
             {
@@ -1578,7 +1592,7 @@ public class ColorPeductionManager : MonoBehaviour
                 {
                     multiplier = int.Parse(response.message);
                 }
-                spinScrollRutine = StartCoroutine(resultScrollAnimation(int.Parse(response.code), multiplier, slote_id));
+                spinScrollRutine = StartCoroutine(resultScrollAnimation(int.Parse(response.code), multiplier, sl_id));
                 if (sowResultRutine != null)
                 {
                     StopCoroutine(sowResultRutine);
@@ -1635,8 +1649,9 @@ public class ColorPeductionManager : MonoBehaviour
     private IEnumerator getBarcodeLength()
     {
         PlayerModel user = localStorage.getUsers();
+        wWWForm = new WWWForm();
         wWWForm.AddField("userid", user.userid);
-        UnityWebRequest w = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getBarcodeLen/", wWWForm);
+        using UnityWebRequest w = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getBarcodeLen/", wWWForm);
         yield return w.SendWebRequest();
         if (w.error != null)
         {

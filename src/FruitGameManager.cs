@@ -177,7 +177,7 @@ public class FruitGameManager : MonoBehaviour
         // do nothing until the game is stopped.
         if(!isGameNowStop){
             isGameNowStop=true;
-            isFirstTime = false;
+            isFirstTime = true;
             btnResetClicked();
             if (startTimerCorutine != null)
             {
@@ -361,7 +361,7 @@ public class FruitGameManager : MonoBehaviour
 
                     if (playedGameList.Count > 0)
                     {
-                        if (totalBal < totalPlayCount)
+                        if (int.Parse(players.point) < totalBal)
                         {
                             betInfoText.text = "Sorry Insufficient Balance";
                             btnPrint.interactable = true;
@@ -460,10 +460,11 @@ public class FruitGameManager : MonoBehaviour
     private IEnumerator drawAllClaim()
     {
         PlayerModel players = localStorage.getUsers();
+        wWWForm = new WWWForm();
         wWWForm.AddField("gm_id", gm_id);
         wWWForm.AddField("ur_id", players.ur_id);
 
-        UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "drawClaimAll/", wWWForm);
+        using UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "drawClaimAll/", wWWForm);
         yield return www.SendWebRequest(); // wait they will get response from server
 
         if (www.error != null)
@@ -533,8 +534,8 @@ public class FruitGameManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Taking chips back credits totalPlayCount with the removed amount. An entry is dropped once
-    /// its remaining points reach zero or below.
+    /// Taking chips back lowers totalPlayCount by the removed amount. An entry is dropped once its
+    /// remaining points reach zero or below.
     /// </summary>
     public void removeInPlayedList(string pred, string point)
     {
@@ -547,7 +548,7 @@ public class FruitGameManager : MonoBehaviour
         {
             if (playedGameList[i].pred_game == pred)
             {
-                totalPlayCount = totalPlayCount + int.Parse(point);
+                totalPlayCount = totalPlayCount - int.Parse(point);
 
                 if (int.Parse(playedGameList[i].point) - int.Parse(point) <= 0)
                 {
@@ -685,6 +686,7 @@ public class FruitGameManager : MonoBehaviour
 
 
 
+        wWWForm = new WWWForm();
         // The bet list is serialized into the form here, before btnResetClicked below clears
         // playedGameList. Moving the reset above this line would submit an empty list.
         wWWForm.AddField("playData", JsonConvert.SerializeObject(playedGameList.ToArray()));
@@ -694,12 +696,15 @@ public class FruitGameManager : MonoBehaviour
         // empty while the submit is in flight.
         btnResetClicked();
 
-        UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "playGameNows", wWWForm);
+        using UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "playGameNows", wWWForm);
         yield return www.SendWebRequest(); // wait they will get response from server
 
         if (www.error != null)
         {
             Debug.Log(www.error);
+            betInfoText.text = "Slow Internet Connection ! Bet Failed !";
+            btnPrint.interactable = true;
+            enableAllButton();
             if (getPlayGameRutine != null)
             {
                 StopCoroutine(getPlayGameRutine);
@@ -754,13 +759,14 @@ public class FruitGameManager : MonoBehaviour
     private IEnumerator getPrintInfo(string bar_codes, string slotes_id, string pdate)
     {
         PlayerModel players = localStorage.getUsers();
+        wWWForm = new WWWForm();
         wWWForm.AddField("gm_id", gm_id);
         wWWForm.AddField("bar_code", bar_codes);
         wWWForm.AddField("slote_id", slotes_id);
         wWWForm.AddField("p_date", pdate);
         wWWForm.AddField("ur_id", players.ur_id);
 
-        UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getDrawRePrint/", wWWForm);
+        using UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getDrawRePrint/", wWWForm);
         yield return www.SendWebRequest(); // wait they will get response from server
 
         if (www.error != null)
@@ -1215,9 +1221,10 @@ public class FruitGameManager : MonoBehaviour
     private IEnumerator getUserInfo()
     {
         PlayerModel players = localStorage.getUsers();
+        wWWForm = new WWWForm();
         wWWForm.AddField("userid", players.userid);
 
-        UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getUserByUserid/", wWWForm);
+        using UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getUserByUserid/", wWWForm);
         yield return www.SendWebRequest(); // wait they will get response from server
 
         if (www.error != null)
@@ -1265,10 +1272,11 @@ public class FruitGameManager : MonoBehaviour
 
     private IEnumerator getResults()
     {
+        wWWForm = new WWWForm();
         wWWForm.AddField("gm_id", gm_id);
         wWWForm.AddField("record", "20");
 
-        UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getResults/", wWWForm);
+        using UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getResults/", wWWForm);
         yield return www.SendWebRequest(); // wait they will get response from server
 
         if (www.error != null)
@@ -1307,9 +1315,9 @@ public class FruitGameManager : MonoBehaviour
                     resImage.sprite = resImageList[int.Parse(result.gameResultData[j].result_no)];
                     numImage.sprite = numImageList[int.Parse(result.gameResultData[j].result_no)];
                     res.text = result.gameResultData[j].result_no;
-                    // An empty multiplier is shown as 1X with the first multiplier sprite.
+                    // An empty or "0" multiplier is shown as 1X with the first multiplier sprite.
                     // Otherwise sprite index is ex - 1, so a multiplier of 1 maps to index 0.
-                    if (result.gameResultData[j].ex == "")
+                    if (result.gameResultData[j].ex == "" || result.gameResultData[j].ex == "0")
                     {
                         resType.text = "1X";
                         exImage.sprite = exImageList[0];
@@ -1384,7 +1392,6 @@ public class FruitGameManager : MonoBehaviour
 
         }
 
-        slote_id = slot_ids;
         draw_date = draw_dates;
         draw_time = draw_times;
 
@@ -1399,6 +1406,7 @@ public class FruitGameManager : MonoBehaviour
             slote_id = slot_ids;
             gameIdText.text = slote_id;
         }
+        slote_id = slot_ids;
         // Betting closes at exactly 10 seconds left, and the play buttons are disabled only on
         // that tick. Above 10 betting is open; below 10 it stays closed.
         if (sec == "10")
@@ -1560,12 +1568,13 @@ public class FruitGameManager : MonoBehaviour
     {
         PlayerModel players = localStorage.getUsers();
 
+        wWWForm = new WWWForm();
         wWWForm.AddField("ur_id", players.ur_id);
         wWWForm.AddField("gm_id", gm_id);
         wWWForm.AddField("slote_id", sl_id);
 
 
-        UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "checkWin/", wWWForm);
+        using UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "checkWin/", wWWForm);
         yield return www.SendWebRequest(); // wait they will get response from server
 
         if (www.error != null)
@@ -1606,10 +1615,11 @@ public class FruitGameManager : MonoBehaviour
     {
         PlayerModel players = localStorage.getUsers();
 
+        wWWForm = new WWWForm();
         wWWForm.AddField("bar_code", barcodeInput.text);
         wWWForm.AddField("ur_id", players.ur_id);
 
-        UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "drawClaim/", wWWForm);
+        using UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "drawClaim/", wWWForm);
         yield return www.SendWebRequest(); // wait they will get response from server
 
         if (www.error != null)
@@ -1670,18 +1680,21 @@ public class FruitGameManager : MonoBehaviour
     {
 
 
+        wWWForm = new WWWForm();
         wWWForm.AddField("gm_id", gm_id);
 
-        UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getDrawTime/", wWWForm);
+        using UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getDrawTime/", wWWForm);
         yield return www.SendWebRequest(); // wait they will get response from server
 
         if (www.error != null)
         {
             print(www.error);
+            yield return new WaitForSeconds(0.5f);
             if (getDrawTimeRutine != null)
             {
                 StopCoroutine(getDrawTimeRutine);
             }
+            getDrawTimeRutine = StartCoroutine(getDrawTime());
         }
         else
         {
@@ -1807,7 +1820,7 @@ public class FruitGameManager : MonoBehaviour
 
         // When the countdown finishes, the round's result is fetched and the next draw's timing is
         // requested at the same time.
-        StartCoroutine(getRewinRes());
+        StartCoroutine(getRewinRes(slote_id));
 
         if (getDrawTimeRutine != null)
         {
@@ -1816,15 +1829,16 @@ public class FruitGameManager : MonoBehaviour
         getDrawTimeRutine = StartCoroutine(getDrawTime());
     }
 
-    private IEnumerator getRewinRes()
+    private IEnumerator getRewinRes(string sl_id)
     {
         PlayerModel players = localStorage.getUsers();
 
+        wWWForm = new WWWForm();
         wWWForm.AddField("ur_id", players.ur_id);
         wWWForm.AddField("gm_id", gm_id);
-        wWWForm.AddField("slote_id", slote_id);
+        wWWForm.AddField("slote_id", sl_id);
 
-        UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getRewinRes/", wWWForm);
+        using UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getRewinRes/", wWWForm);
         yield return www.SendWebRequest(); // wait they will get response from server
 
         if (www.error != null)
@@ -1840,7 +1854,7 @@ public class FruitGameManager : MonoBehaviour
             // away, with no delay between attempts.
             if (response.code == "waiting")
             {
-                StartCoroutine(getRewinRes());
+                StartCoroutine(getRewinRes(sl_id));
             }
             else
             {
@@ -1855,7 +1869,7 @@ public class FruitGameManager : MonoBehaviour
                 {
                     ex = int.Parse(response.message);
                 }
-                spinScrollRutine = StartCoroutine(resultScrollAnimation(int.Parse(response.code), ex, slote_id));
+                spinScrollRutine = StartCoroutine(resultScrollAnimation(int.Parse(response.code), ex, sl_id));
                 if (sowResultRutine != null)
                 {
                     StopCoroutine(sowResultRutine);
@@ -1923,9 +1937,10 @@ public class FruitGameManager : MonoBehaviour
     private IEnumerator getBarcodeLength()
     {
         PlayerModel players = localStorage.getUsers();
+        wWWForm = new WWWForm();
         wWWForm.AddField("userid", players.userid);
 
-        UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getBarcodeLen/", wWWForm);
+        using UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getBarcodeLen/", wWWForm);
         yield return www.SendWebRequest(); // wait they will get response from server
 
         if (www.error != null)
