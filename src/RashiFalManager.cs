@@ -538,6 +538,7 @@ public class RashiFalManager : MonoBehaviour
     IEnumerator drawAllClaim()
     {
         PlayerModel playerModel = localStorage.getUsers();
+        wWWForm = new WWWForm();
         wWWForm.AddField("gm_id", gm_id);
         wWWForm.AddField("ur_id", playerModel.ur_id);
 
@@ -757,6 +758,7 @@ public class RashiFalManager : MonoBehaviour
         // Serialize before btnResetClicked on the next line. That call replaces playedGameList
         // with an empty list, so moving the reset above this line would submit an empty ticket.
         string sends = JsonConvert.SerializeObject(playedGameList.ToArray());
+        wWWForm = new WWWForm();
         wWWForm.AddField("playData", sends);
         print(variables.baseUrl + variables.userClient + "playGameNows/");
         //to clear game
@@ -808,6 +810,7 @@ public class RashiFalManager : MonoBehaviour
     IEnumerator getPrintInfo(string bar_codes, string slotes_id, string pdate)
     {
         PlayerModel playerModel = localStorage.getUsers();
+        wWWForm = new WWWForm();
         wWWForm.AddField("gm_id", gm_id);
         wWWForm.AddField("bar_code", bar_codes);
         wWWForm.AddField("slote_id", slotes_id);
@@ -1340,6 +1343,7 @@ public class RashiFalManager : MonoBehaviour
     IEnumerator getUserInfo()
     {
         PlayerModel localData = localStorage.getUsers();
+        wWWForm = new WWWForm();
         wWWForm.AddField("userid", localData.userid);
 
         UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getUserByUserid/", wWWForm);
@@ -1372,6 +1376,7 @@ public class RashiFalManager : MonoBehaviour
     IEnumerator getBarcodeLength()
     {
         PlayerModel localData = localStorage.getUsers();
+        wWWForm = new WWWForm();
         wWWForm.AddField("userid", localData.userid);
 
         UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getBarcodeLen/", wWWForm);
@@ -1407,6 +1412,7 @@ public class RashiFalManager : MonoBehaviour
 
     IEnumerator getResults()
     {
+        wWWForm = new WWWForm();
         wWWForm.AddField("gm_id", gm_id);
         wWWForm.AddField("record", "10");
         UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getResults/", wWWForm);
@@ -1715,6 +1721,7 @@ public class RashiFalManager : MonoBehaviour
     IEnumerator checkWin(string sl_id)
     {
         PlayerModel playerModel = localStorage.getUsers();
+        wWWForm = new WWWForm();
         wWWForm.AddField("ur_id", playerModel.ur_id);
         wWWForm.AddField("gm_id", gm_id);
         wWWForm.AddField("slote_id", sl_id);
@@ -1751,6 +1758,7 @@ public class RashiFalManager : MonoBehaviour
     IEnumerator drawClaim()
     {
         PlayerModel playerModel = localStorage.getUsers();
+        wWWForm = new WWWForm();
         wWWForm.AddField("bar_code", barcodeInput.text);
         wWWForm.AddField("ur_id", playerModel.ur_id);
         UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "drawClaim/", wWWForm);
@@ -1807,6 +1815,7 @@ public class RashiFalManager : MonoBehaviour
 
     IEnumerator getDrawTime()
     {
+        wWWForm = new WWWForm();
         wWWForm.AddField("gm_id", gm_id);
         UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getDrawTime/", wWWForm);
         yield return www.SendWebRequest();
@@ -1917,6 +1926,7 @@ public class RashiFalManager : MonoBehaviour
     IEnumerator getRewinRes()
     {
         PlayerModel playerModel = localStorage.getUsers();
+        wWWForm = new WWWForm();
         wWWForm.AddField("ur_id", playerModel.ur_id);
         wWWForm.AddField("gm_id", gm_id);
         wWWForm.AddField("slote_id", slote_id);

@@ -675,6 +675,7 @@ public class SoratManager : MonoBehaviour
     private IEnumerator drawAllClaim()
     {
         PlayerModel playerModel = localStorage.getUsers();
+        wWWForm = new WWWForm();
         wWWForm.AddField("gm_id", gm_id);
         wWWForm.AddField("ur_id", playerModel.ur_id);
         UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "drawClaimAll/", wWWForm);
@@ -864,6 +865,7 @@ public class SoratManager : MonoBehaviour
         // The stakes are serialized before the reset below clears them. Swapping these two steps
         // would send an empty list.
         string value = JsonConvert.SerializeObject(playedGameList.ToArray());
+        wWWForm = new WWWForm();
         wWWForm.AddField("playData", value);
         print(variables.baseUrl + variables.userClient + "playGameNows/");
         btnResetClicked();
@@ -919,6 +921,7 @@ public class SoratManager : MonoBehaviour
     private IEnumerator getPrintInfo(string bar_codes, string slotes_id, string pdate)
     {
         PlayerModel playerModel = localStorage.getUsers();
+        wWWForm = new WWWForm();
         wWWForm.AddField("gm_id", gm_id);
         wWWForm.AddField("bar_code", bar_codes);
         wWWForm.AddField("slote_id", slotes_id);
@@ -1289,6 +1292,7 @@ public class SoratManager : MonoBehaviour
     private IEnumerator getUserInfo()
     {
         PlayerModel playerModel = localStorage.getUsers();
+        wWWForm = new WWWForm();
         wWWForm.AddField("userid", playerModel.userid);
         UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getUserByUserid/", wWWForm);
         yield return www.SendWebRequest();
@@ -1330,6 +1334,7 @@ public class SoratManager : MonoBehaviour
 
     private IEnumerator getResults()
     {
+        wWWForm = new WWWForm();
         wWWForm.AddField("gm_id", gm_id);
         wWWForm.AddField("record", "20");
         UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getResults/", wWWForm);
@@ -1579,6 +1584,7 @@ public class SoratManager : MonoBehaviour
     private IEnumerator checkWin(string sl_id)
     {
         PlayerModel playerModel = localStorage.getUsers();
+        wWWForm = new WWWForm();
         wWWForm.AddField("ur_id", playerModel.ur_id);
         wWWForm.AddField("gm_id", gm_id);
         wWWForm.AddField("slote_id", sl_id);
@@ -1612,6 +1618,7 @@ public class SoratManager : MonoBehaviour
     private IEnumerator drawClaim()
     {
         PlayerModel playerModel = localStorage.getUsers();
+        wWWForm = new WWWForm();
         wWWForm.AddField("bar_code", barcodeInput.text);
         wWWForm.AddField("ur_id", playerModel.ur_id);
         UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "drawClaim/", wWWForm);
@@ -1665,6 +1672,7 @@ public class SoratManager : MonoBehaviour
 
     private IEnumerator getDrawTime()
     {
+        wWWForm = new WWWForm();
         wWWForm.AddField("gm_id", gm_id);
         UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getDrawTime/", wWWForm);
         yield return www.SendWebRequest();
@@ -1801,6 +1809,7 @@ public class SoratManager : MonoBehaviour
     private IEnumerator getRewinRes()
     {
         PlayerModel playerModel = localStorage.getUsers();
+        wWWForm = new WWWForm();
         wWWForm.AddField("ur_id", playerModel.ur_id);
         wWWForm.AddField("gm_id", gm_id);
         wWWForm.AddField("slote_id", slote_id);
@@ -1882,6 +1891,7 @@ public class SoratManager : MonoBehaviour
     private IEnumerator getBarcodeLength()
     {
         PlayerModel playerModel = localStorage.getUsers();
+        wWWForm = new WWWForm();
         wWWForm.AddField("userid", playerModel.userid);
         UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getBarcodeLen/", wWWForm);
         yield return www.SendWebRequest();

@@ -177,6 +177,8 @@ public class RashiFalTests
         Assert.True(Stage.Shows(M + "balanceText", (balance + win).ToString()));
         Assert.Equal("Barcode Already Claimed", Claim(won, "PopupInfo/DrawCliam/ClaimMessage"));
         Assert.Equal("Better luck Next time..", Claim(lost, "PopupInfo/DrawCliam/ClaimMessage"));
+        var keys = Stage.FormKeys(R.wWWForm);
+        Assert.Equal(keys.Distinct().Count(), keys.Length);
 
         Driver.Click(M + "btnAllClaim");
         Assert.True(Driver.WaitFor(() => Driver.Find(M + "PopupInfo/AllClaim").transform.localScale.x == 1f), "no all-claim popup");

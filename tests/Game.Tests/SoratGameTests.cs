@@ -228,6 +228,8 @@ public class SoratGameTests
         Assert.True(Stage.Shows(M + "balanceText", (balance + 20 * mult).ToString()));
         Assert.Equal("Barcode Already Claimed", Claim(won, ClaimText));
         Assert.Equal("Better luck Next time..", Claim(lost, ClaimText));
+        var keys = Stage.FormKeys(SoratManager.sm.wWWForm);
+        Assert.Equal(keys.Distinct().Count(), keys.Length);
 
         // claim all pays the ticket on both symbols (and any other unclaimed win of this user here)
         balance = ServerPoint();
