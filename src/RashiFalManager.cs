@@ -1874,8 +1874,10 @@ public class RashiFalManager : MonoBehaviour
         if (getDrawTimeRutine != null) StopCoroutine(getDrawTimeRutine);
 
 
-        // remain_sec changes inside the loop, so the bound is fixed from its starting value.
+        // remain_sec changes inside the loop, so the bound is fixed from its starting value. The
+        // slot is kept too: the next draw's slot can reach slote_id before the countdown ends.
         int final_sec = remain_sec;
+        string sl_id = slote_id;
 
         // Runs final_sec + 1 ticks, counting the display down from remain_sec toward 00.
         // Afterwards it asks for this slot's result and polls for the next draw time.
@@ -1917,19 +1919,19 @@ public class RashiFalManager : MonoBehaviour
         }
 
         if (startTimerCorutine != null) StopCoroutine(startTimerCorutine);
-        StartCoroutine(getRewinRes());
+        StartCoroutine(getRewinRes(sl_id));
         if (getDrawTimeRutine != null) StopCoroutine(getDrawTimeRutine);
         getDrawTimeRutine = StartCoroutine(getDrawTime());
 
     }
 
-    IEnumerator getRewinRes()
+    IEnumerator getRewinRes(string sl_id)
     {
         PlayerModel playerModel = localStorage.getUsers();
         wWWForm = new WWWForm();
         wWWForm.AddField("ur_id", playerModel.ur_id);
         wWWForm.AddField("gm_id", gm_id);
-        wWWForm.AddField("slote_id", slote_id);
+        wWWForm.AddField("slote_id", sl_id);
 
         UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getRewinRes/", wWWForm);
         yield return www.SendWebRequest();
@@ -1945,7 +1947,7 @@ public class RashiFalManager : MonoBehaviour
             // no delay beyond the network round trip.
             if (response.code == "waiting")
             {
-                StartCoroutine(getRewinRes());
+                StartCoroutine(getRewinRes(sl_id));
             }
             else
             {
@@ -1964,7 +1966,7 @@ public class RashiFalManager : MonoBehaviour
 
                 // On any other answer, code carries the result number, message the multiplier and
                 // extaData the total win.
-                spinScrollRutine = StartCoroutine(resultScrollAnimation(int.Parse(response.code), res_ex, slote_id));
+                spinScrollRutine = StartCoroutine(resultScrollAnimation(int.Parse(response.code), res_ex, sl_id));
 
                 if (sowResultRutine != null) StopCoroutine(sowResultRutine);
                 sowResultRutine = StartCoroutine(ShowResultWin(response.extaData));

@@ -1736,8 +1736,10 @@ public class SoratManager : MonoBehaviour
             StopCoroutine(getDrawTimeRutine);
         }
         // The loop runs final_sec + 1 times and shows remain_sec before decrementing it. For a
-        // remain_sec of 75, the first tick shows "01:15" and the last shows "00:00".
+        // remain_sec of 75, the first tick shows "01:15" and the last shows "00:00". The slot is
+        // kept too: the next draw's slot can reach slote_id before the countdown ends.
         int final_sec = remain_sec;
+        string sl_id = slote_id;
         for (int i = 0; i <= final_sec; i++)
         {
             string arg = "";
@@ -1794,7 +1796,7 @@ public class SoratManager : MonoBehaviour
         }
         // When the countdown ends, two things start together: a request for this draw's result,
         // and a request for the next draw's time, which restarts the cycle.
-        StartCoroutine(getRewinRes());
+        StartCoroutine(getRewinRes(sl_id));
         if (getDrawTimeRutine != null)
         {
             StopCoroutine(getDrawTimeRutine);
@@ -1806,13 +1808,13 @@ public class SoratManager : MonoBehaviour
     /// This endpoint reuses the generic Response fields. code holds the result number, message
     /// holds the multiplier ("" or "0" mean 1x), and extaData holds the total win.
     /// </summary>
-    private IEnumerator getRewinRes()
+    private IEnumerator getRewinRes(string sl_id)
     {
         PlayerModel playerModel = localStorage.getUsers();
         wWWForm = new WWWForm();
         wWWForm.AddField("ur_id", playerModel.ur_id);
         wWWForm.AddField("gm_id", gm_id);
-        wWWForm.AddField("slote_id", slote_id);
+        wWWForm.AddField("slote_id", sl_id);
         UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getRewinRes/", wWWForm);
         yield return www.SendWebRequest();
         if (www.error != null)
@@ -1824,12 +1826,12 @@ public class SoratManager : MonoBehaviour
         Response response = JsonUtility.FromJson<Response>(www.downloadHandler.text);
         if (response.code == "waiting")
         {
-            StartCoroutine(getRewinRes());
+            StartCoroutine(getRewinRes(sl_id));
             yield break;
         }
         int exs = 1;
         exs = ((!(response.message == "") && !(response.message == "0")) ? int.Parse(response.message) : 1);
-        spinScrollRutine = StartCoroutine(resultScrollAnimation(int.Parse(response.code), exs, slote_id));
+        spinScrollRutine = StartCoroutine(resultScrollAnimation(int.Parse(response.code), exs, sl_id));
         if (sowResultRutine != null)
         {
             StopCoroutine(sowResultRutine);

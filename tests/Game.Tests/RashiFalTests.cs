@@ -65,6 +65,9 @@ public class RashiFalTests
         Assert.True(Driver.WaitFor(() => Driver.Text(M + "rashi1/playValueText") == ""), "the unsent board stays");
         string slot = Driver.Text(M + "gameIdText");
         Assert.True(Driver.WaitFor(() => Driver.Text(M + "gameIdText") != slot && R.remain_sec > 10, Stage.DrawSeconds), "no next draw");
+        string next = Driver.Text(M + "gameIdText");
+        // the countdown's end asks the result of the draw that ended, not of the one the socket has already moved on to
+        Assert.False(Driver.WaitFor(() => R.wWWForm.fields.Any(f => f.Key == "slote_id" && f.Value == next), 3), "the open draw's result was asked");
     }
 
     [Fact]

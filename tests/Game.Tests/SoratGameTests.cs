@@ -77,6 +77,9 @@ public class SoratGameTests
         int slot = int.Parse(Driver.Text(M + "gameIdText"));
         Assert.True(Driver.WaitFor(() => Stage.Seconds(Timer) > 11, Stage.DrawSeconds + 5), "no next draw");
         Assert.True(Stage.Shows(M + "gameIdText", (slot + 1).ToString()));
+        // the countdown's end asks the result of the draw that ended, not of the one the socket has already moved on to
+        Assert.False(Driver.WaitFor(() => SoratManager.sm.wWWForm.fields.Any(f => f.Key == "slote_id" && f.Value == (slot + 1).ToString()), 3),
+            "the open draw's result was asked");
     }
 
     [Fact]
