@@ -442,8 +442,8 @@ public class RashiFalManager : MonoBehaviour
                     if (playedGameList.Count > 0)
                     {
                         // total is the sum just read from the buttons, and totalPlayCount is
-                        // raised by every chip placed. The ticket goes ahead only when the first
-                        // is at least the second.
+                        // raised by every chip placed and lowered by every chip removed. The
+                        // ticket goes ahead only when the first is at least the second.
                         if (total >= totalPlayCount)
                         {
                             btnPrint.interactable = false;
@@ -621,7 +621,7 @@ public class RashiFalManager : MonoBehaviour
         {
             if (playedGameList[i].pred_game == pred)
             {
-                totalPlayCount += int.Parse(point);
+                totalPlayCount -= int.Parse(point);
                 // An entry whose stake would reach zero or less is removed instead of being kept
                 // with a non-positive point.
                 if (int.Parse(playedGameList[i].point) - int.Parse(point) <= 0)

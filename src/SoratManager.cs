@@ -746,7 +746,7 @@ public class SoratManager : MonoBehaviour
         {
             if (playedGameList[i].pred_game == pred)
             {
-                totalPlayCount += int.Parse(point);
+                totalPlayCount -= int.Parse(point);
                 // A row whose stake would fall to zero or below is removed. Otherwise it keeps the
                 // difference; for example, a row of "30" reduced by "10" becomes "20".
                 if (int.Parse(playedGameList[i].point) - int.Parse(point) <= 0)
