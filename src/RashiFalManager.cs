@@ -451,7 +451,7 @@ public class RashiFalManager : MonoBehaviour
 
                             // Betting is closed and the buttons disabled while the ticket is
                             // submitted. playGameNow turns them back on when the server answers
-                            // with a code.
+                            // with a code, or when the request fails.
                             isGameStart = false;
                             disableAllButton();
                             
@@ -768,6 +768,9 @@ public class RashiFalManager : MonoBehaviour
         if (www.error != null)
         {
             Debug.Log(www.error);
+            betInfoText.text = "Slow Internet Connection ! Bet Failed !";
+            btnPrint.interactable = true;
+            enableAllButton();
             if (getPlayGameRutine != null) StopCoroutine(getPlayGameRutine);
         }
         else
