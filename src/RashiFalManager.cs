@@ -1826,7 +1826,9 @@ public class RashiFalManager : MonoBehaviour
         {
             print(www.error);
 
+            yield return new WaitForSeconds(0.5f);
             if (getDrawTimeRutine != null) StopCoroutine(getDrawTimeRutine);
+            getDrawTimeRutine = StartCoroutine(getDrawTime());
         }
         else
         {

@@ -1682,10 +1682,12 @@ public class SoratManager : MonoBehaviour
         if (www.error != null)
         {
             print(www.error);
+            yield return new WaitForSeconds(0.5f);
             if (getDrawTimeRutine != null)
             {
                 StopCoroutine(getDrawTimeRutine);
             }
+            getDrawTimeRutine = StartCoroutine(getDrawTime());
             yield break;
         }
         print(www.downloadHandler.text);
