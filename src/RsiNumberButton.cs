@@ -88,8 +88,8 @@ public class RsiNumberButton : MonoBehaviour, IPointerClickHandler
         }
     }
     /// <summary>
-    /// oldPlay is cleared before the checks, so a repeat refused for low balance or a closed round
-    /// cannot be retried.
+    /// oldPlay is cleared before the checks, so a repeat refused for low balance, the 5000 limit or
+    /// a closed round cannot be retried.
     /// </summary>
     public void playRepeat()
     {
@@ -103,11 +103,18 @@ public class RsiNumberButton : MonoBehaviour, IPointerClickHandler
             {
                 if (RashiFalManager.sfm.point >= val)
                 {
-                    playValue = playValue + val;
-                    RashiFalManager.sfm.point = RashiFalManager.sfm.point - val;
-                    playValueText.text = playValue.ToString();
+                    if ((playValue + val) <= 5000)
+                    {
+                        playValue = playValue + val;
+                        RashiFalManager.sfm.point = RashiFalManager.sfm.point - val;
+                        playValueText.text = playValue.ToString();
 
-                    RashiFalManager.sfm.resetCounter();
+                        RashiFalManager.sfm.resetCounter();
+                    }
+                    else
+                    {
+                        RashiFalManager.sfm.betInfoText.text = "Bet Limit Over";
+                    }
                 }
                 else
                 {
@@ -118,7 +125,7 @@ public class RsiNumberButton : MonoBehaviour, IPointerClickHandler
     }
     /// <summary>
     /// Doubling stakes the current amount again. Example: 300 becomes 600 and costs 300 from
-    /// balance.
+    /// balance; like PlayNo, it is refused when the stake would pass 5000.
     /// </summary>
     public void playDouble()
     {
@@ -129,11 +136,18 @@ public class RsiNumberButton : MonoBehaviour, IPointerClickHandler
             {
                 if (RashiFalManager.sfm.point >= val)
                 {
-                    playValue = playValue + val;
-                    RashiFalManager.sfm.point = RashiFalManager.sfm.point - val;
-                    playValueText.text = playValue.ToString();
+                    if ((playValue + val) <= 5000)
+                    {
+                        playValue = playValue + val;
+                        RashiFalManager.sfm.point = RashiFalManager.sfm.point - val;
+                        playValueText.text = playValue.ToString();
 
-                    RashiFalManager.sfm.resetCounter();
+                        RashiFalManager.sfm.resetCounter();
+                    }
+                    else
+                    {
+                        RashiFalManager.sfm.betInfoText.text = "Bet Limit Over";
+                    }
                 }
                 else
                 {

@@ -85,7 +85,7 @@ public class SrNumButtons : MonoBehaviour, IPointerClickHandler
 
     /// <summary>
     /// Places last round's stake again. oldPlay is cleared before the checks, so a repeat can be
-    /// tried only once, even when it is refused for low balance or a closed round.
+    /// tried only once, even when it is refused for low balance, the 5000 limit or a closed round.
     /// </summary>
     public void playRepeat()
     {
@@ -97,12 +97,19 @@ public class SrNumButtons : MonoBehaviour, IPointerClickHandler
             {
                 if (SoratManager.sm.point >= p)
                 {
-                    // The repeated amount is added to any current stake and does not go through
-                    // the 5000 limit check.
-                    playValue = playValue + p;
-                    SoratManager.sm.point = SoratManager.sm.point - p;
-                    playValueText.text = playValue.ToString();
-                    SoratManager.sm.resetCounter();
+                    // The repeated amount is added to any current stake, as long as the stake
+                    // stays within the 5000 limit.
+                    if ((playValue + p) <= 5000)
+                    {
+                        playValue = playValue + p;
+                        SoratManager.sm.point = SoratManager.sm.point - p;
+                        playValueText.text = playValue.ToString();
+                        SoratManager.sm.resetCounter();
+                    }
+                    else
+                    {
+                        SoratManager.sm.betInfoText.text = "Bet Limit Over";
+                    }
                 }
                 else
                 {
@@ -114,7 +121,7 @@ public class SrNumButtons : MonoBehaviour, IPointerClickHandler
 
     /// <summary>
     /// Doubles the current stake by charging it again; for example, 300 becomes 600 and costs 300.
-    /// The 5000 limit is not checked here.
+    /// As in PlayNo, a stake that would pass 5000 is refused with "Bet Limit Over".
     /// </summary>
     public void playDouble()
     {
@@ -123,10 +130,17 @@ public class SrNumButtons : MonoBehaviour, IPointerClickHandler
         {
             if (SoratManager.sm.point >= p)
             {
-                playValue = playValue + p;
-                SoratManager.sm.point = SoratManager.sm.point - p;
-                playValueText.text = playValue.ToString();
-                SoratManager.sm.resetCounter();
+                if ((playValue + p) <= 5000)
+                {
+                    playValue = playValue + p;
+                    SoratManager.sm.point = SoratManager.sm.point - p;
+                    playValueText.text = playValue.ToString();
+                    SoratManager.sm.resetCounter();
+                }
+                else
+                {
+                    SoratManager.sm.betInfoText.text = "Bet Limit Over";
+                }
             }
             else
             {
