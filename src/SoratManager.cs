@@ -1438,7 +1438,6 @@ public class SoratManager : MonoBehaviour
                 SoundManager.sm.playSound(6);
             }
         }
-        slote_id = slot_ids;
         draw_date = draw_dates;
         draw_time = draw_times;
         // Seconds become mm:ss. For example, "75" gives 1 and 15, shown as "01:15".
@@ -1450,6 +1449,7 @@ public class SoratManager : MonoBehaviour
             slote_id = slot_ids;
             gameIdText.text = slote_id;
         }
+        slote_id = slot_ids;
         // Betting closes at 10 seconds or fewer. Only the message for exactly "10" also disables
         // the stake buttons; the others change the flag and text only.
         if (sec == "10")
