@@ -54,6 +54,12 @@ public class RashiFalTests
         Assert.True(Driver.WaitFor(() => Regex.IsMatch(Driver.Text(M + "timerText"), @"^00:\d\d$"), 3), "no Timer event");
 
         WaitOpen();
+        // the shell restarts the game when the connection is back; a draw-time request lost then is asked again
+        R.variables.baseUrl = "http://127.0.0.1:1/Api/";
+        R.gameStop();
+        R.gameStart();
+        R.variables.baseUrl = new Variables().baseUrl;
+        Assert.True(Driver.WaitFor(() => R.playButtons[0].interactable, 3), "the draw time was not asked again");
         Bet(1);
         Assert.Equal("10", Driver.Text(M + "rashi1/playValueText"));
         Assert.True(Driver.WaitFor(() => !R.playButtons[1].interactable, Stage.DrawSeconds - 13), "betting did not lock at 14 s");
@@ -107,6 +113,13 @@ public class RashiFalTests
     {
         Stage.SetPrint(false);
         Open();
+        WaitOpen();
+        R.variables.baseUrl = "http://127.0.0.1:1/Api/"; // the submit fails at network level
+        Bet(3);
+        Driver.Click(M + "btnPrint");
+        Assert.True(Stage.Shows(M + "betInfoText", "Slow Internet Connection ! Bet Failed !"), Driver.Text(M + "betInfoText"));
+        R.variables.baseUrl = new Variables().baseUrl;
+        Assert.True(Driver.WaitFor(() => R.btnPrint.interactable && R.playButtons[0].interactable && R.isGameStart), "betting did not reopen");
         int balance = ServerPoint();
         int printed = Stage.Prints().Length;
         Submit(5);

@@ -64,6 +64,13 @@ public class SoratGameTests
         var draw = JObject.Parse(Stage.Post("getDrawTime", ("gm_id", "4")));
         Assert.Equal((string)draw["slote_id"], Driver.Text(M + "gameIdText"));
         Assert.Equal((string)draw["draw_time"], Driver.Text(M + "drawTimeText"));
+        // the shell restarts the game when the connection is back; a draw-time request lost then is asked again
+        var sm = SoratManager.sm;
+        sm.variables.baseUrl = "http://127.0.0.1:1/Api/";
+        sm.gameStop();
+        sm.gameStart();
+        sm.variables.baseUrl = new Variables().baseUrl;
+        Assert.True(Driver.WaitFor(() => sm.playButtons[0].interactable, 3), "the draw time was not asked again");
 
         int before = Stage.Seconds(Timer);
         Driver.Click(M + "symbol1");
@@ -148,7 +155,14 @@ public class SoratGameTests
     {
         Stage.SetPrint(true);
         Open();
-        WaitOpen(14);
+        WaitOpen(16);
+        var sm = SoratManager.sm;
+        sm.variables.baseUrl = "http://127.0.0.1:1/Api/"; // the submit fails at network level
+        Driver.Click(M + "symbol1");
+        Driver.Click(M + "btnPrint");
+        Assert.True(Stage.Shows(M + "betInfoText", "Slow Internet Connection ! Bet Failed !"), Driver.Text(M + "betInfoText"));
+        sm.variables.baseUrl = new Variables().baseUrl;
+        Assert.True(Driver.WaitFor(() => sm.btnPrint.interactable && sm.playButtons[0].interactable && sm.isGameStart), "betting did not reopen");
         int balance = ServerPoint();
         int printed = Stage.Prints().Length;
         Driver.Click(M + "chip50");
