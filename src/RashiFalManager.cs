@@ -441,10 +441,9 @@ public class RashiFalManager : MonoBehaviour
                     }
                     if (playedGameList.Count > 0)
                     {
-                        // total is the sum just read from the buttons, and totalPlayCount is
-                        // raised by every chip placed and lowered by every chip removed. The
-                        // ticket goes ahead only when the first is at least the second.
-                        if (total >= totalPlayCount)
+                        // total is the sum just read from the buttons. The ticket goes ahead only
+                        // when the saved balance covers it.
+                        if (int.Parse(playerModel.point) >= total)
                         {
                             btnPrint.interactable = false;
                             barcode = "";

@@ -578,10 +578,10 @@ public class SoratManager : MonoBehaviour
                     }
                     if (playedGameList.Count > 0)
                     {
-                        // Submission goes ahead only when the stakes summed from the buttons are
-                        // at least totalPlayCount. Otherwise the "Insufficient Balance" message is
+                        // Submission goes ahead only when the saved balance covers the stakes
+                        // summed from the buttons. Otherwise the "Insufficient Balance" message is
                         // shown.
-                        if (num >= totalPlayCount)
+                        if (int.Parse(playerModel.point) >= num)
                         {
                             btnPrint.interactable = false;
                             barcode = "";
