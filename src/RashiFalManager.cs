@@ -441,17 +441,16 @@ public class RashiFalManager : MonoBehaviour
                     }
                     if (playedGameList.Count > 0)
                     {
-                        // total is the sum just read from the buttons, and totalPlayCount is
-                        // raised by every chip placed. The ticket goes ahead only when the first
-                        // is at least the second.
-                        if (total >= totalPlayCount)
+                        // total is the sum just read from the buttons. The ticket goes ahead only
+                        // when the saved balance covers it.
+                        if (int.Parse(playerModel.point) >= total)
                         {
                             btnPrint.interactable = false;
                             barcode = "";
 
                             // Betting is closed and the buttons disabled while the ticket is
                             // submitted. playGameNow turns them back on when the server answers
-                            // with a code.
+                            // with a code, or when the request fails.
                             isGameStart = false;
                             disableAllButton();
                             
@@ -538,6 +537,7 @@ public class RashiFalManager : MonoBehaviour
     IEnumerator drawAllClaim()
     {
         PlayerModel playerModel = localStorage.getUsers();
+        wWWForm = new WWWForm();
         wWWForm.AddField("gm_id", gm_id);
         wWWForm.AddField("ur_id", playerModel.ur_id);
 
@@ -620,7 +620,7 @@ public class RashiFalManager : MonoBehaviour
         {
             if (playedGameList[i].pred_game == pred)
             {
-                totalPlayCount += int.Parse(point);
+                totalPlayCount -= int.Parse(point);
                 // An entry whose stake would reach zero or less is removed instead of being kept
                 // with a non-positive point.
                 if (int.Parse(playedGameList[i].point) - int.Parse(point) <= 0)
@@ -757,6 +757,7 @@ public class RashiFalManager : MonoBehaviour
         // Serialize before btnResetClicked on the next line. That call replaces playedGameList
         // with an empty list, so moving the reset above this line would submit an empty ticket.
         string sends = JsonConvert.SerializeObject(playedGameList.ToArray());
+        wWWForm = new WWWForm();
         wWWForm.AddField("playData", sends);
         print(variables.baseUrl + variables.userClient + "playGameNows/");
         //to clear game
@@ -766,6 +767,9 @@ public class RashiFalManager : MonoBehaviour
         if (www.error != null)
         {
             Debug.Log(www.error);
+            betInfoText.text = "Slow Internet Connection ! Bet Failed !";
+            btnPrint.interactable = true;
+            enableAllButton();
             if (getPlayGameRutine != null) StopCoroutine(getPlayGameRutine);
         }
         else
@@ -808,6 +812,7 @@ public class RashiFalManager : MonoBehaviour
     IEnumerator getPrintInfo(string bar_codes, string slotes_id, string pdate)
     {
         PlayerModel playerModel = localStorage.getUsers();
+        wWWForm = new WWWForm();
         wWWForm.AddField("gm_id", gm_id);
         wWWForm.AddField("bar_code", bar_codes);
         wWWForm.AddField("slote_id", slotes_id);
@@ -1340,6 +1345,7 @@ public class RashiFalManager : MonoBehaviour
     IEnumerator getUserInfo()
     {
         PlayerModel localData = localStorage.getUsers();
+        wWWForm = new WWWForm();
         wWWForm.AddField("userid", localData.userid);
 
         UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getUserByUserid/", wWWForm);
@@ -1372,6 +1378,7 @@ public class RashiFalManager : MonoBehaviour
     IEnumerator getBarcodeLength()
     {
         PlayerModel localData = localStorage.getUsers();
+        wWWForm = new WWWForm();
         wWWForm.AddField("userid", localData.userid);
 
         UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getBarcodeLen/", wWWForm);
@@ -1407,6 +1414,7 @@ public class RashiFalManager : MonoBehaviour
 
     IEnumerator getResults()
     {
+        wWWForm = new WWWForm();
         wWWForm.AddField("gm_id", gm_id);
         wWWForm.AddField("record", "10");
         UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getResults/", wWWForm);
@@ -1715,6 +1723,7 @@ public class RashiFalManager : MonoBehaviour
     IEnumerator checkWin(string sl_id)
     {
         PlayerModel playerModel = localStorage.getUsers();
+        wWWForm = new WWWForm();
         wWWForm.AddField("ur_id", playerModel.ur_id);
         wWWForm.AddField("gm_id", gm_id);
         wWWForm.AddField("slote_id", sl_id);
@@ -1751,6 +1760,7 @@ public class RashiFalManager : MonoBehaviour
     IEnumerator drawClaim()
     {
         PlayerModel playerModel = localStorage.getUsers();
+        wWWForm = new WWWForm();
         wWWForm.AddField("bar_code", barcodeInput.text);
         wWWForm.AddField("ur_id", playerModel.ur_id);
         UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "drawClaim/", wWWForm);
@@ -1807,6 +1817,7 @@ public class RashiFalManager : MonoBehaviour
 
     IEnumerator getDrawTime()
     {
+        wWWForm = new WWWForm();
         wWWForm.AddField("gm_id", gm_id);
         UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getDrawTime/", wWWForm);
         yield return www.SendWebRequest();
@@ -1814,7 +1825,9 @@ public class RashiFalManager : MonoBehaviour
         {
             print(www.error);
 
+            yield return new WaitForSeconds(0.5f);
             if (getDrawTimeRutine != null) StopCoroutine(getDrawTimeRutine);
+            getDrawTimeRutine = StartCoroutine(getDrawTime());
         }
         else
         {
@@ -1865,8 +1878,10 @@ public class RashiFalManager : MonoBehaviour
         if (getDrawTimeRutine != null) StopCoroutine(getDrawTimeRutine);
 
 
-        // remain_sec changes inside the loop, so the bound is fixed from its starting value.
+        // remain_sec changes inside the loop, so the bound is fixed from its starting value. The
+        // slot is kept too: the next draw's slot can reach slote_id before the countdown ends.
         int final_sec = remain_sec;
+        string sl_id = slote_id;
 
         // Runs final_sec + 1 ticks, counting the display down from remain_sec toward 00.
         // Afterwards it asks for this slot's result and polls for the next draw time.
@@ -1908,18 +1923,19 @@ public class RashiFalManager : MonoBehaviour
         }
 
         if (startTimerCorutine != null) StopCoroutine(startTimerCorutine);
-        StartCoroutine(getRewinRes());
+        StartCoroutine(getRewinRes(sl_id));
         if (getDrawTimeRutine != null) StopCoroutine(getDrawTimeRutine);
         getDrawTimeRutine = StartCoroutine(getDrawTime());
 
     }
 
-    IEnumerator getRewinRes()
+    IEnumerator getRewinRes(string sl_id)
     {
         PlayerModel playerModel = localStorage.getUsers();
+        wWWForm = new WWWForm();
         wWWForm.AddField("ur_id", playerModel.ur_id);
         wWWForm.AddField("gm_id", gm_id);
-        wWWForm.AddField("slote_id", slote_id);
+        wWWForm.AddField("slote_id", sl_id);
 
         UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getRewinRes/", wWWForm);
         yield return www.SendWebRequest();
@@ -1935,7 +1951,7 @@ public class RashiFalManager : MonoBehaviour
             // no delay beyond the network round trip.
             if (response.code == "waiting")
             {
-                StartCoroutine(getRewinRes());
+                StartCoroutine(getRewinRes(sl_id));
             }
             else
             {
@@ -1954,7 +1970,7 @@ public class RashiFalManager : MonoBehaviour
 
                 // On any other answer, code carries the result number, message the multiplier and
                 // extaData the total win.
-                spinScrollRutine = StartCoroutine(resultScrollAnimation(int.Parse(response.code), res_ex, slote_id));
+                spinScrollRutine = StartCoroutine(resultScrollAnimation(int.Parse(response.code), res_ex, sl_id));
 
                 if (sowResultRutine != null) StopCoroutine(sowResultRutine);
                 sowResultRutine = StartCoroutine(ShowResultWin(response.extaData));

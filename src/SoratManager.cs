@@ -578,10 +578,10 @@ public class SoratManager : MonoBehaviour
                     }
                     if (playedGameList.Count > 0)
                     {
-                        // Submission goes ahead only when the stakes summed from the buttons are
-                        // at least totalPlayCount. Otherwise the "Insufficient Balance" message is
+                        // Submission goes ahead only when the saved balance covers the stakes
+                        // summed from the buttons. Otherwise the "Insufficient Balance" message is
                         // shown.
-                        if (num >= totalPlayCount)
+                        if (int.Parse(playerModel.point) >= num)
                         {
                             btnPrint.interactable = false;
                             barcode = "";
@@ -675,6 +675,7 @@ public class SoratManager : MonoBehaviour
     private IEnumerator drawAllClaim()
     {
         PlayerModel playerModel = localStorage.getUsers();
+        wWWForm = new WWWForm();
         wWWForm.AddField("gm_id", gm_id);
         wWWForm.AddField("ur_id", playerModel.ur_id);
         UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "drawClaimAll/", wWWForm);
@@ -745,7 +746,7 @@ public class SoratManager : MonoBehaviour
         {
             if (playedGameList[i].pred_game == pred)
             {
-                totalPlayCount += int.Parse(point);
+                totalPlayCount -= int.Parse(point);
                 // A row whose stake would fall to zero or below is removed. Otherwise it keeps the
                 // difference; for example, a row of "30" reduced by "10" becomes "20".
                 if (int.Parse(playedGameList[i].point) - int.Parse(point) <= 0)
@@ -864,6 +865,7 @@ public class SoratManager : MonoBehaviour
         // The stakes are serialized before the reset below clears them. Swapping these two steps
         // would send an empty list.
         string value = JsonConvert.SerializeObject(playedGameList.ToArray());
+        wWWForm = new WWWForm();
         wWWForm.AddField("playData", value);
         print(variables.baseUrl + variables.userClient + "playGameNows/");
         btnResetClicked();
@@ -872,6 +874,9 @@ public class SoratManager : MonoBehaviour
         if (www.error != null)
         {
             Debug.Log(www.error);
+            betInfoText.text = "Slow Internet Connection ! Bet Failed !";
+            btnPrint.interactable = true;
+            enableAllButton();
             if (getPlayGameRutine != null)
             {
                 StopCoroutine(getPlayGameRutine);
@@ -919,6 +924,7 @@ public class SoratManager : MonoBehaviour
     private IEnumerator getPrintInfo(string bar_codes, string slotes_id, string pdate)
     {
         PlayerModel playerModel = localStorage.getUsers();
+        wWWForm = new WWWForm();
         wWWForm.AddField("gm_id", gm_id);
         wWWForm.AddField("bar_code", bar_codes);
         wWWForm.AddField("slote_id", slotes_id);
@@ -1289,6 +1295,7 @@ public class SoratManager : MonoBehaviour
     private IEnumerator getUserInfo()
     {
         PlayerModel playerModel = localStorage.getUsers();
+        wWWForm = new WWWForm();
         wWWForm.AddField("userid", playerModel.userid);
         UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getUserByUserid/", wWWForm);
         yield return www.SendWebRequest();
@@ -1330,6 +1337,7 @@ public class SoratManager : MonoBehaviour
 
     private IEnumerator getResults()
     {
+        wWWForm = new WWWForm();
         wWWForm.AddField("gm_id", gm_id);
         wWWForm.AddField("record", "20");
         UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getResults/", wWWForm);
@@ -1430,7 +1438,6 @@ public class SoratManager : MonoBehaviour
                 SoundManager.sm.playSound(6);
             }
         }
-        slote_id = slot_ids;
         draw_date = draw_dates;
         draw_time = draw_times;
         // Seconds become mm:ss. For example, "75" gives 1 and 15, shown as "01:15".
@@ -1442,6 +1449,7 @@ public class SoratManager : MonoBehaviour
             slote_id = slot_ids;
             gameIdText.text = slote_id;
         }
+        slote_id = slot_ids;
         // Betting closes at 10 seconds or fewer. Only the message for exactly "10" also disables
         // the stake buttons; the others change the flag and text only.
         if (sec == "10")
@@ -1579,6 +1587,7 @@ public class SoratManager : MonoBehaviour
     private IEnumerator checkWin(string sl_id)
     {
         PlayerModel playerModel = localStorage.getUsers();
+        wWWForm = new WWWForm();
         wWWForm.AddField("ur_id", playerModel.ur_id);
         wWWForm.AddField("gm_id", gm_id);
         wWWForm.AddField("slote_id", sl_id);
@@ -1612,6 +1621,7 @@ public class SoratManager : MonoBehaviour
     private IEnumerator drawClaim()
     {
         PlayerModel playerModel = localStorage.getUsers();
+        wWWForm = new WWWForm();
         wWWForm.AddField("bar_code", barcodeInput.text);
         wWWForm.AddField("ur_id", playerModel.ur_id);
         UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "drawClaim/", wWWForm);
@@ -1665,16 +1675,19 @@ public class SoratManager : MonoBehaviour
 
     private IEnumerator getDrawTime()
     {
+        wWWForm = new WWWForm();
         wWWForm.AddField("gm_id", gm_id);
         UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getDrawTime/", wWWForm);
         yield return www.SendWebRequest();
         if (www.error != null)
         {
             print(www.error);
+            yield return new WaitForSeconds(0.5f);
             if (getDrawTimeRutine != null)
             {
                 StopCoroutine(getDrawTimeRutine);
             }
+            getDrawTimeRutine = StartCoroutine(getDrawTime());
             yield break;
         }
         print(www.downloadHandler.text);
@@ -1728,8 +1741,10 @@ public class SoratManager : MonoBehaviour
             StopCoroutine(getDrawTimeRutine);
         }
         // The loop runs final_sec + 1 times and shows remain_sec before decrementing it. For a
-        // remain_sec of 75, the first tick shows "01:15" and the last shows "00:00".
+        // remain_sec of 75, the first tick shows "01:15" and the last shows "00:00". The slot is
+        // kept too: the next draw's slot can reach slote_id before the countdown ends.
         int final_sec = remain_sec;
+        string sl_id = slote_id;
         for (int i = 0; i <= final_sec; i++)
         {
             string arg = "";
@@ -1786,7 +1801,7 @@ public class SoratManager : MonoBehaviour
         }
         // When the countdown ends, two things start together: a request for this draw's result,
         // and a request for the next draw's time, which restarts the cycle.
-        StartCoroutine(getRewinRes());
+        StartCoroutine(getRewinRes(sl_id));
         if (getDrawTimeRutine != null)
         {
             StopCoroutine(getDrawTimeRutine);
@@ -1798,12 +1813,13 @@ public class SoratManager : MonoBehaviour
     /// This endpoint reuses the generic Response fields. code holds the result number, message
     /// holds the multiplier ("" or "0" mean 1x), and extaData holds the total win.
     /// </summary>
-    private IEnumerator getRewinRes()
+    private IEnumerator getRewinRes(string sl_id)
     {
         PlayerModel playerModel = localStorage.getUsers();
+        wWWForm = new WWWForm();
         wWWForm.AddField("ur_id", playerModel.ur_id);
         wWWForm.AddField("gm_id", gm_id);
-        wWWForm.AddField("slote_id", slote_id);
+        wWWForm.AddField("slote_id", sl_id);
         UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getRewinRes/", wWWForm);
         yield return www.SendWebRequest();
         if (www.error != null)
@@ -1815,12 +1831,12 @@ public class SoratManager : MonoBehaviour
         Response response = JsonUtility.FromJson<Response>(www.downloadHandler.text);
         if (response.code == "waiting")
         {
-            StartCoroutine(getRewinRes());
+            StartCoroutine(getRewinRes(sl_id));
             yield break;
         }
         int exs = 1;
         exs = ((!(response.message == "") && !(response.message == "0")) ? int.Parse(response.message) : 1);
-        spinScrollRutine = StartCoroutine(resultScrollAnimation(int.Parse(response.code), exs, slote_id));
+        spinScrollRutine = StartCoroutine(resultScrollAnimation(int.Parse(response.code), exs, sl_id));
         if (sowResultRutine != null)
         {
             StopCoroutine(sowResultRutine);
@@ -1882,6 +1898,7 @@ public class SoratManager : MonoBehaviour
     private IEnumerator getBarcodeLength()
     {
         PlayerModel playerModel = localStorage.getUsers();
+        wWWForm = new WWWForm();
         wWWForm.AddField("userid", playerModel.userid);
         UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getBarcodeLen/", wWWForm);
         yield return www.SendWebRequest();

@@ -54,6 +54,12 @@ public class RashiFalTests
         Assert.True(Driver.WaitFor(() => Regex.IsMatch(Driver.Text(M + "timerText"), @"^00:\d\d$"), 3), "no Timer event");
 
         WaitOpen();
+        // the shell restarts the game when the connection is back; a draw-time request lost then is asked again
+        R.variables.baseUrl = "http://127.0.0.1:1/Api/";
+        R.gameStop();
+        R.gameStart();
+        R.variables.baseUrl = new Variables().baseUrl;
+        Assert.True(Driver.WaitFor(() => R.playButtons[0].interactable, 3), "the draw time was not asked again");
         Bet(1);
         Assert.Equal("10", Driver.Text(M + "rashi1/playValueText"));
         Assert.True(Driver.WaitFor(() => !R.playButtons[1].interactable, Stage.DrawSeconds - 13), "betting did not lock at 14 s");
@@ -65,6 +71,9 @@ public class RashiFalTests
         Assert.True(Driver.WaitFor(() => Driver.Text(M + "rashi1/playValueText") == ""), "the unsent board stays");
         string slot = Driver.Text(M + "gameIdText");
         Assert.True(Driver.WaitFor(() => Driver.Text(M + "gameIdText") != slot && R.remain_sec > 10, Stage.DrawSeconds), "no next draw");
+        string next = Driver.Text(M + "gameIdText");
+        // the countdown's end asks the result of the draw that ended, not of the one the socket has already moved on to
+        Assert.False(Driver.WaitFor(() => R.wWWForm.fields.Any(f => f.Key == "slote_id" && f.Value == next), 3), "the open draw's result was asked");
     }
 
     [Fact]
@@ -104,6 +113,13 @@ public class RashiFalTests
     {
         Stage.SetPrint(false);
         Open();
+        WaitOpen();
+        R.variables.baseUrl = "http://127.0.0.1:1/Api/"; // the submit fails at network level
+        Bet(3);
+        Driver.Click(M + "btnPrint");
+        Assert.True(Stage.Shows(M + "betInfoText", "Slow Internet Connection ! Bet Failed !"), Driver.Text(M + "betInfoText"));
+        R.variables.baseUrl = new Variables().baseUrl;
+        Assert.True(Driver.WaitFor(() => R.btnPrint.interactable && R.playButtons[0].interactable && R.isGameStart), "betting did not reopen");
         int balance = ServerPoint();
         int printed = Stage.Prints().Length;
         Submit(5);
@@ -177,6 +193,8 @@ public class RashiFalTests
         Assert.True(Stage.Shows(M + "balanceText", (balance + win).ToString()));
         Assert.Equal("Barcode Already Claimed", Claim(won, "PopupInfo/DrawCliam/ClaimMessage"));
         Assert.Equal("Better luck Next time..", Claim(lost, "PopupInfo/DrawCliam/ClaimMessage"));
+        var keys = Stage.FormKeys(R.wWWForm);
+        Assert.Equal(keys.Distinct().Count(), keys.Length);
 
         Driver.Click(M + "btnAllClaim");
         Assert.True(Driver.WaitFor(() => Driver.Find(M + "PopupInfo/AllClaim").transform.localScale.x == 1f), "no all-claim popup");
