@@ -723,6 +723,7 @@ public class GoldenChakriManager : MonoBehaviour
     private IEnumerator getRewinRes()
     {
         PlayerModel users = localStorage.getUsers();
+        wWWForm = new WWWForm();
         wWWForm.AddField("ur_id", users.ur_id);
         wWWForm.AddField("gm_id", gm_id);
         wWWForm.AddField("slote_id", slote_id);
@@ -919,6 +920,7 @@ public class GoldenChakriManager : MonoBehaviour
     private IEnumerator checkWin(string sl_id)
     {
         PlayerModel users = localStorage.getUsers();
+        wWWForm = new WWWForm();
         wWWForm.AddField("ur_id", users.ur_id);
         wWWForm.AddField("gm_id", gm_id);
         wWWForm.AddField("slote_id", sl_id);
@@ -965,6 +967,7 @@ public class GoldenChakriManager : MonoBehaviour
     public Coroutine getResultRutine;
     private IEnumerator getResults()
     {
+        wWWForm = new WWWForm();
         wWWForm.AddField("gm_id", gm_id);
         wWWForm.AddField("record", "10");
         UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getResults/", wWWForm);
@@ -1027,6 +1030,7 @@ public class GoldenChakriManager : MonoBehaviour
 
     private IEnumerator getResults2()
     {
+        wWWForm = new WWWForm();
         wWWForm.AddField("gm_id", gm_id);
         // This fills the second panel with 20 records, against 10 for getResults.
         wWWForm.AddField("record", "20");
@@ -1071,6 +1075,7 @@ public class GoldenChakriManager : MonoBehaviour
     public Coroutine getDrawTimeRutine;
     private IEnumerator getDrawTime()
     {
+        wWWForm = new WWWForm();
         wWWForm.AddField("gm_id", gm_id);
         UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getDrawTime/", wWWForm);
         yield return www.SendWebRequest();
@@ -1217,6 +1222,7 @@ public class GoldenChakriManager : MonoBehaviour
         // playedGameList. Moving the reset above this line would send an empty array.
         string printData = JsonConvert.SerializeObject(playedGameList.ToArray());
         print("printData:"+printData);
+        wWWForm = new WWWForm();
         wWWForm.AddField("playData", printData);
         print(variables.baseUrl + variables.userClient + "playGameNows/");
         // This clears the selection and reloads the balance from local storage while the request
@@ -1270,6 +1276,7 @@ public class GoldenChakriManager : MonoBehaviour
     private IEnumerator getPrintInfo(string bar_codes, string slote_ids, string p_dates)
     {
         PlayerModel users = localStorage.getUsers();
+        wWWForm = new WWWForm();
         wWWForm.AddField("gm_id", gm_id);
         wWWForm.AddField("bar_code", bar_codes);
         wWWForm.AddField("slote_id", slote_ids);
@@ -1307,6 +1314,7 @@ public class GoldenChakriManager : MonoBehaviour
     private IEnumerator drawAllClaim()
     {
         PlayerModel users = localStorage.getUsers();
+        wWWForm = new WWWForm();
         wWWForm.AddField("gm_id", gm_id);
         wWWForm.AddField("ur_id", users.ur_id);
         UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "drawClaimAll/", wWWForm);
@@ -1335,6 +1343,7 @@ public class GoldenChakriManager : MonoBehaviour
     private IEnumerator drawClaim()
     {
         PlayerModel users = localStorage.getUsers();
+        wWWForm = new WWWForm();
         wWWForm.AddField("bar_code", barcodeInput.text);
         wWWForm.AddField("ur_id", users.ur_id);
         UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "drawClaim/", wWWForm); 
@@ -1728,6 +1737,7 @@ public class GoldenChakriManager : MonoBehaviour
     private IEnumerator getBarcodeLength()
     {
         PlayerModel users = localStorage.getUsers();
+        wWWForm = new WWWForm();
         wWWForm.AddField("userid", users.userid);
         UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getBarcodeLen/", wWWForm);
         yield return www.SendWebRequest();

@@ -829,6 +829,7 @@ public class GreenChakriManager : MonoBehaviour
 
         PlayerModel users = localStorage.getUsers();
 
+        wWWForm = new WWWForm();
         wWWForm.AddField("userid", users.userid);
 
         UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getBarcodeLen/", wWWForm);
@@ -859,6 +860,7 @@ public class GreenChakriManager : MonoBehaviour
 
         PlayerModel users = localStorage.getUsers();
 
+        wWWForm = new WWWForm();
         wWWForm.AddField("ur_id", users.ur_id);
         wWWForm.AddField("gm_id", gm_id);
         wWWForm.AddField("slote_id", slote_id);
@@ -1006,6 +1008,7 @@ public class GreenChakriManager : MonoBehaviour
     IEnumerator getResults()
     {
 
+        wWWForm = new WWWForm();
         wWWForm.AddField("gm_id", gm_id);
         wWWForm.AddField("record", "10");
 
@@ -1078,6 +1081,7 @@ public class GreenChakriManager : MonoBehaviour
     IEnumerator getDrawTime()
     {
 
+        wWWForm = new WWWForm();
         wWWForm.AddField("gm_id", gm_id);
 
         UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getDrawTime/", wWWForm);
@@ -1236,6 +1240,7 @@ public class GreenChakriManager : MonoBehaviour
         string dataArray = JsonConvert.SerializeObject(playedGameList.ToArray());
         print("printData:" + dataArray);
 
+        wWWForm = new WWWForm();
         wWWForm.AddField("playData", dataArray);
         print(variables.baseUrl + variables.userClient + "playGameNows/");
 
@@ -1295,6 +1300,7 @@ public class GreenChakriManager : MonoBehaviour
 
         PlayerModel users = localStorage.getUsers();
 
+        wWWForm = new WWWForm();
         wWWForm.AddField("gm_id", gm_id);
         wWWForm.AddField("bar_code", bar_codes);
         wWWForm.AddField("slote_id", slote_ids);
@@ -1339,6 +1345,7 @@ public class GreenChakriManager : MonoBehaviour
     {
 
         PlayerModel users = localStorage.getUsers();
+        wWWForm = new WWWForm();
         wWWForm.AddField("gm_id", gm_id);
         wWWForm.AddField("ur_id", users.ur_id);
 
@@ -1373,6 +1380,7 @@ public class GreenChakriManager : MonoBehaviour
 
         PlayerModel users = localStorage.getUsers();
 
+        wWWForm = new WWWForm();
         wWWForm.AddField("bar_code", barcodeInput.text);
         wWWForm.AddField("ur_id", users.ur_id);
 
@@ -1437,6 +1445,7 @@ public class GreenChakriManager : MonoBehaviour
 
         PlayerModel users = localStorage.getUsers();
 
+        wWWForm = new WWWForm();
         wWWForm.AddField("ur_id", users.ur_id);
         wWWForm.AddField("gm_id", gm_id);
         wWWForm.AddField("slote_id", sl_id);

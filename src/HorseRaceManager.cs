@@ -172,7 +172,7 @@ public class HorseRaceManager : MonoBehaviour
         btnFour.onClick.AddListener(() => btnFourClicked());
         btnEight.onClick.AddListener(() => btnEightClicked());
         btnTen.onClick.AddListener(() => btnTenClicked());
-        // These requests all post through the one shared wWWForm and start in the same frame.
+        // These requests start in the same frame; each posts a fresh wWWForm.
         getUserInfoRutine = StartCoroutine(getUserInfo());
         StartCoroutine(getGameTimer());
         getResultRutine = StartCoroutine(getResults());
@@ -509,6 +509,7 @@ public class HorseRaceManager : MonoBehaviour
     IEnumerator drawAllClaim()
     {
         PlayerModel playerModel = localStorage.getUsers();
+        wWWForm = new WWWForm();
         wWWForm.AddField("gm_id", gm_id);
         wWWForm.AddField("ur_id", playerModel.ur_id);
         print(variables.baseUrl + variables.userClient + "drawClaimAll/");
@@ -714,6 +715,7 @@ public class HorseRaceManager : MonoBehaviour
         isGameStart = false;
         betInfoText.text = "Please Wait For Bet Submit";
         string playData = JsonConvert.SerializeObject(playedGameList.ToArray());
+        wWWForm = new WWWForm();
         wWWForm.AddField("playData", playData);
         print(variables.baseUrl + variables.userClient + "playGameNows/");
         // btnResetClicked empties playedGameList. Because playData is already a string, the
@@ -782,6 +784,7 @@ public class HorseRaceManager : MonoBehaviour
     IEnumerator getPrintInfo(string bar_codes, string slotes_id, string pdate)
     {
         PlayerModel playerModel = localStorage.getUsers();
+        wWWForm = new WWWForm();
         wWWForm.AddField("gm_id", gm_id);
         wWWForm.AddField("bar_code", bar_codes);
         wWWForm.AddField("slote_id", slotes_id);
@@ -1175,6 +1178,7 @@ public class HorseRaceManager : MonoBehaviour
     IEnumerator getUserInfo()
     {
         PlayerModel playerModel = localStorage.getUsers();
+        wWWForm = new WWWForm();
         wWWForm.AddField("userid", playerModel.userid);
         UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getUserByUserid/", wWWForm);
         yield return www.SendWebRequest();
@@ -1205,6 +1209,7 @@ public class HorseRaceManager : MonoBehaviour
     IEnumerator getGameTimer()
     {
         PlayerModel playerModel = localStorage.getUsers();
+        wWWForm = new WWWForm();
         wWWForm.AddField("gm_id", gm_id);
         UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getGameTimes/", wWWForm);
         yield return www.SendWebRequest();
@@ -1239,6 +1244,7 @@ public class HorseRaceManager : MonoBehaviour
     //----------------result api------------------------//
     IEnumerator getResults()
     {
+        wWWForm = new WWWForm();
         wWWForm.AddField("gm_id", gm_id);
         wWWForm.AddField("record", "30");
         UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getResults/", wWWForm);
@@ -1540,6 +1546,7 @@ public class HorseRaceManager : MonoBehaviour
     IEnumerator checkWin(string sl_id)
     {
         PlayerModel playerModel = localStorage.getUsers();
+        wWWForm = new WWWForm();
         wWWForm.AddField("ur_id", playerModel.ur_id);
         wWWForm.AddField("gm_id", gm_id);
         wWWForm.AddField("slote_id", sl_id);
@@ -1577,6 +1584,7 @@ public class HorseRaceManager : MonoBehaviour
     IEnumerator drawClaim()
     {
         PlayerModel playerModel = localStorage.getUsers();
+        wWWForm = new WWWForm();
         wWWForm.AddField("bar_code", barcodeInput.text);
         wWWForm.AddField("ur_id", playerModel.ur_id);
         UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "drawClaim/", wWWForm);
@@ -1632,6 +1640,7 @@ public class HorseRaceManager : MonoBehaviour
     /// </summary>
     private IEnumerator getDrawTime()
     {
+        wWWForm = new WWWForm();
         wWWForm.AddField("gm_id", gm_id);
         UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getDrawTime/", wWWForm);
         yield return www.SendWebRequest();
@@ -1783,6 +1792,7 @@ public class HorseRaceManager : MonoBehaviour
     IEnumerator getRewinRes()
     {
         PlayerModel playerModel = localStorage.getUsers();
+        wWWForm = new WWWForm();
         wWWForm.AddField("ur_id", playerModel.ur_id);
         wWWForm.AddField("gm_id", gm_id);
         wWWForm.AddField("slote_id", slote_id);
@@ -1877,6 +1887,7 @@ public class HorseRaceManager : MonoBehaviour
     IEnumerator getBarcodeLength()
     {
         PlayerModel playerModel = localStorage.getUsers();
+        wWWForm = new WWWForm();
         wWWForm.AddField("userid", playerModel.userid);
         UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getBarcodeLen/", wWWForm);
         yield return www.SendWebRequest();

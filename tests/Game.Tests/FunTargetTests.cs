@@ -142,6 +142,9 @@ public class FunTargetTests
         Driver.Click(M + "btnBet");
         Assert.True(Stage.Shows(M + "betInfoText", "Please Play Game"));
         Submit(1);
+        // each request posts a form of its own fields only
+        var keys = Stage.FormKeys(GoldenChakriManager.gcm.wWWForm);
+        Assert.Equal(keys.Distinct().Count(), keys.Length);
     }
 
     [Fact]

@@ -132,6 +132,9 @@ public class FunTargetTimerTests
         string all = Submit(10, 0, 1, 2, 3, 4, 5, 6, 7, 8, 9);
         Stage.SetPrint(true);
         Claim(low, "Waiting For Result");
+        // each request posts a form of its own fields only
+        var keys = Stage.FormKeys(GreenChakriManager.gcm.wWWForm);
+        Assert.Equal(keys.Distinct().Count(), keys.Length);
         Driver.Click(G + "chip5");
         Driver.Click(G + "num5");
         Assert.Equal("5", Driver.Text(G + "num5/playValueText"));

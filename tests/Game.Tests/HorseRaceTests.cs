@@ -169,6 +169,9 @@ public class HorseRaceTests
         WaitOpen();
         Bet(3);
         Submit();
+        // each request posts a form of its own fields only
+        var keys = Stage.FormKeys(HorseRaceManager.hrm.wWWForm);
+        Assert.Equal(keys.Distinct().Count(), keys.Length);
     }
 
     [Fact]
