@@ -720,13 +720,13 @@ public class GoldenChakriManager : MonoBehaviour
 
     public Coroutine spingWheelAnimRutine;
 
-    private IEnumerator getRewinRes()
+    private IEnumerator getRewinRes(string sl_id)
     {
         PlayerModel users = localStorage.getUsers();
         wWWForm = new WWWForm();
         wWWForm.AddField("ur_id", users.ur_id);
         wWWForm.AddField("gm_id", gm_id);
-        wWWForm.AddField("slote_id", slote_id);
+        wWWForm.AddField("slote_id", sl_id);
         UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getRewinRes/", wWWForm);
         yield return www.SendWebRequest();
         if (www.error != null)
@@ -740,7 +740,7 @@ public class GoldenChakriManager : MonoBehaviour
             // no delay between polls.
             if (re.code == "waiting")
             {
-                StartCoroutine(getRewinRes());
+                StartCoroutine(getRewinRes(sl_id));
             }
             else
             {
@@ -750,7 +750,7 @@ public class GoldenChakriManager : MonoBehaviour
                 }
                 // re.code carries the drawn digit and re.extaData the multiplier code. Both are
                 // passed on to drive the wheel.
-                spingWheelAnimRutine = StartCoroutine(startWheelAnimSpin(re.code, re.extaData, slote_id));
+                spingWheelAnimRutine = StartCoroutine(startWheelAnimSpin(re.code, re.extaData, sl_id));
             }
         }
     }
@@ -1202,10 +1202,9 @@ public class GoldenChakriManager : MonoBehaviour
             StopCoroutine(startTimerCorutine);
         }
         lightAnimator.SetBool("lightOn", false);
-        // StartCoroutine runs getRewinRes up to its first yield at once, so it adds the current
-        // slote_id to the form before getDrawTime on the next lines can replace it with the next
-        // round's slot.
-        StartCoroutine(getRewinRes());
+        // getRewinRes is given the ended round's slote_id, which getDrawTime on the next lines
+        // replaces with the next round's slot.
+        StartCoroutine(getRewinRes(slote_id));
         if (getDrawTimeRutine != null)
         {
             StopCoroutine(getDrawTimeRutine);

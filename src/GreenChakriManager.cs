@@ -855,7 +855,7 @@ public class GreenChakriManager : MonoBehaviour
 
     }
 
-    IEnumerator getRewinRes()
+    IEnumerator getRewinRes(string sl_id)
     {
 
         PlayerModel users = localStorage.getUsers();
@@ -863,7 +863,7 @@ public class GreenChakriManager : MonoBehaviour
         wWWForm = new WWWForm();
         wWWForm.AddField("ur_id", users.ur_id);
         wWWForm.AddField("gm_id", gm_id);
-        wWWForm.AddField("slote_id", slote_id);
+        wWWForm.AddField("slote_id", sl_id);
 
         UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getRewinRes/", wWWForm);
         yield return www.SendWebRequest();
@@ -879,7 +879,7 @@ public class GreenChakriManager : MonoBehaviour
 
             if (res.code == "waiting")
             {
-                StartCoroutine(getRewinRes());
+                StartCoroutine(getRewinRes(sl_id));
             }
             else
             {
@@ -888,7 +888,7 @@ public class GreenChakriManager : MonoBehaviour
                     StopCoroutine(spingWheelAnimRutine);
                 }
 
-                spingWheelAnimRutine = StartCoroutine(startWheelAnimSpin(res.code, res.extaData, slote_id));
+                spingWheelAnimRutine = StartCoroutine(startWheelAnimSpin(res.code, res.extaData, sl_id));
 
 
             }
@@ -1219,7 +1219,7 @@ public class GreenChakriManager : MonoBehaviour
             StopCoroutine(startTimerCorutine);
         }
         lightAnimator.SetBool("lightOn", false);
-        StartCoroutine(getRewinRes());
+        StartCoroutine(getRewinRes(slote_id));
 
         if (getDrawTimeRutine != null)
         {

@@ -1776,8 +1776,8 @@ public class HorseRaceManager : MonoBehaviour
             StopCoroutine(startTimerCorutine);
         }
         // The result request is started before the draw-time poll restarts. Both run at the same
-        // time and share wWWForm.
-        StartCoroutine(getRewinRes());
+        // time; getRewinRes keeps the slote_id it is given through its retries.
+        StartCoroutine(getRewinRes(slote_id));
         if (getDrawTimeRutine != null)
         {
             StopCoroutine(getDrawTimeRutine);
@@ -1789,13 +1789,13 @@ public class HorseRaceManager : MonoBehaviour
     /// Polls the server until the slot's result is ready. A "waiting" code starts the same request
     /// again right away, with no delay.
     /// </summary>
-    IEnumerator getRewinRes()
+    IEnumerator getRewinRes(string sl_id)
     {
         PlayerModel playerModel = localStorage.getUsers();
         wWWForm = new WWWForm();
         wWWForm.AddField("ur_id", playerModel.ur_id);
         wWWForm.AddField("gm_id", gm_id);
-        wWWForm.AddField("slote_id", slote_id);
+        wWWForm.AddField("slote_id", sl_id);
         UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getRewinRes/", wWWForm);
         yield return www.SendWebRequest();
         if (www.error != null)
@@ -1808,7 +1808,7 @@ public class HorseRaceManager : MonoBehaviour
             Response response = JsonUtility.FromJson<Response>(www.downloadHandler.text);
             if (response.code == "waiting")
             {
-                StartCoroutine(getRewinRes());
+                StartCoroutine(getRewinRes(sl_id));
             }
             else
             {
