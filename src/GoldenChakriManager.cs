@@ -1232,6 +1232,9 @@ public class GoldenChakriManager : MonoBehaviour
         if (www.error != null)
         {
             Debug.Log(www.error);
+            betInfoText.text = "Slow Internet Connection ! Bet Failed !";
+            btnBet.interactable = true;
+            enableAllButton();
             if (getPlayGameRutine != null)
             {
                 StopCoroutine(getPlayGameRutine);
@@ -1246,8 +1249,8 @@ public class GoldenChakriManager : MonoBehaviour
             Response re = JsonUtility.FromJson<Response>(www.downloadHandler.text);
             if (re.code == "success")
             {
-                // isGameStart is only restored on success. After a network error it stays false
-                // and the buttons stay disabled.
+                // isGameStart is only restored on success. After a network error or a failed code
+                // it stays false until getDrawTime opens the next round; the buttons come back on.
                 isGameStart = true;
                 betInfoText.text = "Bet Submit Success";
                 btnResetClicked();

@@ -723,11 +723,14 @@ public class HorseRaceManager : MonoBehaviour
         btnResetClicked();
         UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "playGameNows", wWWForm);
         yield return www.SendWebRequest();
-        // On a transport error the print button and chips stay disabled, while isGameStart was
-        // already set false above.
+        // On a transport error, as on a failed code, the player is told and the print button and
+        // chips come back on; isGameStart, set false above, reopens with the socket's timer.
         if (www.error != null)
         {
             Debug.Log(www.error);
+            betInfoText.text = "Slow Internet Connection ! Bet Failed !";
+            btnPrint.interactable = true;
+            enableAllButton();
             if (getPlayGameRutine != null)
             {
                 StopCoroutine(getPlayGameRutine);
