@@ -1082,10 +1082,12 @@ public class GoldenChakriManager : MonoBehaviour
         if (www.error != null)
         {
             print(www.error);
+            yield return new WaitForSeconds(0.5f);
             if (getDrawTimeRutine != null)
             {
                 StopCoroutine(getDrawTimeRutine);
             }
+            getDrawTimeRutine = StartCoroutine(getDrawTime());
         }
         else
         {

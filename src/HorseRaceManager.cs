@@ -1650,10 +1650,12 @@ public class HorseRaceManager : MonoBehaviour
         if (www.error != null)
         {
             print(www.error);
+            yield return new WaitForSeconds(0.5f);
             if (getDrawTimeRutine != null)
             {
                 StopCoroutine(getDrawTimeRutine);
             }
+            getDrawTimeRutine = StartCoroutine(getDrawTime());
         }
         else
         {
