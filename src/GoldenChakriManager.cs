@@ -563,7 +563,6 @@ public class GoldenChakriManager : MonoBehaviour
         {
             if (playedGameList[i].pred_game == pred)
             {
-                totalPlayCount += int.Parse(point);
                 // An entry whose remaining points reach 0 or below is dropped; otherwise it is
                 // reduced. For example, an entry of 50 with 20 removed becomes 30.
                 int totalp = int.Parse(playedGameList[i].point) - int.Parse(point);

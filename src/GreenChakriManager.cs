@@ -663,7 +663,7 @@ public class GreenChakriManager : MonoBehaviour
             if ((playedGameList[i].pred_game) == pred)
             {
 
-                totalPlayCount += (int.Parse(point));
+                totalPlayCount -= (int.Parse(point));
                 if (int.Parse(playedGameList[i].point) - int.Parse(point) <= 0)
                 {
                     playedGameList.RemoveAt(i);

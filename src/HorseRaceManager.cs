@@ -587,9 +587,9 @@ public class HorseRaceManager : MonoBehaviour
         {
             if (playedGameList[i].pred_game == pred)
             {
-                // totalPlayCount goes up here, as it does when adding, so it counts all chip
-                // movement rather than the net stake.
-                totalPlayCount += int.Parse(point);
+                // totalPlayCount goes down here, as it goes up when adding, so it counts the net
+                // stake.
+                totalPlayCount -= int.Parse(point);
                 if (int.Parse(playedGameList[i].point) - int.Parse(point) <= 0)
                 {
                     // Removing inside a forward loop skips the next element. This is harmless only
