@@ -37,13 +37,17 @@ public class GLNumButton : MonoBehaviour, IPointerClickHandler
             int oldPlay_ = oldPlay;
             oldPlay =0;
             if(GoldenChakriManager.gcm.isGameStart) {
-                // The full previous stake is re-added only when the balance covers all of it; the
-                // 5000 cap from PlayNo is not checked here.
+                // The full previous stake is re-added only when the balance covers all of it and
+                // the total stays within the 5000 cap of PlayNo.
                 if(GoldenChakriManager.gcm.point >= oldPlay_) {
-                    playValue += oldPlay_;
-                    GoldenChakriManager.gcm.point = GoldenChakriManager.gcm.point - oldPlay_;
-                    playValueText.text = playValue.ToString();
-                    GoldenChakriManager.gcm.resetCounter();
+                    if(playValue + oldPlay_ <= 5000) {
+                        playValue += oldPlay_;
+                        GoldenChakriManager.gcm.point = GoldenChakriManager.gcm.point - oldPlay_;
+                        playValueText.text = playValue.ToString();
+                        GoldenChakriManager.gcm.resetCounter();
+                    }else {
+                        GoldenChakriManager.gcm.betInfoText.text = "Bet Limit Over";
+                    }
                 }else{
                     GoldenChakriManager.gcm.betInfoText.text = "Insufficient Balance";
                 }
@@ -61,10 +65,14 @@ public class GLNumButton : MonoBehaviour, IPointerClickHandler
         if(playValue > 0) {
             if(GoldenChakriManager.gcm.isGameStart) {
                 if(GoldenChakriManager.gcm.point >= val) {
-                    playValue += val;
-                    GoldenChakriManager.gcm.point = GoldenChakriManager.gcm.point - val;
-                    playValueText.text = playValue.ToString();
-                    GoldenChakriManager.gcm.resetCounter();
+                    if(playValue + val <= 5000) {
+                        playValue += val;
+                        GoldenChakriManager.gcm.point = GoldenChakriManager.gcm.point - val;
+                        playValueText.text = playValue.ToString();
+                        GoldenChakriManager.gcm.resetCounter();
+                    }else {
+                        GoldenChakriManager.gcm.betInfoText.text = "Bet Limit Over";
+                    }
                 }else{
                     GoldenChakriManager.gcm.betInfoText.text = "Insufficient Balance";
                 }

@@ -122,10 +122,17 @@ public class HNumButtons : MonoBehaviour,IPointerClickHandler
 
                 if (HorseRaceManager.hrm.point >= playVal)
                 {
-                    playValue = playValue + playVal;
-                    HorseRaceManager.hrm.point = HorseRaceManager.hrm.point - playVal;
-                    playValueText.text = playValue.ToString();
-                    HorseRaceManager.hrm.resetCounter();
+                    if (playValue + playVal <= 5000)
+                    {
+                        playValue = playValue + playVal;
+                        HorseRaceManager.hrm.point = HorseRaceManager.hrm.point - playVal;
+                        playValueText.text = playValue.ToString();
+                        HorseRaceManager.hrm.resetCounter();
+                    }
+                    else
+                    {
+                        HorseRaceManager.hrm.betInfoText.text = "Bet Limit Over";
+                    }
                 }
                 else
                 {
@@ -138,7 +145,7 @@ public class HNumButtons : MonoBehaviour,IPointerClickHandler
     }
 
     /// <summary>
-    /// Doubles the stake using the balance. The 5000 per-spot limit is not applied here.
+    /// Doubles the stake using the balance, within the 5000 per-spot limit.
     /// </summary>
     public void playDouble()
     {
@@ -152,10 +159,17 @@ public class HNumButtons : MonoBehaviour,IPointerClickHandler
 
                 if (HorseRaceManager.hrm.point >= playVal)
                 {
-                    playValue = playValue + playVal;
-                    HorseRaceManager.hrm.point = HorseRaceManager.hrm.point - playVal;
-                    playValueText.text = playValue.ToString();
-                    HorseRaceManager.hrm.resetCounter();
+                    if (playValue + playVal <= 5000)
+                    {
+                        playValue = playValue + playVal;
+                        HorseRaceManager.hrm.point = HorseRaceManager.hrm.point - playVal;
+                        playValueText.text = playValue.ToString();
+                        HorseRaceManager.hrm.resetCounter();
+                    }
+                    else
+                    {
+                        HorseRaceManager.hrm.betInfoText.text = "Bet Limit Over";
+                    }
                 }
                 else
                 {

@@ -121,10 +121,17 @@ public class NumButton : MonoBehaviour, IPointerClickHandler
 
                 if (GreenChakriManager.gcm.point >= playVal)
                 {
-                    playValue = playValue + playVal;
-                    playValueText.text = playValue.ToString();
-                    GreenChakriManager.gcm.point = GreenChakriManager.gcm.point - playVal;
-                    GreenChakriManager.gcm.resetCounter();
+                    if (playValue + playVal <= 5000)
+                    {
+                        playValue = playValue + playVal;
+                        playValueText.text = playValue.ToString();
+                        GreenChakriManager.gcm.point = GreenChakriManager.gcm.point - playVal;
+                        GreenChakriManager.gcm.resetCounter();
+                    }
+                    else
+                    {
+                        GreenChakriManager.gcm.betInfoText.text = "Bet Limit Over";
+                    }
                 }
                 else
                 {
@@ -137,8 +144,8 @@ public class NumButton : MonoBehaviour, IPointerClickHandler
     }
 
     /// <summary>
-    /// Doubles the current stake, for example 300 to 600 with 300 taken from the balance. The 5000
-    /// per-spot limit used by PlayNo is not checked here.
+    /// Doubles the current stake, for example 300 to 600 with 300 taken from the balance, within
+    /// the 5000 per-spot limit used by PlayNo.
     /// </summary>
     public void playDouble()
     {
@@ -153,10 +160,17 @@ public class NumButton : MonoBehaviour, IPointerClickHandler
 
                 if(GreenChakriManager.gcm.point >= playVal)
                 {
-                    playValue = playValue + playVal;
-                    GreenChakriManager.gcm.point = GreenChakriManager.gcm.point - playVal;
-                    playValueText.text = playValue.ToString();
-                    GreenChakriManager.gcm.resetCounter();
+                    if (playValue + playVal <= 5000)
+                    {
+                        playValue = playValue + playVal;
+                        GreenChakriManager.gcm.point = GreenChakriManager.gcm.point - playVal;
+                        playValueText.text = playValue.ToString();
+                        GreenChakriManager.gcm.resetCounter();
+                    }
+                    else
+                    {
+                        GreenChakriManager.gcm.betInfoText.text = "Bet Limit Over";
+                    }
                 } else
                 {
                     GreenChakriManager.gcm.betInfoText.text = "Insufficient Balance";

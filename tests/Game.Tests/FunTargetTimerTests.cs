@@ -79,7 +79,11 @@ public class FunTargetTimerTests
         Assert.Equal("400", Driver.Text(G + "totalPlayText"));
 
         Driver.Click(G + "chip1000");
-        for (int i = 0; i < 6; i++) Driver.Click(G + "num1");
+        for (int i = 0; i < 3; i++) Driver.Click(G + "num1");
+        Driver.Click(G + "btnDouble"); // 3000 doubled would pass the 5000 limit
+        Assert.Equal("3000", Driver.Text(G + "num1/playValueText"));
+        Assert.Equal("Bet Limit Over", Driver.Text(G + "betInfoText"));
+        for (int i = 0; i < 3; i++) Driver.Click(G + "num1");
         Assert.Equal("5000", Driver.Text(G + "num1/playValueText"));
         Assert.Equal("Bet Limit Over", Driver.Text(G + "betInfoText"));
         for (int n = 2; n < 10 && Driver.Text(G + "betInfoText") != "Insufficient Balance"; n++)
