@@ -1250,12 +1250,16 @@ public class GoldenChakriManager : MonoBehaviour
             Response re = JsonUtility.FromJson<Response>(www.downloadHandler.text);
             if (re.code == "success")
             {
-                // isGameStart is only restored on success. After a network error or a failed code
-                // it stays false until getDrawTime opens the next round; the buttons come back on.
-                isGameStart = true;
+                // isGameStart is only restored on success, and only before the lock at 15 s. After
+                // a network error or a failed code it stays false until getDrawTime opens the next
+                // round; the buttons come back on.
+                isGameStart = remain_sec > 15;
                 betInfoText.text = "Bet Submit Success";
                 btnResetClicked();
-                enableAllButton();
+                if (isGameStart)
+                {
+                    enableAllButton();
+                }
                 if (getPrintRutine != null)
                 {
                     StopCoroutine(getPrintRutine);

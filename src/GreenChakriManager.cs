@@ -1270,11 +1270,14 @@ public class GreenChakriManager : MonoBehaviour
             if (res.code == "success")
             {
 
-                isGameStart = true;
+                isGameStart = remain_sec > 14;
                 betInfoText.text = "Bet Submit Success";
                 btnResetClicked();
 
-                enableAllButton();
+                if (isGameStart)
+                {
+                    enableAllButton();
+                }
 
                 if (getPrintRutine != null)
                 {

@@ -747,9 +747,12 @@ public class HorseRaceManager : MonoBehaviour
                 isPlayedGame = true;
                 betInfoText.text = "Bet Submit Success";
                 btnResetClicked();
-                isGameStart = true;
+                isGameStart = remain_sec > 10;
                 btnPrint.interactable = true;
-                enableAllButton();
+                if (isGameStart)
+                {
+                    enableAllButton();
+                }
 
                 // On success, message, extaData and extraInfo are passed on as barcode, slot id
                 // and date, to fetch the printable ticket from the server.
