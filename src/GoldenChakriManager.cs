@@ -563,7 +563,6 @@ public class GoldenChakriManager : MonoBehaviour
         {
             if (playedGameList[i].pred_game == pred)
             {
-                totalPlayCount += int.Parse(point);
                 // An entry whose remaining points reach 0 or below is dropped; otherwise it is
                 // reduced. For example, an entry of 50 with 20 removed becomes 30.
                 int totalp = int.Parse(playedGameList[i].point) - int.Parse(point);
@@ -720,12 +719,13 @@ public class GoldenChakriManager : MonoBehaviour
 
     public Coroutine spingWheelAnimRutine;
 
-    private IEnumerator getRewinRes()
+    private IEnumerator getRewinRes(string sl_id)
     {
         PlayerModel users = localStorage.getUsers();
+        wWWForm = new WWWForm();
         wWWForm.AddField("ur_id", users.ur_id);
         wWWForm.AddField("gm_id", gm_id);
-        wWWForm.AddField("slote_id", slote_id);
+        wWWForm.AddField("slote_id", sl_id);
         UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getRewinRes/", wWWForm);
         yield return www.SendWebRequest();
         if (www.error != null)
@@ -739,7 +739,7 @@ public class GoldenChakriManager : MonoBehaviour
             // no delay between polls.
             if (re.code == "waiting")
             {
-                StartCoroutine(getRewinRes());
+                StartCoroutine(getRewinRes(sl_id));
             }
             else
             {
@@ -749,7 +749,7 @@ public class GoldenChakriManager : MonoBehaviour
                 }
                 // re.code carries the drawn digit and re.extaData the multiplier code. Both are
                 // passed on to drive the wheel.
-                spingWheelAnimRutine = StartCoroutine(startWheelAnimSpin(re.code, re.extaData, slote_id));
+                spingWheelAnimRutine = StartCoroutine(startWheelAnimSpin(re.code, re.extaData, sl_id));
             }
         }
     }
@@ -919,6 +919,7 @@ public class GoldenChakriManager : MonoBehaviour
     private IEnumerator checkWin(string sl_id)
     {
         PlayerModel users = localStorage.getUsers();
+        wWWForm = new WWWForm();
         wWWForm.AddField("ur_id", users.ur_id);
         wWWForm.AddField("gm_id", gm_id);
         wWWForm.AddField("slote_id", sl_id);
@@ -965,6 +966,7 @@ public class GoldenChakriManager : MonoBehaviour
     public Coroutine getResultRutine;
     private IEnumerator getResults()
     {
+        wWWForm = new WWWForm();
         wWWForm.AddField("gm_id", gm_id);
         wWWForm.AddField("record", "10");
         UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getResults/", wWWForm);
@@ -1027,6 +1029,7 @@ public class GoldenChakriManager : MonoBehaviour
 
     private IEnumerator getResults2()
     {
+        wWWForm = new WWWForm();
         wWWForm.AddField("gm_id", gm_id);
         // This fills the second panel with 20 records, against 10 for getResults.
         wWWForm.AddField("record", "20");
@@ -1071,16 +1074,19 @@ public class GoldenChakriManager : MonoBehaviour
     public Coroutine getDrawTimeRutine;
     private IEnumerator getDrawTime()
     {
+        wWWForm = new WWWForm();
         wWWForm.AddField("gm_id", gm_id);
         UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getDrawTime/", wWWForm);
         yield return www.SendWebRequest();
         if (www.error != null)
         {
             print(www.error);
+            yield return new WaitForSeconds(0.5f);
             if (getDrawTimeRutine != null)
             {
                 StopCoroutine(getDrawTimeRutine);
             }
+            getDrawTimeRutine = StartCoroutine(getDrawTime());
         }
         else
         {
@@ -1197,10 +1203,9 @@ public class GoldenChakriManager : MonoBehaviour
             StopCoroutine(startTimerCorutine);
         }
         lightAnimator.SetBool("lightOn", false);
-        // StartCoroutine runs getRewinRes up to its first yield at once, so it adds the current
-        // slote_id to the form before getDrawTime on the next lines can replace it with the next
-        // round's slot.
-        StartCoroutine(getRewinRes());
+        // getRewinRes is given the ended round's slote_id, which getDrawTime on the next lines
+        // replaces with the next round's slot.
+        StartCoroutine(getRewinRes(slote_id));
         if (getDrawTimeRutine != null)
         {
             StopCoroutine(getDrawTimeRutine);
@@ -1217,6 +1222,7 @@ public class GoldenChakriManager : MonoBehaviour
         // playedGameList. Moving the reset above this line would send an empty array.
         string printData = JsonConvert.SerializeObject(playedGameList.ToArray());
         print("printData:"+printData);
+        wWWForm = new WWWForm();
         wWWForm.AddField("playData", printData);
         print(variables.baseUrl + variables.userClient + "playGameNows/");
         // This clears the selection and reloads the balance from local storage while the request
@@ -1227,6 +1233,9 @@ public class GoldenChakriManager : MonoBehaviour
         if (www.error != null)
         {
             Debug.Log(www.error);
+            betInfoText.text = "Slow Internet Connection ! Bet Failed !";
+            btnBet.interactable = true;
+            enableAllButton();
             if (getPlayGameRutine != null)
             {
                 StopCoroutine(getPlayGameRutine);
@@ -1241,12 +1250,16 @@ public class GoldenChakriManager : MonoBehaviour
             Response re = JsonUtility.FromJson<Response>(www.downloadHandler.text);
             if (re.code == "success")
             {
-                // isGameStart is only restored on success. After a network error it stays false
-                // and the buttons stay disabled.
-                isGameStart = true;
+                // isGameStart is only restored on success, and only before the lock at 15 s. After
+                // a network error or a failed code it stays false until getDrawTime opens the next
+                // round; the buttons come back on.
+                isGameStart = remain_sec > 15;
                 betInfoText.text = "Bet Submit Success";
                 btnResetClicked();
-                enableAllButton();
+                if (isGameStart)
+                {
+                    enableAllButton();
+                }
                 if (getPrintRutine != null)
                 {
                     StopCoroutine(getPrintRutine);
@@ -1270,6 +1283,7 @@ public class GoldenChakriManager : MonoBehaviour
     private IEnumerator getPrintInfo(string bar_codes, string slote_ids, string p_dates)
     {
         PlayerModel users = localStorage.getUsers();
+        wWWForm = new WWWForm();
         wWWForm.AddField("gm_id", gm_id);
         wWWForm.AddField("bar_code", bar_codes);
         wWWForm.AddField("slote_id", slote_ids);
@@ -1307,6 +1321,7 @@ public class GoldenChakriManager : MonoBehaviour
     private IEnumerator drawAllClaim()
     {
         PlayerModel users = localStorage.getUsers();
+        wWWForm = new WWWForm();
         wWWForm.AddField("gm_id", gm_id);
         wWWForm.AddField("ur_id", users.ur_id);
         UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "drawClaimAll/", wWWForm);
@@ -1335,6 +1350,7 @@ public class GoldenChakriManager : MonoBehaviour
     private IEnumerator drawClaim()
     {
         PlayerModel users = localStorage.getUsers();
+        wWWForm = new WWWForm();
         wWWForm.AddField("bar_code", barcodeInput.text);
         wWWForm.AddField("ur_id", users.ur_id);
         UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "drawClaim/", wWWForm); 
@@ -1728,6 +1744,7 @@ public class GoldenChakriManager : MonoBehaviour
     private IEnumerator getBarcodeLength()
     {
         PlayerModel users = localStorage.getUsers();
+        wWWForm = new WWWForm();
         wWWForm.AddField("userid", users.userid);
         UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getBarcodeLen/", wWWForm);
         yield return www.SendWebRequest();

@@ -663,7 +663,7 @@ public class GreenChakriManager : MonoBehaviour
             if ((playedGameList[i].pred_game) == pred)
             {
 
-                totalPlayCount += (int.Parse(point));
+                totalPlayCount -= (int.Parse(point));
                 if (int.Parse(playedGameList[i].point) - int.Parse(point) <= 0)
                 {
                     playedGameList.RemoveAt(i);
@@ -829,6 +829,7 @@ public class GreenChakriManager : MonoBehaviour
 
         PlayerModel users = localStorage.getUsers();
 
+        wWWForm = new WWWForm();
         wWWForm.AddField("userid", users.userid);
 
         UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getBarcodeLen/", wWWForm);
@@ -854,14 +855,15 @@ public class GreenChakriManager : MonoBehaviour
 
     }
 
-    IEnumerator getRewinRes()
+    IEnumerator getRewinRes(string sl_id)
     {
 
         PlayerModel users = localStorage.getUsers();
 
+        wWWForm = new WWWForm();
         wWWForm.AddField("ur_id", users.ur_id);
         wWWForm.AddField("gm_id", gm_id);
-        wWWForm.AddField("slote_id", slote_id);
+        wWWForm.AddField("slote_id", sl_id);
 
         UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getRewinRes/", wWWForm);
         yield return www.SendWebRequest();
@@ -877,7 +879,7 @@ public class GreenChakriManager : MonoBehaviour
 
             if (res.code == "waiting")
             {
-                StartCoroutine(getRewinRes());
+                StartCoroutine(getRewinRes(sl_id));
             }
             else
             {
@@ -886,7 +888,7 @@ public class GreenChakriManager : MonoBehaviour
                     StopCoroutine(spingWheelAnimRutine);
                 }
 
-                spingWheelAnimRutine = StartCoroutine(startWheelAnimSpin(res.code, res.extaData, slote_id));
+                spingWheelAnimRutine = StartCoroutine(startWheelAnimSpin(res.code, res.extaData, sl_id));
 
 
             }
@@ -1006,6 +1008,7 @@ public class GreenChakriManager : MonoBehaviour
     IEnumerator getResults()
     {
 
+        wWWForm = new WWWForm();
         wWWForm.AddField("gm_id", gm_id);
         wWWForm.AddField("record", "10");
 
@@ -1078,6 +1081,7 @@ public class GreenChakriManager : MonoBehaviour
     IEnumerator getDrawTime()
     {
 
+        wWWForm = new WWWForm();
         wWWForm.AddField("gm_id", gm_id);
 
         UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getDrawTime/", wWWForm);
@@ -1087,10 +1091,12 @@ public class GreenChakriManager : MonoBehaviour
         {
 
             print(www.error);
+            yield return new WaitForSeconds(0.5f);
             if (getDrawTimeRutine != null)
             {
                 StopCoroutine(getDrawTimeRutine);
             }
+            getDrawTimeRutine = StartCoroutine(getDrawTime());
         }
         else
         {
@@ -1215,7 +1221,7 @@ public class GreenChakriManager : MonoBehaviour
             StopCoroutine(startTimerCorutine);
         }
         lightAnimator.SetBool("lightOn", false);
-        StartCoroutine(getRewinRes());
+        StartCoroutine(getRewinRes(slote_id));
 
         if (getDrawTimeRutine != null)
         {
@@ -1236,6 +1242,7 @@ public class GreenChakriManager : MonoBehaviour
         string dataArray = JsonConvert.SerializeObject(playedGameList.ToArray());
         print("printData:" + dataArray);
 
+        wWWForm = new WWWForm();
         wWWForm.AddField("playData", dataArray);
         print(variables.baseUrl + variables.userClient + "playGameNows/");
 
@@ -1247,6 +1254,9 @@ public class GreenChakriManager : MonoBehaviour
         if (www.error != null)
         {
             Debug.Log(www.error);
+            betInfoText.text = "Slow Internet Connection ! Bet Failed !";
+            btnBet.interactable = true;
+            enableAllButton();
             if (getPlayGameRutine != null)
             {
                 StopCoroutine(getPlayGameRutine);
@@ -1260,11 +1270,14 @@ public class GreenChakriManager : MonoBehaviour
             if (res.code == "success")
             {
 
-                isGameStart = true;
+                isGameStart = remain_sec > 14;
                 betInfoText.text = "Bet Submit Success";
                 btnResetClicked();
 
-                enableAllButton();
+                if (isGameStart)
+                {
+                    enableAllButton();
+                }
 
                 if (getPrintRutine != null)
                 {
@@ -1295,6 +1308,7 @@ public class GreenChakriManager : MonoBehaviour
 
         PlayerModel users = localStorage.getUsers();
 
+        wWWForm = new WWWForm();
         wWWForm.AddField("gm_id", gm_id);
         wWWForm.AddField("bar_code", bar_codes);
         wWWForm.AddField("slote_id", slote_ids);
@@ -1339,6 +1353,7 @@ public class GreenChakriManager : MonoBehaviour
     {
 
         PlayerModel users = localStorage.getUsers();
+        wWWForm = new WWWForm();
         wWWForm.AddField("gm_id", gm_id);
         wWWForm.AddField("ur_id", users.ur_id);
 
@@ -1373,6 +1388,7 @@ public class GreenChakriManager : MonoBehaviour
 
         PlayerModel users = localStorage.getUsers();
 
+        wWWForm = new WWWForm();
         wWWForm.AddField("bar_code", barcodeInput.text);
         wWWForm.AddField("ur_id", users.ur_id);
 
@@ -1437,6 +1453,7 @@ public class GreenChakriManager : MonoBehaviour
 
         PlayerModel users = localStorage.getUsers();
 
+        wWWForm = new WWWForm();
         wWWForm.AddField("ur_id", users.ur_id);
         wWWForm.AddField("gm_id", gm_id);
         wWWForm.AddField("slote_id", sl_id);

@@ -172,7 +172,7 @@ public class HorseRaceManager : MonoBehaviour
         btnFour.onClick.AddListener(() => btnFourClicked());
         btnEight.onClick.AddListener(() => btnEightClicked());
         btnTen.onClick.AddListener(() => btnTenClicked());
-        // These requests all post through the one shared wWWForm and start in the same frame.
+        // These requests start in the same frame; each posts a fresh wWWForm.
         getUserInfoRutine = StartCoroutine(getUserInfo());
         StartCoroutine(getGameTimer());
         getResultRutine = StartCoroutine(getResults());
@@ -509,6 +509,7 @@ public class HorseRaceManager : MonoBehaviour
     IEnumerator drawAllClaim()
     {
         PlayerModel playerModel = localStorage.getUsers();
+        wWWForm = new WWWForm();
         wWWForm.AddField("gm_id", gm_id);
         wWWForm.AddField("ur_id", playerModel.ur_id);
         print(variables.baseUrl + variables.userClient + "drawClaimAll/");
@@ -586,9 +587,9 @@ public class HorseRaceManager : MonoBehaviour
         {
             if (playedGameList[i].pred_game == pred)
             {
-                // totalPlayCount goes up here, as it does when adding, so it counts all chip
-                // movement rather than the net stake.
-                totalPlayCount += int.Parse(point);
+                // totalPlayCount goes down here, as it goes up when adding, so it counts the net
+                // stake.
+                totalPlayCount -= int.Parse(point);
                 if (int.Parse(playedGameList[i].point) - int.Parse(point) <= 0)
                 {
                     // Removing inside a forward loop skips the next element. This is harmless only
@@ -714,6 +715,7 @@ public class HorseRaceManager : MonoBehaviour
         isGameStart = false;
         betInfoText.text = "Please Wait For Bet Submit";
         string playData = JsonConvert.SerializeObject(playedGameList.ToArray());
+        wWWForm = new WWWForm();
         wWWForm.AddField("playData", playData);
         print(variables.baseUrl + variables.userClient + "playGameNows/");
         // btnResetClicked empties playedGameList. Because playData is already a string, the
@@ -721,11 +723,14 @@ public class HorseRaceManager : MonoBehaviour
         btnResetClicked();
         UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "playGameNows", wWWForm);
         yield return www.SendWebRequest();
-        // On a transport error the print button and chips stay disabled, while isGameStart was
-        // already set false above.
+        // On a transport error, as on a failed code, the player is told and the print button and
+        // chips come back on; isGameStart, set false above, reopens with the socket's timer.
         if (www.error != null)
         {
             Debug.Log(www.error);
+            betInfoText.text = "Slow Internet Connection ! Bet Failed !";
+            btnPrint.interactable = true;
+            enableAllButton();
             if (getPlayGameRutine != null)
             {
                 StopCoroutine(getPlayGameRutine);
@@ -742,9 +747,12 @@ public class HorseRaceManager : MonoBehaviour
                 isPlayedGame = true;
                 betInfoText.text = "Bet Submit Success";
                 btnResetClicked();
-                isGameStart = true;
+                isGameStart = remain_sec > 10;
                 btnPrint.interactable = true;
-                enableAllButton();
+                if (isGameStart)
+                {
+                    enableAllButton();
+                }
 
                 // On success, message, extaData and extraInfo are passed on as barcode, slot id
                 // and date, to fetch the printable ticket from the server.
@@ -782,6 +790,7 @@ public class HorseRaceManager : MonoBehaviour
     IEnumerator getPrintInfo(string bar_codes, string slotes_id, string pdate)
     {
         PlayerModel playerModel = localStorage.getUsers();
+        wWWForm = new WWWForm();
         wWWForm.AddField("gm_id", gm_id);
         wWWForm.AddField("bar_code", bar_codes);
         wWWForm.AddField("slote_id", slotes_id);
@@ -1175,6 +1184,7 @@ public class HorseRaceManager : MonoBehaviour
     IEnumerator getUserInfo()
     {
         PlayerModel playerModel = localStorage.getUsers();
+        wWWForm = new WWWForm();
         wWWForm.AddField("userid", playerModel.userid);
         UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getUserByUserid/", wWWForm);
         yield return www.SendWebRequest();
@@ -1205,6 +1215,7 @@ public class HorseRaceManager : MonoBehaviour
     IEnumerator getGameTimer()
     {
         PlayerModel playerModel = localStorage.getUsers();
+        wWWForm = new WWWForm();
         wWWForm.AddField("gm_id", gm_id);
         UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getGameTimes/", wWWForm);
         yield return www.SendWebRequest();
@@ -1239,6 +1250,7 @@ public class HorseRaceManager : MonoBehaviour
     //----------------result api------------------------//
     IEnumerator getResults()
     {
+        wWWForm = new WWWForm();
         wWWForm.AddField("gm_id", gm_id);
         wWWForm.AddField("record", "30");
         UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getResults/", wWWForm);
@@ -1540,6 +1552,7 @@ public class HorseRaceManager : MonoBehaviour
     IEnumerator checkWin(string sl_id)
     {
         PlayerModel playerModel = localStorage.getUsers();
+        wWWForm = new WWWForm();
         wWWForm.AddField("ur_id", playerModel.ur_id);
         wWWForm.AddField("gm_id", gm_id);
         wWWForm.AddField("slote_id", sl_id);
@@ -1577,6 +1590,7 @@ public class HorseRaceManager : MonoBehaviour
     IEnumerator drawClaim()
     {
         PlayerModel playerModel = localStorage.getUsers();
+        wWWForm = new WWWForm();
         wWWForm.AddField("bar_code", barcodeInput.text);
         wWWForm.AddField("ur_id", playerModel.ur_id);
         UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "drawClaim/", wWWForm);
@@ -1632,16 +1646,19 @@ public class HorseRaceManager : MonoBehaviour
     /// </summary>
     private IEnumerator getDrawTime()
     {
+        wWWForm = new WWWForm();
         wWWForm.AddField("gm_id", gm_id);
         UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getDrawTime/", wWWForm);
         yield return www.SendWebRequest();
         if (www.error != null)
         {
             print(www.error);
+            yield return new WaitForSeconds(0.5f);
             if (getDrawTimeRutine != null)
             {
                 StopCoroutine(getDrawTimeRutine);
             }
+            getDrawTimeRutine = StartCoroutine(getDrawTime());
         }
         else
         {
@@ -1767,8 +1784,8 @@ public class HorseRaceManager : MonoBehaviour
             StopCoroutine(startTimerCorutine);
         }
         // The result request is started before the draw-time poll restarts. Both run at the same
-        // time and share wWWForm.
-        StartCoroutine(getRewinRes());
+        // time; getRewinRes keeps the slote_id it is given through its retries.
+        StartCoroutine(getRewinRes(slote_id));
         if (getDrawTimeRutine != null)
         {
             StopCoroutine(getDrawTimeRutine);
@@ -1780,12 +1797,13 @@ public class HorseRaceManager : MonoBehaviour
     /// Polls the server until the slot's result is ready. A "waiting" code starts the same request
     /// again right away, with no delay.
     /// </summary>
-    IEnumerator getRewinRes()
+    IEnumerator getRewinRes(string sl_id)
     {
         PlayerModel playerModel = localStorage.getUsers();
+        wWWForm = new WWWForm();
         wWWForm.AddField("ur_id", playerModel.ur_id);
         wWWForm.AddField("gm_id", gm_id);
-        wWWForm.AddField("slote_id", slote_id);
+        wWWForm.AddField("slote_id", sl_id);
         UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getRewinRes/", wWWForm);
         yield return www.SendWebRequest();
         if (www.error != null)
@@ -1798,7 +1816,7 @@ public class HorseRaceManager : MonoBehaviour
             Response response = JsonUtility.FromJson<Response>(www.downloadHandler.text);
             if (response.code == "waiting")
             {
-                StartCoroutine(getRewinRes());
+                StartCoroutine(getRewinRes(sl_id));
             }
             else
             {
@@ -1877,6 +1895,7 @@ public class HorseRaceManager : MonoBehaviour
     IEnumerator getBarcodeLength()
     {
         PlayerModel playerModel = localStorage.getUsers();
+        wWWForm = new WWWForm();
         wWWForm.AddField("userid", playerModel.userid);
         UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getBarcodeLen/", wWWForm);
         yield return www.SendWebRequest();

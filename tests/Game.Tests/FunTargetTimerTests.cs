@@ -79,7 +79,11 @@ public class FunTargetTimerTests
         Assert.Equal("400", Driver.Text(G + "totalPlayText"));
 
         Driver.Click(G + "chip1000");
-        for (int i = 0; i < 6; i++) Driver.Click(G + "num1");
+        for (int i = 0; i < 3; i++) Driver.Click(G + "num1");
+        Driver.Click(G + "btnDouble"); // 3000 doubled would pass the 5000 limit
+        Assert.Equal("3000", Driver.Text(G + "num1/playValueText"));
+        Assert.Equal("Bet Limit Over", Driver.Text(G + "betInfoText"));
+        for (int i = 0; i < 3; i++) Driver.Click(G + "num1");
         Assert.Equal("5000", Driver.Text(G + "num1/playValueText"));
         Assert.Equal("Bet Limit Over", Driver.Text(G + "betInfoText"));
         for (int n = 2; n < 10 && Driver.Text(G + "betInfoText") != "Insufficient Balance"; n++)
@@ -132,6 +136,9 @@ public class FunTargetTimerTests
         string all = Submit(10, 0, 1, 2, 3, 4, 5, 6, 7, 8, 9);
         Stage.SetPrint(true);
         Claim(low, "Waiting For Result");
+        // each request posts a form of its own fields only
+        var keys = Stage.FormKeys(GreenChakriManager.gcm.wWWForm);
+        Assert.Equal(keys.Distinct().Count(), keys.Length);
         Driver.Click(G + "chip5");
         Driver.Click(G + "num5");
         Assert.Equal("5", Driver.Text(G + "num5/playValueText"));
