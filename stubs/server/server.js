@@ -9,7 +9,6 @@
 // Env: PORT (3001), DRAW_SECONDS (60), USERS_FILE, GAMES_FILE (default: the files beside this one).
 // Stand-in only (tests, manual runs): POST /stand-in/set with flag=<checkGamePlayInfo key>&play=yes|no sets a game's flag.
 // Test switch: POST /stand-in/offline?on=1 makes the connectivity page (any other GET) answer 503 until ?on=0; &delay=MS answers it that late.
-// Test switch: POST /stand-in/fail?endpoint=E&on=1 makes the API endpoint E answer 503 (a failed request) until ?on=0.
 // Test switch: POST /stand-in/block?userid=U&on=1 sets that user's is_blocked to "1" ("0" with ?on=0).
 'use strict';
 const http = require('http');
@@ -33,8 +32,7 @@ const devices = {};   // ur_id -> device id of the latest login
 const tickets = [];   // {bar_code, ur_id, gm_id, slote_id, bets, total, state, win, p_date, p_time, draw_date, draw_time}
 let grstId = 0;
 let btrId = 0;
-let offline = false, offlineDelay = 0; // the test switches above
-const failing = new Set();
+let offline = false, offlineDelay = 0; // the test switch above
 
 // ---- helpers ----
 const pad = (n) => String(n).padStart(2, '0');
@@ -288,11 +286,6 @@ server.on('request', (req, res) => {
     offlineDelay = offline ? Number(q.get('delay')) || 0 : 0;
     res.writeHead(200, { 'Content-Type': 'text/plain' }); res.end(String(offline)); return;
   }
-  if (req.method === 'POST' && pathname === '/stand-in/fail') {
-    const q = new URL(req.url, 'http://x').searchParams;
-    if (q.get('on') === '1') failing.add(q.get('endpoint')); else failing.delete(q.get('endpoint'));
-    res.writeHead(200, { 'Content-Type': 'text/plain' }); res.end(String(failing.has(q.get('endpoint')))); return;
-  }
   if (req.method === 'POST' && pathname === '/stand-in/block') {
     const q = new URL(req.url, 'http://x').searchParams, u = users.find((x) => x.userid === q.get('userid'));
     if (u) u.is_blocked = q.get('on') === '1' ? '1' : '0';
@@ -309,7 +302,6 @@ server.on('request', (req, res) => {
   req.on('end', () => {
     const handler = pathname.startsWith('/stand-in/') ? standInSet : api[endpoint];
     if (!handler) { console.log(`${endpoint} -> 404`); res.writeHead(404, { 'Content-Type': 'text/plain' }); res.end('not found'); return; }
-    if (failing.has(endpoint)) { console.log(`${endpoint} -> 503`); res.writeHead(503, { 'Content-Type': 'text/plain' }); res.end('failing'); return; }
     advance();
     const form = Object.fromEntries(new URLSearchParams(body)); // a repeated key keeps its last value
     Promise.resolve(handler(form)).then((out) => {

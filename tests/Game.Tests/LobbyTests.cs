@@ -128,16 +128,12 @@ public class LobbyTests
         Try("pass1", "n", "", "Confirm Password Required !");
         Try("pass1", "n", "m", "New Password & Confirm Password Not Match!");
         Try("wrong", "n", "n", "Old Password Password Not Match!");
-        // a request that fails says so and lets the user try again
-        Stage.Fail("changePassword", true);
-        try
-        {
-            Driver.Type(Pass + "/oldPassword", "pass1");
-            Driver.Click(Pass + "/btnChangePassword");
-            Assert.True(Stage.Shows(Pass + "/lblMessage", "Change Password Failed !"));
-            Assert.True(Driver.Find(Pass + "/btnChangePassword").GetComponent<Button>().interactable);
-        }
-        finally { Stage.Fail("changePassword", false); }
+        // a request that fails at network level says so and lets the user try again
+        Driver.Find(Pass).GetComponent<ChangePassword>().variables.baseUrl = "http://127.0.0.1:1/Api/";
+        Driver.Type(Pass + "/oldPassword", "pass1");
+        Driver.Click(Pass + "/btnChangePassword");
+        Assert.True(Stage.Shows(Pass + "/lblMessage", "Change Password Failed !"));
+        Assert.True(Driver.Find(Pass + "/btnChangePassword").GetComponent<Button>().interactable);
         Driver.Click(Pass + "/btnClose");
         Runtime.Step();
         Assert.Null(Driver.Find(Pass));

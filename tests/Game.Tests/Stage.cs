@@ -136,15 +136,10 @@ public static class Stage
     }
 
     /// <summary>Makes the server stand-in's connectivity page fail (or answer again), delayMs late.</summary>
-    public static void Offline(bool on, int delayMs = 0) => Switch("offline?on=" + (on ? "1" : "0") + "&delay=" + delayMs);
-
-    /// <summary>Makes an API endpoint of the server stand-in answer 503, a failed request (or answer again).</summary>
-    public static void Fail(string endpoint, bool on) => Switch("fail?endpoint=" + endpoint + "&on=" + (on ? "1" : "0"));
-
-    static void Switch(string query)
+    public static void Offline(bool on, int delayMs = 0)
     {
         using var http = new System.Net.Http.HttpClient(new System.Net.Http.HttpClientHandler { UseProxy = false });
-        http.PostAsync(Environment.GetEnvironmentVariable("HTTP_PROXY") + "/stand-in/" + query, null).Result.EnsureSuccessStatusCode();
+        http.PostAsync(Environment.GetEnvironmentVariable("HTTP_PROXY") + "/stand-in/offline?on=" + (on ? "1" : "0") + "&delay=" + delayMs, null).Result.EnsureSuccessStatusCode();
     }
 
     /// <summary>The user's balance on the server.</summary>
