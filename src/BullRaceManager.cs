@@ -1405,7 +1405,6 @@ public class BullRaceManager : MonoBehaviour
             slote_id = slot_ids;
             gameIdText.text = slote_id;
         }
-        slote_id = slot_ids;
         // At exactly 10 seconds the play buttons are also disabled; below 10 only the flag is
         // cleared, and from 11 up betting reopens.
         if (sec == "10")

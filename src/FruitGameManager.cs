@@ -1406,7 +1406,6 @@ public class FruitGameManager : MonoBehaviour
             slote_id = slot_ids;
             gameIdText.text = slote_id;
         }
-        slote_id = slot_ids;
         // Betting closes at exactly 10 seconds left, and the play buttons are disabled only on
         // that tick. Above 10 betting is open; below 10 it stays closed.
         if (sec == "10")

@@ -1449,7 +1449,6 @@ public class SoratManager : MonoBehaviour
             slote_id = slot_ids;
             gameIdText.text = slote_id;
         }
-        slote_id = slot_ids;
         // Betting closes at 10 seconds or fewer. Only the message for exactly "10" also disables
         // the stake buttons; the others change the flag and text only.
         if (sec == "10")
