@@ -46,7 +46,7 @@ public class BullRaceTests
         Stage.WaitOpen(Timer);
         // the shell restarts the game when the connection is back; a draw-time request lost then is asked again
         var brm = BullRaceManager.brm;
-        brm.variables.baseUrl = "http://127.0.0.1:1/Api/";
+        brm.variables.baseUrl = Stage.ClosedApi;
         brm.gameStop();
         brm.gameStart();
         brm.variables.baseUrl = new Variables().baseUrl;
@@ -133,7 +133,7 @@ public class BullRaceTests
         Stage.SetPrint(false);
         Stage.WaitOpen(Timer);
         var brm = BullRaceManager.brm;
-        brm.variables.baseUrl = "http://127.0.0.1:1/Api/"; // the submit fails at network level
+        brm.variables.baseUrl = Stage.ClosedApi; // the submit fails at network level
         Bet(5);
         Driver.Click(M + "btnPrint");
         Assert.True(Stage.Shows(M + "betInfoText", "Slow Internet Connection ! Bet Failed !"), Driver.Text(M + "betInfoText"));
@@ -164,8 +164,7 @@ public class BullRaceTests
         Driver.Click(M + "btnPrint");
         Assert.True(Stage.Shows(M + "betInfoText", "Please Play Game"));
         Submit(6);
-        var keys = Stage.FormKeys(BullRaceManager.brm.wWWForm);
-        Assert.Equal(keys.Distinct().Count(), keys.Length);
+        Stage.FieldsOnce(BullRaceManager.brm.wWWForm);
     }
 
     [Fact]

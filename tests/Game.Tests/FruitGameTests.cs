@@ -59,7 +59,7 @@ public class FruitGameTests
         WaitOpen(12);
         // the shell restarts the game when the connection is back; a draw-time request lost then is asked again
         var fgm = FruitGameManager.fgm;
-        fgm.variables.baseUrl = "http://127.0.0.1:1/Api/";
+        fgm.variables.baseUrl = Stage.ClosedApi;
         fgm.gameStop();
         fgm.gameStart();
         fgm.variables.baseUrl = new Variables().baseUrl;
@@ -130,7 +130,7 @@ public class FruitGameTests
         int balance = ServerPoint();
         int printed = Stage.Prints().Length;
         var fgm = FruitGameManager.fgm;
-        fgm.variables.baseUrl = "http://127.0.0.1:1/Api/"; // the submit fails at network level
+        fgm.variables.baseUrl = Stage.ClosedApi; // the submit fails at network level
         Driver.Click(M + "fruit0");
         Driver.Click(M + "btnPrint");
         Assert.True(Stage.Shows(M + "betInfoText", "Slow Internet Connection ! Bet Failed !"), Driver.Text(M + "betInfoText"));
@@ -178,8 +178,7 @@ public class FruitGameTests
         Assert.True(Stage.Shows(M + "betInfoText", "Sorry Timer Over"));
         WaitOpen();
         Submit(0);
-        var keys = Stage.FormKeys(FruitGameManager.fgm.wWWForm);
-        Assert.Equal(keys.Distinct().Count(), keys.Length);
+        Stage.FieldsOnce(FruitGameManager.fgm.wWWForm);
     }
 
     [Fact]

@@ -143,8 +143,7 @@ public class FunTargetTests
         Assert.True(Stage.Shows(M + "betInfoText", "Please Play Game"));
         Submit(1);
         // each request posts a form of its own fields only
-        var keys = Stage.FormKeys(GoldenChakriManager.gcm.wWWForm);
-        Assert.Equal(keys.Distinct().Count(), keys.Length);
+        Stage.FieldsOnce(GoldenChakriManager.gcm.wWWForm);
     }
 
     [Fact]

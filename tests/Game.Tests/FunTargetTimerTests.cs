@@ -137,8 +137,7 @@ public class FunTargetTimerTests
         Stage.SetPrint(true);
         Claim(low, "Waiting For Result");
         // each request posts a form of its own fields only
-        var keys = Stage.FormKeys(GreenChakriManager.gcm.wWWForm);
-        Assert.Equal(keys.Distinct().Count(), keys.Length);
+        Stage.FieldsOnce(GreenChakriManager.gcm.wWWForm);
         Driver.Click(G + "chip5");
         Driver.Click(G + "num5");
         Assert.Equal("5", Driver.Text(G + "num5/playValueText"));

@@ -170,8 +170,7 @@ public class HorseRaceTests
         Bet(3);
         Submit();
         // each request posts a form of its own fields only
-        var keys = Stage.FormKeys(HorseRaceManager.hrm.wWWForm);
-        Assert.Equal(keys.Distinct().Count(), keys.Length);
+        Stage.FieldsOnce(HorseRaceManager.hrm.wWWForm);
     }
 
     [Fact]

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Linq;
 using System.Net.Http;
 using System.Runtime.InteropServices;
 using Newtonsoft.Json.Linq;
@@ -46,8 +45,7 @@ public class LobbyTests
         Assert.Equal("Ticket Printer", Driver.Text("Lobby/printerNameText"));
         // the login check every 3 s posts a form of its own fields alone
         Driver.Wait(3.5f);
-        var keys = Stage.FormKeys(Lobby.lm.wWWForm);
-        Assert.Equal(keys.Distinct().Count(), keys.Length);
+        Stage.FieldsOnce(Lobby.lm.wWWForm);
     }
 
     [Fact]
@@ -129,7 +127,7 @@ public class LobbyTests
         Try("pass1", "n", "m", "New Password & Confirm Password Not Match!");
         Try("wrong", "n", "n", "Old Password Password Not Match!");
         // a request that fails at network level says so and lets the user try again
-        Driver.Find(Pass).GetComponent<ChangePassword>().variables.baseUrl = "http://127.0.0.1:1/Api/";
+        Driver.Find(Pass).GetComponent<ChangePassword>().variables.baseUrl = Stage.ClosedApi;
         Driver.Type(Pass + "/oldPassword", "pass1");
         Driver.Click(Pass + "/btnChangePassword");
         Assert.True(Stage.Shows(Pass + "/lblMessage", "Change Password Failed !"));
@@ -190,8 +188,7 @@ public class LobbyTests
         Driver.Type(Account + "/dateFroms", DateTime.Today.ToString("dd-MM-yyyy"));
         Driver.Click(Account + "/btnSearch");
         Driver.Wait(0.5f);
-        var keys = Stage.FormKeys(Driver.Find(Account).GetComponent<AccountInfo>().wWWForm);
-        Assert.Equal(keys.Distinct().Count(), keys.Length);
+        Stage.FieldsOnce(Driver.Find(Account).GetComponent<AccountInfo>().wWWForm);
 
         PlayerPrefs.SetString("print", "no");
         string before = Printed();

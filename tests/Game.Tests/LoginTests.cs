@@ -1,4 +1,3 @@
-using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -40,8 +39,7 @@ public class LoginTests
         Try("blocked1", "pass3", "Your Account Blocked By Admin !");
         Try("waiting1", "pass4", "Contact Office !");
         // each answer came from a form of that try's fields alone
-        var keys = Stage.FormKeys(Driver.Find("LoginManager").GetComponent<LoginManager>().wWWForm);
-        Assert.Equal(keys.Distinct().Count(), keys.Length);
+        Stage.FieldsOnce(Driver.Find("LoginManager").GetComponent<LoginManager>().wWWForm);
     }
 
     [Fact]

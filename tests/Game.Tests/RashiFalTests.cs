@@ -55,7 +55,7 @@ public class RashiFalTests
 
         WaitOpen();
         // the shell restarts the game when the connection is back; a draw-time request lost then is asked again
-        R.variables.baseUrl = "http://127.0.0.1:1/Api/";
+        R.variables.baseUrl = Stage.ClosedApi;
         R.gameStop();
         R.gameStart();
         R.variables.baseUrl = new Variables().baseUrl;
@@ -114,7 +114,7 @@ public class RashiFalTests
         Stage.SetPrint(false);
         Open();
         WaitOpen();
-        R.variables.baseUrl = "http://127.0.0.1:1/Api/"; // the submit fails at network level
+        R.variables.baseUrl = Stage.ClosedApi; // the submit fails at network level
         Bet(3);
         Driver.Click(M + "btnPrint");
         Assert.True(Stage.Shows(M + "betInfoText", "Slow Internet Connection ! Bet Failed !"), Driver.Text(M + "betInfoText"));
@@ -193,8 +193,7 @@ public class RashiFalTests
         Assert.True(Stage.Shows(M + "balanceText", (balance + win).ToString()));
         Assert.Equal("Barcode Already Claimed", Claim(won, "PopupInfo/DrawCliam/ClaimMessage"));
         Assert.Equal("Better luck Next time..", Claim(lost, "PopupInfo/DrawCliam/ClaimMessage"));
-        var keys = Stage.FormKeys(R.wWWForm);
-        Assert.Equal(keys.Distinct().Count(), keys.Length);
+        Stage.FieldsOnce(R.wWWForm);
 
         Driver.Click(M + "btnAllClaim");
         Assert.True(Driver.WaitFor(() => Driver.Find(M + "PopupInfo/AllClaim").transform.localScale.x == 1f), "no all-claim popup");

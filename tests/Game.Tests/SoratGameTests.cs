@@ -66,7 +66,7 @@ public class SoratGameTests
         Assert.Equal((string)draw["draw_time"], Driver.Text(M + "drawTimeText"));
         // the shell restarts the game when the connection is back; a draw-time request lost then is asked again
         var sm = SoratManager.sm;
-        sm.variables.baseUrl = "http://127.0.0.1:1/Api/";
+        sm.variables.baseUrl = Stage.ClosedApi;
         sm.gameStop();
         sm.gameStart();
         sm.variables.baseUrl = new Variables().baseUrl;
@@ -157,7 +157,7 @@ public class SoratGameTests
         Open();
         WaitOpen(16);
         var sm = SoratManager.sm;
-        sm.variables.baseUrl = "http://127.0.0.1:1/Api/"; // the submit fails at network level
+        sm.variables.baseUrl = Stage.ClosedApi; // the submit fails at network level
         Driver.Click(M + "symbol1");
         Driver.Click(M + "btnPrint");
         Assert.True(Stage.Shows(M + "betInfoText", "Slow Internet Connection ! Bet Failed !"), Driver.Text(M + "betInfoText"));
@@ -245,8 +245,7 @@ public class SoratGameTests
         Assert.True(Stage.Shows(M + "balanceText", (balance + 20 * mult).ToString()));
         Assert.Equal("Barcode Already Claimed", Claim(won, ClaimText));
         Assert.Equal("Better luck Next time..", Claim(lost, ClaimText));
-        var keys = Stage.FormKeys(SoratManager.sm.wWWForm);
-        Assert.Equal(keys.Distinct().Count(), keys.Length);
+        Stage.FieldsOnce(SoratManager.sm.wWWForm);
 
         // claim all pays the ticket on both symbols (and any other unclaimed win of this user here)
         balance = ServerPoint();

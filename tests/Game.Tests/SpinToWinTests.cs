@@ -64,7 +64,7 @@ public class SpinToWinTests
         WaitBetting();
         // the shell restarts the game when the connection is back; a draw-time request lost then is asked again
         var cpm = ColorPeductionManager.cpm;
-        cpm.variables.baseUrl = "http://127.0.0.1:1/Api/";
+        cpm.variables.baseUrl = Stage.ClosedApi;
         cpm.gameStop();
         cpm.gameStart();
         cpm.variables.baseUrl = new Variables().baseUrl;
@@ -141,7 +141,7 @@ public class SpinToWinTests
         Stage.SetPrint(false);
         WaitBetting();
         var cpm = ColorPeductionManager.cpm;
-        cpm.variables.baseUrl = "http://127.0.0.1:1/Api/"; // the submit fails at network level
+        cpm.variables.baseUrl = Stage.ClosedApi; // the submit fails at network level
         Bet(5);
         Driver.Click(M + "btnPrint");
         Assert.True(Stage.Shows(M + "betInfoText", "Slow Internet Connection ! Bet Failed !"), Driver.Text(M + "betInfoText"));
@@ -169,8 +169,7 @@ public class SpinToWinTests
         Driver.Click(M + "btnPrint");
         Assert.True(Stage.Shows(M + "betInfoText", "Please Play Game"));
         Submit(1);
-        var keys = Stage.FormKeys(ColorPeductionManager.cpm.wWWForm);
-        Assert.Equal(keys.Distinct().Count(), keys.Length);
+        Stage.FieldsOnce(ColorPeductionManager.cpm.wWWForm);
     }
 
     [Fact]

@@ -118,8 +118,15 @@ public static class Stage
         Assert.True(Driver.WaitFor(() => Seconds(timerPath) >= atLeast && Seconds(timerPath) <= DrawSeconds - 3, DrawSeconds * 2 + 5), "betting did not open");
     }
 
-    /// <summary>The field names a script's form holds, as its next post would send them.</summary>
-    public static string[] FormKeys(WWWForm form) => form.fields.Select(f => f.Key).ToArray();
+    /// <summary>Asserts that a script's form holds each field once, as a form of one request's own fields does.</summary>
+    public static void FieldsOnce(WWWForm form)
+    {
+        var keys = form.fields.Select(f => f.Key).ToArray();
+        Assert.Equal(keys.Distinct().Count(), keys.Length);
+    }
+
+    /// <summary>An API address at a closed local port: a script pointed at it gets a failure at network level.</summary>
+    public const string ClosedApi = "http://127.0.0.1:1/Api/";
 
     public static void SetPrint(bool on) => PlayerPrefs.SetString("print", on ? "yes" : "no");
 
