@@ -75,29 +75,29 @@ public class GameSocket : MonoBehaviour
             print(ev.Data[0].ToString());
             // Every round event carries roomId, and only the manager for that room receives it; an
             // unknown room or a closed game drops the event.
-            GameResponse j= JsonUtility.FromJson<GameResponse>(ev.Data[0].ToString());
+            GameResponse gameResponse= JsonUtility.FromJson<GameResponse>(ev.Data[0].ToString());
             
-            if(j.roomId == "BullRace") {
+            if(gameResponse.roomId == "BullRace") {
                 if(BullRaceManager.brm != null) {
-                    BullRaceManager.brm.nowGameStart(j);
+                    BullRaceManager.brm.nowGameStart(gameResponse);
                 }
-            } else if(j.roomId == "SoratGame") {
+            } else if(gameResponse.roomId == "SoratGame") {
                 if(SoratManager.sm != null) {
-                    SoratManager.sm.nowGameStart(j);
+                    SoratManager.sm.nowGameStart(gameResponse);
                 }
 
-            } else if(j.roomId == "FruitGame") {
+            } else if(gameResponse.roomId == "FruitGame") {
                 if(FruitGameManager.fgm != null) {
-                    FruitGameManager.fgm.nowGameStart(j);
+                    FruitGameManager.fgm.nowGameStart(gameResponse);
                 }
-            } else if(j.roomId == "HorseRace") {
+            } else if(gameResponse.roomId == "HorseRace") {
                 if(HorseRaceManager.hrm != null) {
-                    HorseRaceManager.hrm.nowGameStart(j);
+                    HorseRaceManager.hrm.nowGameStart(gameResponse);
                 }
-            } else if(j.roomId == "RashiFal" && RashiFalManager.sfm != null) {
-                RashiFalManager.sfm.nowGameStart(j);
-            } else if(j.roomId == "ColorGame" && ColorPeductionManager.cpm != null) {
-                ColorPeductionManager.cpm.nowGameStart(j);
+            } else if(gameResponse.roomId == "RashiFal" && RashiFalManager.sfm != null) {
+                RashiFalManager.sfm.nowGameStart(gameResponse);
+            } else if(gameResponse.roomId == "ColorGame" && ColorPeductionManager.cpm != null) {
+                ColorPeductionManager.cpm.nowGameStart(gameResponse);
             }
         });
 
@@ -106,57 +106,57 @@ public class GameSocket : MonoBehaviour
         socket.On("Timer",(SocketIOEvent ev) =>
         {
             print(ev.Data[0].ToString());
-            GameResponse j= JsonUtility.FromJson<GameResponse>(ev.Data[0].ToString());
-            if(j.roomId == "BullRace") {
+            GameResponse gameResponse= JsonUtility.FromJson<GameResponse>(ev.Data[0].ToString());
+            if(gameResponse.roomId == "BullRace") {
                 if(BullRaceManager.brm != null) {
-                    BullRaceManager.brm.changeTimer(j.sec,j.slote_id,j.draw_date,j.draw_time);
+                    BullRaceManager.brm.changeTimer(gameResponse.sec,gameResponse.slote_id,gameResponse.draw_date,gameResponse.draw_time);
                 }
-            } else if(j.roomId == "SoratGame") {
+            } else if(gameResponse.roomId == "SoratGame") {
                 if(SoratManager.sm != null) {
-                    SoratManager.sm.changeTimer(j.sec,j.slote_id,j.draw_date,j.draw_time);
+                    SoratManager.sm.changeTimer(gameResponse.sec,gameResponse.slote_id,gameResponse.draw_date,gameResponse.draw_time);
                 }
 
-            } else if(j.roomId == "FruitGame") {
+            } else if(gameResponse.roomId == "FruitGame") {
                 if(FruitGameManager.fgm != null) {
-                    FruitGameManager.fgm.changeTimer(j.sec,j.slote_id,j.draw_date,j.draw_time);
+                    FruitGameManager.fgm.changeTimer(gameResponse.sec,gameResponse.slote_id,gameResponse.draw_date,gameResponse.draw_time);
                 }
-            } else if(j.roomId == "HorseRace") {
+            } else if(gameResponse.roomId == "HorseRace") {
                 if(HorseRaceManager.hrm != null) {
-                    HorseRaceManager.hrm.changeTimer(j.sec,j.slote_id,j.draw_date,j.draw_time);
+                    HorseRaceManager.hrm.changeTimer(gameResponse.sec,gameResponse.slote_id,gameResponse.draw_date,gameResponse.draw_time);
                 }
-            } else if(j.roomId == "RashiFal" && RashiFalManager.sfm != null) {
-                RashiFalManager.sfm.changeTimer(j.sec,j.slote_id,j.draw_date,j.draw_time);
-            } else if(j.roomId == "ColorGame" && ColorPeductionManager.cpm != null) {
-                ColorPeductionManager.cpm.changeTimer(j.sec,j.slote_id,j.draw_date,j.draw_time);
+            } else if(gameResponse.roomId == "RashiFal" && RashiFalManager.sfm != null) {
+                RashiFalManager.sfm.changeTimer(gameResponse.sec,gameResponse.slote_id,gameResponse.draw_date,gameResponse.draw_time);
+            } else if(gameResponse.roomId == "ColorGame" && ColorPeductionManager.cpm != null) {
+                ColorPeductionManager.cpm.changeTimer(gameResponse.sec,gameResponse.slote_id,gameResponse.draw_date,gameResponse.draw_time);
             }
         });
 
         socket.On("GameEnd",(SocketIOEvent ev) =>
         {
             print(ev.Data[0].ToString());
-            GameResponse j= JsonUtility.FromJson<GameResponse>(ev.Data[0].ToString());
-            if(j.roomId == "BullRace") {
+            GameResponse gameResponse= JsonUtility.FromJson<GameResponse>(ev.Data[0].ToString());
+            if(gameResponse.roomId == "BullRace") {
                 if(BullRaceManager.brm != null) {
-                    BullRaceManager.brm.gameEnd(j);
+                    BullRaceManager.brm.gameEnd(gameResponse);
                 }
-            } else if(j.roomId == "SoratGame") {
+            } else if(gameResponse.roomId == "SoratGame") {
                 if(SoratManager.sm != null) {
-                    SoratManager.sm.gameEnd(j);
+                    SoratManager.sm.gameEnd(gameResponse);
                 }
 
-            } else if(j.roomId == "FruitGame") {
+            } else if(gameResponse.roomId == "FruitGame") {
                 if(FruitGameManager.fgm != null) {
-                    FruitGameManager.fgm.gameEnd(j);
+                    FruitGameManager.fgm.gameEnd(gameResponse);
                 }
             }
-            else if(j.roomId == "HorseRace") {
+            else if(gameResponse.roomId == "HorseRace") {
                 if(HorseRaceManager.hrm != null) {
-                    HorseRaceManager.hrm.gameEnd(j);
+                    HorseRaceManager.hrm.gameEnd(gameResponse);
                 }
-            } else if(j.roomId == "RashiFal" && RashiFalManager.sfm != null) {
-                RashiFalManager.sfm.gameEnd(j);
-            } else if(j.roomId == "ColorGame" && ColorPeductionManager.cpm != null) {
-                ColorPeductionManager.cpm.gameEnd(j);
+            } else if(gameResponse.roomId == "RashiFal" && RashiFalManager.sfm != null) {
+                RashiFalManager.sfm.gameEnd(gameResponse);
+            } else if(gameResponse.roomId == "ColorGame" && ColorPeductionManager.cpm != null) {
+                ColorPeductionManager.cpm.gameEnd(gameResponse);
             }
         });
 
@@ -165,28 +165,28 @@ public class GameSocket : MonoBehaviour
             print(ev.Data[0].ToString());
             // Results use their own response type, unlike start, timer and end, which share
             // GameResponse.
-            GameResultResponse j= JsonUtility.FromJson<GameResultResponse>(ev.Data[0].ToString());
-            if(j.roomId == "BullRace") {
+            GameResultResponse gameResultResponse= JsonUtility.FromJson<GameResultResponse>(ev.Data[0].ToString());
+            if(gameResultResponse.roomId == "BullRace") {
                 if(BullRaceManager.brm != null) {
-                    BullRaceManager.brm.updateResult(j);
+                    BullRaceManager.brm.updateResult(gameResultResponse);
                 }
-            } else if(j.roomId == "SoratGame") {
+            } else if(gameResultResponse.roomId == "SoratGame") {
                 if(SoratManager.sm != null) {
-                    SoratManager.sm.updateResult(j);
+                    SoratManager.sm.updateResult(gameResultResponse);
                 }
 
-            } else if(j.roomId == "FruitGame") {
+            } else if(gameResultResponse.roomId == "FruitGame") {
                 if(FruitGameManager.fgm != null) {
-                    FruitGameManager.fgm.updateResult(j);
+                    FruitGameManager.fgm.updateResult(gameResultResponse);
                 }
-            }else if(j.roomId == "HorseRace") {
+            }else if(gameResultResponse.roomId == "HorseRace") {
                 if(HorseRaceManager.hrm != null) {
-                    HorseRaceManager.hrm.updateResult(j);
+                    HorseRaceManager.hrm.updateResult(gameResultResponse);
                 }
-            } else if(j.roomId == "RashiFal" && RashiFalManager.sfm != null) {
-                RashiFalManager.sfm.updateResult(j);
-            } else if(j.roomId == "ColorGame" && ColorPeductionManager.cpm != null) {
-                ColorPeductionManager.cpm.updateResult(j);
+            } else if(gameResultResponse.roomId == "RashiFal" && RashiFalManager.sfm != null) {
+                RashiFalManager.sfm.updateResult(gameResultResponse);
+            } else if(gameResultResponse.roomId == "ColorGame" && ColorPeductionManager.cpm != null) {
+                ColorPeductionManager.cpm.updateResult(gameResultResponse);
             }
         });
 
@@ -247,8 +247,8 @@ public class GameSocket : MonoBehaviour
 
         // The round trip through JSON turns RoomData into a generic JSON object, which is the form
         // passed to Emit.
-        object d = JsonConvert.DeserializeObject(JsonConvert.SerializeObject(roomData));
-        socket.Emit("joinRoom",d);
+        object roomJson = JsonConvert.DeserializeObject(JsonConvert.SerializeObject(roomData));
+        socket.Emit("joinRoom",roomJson);
     }
 
 
