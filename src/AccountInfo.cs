@@ -176,14 +176,14 @@ public class AccountInfo : MonoBehaviour
     /// Posts game, user and date range, then fills the labels. On a request error only the log
     /// changes and the previous totals stay.
     /// </summary>
-    IEnumerator getAccountInfo(string dateFromss, string dateToss)
+    IEnumerator getAccountInfo(string dateFrom, string dateTo)
     {
         PlayerModel playerModel = localStorage.getUsers();
         wWWForm = new WWWForm();
         wWWForm.AddField("gm_id", gm_id);
         wWWForm.AddField("ur_id", playerModel.ur_id);
-        wWWForm.AddField("date_from", dateFromss);
-        wWWForm.AddField("date_to", dateToss);
+        wWWForm.AddField("date_from", dateFrom);
+        wWWForm.AddField("date_to", dateTo);
 
         UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getAccountInfo/", wWWForm);
 
@@ -204,16 +204,16 @@ public class AccountInfo : MonoBehaviour
             net = accountInfoModel.net;
             // Total is play minus win. For example, play "500" and win "320" give 180. Non-numeric
             // text from the server throws here before any label is updated.
-            float t = float.Parse(totalPlay) - float.Parse(totalWin);
+            float total = float.Parse(totalPlay) - float.Parse(totalWin);
 
             snoText.text = sno;
             totalPlayText.text = totalPlay;
             totalWinText.text = totalWin;
-            totalText.text = t.ToString();
+            totalText.text = total.ToString();
             commisionText.text = commision;
             netText.text = net;
             // The printed net total is this computed difference, not the server's net field.
-            netTotal = t.ToString();
+            netTotal = total.ToString();
 
         }
         www.Dispose();
