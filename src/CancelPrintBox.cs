@@ -95,12 +95,12 @@ public class CancelPrintBox : MonoBehaviour
                 {
                     for (int j = 0; j < reprintModelItems.rePrintOrCancelModelList.Length; j++)
                     {
-                        GameObject nobj = Instantiate(resultBox, resultContainer.transform) as GameObject;
-                        nobj.transform.GetComponent<CancelPrintRow>().drawDate = reprintModelItems.rePrintOrCancelModelList[j].draw_date;
-                        nobj.transform.GetComponent<CancelPrintRow>().drawTime = reprintModelItems.rePrintOrCancelModelList[j].draw_time;
-                        nobj.transform.GetComponent<CancelPrintRow>().point = reprintModelItems.rePrintOrCancelModelList[j].point;
-                        nobj.transform.GetComponent<CancelPrintRow>().trasactionID = reprintModelItems.rePrintOrCancelModelList[j].bar_code;
-                        nobj.transform.GetComponent<CancelPrintRow>().setInfo(gm_id, slote_id, isGameStart);
+                        GameObject resultBox = Instantiate(this.resultBox, resultContainer.transform) as GameObject;
+                        resultBox.transform.GetComponent<CancelPrintRow>().drawDate = reprintModelItems.rePrintOrCancelModelList[j].draw_date;
+                        resultBox.transform.GetComponent<CancelPrintRow>().drawTime = reprintModelItems.rePrintOrCancelModelList[j].draw_time;
+                        resultBox.transform.GetComponent<CancelPrintRow>().point = reprintModelItems.rePrintOrCancelModelList[j].point;
+                        resultBox.transform.GetComponent<CancelPrintRow>().trasactionID = reprintModelItems.rePrintOrCancelModelList[j].bar_code;
+                        resultBox.transform.GetComponent<CancelPrintRow>().setInfo(gm_id, slote_id, isGameStart);
                     }
                 }
             }
