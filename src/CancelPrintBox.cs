@@ -95,7 +95,7 @@ public class CancelPrintBox : MonoBehaviour
                 {
                     for (int j = 0; j < reprintModelItems.rePrintOrCancelModelList.Length; j++)
                     {
-                        GameObject resultBox = Instantiate(this.resultBox, resultContainer.transform) as GameObject;
+                        GameObject resultBox = Instantiate(this.resultBox, resultContainer.transform);
                         resultBox.transform.GetComponent<CancelPrintRow>().drawDate = reprintModelItems.rePrintOrCancelModelList[j].draw_date;
                         resultBox.transform.GetComponent<CancelPrintRow>().drawTime = reprintModelItems.rePrintOrCancelModelList[j].draw_time;
                         resultBox.transform.GetComponent<CancelPrintRow>().point = reprintModelItems.rePrintOrCancelModelList[j].point;
