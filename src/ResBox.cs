@@ -26,52 +26,52 @@ public class ResBox : MonoBehaviour
     /// </summary>
     public void setImage(string predRes, string ex, string drawTime)
     {
-        int s = 0;
+        int spriteNo = 0;
 
         if (predRes == "1")
         {
-            s = 0;
+            spriteNo = 0;
         }
         else if (predRes == "2")
         {
-            s = 1;
+            spriteNo = 1;
         }
         else if (predRes == "3")
         {
-            s = 2;
+            spriteNo = 2;
         }
         else if (predRes == "4")
         {
-            s = 3;
+            spriteNo = 3;
         }
         else if (predRes == "5")
         {
-            s = 4;
+            spriteNo = 4;
         }
         else if (predRes == "6")
         {
-            s = 5;
+            spriteNo = 5;
         }
         else if (predRes == "7")
         {
-            s = 6;
+            spriteNo = 6;
         }
         else if (predRes == "8")
         {
-            s = 7;
+            spriteNo = 7;
         }
         else if (predRes == "9")
         {
-            s = 8;
+            spriteNo = 8;
         }
         else if (predRes == "10")
         {
-            s = 9;
+            spriteNo = 9;
         }
 
-        resImg.sprite = ResultSprits[s];
+        resImg.sprite = ResultSprits[spriteNo];
 
-        numImg.sprite = ResultNumSprits[s];
+        numImg.sprite = ResultNumSprits[spriteNo];
 
         // An empty or "0" multiplier counts as no multiplier: the label reads "1x" and the box is
         // hidden.
