@@ -161,13 +161,13 @@ using PrintLib;
 
         void MinimizeWindow()
         {
-            Process cmd = new Process();
+            Process process = new Process();
             ProcessStartInfo info = new ProcessStartInfo();
             info.WindowStyle = ProcessWindowStyle.Minimized;
             info.FileName = Application.dataPath + "/../LuckyGold.exe";
             info.UseShellExecute = true;
-            cmd.StartInfo = info;
-            cmd.Start();
+            process.StartInfo = info;
+            process.Start();
             Application.Quit();
         }
 
