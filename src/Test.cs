@@ -12,24 +12,24 @@ public class Test : MonoBehaviour
     {
         testLists = new List<testModel>();
         for(int i=0;i<10;i++) {
-            testModel t = new testModel();
-            t.id = i.ToString();
-            t.name = "Name "+i.ToString();
-            t.age = "Age "+i.ToString();
-            t.hobby = "Hobby "+i.ToString();
-            testLists.Add(t);
+            testModel testItem = new testModel();
+            testItem.id = i.ToString();
+            testItem.name = "Name "+i.ToString();
+            testItem.age = "Age "+i.ToString();
+            testItem.hobby = "Hobby "+i.ToString();
+            testLists.Add(testItem);
         }
         // The same list is turned into a generic JSON object and, separately, read back through
         // JsonUtility to compare both libraries.
         string jsonString = JsonConvert.SerializeObject(testLists);
-        object d = JsonConvert.DeserializeObject(jsonString);
+        object jsonObject = JsonConvert.DeserializeObject(jsonString);
 
         // JsonUtility cannot read a bare JSON array, so the array is wrapped in an object whose
         // key matches the testModels field.
         testModelList myTestList = JsonUtility.FromJson<testModelList>("{\"testModels\":"+jsonString+"}");
 
         print(jsonString);
-        print(d);
+        print(jsonObject);
         // Index 0 exists because the loop above always adds ten items.
         print(myTestList.testModels[0].age);
     }
