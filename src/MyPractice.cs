@@ -30,9 +30,9 @@ public class MyPractice : MonoBehaviour
 
    private void btnADDClicked()
    {
-      GameObject newObj = Instantiate(cardOBJ, content);
-      newObj.transform.localScale = new Vector3(1, 1, 1);
-      AddChild(newObj);
+      GameObject newCard = Instantiate(cardOBJ, content);
+      newCard.transform.localScale = new Vector3(1, 1, 1);
+      AddChild(newCard);
    }
 
 
