@@ -549,7 +549,7 @@ public class SoratManager : MonoBehaviour
                 {
                     // A fresh nine-digit value is created for each submission. Every row of this
                     // submission carries the same value.
-                    int value = NextBarcodeValue();
+                    int value = NextBarcodeNumber();
                     barcode = value.ToString();
                     playedGameList.Clear();
                     playedGameList = new List<PlayModel>();
@@ -625,7 +625,7 @@ public class SoratManager : MonoBehaviour
     /// UnityEngine.Random. The result always lies in 111111111..999999998, so it always has nine
     /// digits and fits in an int.
     /// </summary>
-    private static int NextBarcodeValue()
+    private static int NextBarcodeNumber()
     {
         const uint min = 111111111u;
         const uint range = 999999999u - min;
@@ -787,7 +787,7 @@ public class SoratManager : MonoBehaviour
         // is cleared.
         if (barcode == "")
         {
-            int value = NextBarcodeValue();
+            int value = NextBarcodeNumber();
             barcode = value.ToString();
         }
         for (int i = 0; i < playedGameList.Count; i++)
