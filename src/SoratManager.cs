@@ -453,9 +453,9 @@ public class SoratManager : MonoBehaviour
 
     private void btnScrollClicked()
     {
-        int num = UnityEngine.Random.Range(1, 12);
-        int num2 = UnityEngine.Random.Range(0, 10);
-        print("Result Number : " + num + " Result Ex: " + num2);
+        int resultNumber = UnityEngine.Random.Range(1, 12);
+        int resultEx = UnityEngine.Random.Range(0, 10);
+        print("Result Number : " + resultNumber + " Result Ex: " + resultEx);
         if (spinScrollRutine != null)
         {
             StopCoroutine(spinScrollRutine);
@@ -553,7 +553,7 @@ public class SoratManager : MonoBehaviour
                     barcode = value.ToString();
                     playedGameList.Clear();
                     playedGameList = new List<PlayModel>();
-                    int num = 0;
+                    int totalpoint = 0;
                     PlayerModel playerModel = localStorage.getUsers();
                     for (int i = 0; i < playButtons.Length; i++)
                     {
@@ -573,7 +573,7 @@ public class SoratManager : MonoBehaviour
                             playModel.draw_date = draw_date;
                             playModel.draw_time = draw_time;
                             playedGameList.Add(playModel);
-                            num += playValue;
+                            totalpoint += playValue;
                         }
                     }
                     if (playedGameList.Count > 0)
@@ -581,7 +581,7 @@ public class SoratManager : MonoBehaviour
                         // Submission goes ahead only when the saved balance covers the stakes
                         // summed from the buttons. Otherwise the "Insufficient Balance" message is
                         // shown.
-                        if (int.Parse(playerModel.point) >= num)
+                        if (int.Parse(playerModel.point) >= totalpoint)
                         {
                             btnPrint.interactable = false;
                             barcode = "";
@@ -739,8 +739,8 @@ public class SoratManager : MonoBehaviour
     public void removeInPlayedList(string pred, string point)
     {
         DateTime now = DateTime.Now;
-        string text = now.ToString("yyyy-MM-dd");
-        string text2 = now.ToString("HH:mm:ss");
+        string curDate = now.ToString("yyyy-MM-dd");
+        string curTime = now.ToString("HH:mm:ss");
         PlayerModel playerModel = localStorage.getUsers();
         for (int i = 0; i < playedGameList.Count; i++)
         {
@@ -761,8 +761,8 @@ public class SoratManager : MonoBehaviour
                     playedGameList[i].slote_id = slote_id;
                     playedGameList[i].pred_game = pred;
                     playedGameList[i].point = (int.Parse(playedGameList[i].point) - int.Parse(point)).ToString();
-                    playedGameList[i].date = text;
-                    playedGameList[i].time = text2;
+                    playedGameList[i].date = curDate;
+                    playedGameList[i].time = curTime;
                     playedGameList[i].draw_date = draw_date;
                     playedGameList[i].draw_time = draw_time;
                 }
@@ -774,15 +774,15 @@ public class SoratManager : MonoBehaviour
     public void addPlayedListForPlay(string pred, string points)
     {
         DateTime now = DateTime.Now;
-        string text = now.ToString("yyyy-MM-dd");
-        string text2 = now.ToString("HH:mm:ss");
+        string curDate = now.ToString("yyyy-MM-dd");
+        string curTime = now.ToString("HH:mm:ss");
         // The balance is reduced on screen straight away, before the server has seen the bet.
         // setPlayerINfo later restores it from the stored user.
         point -= int.Parse(points);
         totalPlayCount += int.Parse(points);
         PlayerModel playerModel = localStorage.getUsers();
         int index = 0;
-        bool flag = false;
+        bool isPresent = false;
         // The first stake of a round creates the barcode. Later stakes keep the same one until it
         // is cleared.
         if (barcode == "")
@@ -794,14 +794,14 @@ public class SoratManager : MonoBehaviour
         {
             if (playedGameList[i].pred_game == pred)
             {
-                flag = true;
+                isPresent = true;
                 index = i;
                 break;
             }
         }
         // Stakes on the same symbol merge into one row. Example: 10 and then 20 on one symbol give
         // a single row with point "30".
-        if (flag)
+        if (isPresent)
         {
             playedGameList[index].ur_id = barcode;
             playedGameList[index].ur_id = playerModel.ur_id;
@@ -809,14 +809,14 @@ public class SoratManager : MonoBehaviour
             playedGameList[index].slote_id = slote_id;
             playedGameList[index].pred_game = pred;
             playedGameList[index].point = (int.Parse(playedGameList[index].point) + int.Parse(points)).ToString();
-            playedGameList[index].date = text;
-            playedGameList[index].time = text2;
+            playedGameList[index].date = curDate;
+            playedGameList[index].time = curTime;
             playedGameList[index].draw_date = draw_date;
             playedGameList[index].draw_time = draw_time;
         }
         else
         {
-            PlayModel item = new PlayModel
+            PlayModel model = new PlayModel
             {
                 barcode = barcode,
                 ur_id = playerModel.ur_id,
@@ -824,12 +824,12 @@ public class SoratManager : MonoBehaviour
                 slote_id = slote_id,
                 pred_game = pred,
                 point = points,
-                date = text,
-                time = text2,
+                date = curDate,
+                time = curTime,
                 draw_date = draw_date,
                 draw_time = draw_time
             };
-            playedGameList.Add(item);
+            playedGameList.Add(model);
         }
         balanceText.text = point.ToString();
         resetCounter();
@@ -838,15 +838,15 @@ public class SoratManager : MonoBehaviour
     public void resetCounter()
     {
         // The shown total is summed from the buttons' own playValue, not from playedGameList.
-        int num = 0;
+        int total = 0;
         if (playButtons.Length != 0)
         {
             for (int i = 0; i < playButtons.Length; i++)
             {
-                num += playButtons[i].transform.GetComponent<SrNumButtons>().playValue;
+                total += playButtons[i].transform.GetComponent<SrNumButtons>().playValue;
             }
         }
-        totalPlayText.text = num.ToString();
+        totalPlayText.text = total.ToString();
     }
 
     public void setSelectedButton()
@@ -959,14 +959,14 @@ public class SoratManager : MonoBehaviour
         Texture2D texture = barcodeGenerator.GenerateBarcode(playedGameList[0].barcode, 500, 30);
         Debug.Log("Why on earh is this never called?");
         DateTime now = DateTime.Now;
-        string text = now.ToString("yyyy-MM-dd");
-        string text2 = now.ToString("HH:mm:ss");
-        string text3 = now.ToString("dd-MM-yyyy") + " " + now.ToString("hh:mm:ss");
-        int num = 0;
+        string curDate = now.ToString("yyyy-MM-dd");
+        string curTime = now.ToString("HH:mm:ss");
+        string printDate = now.ToString("dd-MM-yyyy") + " " + now.ToString("hh:mm:ss");
+        int total = 0;
         for (int i = 0; i < playedGameList.Count; i++)
         {
-            int num2 = int.Parse(playedGameList[i].point);
-            num += num2;
+            int val = int.Parse(playedGameList[i].point);
+            total += val;
         }
         printer.StartDocument();
         printer.SetPrintPosition(1f, 5f);
@@ -994,11 +994,11 @@ public class SoratManager : MonoBehaviour
         printer.SetPrintPosition(1f, 25f);
         printer.SetTextFontSize(1.8f);
         printer.SetTextFontStyle(TextFontStyle.Regular);
-        printer.PrintText("TICKET TIME :  " + text3, 0f, 0f, TextHorizAlignment.Left, TextVertAlignment.Top);
+        printer.PrintText("TICKET TIME :  " + printDate, 0f, 0f, TextHorizAlignment.Left, TextVertAlignment.Top);
         printer.SetPrintPosition(1f, 30f);
         printer.SetTextFontSize(1.8f);
         printer.SetTextFontStyle(TextFontStyle.Bold);
-        printer.PrintText("Total Point :  " + num, 0f, 0f, TextHorizAlignment.Left, TextVertAlignment.Top);
+        printer.PrintText("Total Point :  " + total, 0f, 0f, TextHorizAlignment.Left, TextVertAlignment.Top);
         printer.SetPrintPosition(1f, 35f);
         printer.SetTextFontSize(1.8f);
         printer.SetTextFontStyle(TextFontStyle.Bold);
@@ -1025,43 +1025,43 @@ public class SoratManager : MonoBehaviour
         printer.PrintText("PNT", 0f, 0f, TextHorizAlignment.Left, TextVertAlignment.Top);
         // Same three-column layout as ReprintTicket, but the rows start at y = 40 because there is
         // one header line fewer.
-        int num3 = 40;
-        int num4 = 1;
-        int num5 = 0;
+        int row = 40;
+        int column = 1;
+        int cnt = 0;
         for (int j = 0; j < playedGameList.Count; j++)
         {
-            if (num5 == 3)
+            if (cnt == 3)
             {
-                num5 = 0;
-                num3 += 4;
-                num4 = 1;
+                cnt = 0;
+                row += 4;
+                column = 1;
             }
-            printer.SetPrintPosition(num4, num3);
+            printer.SetPrintPosition(column, row);
             printer.SetTextFontSize(1.8f);
             printer.SetTextFontStyle(TextFontStyle.Bold);
             printer.PrintText(playedGameList[j].pred_game, 0f, 0f, TextHorizAlignment.Left, TextVertAlignment.Top);
-            if (num4 == 1)
+            if (column == 1)
             {
-                num4 = 0;
+                column = 0;
             }
-            num4 += 7;
-            printer.SetPrintPosition(num4, num3);
+            column += 7;
+            printer.SetPrintPosition(column, row);
             printer.SetTextFontSize(1.8f);
             printer.SetTextFontStyle(TextFontStyle.Bold);
             printer.PrintText(playedGameList[j].point, 0f, 0f, TextHorizAlignment.Left, TextVertAlignment.Top);
-            num4 += 7;
-            num5++;
+            column += 7;
+            cnt++;
         }
-        num3 += 9;
-        printer.SetPrintPosition(1f, num3);
+        row += 9;
+        printer.SetPrintPosition(1f, row);
         printer.PrintTexture(texture, 40f, 7f);
-        num3 += 7;
-        printer.SetPrintPosition(8f, num3);
+        row += 7;
+        printer.SetPrintPosition(8f, row);
         printer.SetTextFontSize(2f);
         printer.SetTextFontStyle(TextFontStyle.Bold);
         printer.PrintText(playedGameList[0].barcode, 0f, 0f, TextHorizAlignment.Left, TextVertAlignment.Top);
-        num3 += 15;
-        printer.SetPrintPosition(5f, num3);
+        row += 15;
+        printer.SetPrintPosition(5f, row);
         printer.SetTextFontSize(2f);
         printer.SetTextFontStyle(TextFontStyle.Bold);
         printer.PrintText("..", 0f, 0f, TextHorizAlignment.Left, TextVertAlignment.Top);
@@ -1075,8 +1075,8 @@ public class SoratManager : MonoBehaviour
             playedGameList[k].slote_id = playedGameList[k].slote_id;
             playedGameList[k].pred_game = playedGameList[k].pred_game;
             playedGameList[k].point = playedGameList[k].point;
-            playedGameList[k].date = text;
-            playedGameList[k].time = text2;
+            playedGameList[k].date = curDate;
+            playedGameList[k].time = curTime;
             playedGameList[k].draw_date = draw_date;
             playedGameList[k].draw_time = draw_time;
         }
@@ -1098,16 +1098,16 @@ public class SoratManager : MonoBehaviour
             Debug.Log("Why on earh is this never called?");
             // p_date and p_time go through DateTime.Parse, which throws on text it cannot read.
             // Only the date part of the first and the time part of the second are printed.
-            DateTime dateTime = DateTime.Parse(betInfoModelList.betInfoModels[0].p_date);
-            DateTime dateTime2 = DateTime.Parse(betInfoModelList.betInfoModels[0].p_time);
-            dateTime.ToString("yyyy-MM-dd\\Z");
-            dateTime2.ToString("HH:mm:ss\\Z");
-            string text = dateTime.ToString("dd-MM-yyyy") + " " + dateTime2.ToString("hh:mm:ss tt");
-            int num = 0;
+            DateTime pDate = DateTime.Parse(betInfoModelList.betInfoModels[0].p_date);
+            DateTime pTime = DateTime.Parse(betInfoModelList.betInfoModels[0].p_time);
+            pDate.ToString("yyyy-MM-dd\\Z");
+            pTime.ToString("HH:mm:ss\\Z");
+            string printDate = pDate.ToString("dd-MM-yyyy") + " " + pTime.ToString("hh:mm:ss tt");
+            int total = 0;
             for (int i = 0; i < betInfoModelList.betInfoModels.Length; i++)
             {
-                int num2 = int.Parse(betInfoModelList.betInfoModels[i].point);
-                num += num2;
+                int val = int.Parse(betInfoModelList.betInfoModels[i].point);
+                total += val;
             }
             printer.StartDocument();
             printer.SetPrintPosition(1f, 5f);
@@ -1139,11 +1139,11 @@ public class SoratManager : MonoBehaviour
             printer.SetPrintPosition(1f, 30f);
             printer.SetTextFontSize(1.8f);
             printer.SetTextFontStyle(TextFontStyle.Regular);
-            printer.PrintText("TICKET TIME :  " + text, 0f, 0f, TextHorizAlignment.Left, TextVertAlignment.Top);
+            printer.PrintText("TICKET TIME :  " + printDate, 0f, 0f, TextHorizAlignment.Left, TextVertAlignment.Top);
             printer.SetPrintPosition(1f, 35f);
             printer.SetTextFontSize(1.8f);
             printer.SetTextFontStyle(TextFontStyle.Bold);
-            printer.PrintText("Total Point :  " + num, 0f, 0f, TextHorizAlignment.Left, TextVertAlignment.Top);
+            printer.PrintText("Total Point :  " + total, 0f, 0f, TextHorizAlignment.Left, TextVertAlignment.Top);
             printer.SetPrintPosition(1f, 40f);
             printer.SetTextFontSize(1.8f);
             printer.SetTextFontStyle(TextFontStyle.Bold);
@@ -1171,47 +1171,47 @@ public class SoratManager : MonoBehaviour
             // Bets are laid out three per row under the NO/PNT headers, with the symbol at x = 1,
             // 14 or 28 and the points at x = 7, 21 or 35. Rows are 4 units apart, starting at y =
             // 45.
-            int num3 = 45;
-            int num4 = 1;
-            int num5 = 0;
+            int row = 45;
+            int column = 1;
+            int cnt = 0;
             for (int j = 0; j < betInfoModelList.betInfoModels.Length; j++)
             {
-                if (num5 == 3)
+                if (cnt == 3)
                 {
-                    num5 = 0;
-                    num3 += 4;
-                    num4 = 1;
+                    cnt = 0;
+                    row += 4;
+                    column = 1;
                 }
-                printer.SetPrintPosition(num4, num3);
+                printer.SetPrintPosition(column, row);
                 printer.SetTextFontSize(1.8f);
                 printer.SetTextFontStyle(TextFontStyle.Bold);
                 printer.PrintText(betInfoModelList.betInfoModels[j].pred_game, 0f, 0f, TextHorizAlignment.Left, TextVertAlignment.Top);
                 // The first column is forced to 0 + 7 instead of 1 + 7, so its points sit at x = 7
                 // under the first PNT header rather than at x = 8.
-                if (num4 == 1)
+                if (column == 1)
                 {
-                    num4 = 0;
+                    column = 0;
                 }
-                num4 += 7;
-                printer.SetPrintPosition(num4, num3);
+                column += 7;
+                printer.SetPrintPosition(column, row);
                 printer.SetTextFontSize(1.8f);
                 printer.SetTextFontStyle(TextFontStyle.Bold);
                 printer.PrintText(betInfoModelList.betInfoModels[j].point, 0f, 0f, TextHorizAlignment.Left, TextVertAlignment.Top);
-                num4 += 7;
-                num5++;
+                column += 7;
+                cnt++;
             }
             // Example with 7 bets: the rows fall at y = 45, 49 and 53. The barcode image is then
             // placed at y = 62, its digits at y = 69 and the trailer at y = 84.
-            num3 += 9;
-            printer.SetPrintPosition(1f, num3);
+            row += 9;
+            printer.SetPrintPosition(1f, row);
             printer.PrintTexture(texture, 40f, 7f);
-            num3 += 7;
-            printer.SetPrintPosition(8f, num3);
+            row += 7;
+            printer.SetPrintPosition(8f, row);
             printer.SetTextFontSize(2f);
             printer.SetTextFontStyle(TextFontStyle.Bold);
             printer.PrintText(betInfoModelList.betInfoModels[0].bar_code, 0f, 0f, TextHorizAlignment.Left, TextVertAlignment.Top);
-            num3 += 15;
-            printer.SetPrintPosition(5f, num3);
+            row += 15;
+            printer.SetPrintPosition(5f, row);
             printer.SetTextFontSize(2f);
             printer.SetTextFontStyle(TextFontStyle.Bold);
             printer.PrintText("..", 0f, 0f, TextHorizAlignment.Left, TextVertAlignment.Top);
@@ -1308,15 +1308,15 @@ public class SoratManager : MonoBehaviour
             }
             yield break;
         }
-        PlayerModel playerModel2 = JsonUtility.FromJson<PlayerModel>(www.downloadHandler.text);
-        localStorage.saveUsers(playerModel2);
+        PlayerModel infoResponse = JsonUtility.FromJson<PlayerModel>(www.downloadHandler.text);
+        localStorage.saveUsers(infoResponse);
         setPlayerINfo();
         if (getUserInfoRutine != null)
         {
             StopCoroutine(getUserInfoRutine);
         }
         // A blocked account is sent back to Login after its data has been saved.
-        if (playerModel2.is_blocked == "1")
+        if (infoResponse.is_blocked == "1")
         {
             SceneManager.LoadScene("Login");
         }
@@ -1441,9 +1441,9 @@ public class SoratManager : MonoBehaviour
         draw_date = draw_dates;
         draw_time = draw_times;
         // Seconds become mm:ss. For example, "75" gives 1 and 15, shown as "01:15".
-        int num = int.Parse(sec) / 60;
-        int num2 = int.Parse(sec) % 60;
-        string text = num.ToString("00") + ":" + num2.ToString("00");
+        int minutes = int.Parse(sec) / 60;
+        int seconds = int.Parse(sec) % 60;
+        string displaySec = minutes.ToString("00") + ":" + seconds.ToString("00");
         if (slote_id != slot_ids)
         {
             slote_id = slot_ids;
@@ -1472,7 +1472,7 @@ public class SoratManager : MonoBehaviour
         {
             SoundManager.sm.playSound(1);
         }
-        timerText.text = text;
+        timerText.text = displaySec;
     }
 
     public void gameEnd(GameResponse gameResponse)
@@ -1746,8 +1746,8 @@ public class SoratManager : MonoBehaviour
         string sl_id = slote_id;
         for (int i = 0; i <= final_sec; i++)
         {
-            string arg = "";
-            string arg2 = "";
+            string display_mins = "";
+            string display_sec = "";
             if (TimeSpan.FromSeconds(remain_sec).Hours.ToString().Length == 1)
             {
                 _ = "0" + TimeSpan.FromSeconds(remain_sec).Hours;
@@ -1758,21 +1758,21 @@ public class SoratManager : MonoBehaviour
             }
             if (TimeSpan.FromSeconds(remain_sec).Minutes.ToString().Length == 1)
             {
-                arg = "0" + TimeSpan.FromSeconds(remain_sec).Minutes;
+                display_mins = "0" + TimeSpan.FromSeconds(remain_sec).Minutes;
             }
             else
             {
-                arg = TimeSpan.FromSeconds(remain_sec).Minutes.ToString();
+                display_mins = TimeSpan.FromSeconds(remain_sec).Minutes.ToString();
             }
             if (TimeSpan.FromSeconds(remain_sec).Seconds.ToString().Length == 1)
             {
-                arg2 = "0" + TimeSpan.FromSeconds(remain_sec).Seconds;
+                display_sec = "0" + TimeSpan.FromSeconds(remain_sec).Seconds;
             }
             else
             {
-                arg2 = TimeSpan.FromSeconds(remain_sec).Seconds.ToString();
+                display_sec = TimeSpan.FromSeconds(remain_sec).Seconds.ToString();
             }
-            timerText.text = arg + ":" + arg2;
+            timerText.text = display_mins + ":" + display_sec;
             remain_sec--;
             // The check runs after the decrement, so betting closes on the tick that displays
             // "00:11". From then until the loop ends, every tick disables the buttons and plays
