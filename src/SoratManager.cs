@@ -554,7 +554,7 @@ public class SoratManager : MonoBehaviour
                     playedGameList.Clear();
                     playedGameList = new List<PlayModel>();
                     int totalpoint = 0;
-                    PlayerModel playerModel = localStorage.getUsers();
+                    PlayerModel userInfo = localStorage.getUsers();
                     for (int i = 0; i < playButtons.Length; i++)
                     {
                         int playValue = playButtons[i].transform.GetComponent<SrNumButtons>().playValue;
@@ -563,7 +563,7 @@ public class SoratManager : MonoBehaviour
                             string cardName = playButtons[i].transform.GetComponent<SrNumButtons>().cardName;
                             PlayModel playModel = new PlayModel();
                             playModel.barcode = barcode;
-                            playModel.ur_id = playerModel.ur_id;
+                            playModel.ur_id = userInfo.ur_id;
                             playModel.gm_id = gm_id;
                             playModel.slote_id = slote_id;
                             playModel.pred_game = cardName;
@@ -581,7 +581,7 @@ public class SoratManager : MonoBehaviour
                         // Submission goes ahead only when the saved balance covers the stakes
                         // summed from the buttons. Otherwise the "Insufficient Balance" message is
                         // shown.
-                        if (int.Parse(playerModel.point) >= totalpoint)
+                        if (int.Parse(userInfo.point) >= totalpoint)
                         {
                             btnPrint.interactable = false;
                             barcode = "";
@@ -674,10 +674,10 @@ public class SoratManager : MonoBehaviour
 
     private IEnumerator drawAllClaim()
     {
-        PlayerModel playerModel = localStorage.getUsers();
+        PlayerModel userInfo = localStorage.getUsers();
         wWWForm = new WWWForm();
         wWWForm.AddField("gm_id", gm_id);
-        wWWForm.AddField("ur_id", playerModel.ur_id);
+        wWWForm.AddField("ur_id", userInfo.ur_id);
         UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "drawClaimAll/", wWWForm);
         yield return www.SendWebRequest();
         if (www.error != null)
@@ -741,7 +741,7 @@ public class SoratManager : MonoBehaviour
         DateTime now = DateTime.Now;
         string curDate = now.ToString("yyyy-MM-dd");
         string curTime = now.ToString("HH:mm:ss");
-        PlayerModel playerModel = localStorage.getUsers();
+        PlayerModel userInfo = localStorage.getUsers();
         for (int i = 0; i < playedGameList.Count; i++)
         {
             if (playedGameList[i].pred_game == pred)
@@ -756,7 +756,7 @@ public class SoratManager : MonoBehaviour
                 else
                 {
                     playedGameList[i].ur_id = barcode;
-                    playedGameList[i].ur_id = playerModel.ur_id;
+                    playedGameList[i].ur_id = userInfo.ur_id;
                     playedGameList[i].gm_id = gm_id;
                     playedGameList[i].slote_id = slote_id;
                     playedGameList[i].pred_game = pred;
@@ -780,7 +780,7 @@ public class SoratManager : MonoBehaviour
         // setPlayerINfo later restores it from the stored user.
         point -= int.Parse(points);
         totalPlayCount += int.Parse(points);
-        PlayerModel playerModel = localStorage.getUsers();
+        PlayerModel userInfo = localStorage.getUsers();
         int index = 0;
         bool isPresent = false;
         // The first stake of a round creates the barcode. Later stakes keep the same one until it
@@ -804,7 +804,7 @@ public class SoratManager : MonoBehaviour
         if (isPresent)
         {
             playedGameList[index].ur_id = barcode;
-            playedGameList[index].ur_id = playerModel.ur_id;
+            playedGameList[index].ur_id = userInfo.ur_id;
             playedGameList[index].gm_id = gm_id;
             playedGameList[index].slote_id = slote_id;
             playedGameList[index].pred_game = pred;
@@ -819,7 +819,7 @@ public class SoratManager : MonoBehaviour
             PlayModel model = new PlayModel
             {
                 barcode = barcode,
-                ur_id = playerModel.ur_id,
+                ur_id = userInfo.ur_id,
                 gm_id = gm_id,
                 slote_id = slote_id,
                 pred_game = pred,
@@ -923,13 +923,13 @@ public class SoratManager : MonoBehaviour
 
     private IEnumerator getPrintInfo(string bar_codes, string slotes_id, string pdate)
     {
-        PlayerModel playerModel = localStorage.getUsers();
+        PlayerModel userInfo = localStorage.getUsers();
         wWWForm = new WWWForm();
         wWWForm.AddField("gm_id", gm_id);
         wWWForm.AddField("bar_code", bar_codes);
         wWWForm.AddField("slote_id", slotes_id);
         wWWForm.AddField("p_date", pdate);
-        wWWForm.AddField("ur_id", playerModel.ur_id);
+        wWWForm.AddField("ur_id", userInfo.ur_id);
         UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getDrawRePrint/", wWWForm);
         yield return www.SendWebRequest();
         if (www.error != null)
@@ -952,7 +952,7 @@ public class SoratManager : MonoBehaviour
 
     public void PrintTicket()
     {
-        PlayerModel playerModel = localStorage.getUsers();
+        PlayerModel userInfo = localStorage.getUsers();
         BarcodeGenerator barcodeGenerator = new BarcodeGenerator();
         // Requires at least one entry in playedGameList. The barcode and its text both come from
         // the first entry.
@@ -982,7 +982,7 @@ public class SoratManager : MonoBehaviour
         printer.SetPrintPosition(1f, 13f);
         printer.SetTextFontSize(1.8f);
         printer.SetTextFontStyle(TextFontStyle.Regular);
-        printer.PrintText("PLAYER ID :" + playerModel.userid, 0f, 0f, TextHorizAlignment.Left, TextVertAlignment.Top);
+        printer.PrintText("PLAYER ID :" + userInfo.userid, 0f, 0f, TextHorizAlignment.Left, TextVertAlignment.Top);
         printer.SetPrintPosition(1f, 17f);
         printer.SetTextFontSize(1.8f);
         printer.SetTextFontStyle(TextFontStyle.Regular);
@@ -1092,7 +1092,7 @@ public class SoratManager : MonoBehaviour
             // betInfoModels. There must be at least one entry, because entry [0] supplies the
             // barcode, dates and slot.
             betInfoModelList betInfoModelList = JsonUtility.FromJson<betInfoModelList>("{\"betInfoModels\":" + printData + "}");
-            PlayerModel playerModel = localStorage.getUsers();
+            PlayerModel userInfo = localStorage.getUsers();
             BarcodeGenerator barcodeGenerator = new BarcodeGenerator();
             Texture2D texture = barcodeGenerator.GenerateBarcode(betInfoModelList.betInfoModels[0].bar_code, 500, 30);
             Debug.Log("Why on earh is this never called?");
@@ -1123,7 +1123,7 @@ public class SoratManager : MonoBehaviour
             printer.SetPrintPosition(1f, 13f);
             printer.SetTextFontSize(1.8f);
             printer.SetTextFontStyle(TextFontStyle.Regular);
-            printer.PrintText("PLAYER ID :" + playerModel.userid, 0f, 0f, TextHorizAlignment.Left, TextVertAlignment.Top);
+            printer.PrintText("PLAYER ID :" + userInfo.userid, 0f, 0f, TextHorizAlignment.Left, TextVertAlignment.Top);
             printer.SetPrintPosition(1f, 17f);
             printer.SetTextFontSize(1.8f);
             printer.SetTextFontStyle(TextFontStyle.Regular);
@@ -1225,7 +1225,7 @@ public class SoratManager : MonoBehaviour
     {
         if (localStorage.getPrint())
         {
-            PlayerModel playerModel = localStorage.getUsers();
+            PlayerModel userInfo = localStorage.getUsers();
             printer.StartDocument();
             printer.SetPrintPosition(1f, 5f);
             printer.SetTextFontFamily("Times New Roman");
@@ -1246,7 +1246,7 @@ public class SoratManager : MonoBehaviour
             printer.SetPrintPosition(1f, 17f);
             printer.SetTextFontSize(1.8f);
             printer.SetTextFontStyle(TextFontStyle.Regular);
-            printer.PrintText("PLAYER ID :" + playerModel.userid, 0f, 0f, TextHorizAlignment.Left, TextVertAlignment.Top);
+            printer.PrintText("PLAYER ID :" + userInfo.userid, 0f, 0f, TextHorizAlignment.Left, TextVertAlignment.Top);
             printer.SetPrintPosition(1f, 21f);
             printer.SetTextFontSize(1.8f);
             printer.SetTextFontStyle(TextFontStyle.Regular);
@@ -1294,9 +1294,9 @@ public class SoratManager : MonoBehaviour
 
     private IEnumerator getUserInfo()
     {
-        PlayerModel playerModel = localStorage.getUsers();
+        PlayerModel userInfo = localStorage.getUsers();
         wWWForm = new WWWForm();
-        wWWForm.AddField("userid", playerModel.userid);
+        wWWForm.AddField("userid", userInfo.userid);
         UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getUserByUserid/", wWWForm);
         yield return www.SendWebRequest();
         if (www.error != null)
@@ -1330,9 +1330,9 @@ public class SoratManager : MonoBehaviour
         DateTime now = DateTime.Now;
         // Today's date is a provisional draw date. Server draw data later replaces it.
         draw_date = now.ToString("dd-MM-yyyy");
-        PlayerModel playerModel = localStorage.getUsers();
-        balanceText.text = playerModel.point;
-        point = int.Parse(playerModel.point);
+        PlayerModel userInfo = localStorage.getUsers();
+        balanceText.text = userInfo.point;
+        point = int.Parse(userInfo.point);
     }
 
     private IEnumerator getResults()
@@ -1585,9 +1585,9 @@ public class SoratManager : MonoBehaviour
 
     private IEnumerator checkWin(string sl_id)
     {
-        PlayerModel playerModel = localStorage.getUsers();
+        PlayerModel userInfo = localStorage.getUsers();
         wWWForm = new WWWForm();
-        wWWForm.AddField("ur_id", playerModel.ur_id);
+        wWWForm.AddField("ur_id", userInfo.ur_id);
         wWWForm.AddField("gm_id", gm_id);
         wWWForm.AddField("slote_id", sl_id);
         UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "checkWin/", wWWForm);
@@ -1619,10 +1619,10 @@ public class SoratManager : MonoBehaviour
 
     private IEnumerator drawClaim()
     {
-        PlayerModel playerModel = localStorage.getUsers();
+        PlayerModel userInfo = localStorage.getUsers();
         wWWForm = new WWWForm();
         wWWForm.AddField("bar_code", barcodeInput.text);
-        wWWForm.AddField("ur_id", playerModel.ur_id);
+        wWWForm.AddField("ur_id", userInfo.ur_id);
         UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "drawClaim/", wWWForm);
         yield return www.SendWebRequest();
         if (www.error != null)
@@ -1814,9 +1814,9 @@ public class SoratManager : MonoBehaviour
     /// </summary>
     private IEnumerator getRewinRes(string sl_id)
     {
-        PlayerModel playerModel = localStorage.getUsers();
+        PlayerModel userInfo = localStorage.getUsers();
         wWWForm = new WWWForm();
-        wWWForm.AddField("ur_id", playerModel.ur_id);
+        wWWForm.AddField("ur_id", userInfo.ur_id);
         wWWForm.AddField("gm_id", gm_id);
         wWWForm.AddField("slote_id", sl_id);
         UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getRewinRes/", wWWForm);
@@ -1896,9 +1896,9 @@ public class SoratManager : MonoBehaviour
 
     private IEnumerator getBarcodeLength()
     {
-        PlayerModel playerModel = localStorage.getUsers();
+        PlayerModel userInfo = localStorage.getUsers();
         wWWForm = new WWWForm();
-        wWWForm.AddField("userid", playerModel.userid);
+        wWWForm.AddField("userid", userInfo.userid);
         UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getBarcodeLen/", wWWForm);
         yield return www.SendWebRequest();
         if (www.error != null)
