@@ -407,8 +407,7 @@ public class RashiFalManager : MonoBehaviour
                 {
                     // Stakes are rebuilt from each button's playValue, not from the list kept by
                     // addPlayedListForPlay. Every entry shares this one new barcode.
-                    int number = NextBarcodeNumber();
-                    barcode = number.ToString();
+                    barcode = NextBarcodeNumber().ToString();
                     playedGameList.Clear();
                     playedGameList = new List<PlayModel>();
 
@@ -671,8 +670,7 @@ public class RashiFalManager : MonoBehaviour
         // until btnResetClicked clears it.
         if (barcode == "")
         {
-            int num = NextBarcodeNumber();
-            barcode = num.ToString();
+            barcode = NextBarcodeNumber().ToString();
         }
 
         // Stakes on the same sign are merged into one entry, so each pred appears at most once.

@@ -549,8 +549,7 @@ public class SoratManager : MonoBehaviour
                 {
                     // A fresh nine-digit value is created for each submission. Every row of this
                     // submission carries the same value.
-                    int value = NextBarcodeNumber();
-                    barcode = value.ToString();
+                    barcode = NextBarcodeNumber().ToString();
                     playedGameList.Clear();
                     playedGameList = new List<PlayModel>();
                     int totalpoint = 0;
@@ -787,8 +786,7 @@ public class SoratManager : MonoBehaviour
         // is cleared.
         if (barcode == "")
         {
-            int value = NextBarcodeNumber();
-            barcode = value.ToString();
+            barcode = NextBarcodeNumber().ToString();
         }
         for (int i = 0; i < playedGameList.Count; i++)
         {
