@@ -608,9 +608,9 @@ public class RashiFalManager : MonoBehaviour
 
     public void removeInPlayedList(string pred, string point)
     {
-        DateTime dt = DateTime.Now;
-        string tdy_date = dt.ToString("yyyy-MM-dd");
-        string tdy_time = dt.ToString("HH:mm:ss");
+        DateTime now = DateTime.Now;
+        string curDate = now.ToString("yyyy-MM-dd");
+        string curTime = now.ToString("HH:mm:ss");
 
 
         PlayerModel playerModel = localStorage.getUsers();
@@ -634,8 +634,8 @@ public class RashiFalManager : MonoBehaviour
                     playedGameList[i].slote_id = slote_id;
                     playedGameList[i].pred_game = pred;
                     playedGameList[i].point = (int.Parse(playedGameList[i].point) - int.Parse(point)).ToString();
-                    playedGameList[i].date = tdy_date;
-                    playedGameList[i].time = tdy_time;
+                    playedGameList[i].date = curDate;
+                    playedGameList[i].time = curTime;
                     playedGameList[i].draw_date = draw_date;
                     playedGameList[i].draw_time = draw_time;
 
@@ -651,9 +651,9 @@ public class RashiFalManager : MonoBehaviour
     public void addPlayedListForPlay(string pred,string points)
     {
 
-        DateTime dt = DateTime.Now;
-        string tdy_date = dt.ToString("yyyy-MM-dd");
-        string tdy_time = dt.ToString("HH:mm:ss");
+        DateTime now = DateTime.Now;
+        string curDate = now.ToString("yyyy-MM-dd");
+        string curTime = now.ToString("HH:mm:ss");
 
         // point is the on-screen balance. Chips are deducted from it locally before the server
         // sees the ticket.
@@ -663,8 +663,8 @@ public class RashiFalManager : MonoBehaviour
         PlayerModel playerModel = localStorage.getUsers();
 
 
-        int number = 0;
-        bool isPlus = false;
+        int index = 0;
+        bool isPresent = false;
        
         // One barcode per ticket: it is created on the first chip and reused for every later chip
         // until btnResetClicked clears it.
@@ -678,24 +678,24 @@ public class RashiFalManager : MonoBehaviour
         {
             if (playedGameList[i].pred_game == pred)
             {
-                isPlus = true;
-                number = i;
+                isPresent = true;
+                index = i;
                 break;
             }
         }
 
-        if (isPlus == true)
+        if (isPresent == true)
         {
-            playedGameList[number].ur_id = barcode;
-            playedGameList[number].ur_id = playerModel.ur_id;
-            playedGameList[number].gm_id = gm_id;
-            playedGameList[number].slote_id = slote_id;
-            playedGameList[number].pred_game = pred;
-            playedGameList[number].point = (int.Parse(playedGameList[number].point) + int.Parse(points)).ToString();
-            playedGameList[number].date = tdy_date;
-            playedGameList[number].time = tdy_time;
-            playedGameList[number].draw_date = draw_date;
-            playedGameList[number].draw_time = draw_time;
+            playedGameList[index].ur_id = barcode;
+            playedGameList[index].ur_id = playerModel.ur_id;
+            playedGameList[index].gm_id = gm_id;
+            playedGameList[index].slote_id = slote_id;
+            playedGameList[index].pred_game = pred;
+            playedGameList[index].point = (int.Parse(playedGameList[index].point) + int.Parse(points)).ToString();
+            playedGameList[index].date = curDate;
+            playedGameList[index].time = curTime;
+            playedGameList[index].draw_date = draw_date;
+            playedGameList[index].draw_time = draw_time;
 
         }
         else
@@ -707,8 +707,8 @@ public class RashiFalManager : MonoBehaviour
             playModel.slote_id = slote_id;
             playModel.pred_game = pred;
             playModel.point = points;
-            playModel.date = tdy_date;
-            playModel.time = tdy_time;
+            playModel.date = curDate;
+            playModel.time = curTime;
             playModel.draw_date = draw_date;
             playModel.draw_time = draw_time;
 
@@ -844,10 +844,10 @@ public class RashiFalManager : MonoBehaviour
         BarcodeGenerator barcodeGenerate = new BarcodeGenerator();
         Texture2D texture2D = barcodeGenerate.GenerateBarcode(playedGameList[0].barcode, 500, 30);
         Debug.Log("Why on earh is this never called?");
-        DateTime dt = DateTime.Now;
-        string tdy_date = dt.ToString("yyyy-MM-dd");
-        string tdy_time = dt.ToString("HH:mm:ss");
-        string ss = dt.ToString("dd-MM-yyyy") + " " + dt.ToString("hh:mm:ss");
+        DateTime now = DateTime.Now;
+        string curDate = now.ToString("yyyy-MM-dd");
+        string curTime = now.ToString("HH:mm:ss");
+        string printDate = now.ToString("dd-MM-yyyy") + " " + now.ToString("hh:mm:ss");
 
         int total = 0;
         for (int i = 0; i < playedGameList.Count; i++)
@@ -891,7 +891,7 @@ public class RashiFalManager : MonoBehaviour
         printer.SetPrintPosition(1, 25);
         printer.SetTextFontSize(1.8f);
         printer.SetTextFontStyle(TextFontStyle.Regular);
-        printer.PrintText("TICKET TIME :  " + ss, 0, 0, TextHorizAlignment.Left, TextVertAlignment.Top);
+        printer.PrintText("TICKET TIME :  " + printDate, 0, 0, TextHorizAlignment.Left, TextVertAlignment.Top);
 
         printer.SetPrintPosition(1, 30);
         printer.SetTextFontSize(1.8f);
@@ -1029,8 +1029,8 @@ public class RashiFalManager : MonoBehaviour
             playedGameList[i].slote_id = playedGameList[i].slote_id;
             playedGameList[i].pred_game = playedGameList[i].pred_game;
             playedGameList[i].point = playedGameList[i].point;
-            playedGameList[i].date = tdy_date;
-            playedGameList[i].time = tdy_time;
+            playedGameList[i].date = curDate;
+            playedGameList[i].time = curTime;
             playedGameList[i].draw_date = draw_date;
             playedGameList[i].draw_time = draw_time;
         }
@@ -1057,14 +1057,14 @@ public class RashiFalManager : MonoBehaviour
 
             // DateTime.Parse uses the current culture and throws on text it cannot read. p_date
             // and p_time are parsed separately and joined only for the printed ticket time.
-            DateTime dts = DateTime.Parse(printModelList.betInfoModels[0].p_date);
-            DateTime dtt = DateTime.Parse(printModelList.betInfoModels[0].p_time);
+            DateTime pDate = DateTime.Parse(printModelList.betInfoModels[0].p_date);
+            DateTime pTime = DateTime.Parse(printModelList.betInfoModels[0].p_time);
 
-            string tdy_date = dts.ToString("yyyy-MM-dd\\Z");
-            string tdy_time = dtt.ToString("HH:mm:ss\\Z");
+            string uploadDate = pDate.ToString("yyyy-MM-dd\\Z");
+            string uploadTime = pTime.ToString("HH:mm:ss\\Z");
 
 
-            string ss = dts.ToString("dd-MM-yyyy") + " " + dtt.ToString("hh:mm:ss tt");
+            string printDate = pDate.ToString("dd-MM-yyyy") + " " + pTime.ToString("hh:mm:ss tt");
 
 
             int total = 0;
@@ -1114,7 +1114,7 @@ public class RashiFalManager : MonoBehaviour
             printer.SetPrintPosition(1, 30);
             printer.SetTextFontSize(1.8f);
             printer.SetTextFontStyle(TextFontStyle.Regular);
-            printer.PrintText("TICKET TIME :  " + ss, 0, 0, TextHorizAlignment.Left, TextVertAlignment.Top);
+            printer.PrintText("TICKET TIME :  " + printDate, 0, 0, TextHorizAlignment.Left, TextVertAlignment.Top);
 
             printer.SetPrintPosition(1, 35);
             printer.SetTextFontSize(1.8f);
@@ -1522,7 +1522,7 @@ public class RashiFalManager : MonoBehaviour
         int minutes = int.Parse(sec) / 60;
         int seconds = int.Parse(sec) % 60;
 
-        string ss = minutes.ToString("00") + ":" + seconds.ToString("00");
+        string displaySec = minutes.ToString("00") + ":" + seconds.ToString("00");
 
         if (slote_id != slot_ids)
         {
@@ -1555,7 +1555,7 @@ public class RashiFalManager : MonoBehaviour
             SoundManager.sm.playSound(1);
         }
 
-        timerText.text = ss;
+        timerText.text = displaySec;
     }
 
     /// <summary>
@@ -1627,59 +1627,59 @@ public class RashiFalManager : MonoBehaviour
 
         // The Animator bool names are the English number words. A result outside 1..12 sets
         // "zero".
-        string rety = "zero";
+        string animBoolName = "zero";
 
         if (ress==1)
         {
-            rety = "one";
+            animBoolName = "one";
         }
         else if (ress == 2)
         {
-            rety = "two";
+            animBoolName = "two";
         }
         else if (ress == 3)
         {
-            rety = "three";
+            animBoolName = "three";
         }
         else if (ress == 4)
         {
-            rety = "four";
+            animBoolName = "four";
         }
         else if (ress == 5)
         {
-            rety = "five";
+            animBoolName = "five";
         }
         else if (ress == 6)
         {
-            rety = "six";
+            animBoolName = "six";
         }
         else if (ress == 7)
         {
-            rety = "seven";
+            animBoolName = "seven";
         }
         else if (ress == 8)
         {
-            rety = "eight";
+            animBoolName = "eight";
         }
         else if (ress == 9)
         {
-            rety = "nine";
+            animBoolName = "nine";
         }
         else if (ress == 10)
         {
-            rety = "ten";
+            animBoolName = "ten";
         }
         else if (ress == 11)
         {
-            rety = "eleven";
+            animBoolName = "eleven";
         }
         else if (ress == 12)
         {
-            rety = "twelve";
+            animBoolName = "twelve";
         }
 
 
-        spinWheelAnim.transform.GetComponent<Animator>().SetBool(rety, true);
+        spinWheelAnim.transform.GetComponent<Animator>().SetBool(animBoolName, true);
         arrowAnim.SetActive(true);
 
         // The wheel animation gets 8 s before snapping to the final angle. ShowResultWin's 7 s
