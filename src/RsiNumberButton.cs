@@ -96,17 +96,17 @@ public class RsiNumberButton : MonoBehaviour, IPointerClickHandler
         if(oldPlay > 0)
         {
 
-            int val = oldPlay;
+            int playVal = oldPlay;
             oldPlay = 0;
 
             if (RashiFalManager.sfm.isGameStart)
             {
-                if (RashiFalManager.sfm.point >= val)
+                if (RashiFalManager.sfm.point >= playVal)
                 {
-                    if ((playValue + val) <= 5000)
+                    if ((playValue + playVal) <= 5000)
                     {
-                        playValue = playValue + val;
-                        RashiFalManager.sfm.point = RashiFalManager.sfm.point - val;
+                        playValue = playValue + playVal;
+                        RashiFalManager.sfm.point = RashiFalManager.sfm.point - playVal;
                         playValueText.text = playValue.ToString();
 
                         RashiFalManager.sfm.resetCounter();
@@ -129,17 +129,17 @@ public class RsiNumberButton : MonoBehaviour, IPointerClickHandler
     /// </summary>
     public void playDouble()
     {
-        int val = playValue;
+        int playVal = playValue;
         if (playValue > 0)
         {
             if (RashiFalManager.sfm.isGameStart)
             {
-                if (RashiFalManager.sfm.point >= val)
+                if (RashiFalManager.sfm.point >= playVal)
                 {
-                    if ((playValue + val) <= 5000)
+                    if ((playValue + playVal) <= 5000)
                     {
-                        playValue = playValue + val;
-                        RashiFalManager.sfm.point = RashiFalManager.sfm.point - val;
+                        playValue = playValue + playVal;
+                        RashiFalManager.sfm.point = RashiFalManager.sfm.point - playVal;
                         playValueText.text = playValue.ToString();
 
                         RashiFalManager.sfm.resetCounter();

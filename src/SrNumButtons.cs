@@ -91,18 +91,18 @@ public class SrNumButtons : MonoBehaviour, IPointerClickHandler
     {
         if (oldPlay > 0)
         {
-            int p = oldPlay;
+            int playVal = oldPlay;
             oldPlay = 0;
             if (SoratManager.sm.isGameStart)
             {
-                if (SoratManager.sm.point >= p)
+                if (SoratManager.sm.point >= playVal)
                 {
                     // The repeated amount is added to any current stake, as long as the stake
                     // stays within the 5000 limit.
-                    if ((playValue + p) <= 5000)
+                    if ((playValue + playVal) <= 5000)
                     {
-                        playValue = playValue + p;
-                        SoratManager.sm.point = SoratManager.sm.point - p;
+                        playValue = playValue + playVal;
+                        SoratManager.sm.point = SoratManager.sm.point - playVal;
                         playValueText.text = playValue.ToString();
                         SoratManager.sm.resetCounter();
                     }
@@ -125,15 +125,15 @@ public class SrNumButtons : MonoBehaviour, IPointerClickHandler
     /// </summary>
     public void playDouble()
     {
-        int p = playValue;
+        int playVal = playValue;
         if ((playValue > 0) && (SoratManager.sm.isGameStart))
         {
-            if (SoratManager.sm.point >= p)
+            if (SoratManager.sm.point >= playVal)
             {
-                if ((playValue + p) <= 5000)
+                if ((playValue + playVal) <= 5000)
                 {
-                    playValue = playValue + p;
-                    SoratManager.sm.point = SoratManager.sm.point - p;
+                    playValue = playValue + playVal;
+                    SoratManager.sm.point = SoratManager.sm.point - playVal;
                     playValueText.text = playValue.ToString();
                     SoratManager.sm.resetCounter();
                 }
