@@ -502,22 +502,22 @@ public class SoratManager : MonoBehaviour
     private void btnAccountClicked()
     {
         SoundManager.sm.playSound(0);
-        GameObject gameObject = Instantiate(AccountDialogBox, DialogHolder);
-        gameObject.GetComponent<AccountInfo>().setGameID(gm_id);
+        GameObject obj = Instantiate(AccountDialogBox, DialogHolder);
+        obj.GetComponent<AccountInfo>().setGameID(gm_id);
     }
 
     private void btnReprintClicked()
     {
         SoundManager.sm.playSound(0);
-        GameObject gameObject = Instantiate(ReprintDialogBox, DialogHolder);
-        gameObject.GetComponent<ReprintBox>().setGameID(gm_id, slote_id);
+        GameObject obj = Instantiate(ReprintDialogBox, DialogHolder);
+        obj.GetComponent<ReprintBox>().setGameID(gm_id, slote_id);
     }
 
     private void btnCancelClicked()
     {
         SoundManager.sm.playSound(0);
-        GameObject gameObject = Instantiate(CancelDialogBox, DialogHolder);
-        gameObject.GetComponent<CancelPrintBox>().setGameID(gm_id, slote_id, isGameStart);
+        GameObject obj = Instantiate(CancelDialogBox, DialogHolder);
+        obj.GetComponent<CancelPrintBox>().setGameID(gm_id, slote_id, isGameStart);
     }
 
     private void btnResetClicked()
@@ -862,9 +862,9 @@ public class SoratManager : MonoBehaviour
         betInfoText.text = "Please Wait For Bet Submit";
         // The stakes are serialized before the reset below clears them. Swapping these two steps
         // would send an empty list.
-        string value = JsonConvert.SerializeObject(playedGameList.ToArray());
+        string jsonData = JsonConvert.SerializeObject(playedGameList.ToArray());
         wWWForm = new WWWForm();
-        wWWForm.AddField("playData", value);
+        wWWForm.AddField("playData", jsonData);
         print(variables.baseUrl + variables.userClient + "playGameNows/");
         btnResetClicked();
         UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "playGameNows", wWWForm);
