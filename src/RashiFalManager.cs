@@ -413,7 +413,7 @@ public class RashiFalManager : MonoBehaviour
 
 
                     int total = 0;
-                    PlayerModel playerModel = localStorage.getUsers();
+                    PlayerModel userInfo = localStorage.getUsers();
                     for (int i = 0; i < playButtons.Length; i++)
                     {
                         int val = playButtons[i].transform.GetComponent<RsiNumberButton>().playValue;
@@ -423,7 +423,7 @@ public class RashiFalManager : MonoBehaviour
 
                             PlayModel playModel = new PlayModel();
                             playModel.barcode = barcode;
-                            playModel.ur_id = playerModel.ur_id;
+                            playModel.ur_id = userInfo.ur_id;
                             playModel.gm_id = gm_id;
                             playModel.slote_id = slote_id;
                             playModel.pred_game = pred;
@@ -442,7 +442,7 @@ public class RashiFalManager : MonoBehaviour
                     {
                         // total is the sum just read from the buttons. The ticket goes ahead only
                         // when the saved balance covers it.
-                        if (int.Parse(playerModel.point) >= total)
+                        if (int.Parse(userInfo.point) >= total)
                         {
                             btnPrint.interactable = false;
                             barcode = "";
@@ -535,10 +535,10 @@ public class RashiFalManager : MonoBehaviour
 
     IEnumerator drawAllClaim()
     {
-        PlayerModel playerModel = localStorage.getUsers();
+        PlayerModel userInfo = localStorage.getUsers();
         wWWForm = new WWWForm();
         wWWForm.AddField("gm_id", gm_id);
-        wWWForm.AddField("ur_id", playerModel.ur_id);
+        wWWForm.AddField("ur_id", userInfo.ur_id);
 
         UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "drawClaimAll/", wWWForm);
         yield return www.SendWebRequest();
@@ -613,7 +613,7 @@ public class RashiFalManager : MonoBehaviour
         string curTime = now.ToString("HH:mm:ss");
 
 
-        PlayerModel playerModel = localStorage.getUsers();
+        PlayerModel userInfo = localStorage.getUsers();
 
         for (int i = 0; i < playedGameList.Count; i++)
         {
@@ -629,7 +629,7 @@ public class RashiFalManager : MonoBehaviour
                 else
                 {
                     playedGameList[i].ur_id = barcode;
-                    playedGameList[i].ur_id = playerModel.ur_id;
+                    playedGameList[i].ur_id = userInfo.ur_id;
                     playedGameList[i].gm_id = gm_id;
                     playedGameList[i].slote_id = slote_id;
                     playedGameList[i].pred_game = pred;
@@ -660,7 +660,7 @@ public class RashiFalManager : MonoBehaviour
         point -= int.Parse(points);
         totalPlayCount += int.Parse(points);
 
-        PlayerModel playerModel = localStorage.getUsers();
+        PlayerModel userInfo = localStorage.getUsers();
 
 
         int index = 0;
@@ -687,7 +687,7 @@ public class RashiFalManager : MonoBehaviour
         if (isPresent == true)
         {
             playedGameList[index].ur_id = barcode;
-            playedGameList[index].ur_id = playerModel.ur_id;
+            playedGameList[index].ur_id = userInfo.ur_id;
             playedGameList[index].gm_id = gm_id;
             playedGameList[index].slote_id = slote_id;
             playedGameList[index].pred_game = pred;
@@ -702,7 +702,7 @@ public class RashiFalManager : MonoBehaviour
         {
             PlayModel playModel = new PlayModel();
             playModel.barcode = barcode;
-            playModel.ur_id = playerModel.ur_id;
+            playModel.ur_id = userInfo.ur_id;
             playModel.gm_id = gm_id;
             playModel.slote_id = slote_id;
             playModel.pred_game = pred;
@@ -809,13 +809,13 @@ public class RashiFalManager : MonoBehaviour
 
     IEnumerator getPrintInfo(string bar_codes, string slotes_id, string pdate)
     {
-        PlayerModel playerModel = localStorage.getUsers();
+        PlayerModel userInfo = localStorage.getUsers();
         wWWForm = new WWWForm();
         wWWForm.AddField("gm_id", gm_id);
         wWWForm.AddField("bar_code", bar_codes);
         wWWForm.AddField("slote_id", slotes_id);
         wWWForm.AddField("p_date", pdate);
-        wWWForm.AddField("ur_id", playerModel.ur_id);
+        wWWForm.AddField("ur_id", userInfo.ur_id);
 
         UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getDrawRePrint/", wWWForm);
         yield return www.SendWebRequest();
@@ -840,7 +840,7 @@ public class RashiFalManager : MonoBehaviour
     public void PrintTicket()
     {
 
-        PlayerModel playerModel = localStorage.getUsers();
+        PlayerModel userInfo = localStorage.getUsers();
         BarcodeGenerator barcodeGenerate = new BarcodeGenerator();
         Texture2D texture2D = barcodeGenerate.GenerateBarcode(playedGameList[0].barcode, 500, 30);
         Debug.Log("Why on earh is this never called?");
@@ -876,7 +876,7 @@ public class RashiFalManager : MonoBehaviour
         printer.SetPrintPosition(1, 13);
         printer.SetTextFontSize(1.8f);
         printer.SetTextFontStyle(TextFontStyle.Regular);
-        printer.PrintText("PLAYER ID :" + playerModel.userid, 0, 0, TextHorizAlignment.Left, TextVertAlignment.Top);
+        printer.PrintText("PLAYER ID :" + userInfo.userid, 0, 0, TextHorizAlignment.Left, TextVertAlignment.Top);
 
         printer.SetPrintPosition(1, 17);
         printer.SetTextFontSize(1.8f);
@@ -1049,7 +1049,7 @@ public class RashiFalManager : MonoBehaviour
             // JsonUtility cannot parse a top-level JSON array, so the raw array from the server is
             // first wrapped as the betInfoModels field of an object.
             betInfoModelList printModelList = JsonUtility.FromJson<betInfoModelList>("{\"betInfoModels\":" + printData + "}");
-            PlayerModel playerModel = localStorage.getUsers();
+            PlayerModel userInfo = localStorage.getUsers();
             BarcodeGenerator barcodeGenerate = new BarcodeGenerator();
             Texture2D texture2D = barcodeGenerate.GenerateBarcode(printModelList.betInfoModels[0].bar_code, 500, 30);
             Debug.Log("Why on earh is this never called?");
@@ -1094,7 +1094,7 @@ public class RashiFalManager : MonoBehaviour
             printer.SetPrintPosition(1, 13);
             printer.SetTextFontSize(1.8f);
             printer.SetTextFontStyle(TextFontStyle.Regular);
-            printer.PrintText("PLAYER ID :" + playerModel.userid, 0, 0, TextHorizAlignment.Left, TextVertAlignment.Top);
+            printer.PrintText("PLAYER ID :" + userInfo.userid, 0, 0, TextHorizAlignment.Left, TextVertAlignment.Top);
 
             printer.SetPrintPosition(1, 17);
             printer.SetTextFontSize(1.8f);
@@ -1248,7 +1248,7 @@ public class RashiFalManager : MonoBehaviour
     {
         if (localStorage.getPrint() == true)
         {
-            PlayerModel playerModel = localStorage.getUsers();
+            PlayerModel userInfo = localStorage.getUsers();
 
             printer.StartDocument();
 
@@ -1279,7 +1279,7 @@ public class RashiFalManager : MonoBehaviour
             printer.SetPrintPosition(1, 17);
             printer.SetTextFontSize(1.8f);
             printer.SetTextFontStyle(TextFontStyle.Regular);
-            printer.PrintText("PLAYER ID :" + playerModel.userid, 0, 0, TextHorizAlignment.Left, TextVertAlignment.Top);
+            printer.PrintText("PLAYER ID :" + userInfo.userid, 0, 0, TextHorizAlignment.Left, TextVertAlignment.Top);
 
 
 
@@ -1342,9 +1342,9 @@ public class RashiFalManager : MonoBehaviour
 
     IEnumerator getUserInfo()
     {
-        PlayerModel localData = localStorage.getUsers();
+        PlayerModel userInfo = localStorage.getUsers();
         wWWForm = new WWWForm();
-        wWWForm.AddField("userid", localData.userid);
+        wWWForm.AddField("userid", userInfo.userid);
 
         UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getUserByUserid/", wWWForm);
         yield return www.SendWebRequest();
@@ -1355,14 +1355,14 @@ public class RashiFalManager : MonoBehaviour
         }
         else
         {
-            PlayerModel playerModel = JsonUtility.FromJson<PlayerModel>(www.downloadHandler.text);
-            localStorage.saveUsers(playerModel);
+            PlayerModel infoResponse = JsonUtility.FromJson<PlayerModel>(www.downloadHandler.text);
+            localStorage.saveUsers(infoResponse);
             setPlayerINfo();
 
             if (getUserInfoRutine != null) StopCoroutine(getUserInfoRutine);
 
             // A blocked user is saved locally first, then sent to Login.
-            if (playerModel.is_blocked == "1")
+            if (infoResponse.is_blocked == "1")
             {
                 SceneManager.LoadScene("Login");
             }
@@ -1375,9 +1375,9 @@ public class RashiFalManager : MonoBehaviour
     /// </summary>
     IEnumerator getBarcodeLength()
     {
-        PlayerModel localData = localStorage.getUsers();
+        PlayerModel userInfo = localStorage.getUsers();
         wWWForm = new WWWForm();
-        wWWForm.AddField("userid", localData.userid);
+        wWWForm.AddField("userid", userInfo.userid);
 
         UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getBarcodeLen/", wWWForm);
         yield return www.SendWebRequest();
@@ -1405,9 +1405,9 @@ public class RashiFalManager : MonoBehaviour
         DateTime dt = DateTime.Now;
         draw_date = dt.ToString("dd-MM-yyyy");
 
-        PlayerModel localData = localStorage.getUsers();
-        balanceText.text = localData.point;
-        point = int.Parse(localData.point);
+        PlayerModel userInfo = localStorage.getUsers();
+        balanceText.text = userInfo.point;
+        point = int.Parse(userInfo.point);
     }
 
     IEnumerator getResults()
@@ -1720,9 +1720,9 @@ public class RashiFalManager : MonoBehaviour
 
     IEnumerator checkWin(string sl_id)
     {
-        PlayerModel playerModel = localStorage.getUsers();
+        PlayerModel userInfo = localStorage.getUsers();
         wWWForm = new WWWForm();
-        wWWForm.AddField("ur_id", playerModel.ur_id);
+        wWWForm.AddField("ur_id", userInfo.ur_id);
         wWWForm.AddField("gm_id", gm_id);
         wWWForm.AddField("slote_id", sl_id);
 
@@ -1757,10 +1757,10 @@ public class RashiFalManager : MonoBehaviour
     }
     IEnumerator drawClaim()
     {
-        PlayerModel playerModel = localStorage.getUsers();
+        PlayerModel userInfo = localStorage.getUsers();
         wWWForm = new WWWForm();
         wWWForm.AddField("bar_code", barcodeInput.text);
-        wWWForm.AddField("ur_id", playerModel.ur_id);
+        wWWForm.AddField("ur_id", userInfo.ur_id);
         UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "drawClaim/", wWWForm);
         yield return www.SendWebRequest();
         if (www.error != null)
@@ -1929,9 +1929,9 @@ public class RashiFalManager : MonoBehaviour
 
     IEnumerator getRewinRes(string sl_id)
     {
-        PlayerModel playerModel = localStorage.getUsers();
+        PlayerModel userInfo = localStorage.getUsers();
         wWWForm = new WWWForm();
-        wWWForm.AddField("ur_id", playerModel.ur_id);
+        wWWForm.AddField("ur_id", userInfo.ur_id);
         wWWForm.AddField("gm_id", gm_id);
         wWWForm.AddField("slote_id", sl_id);
 
