@@ -286,9 +286,9 @@ public class RashiFalManager : MonoBehaviour
 
     void btnScrollClicked()
     {
-        int Result_Num = UnityEngine.Random.Range(1, 12);
-        int Result_Ex = UnityEngine.Random.Range(0, 10);
-        print("Result Number : " + Result_Num + " Result Ex: " + Result_Ex);
+        int resultNumber = UnityEngine.Random.Range(1, 12);
+        int resultEx = UnityEngine.Random.Range(0, 10);
+        print("Result Number : " + resultNumber + " Result Ex: " + resultEx);
         if(spinScrollRutine != null)
         {
             StopCoroutine(spinScrollRutine);
@@ -754,9 +754,9 @@ public class RashiFalManager : MonoBehaviour
 
         // Serialize before btnResetClicked on the next line. That call replaces playedGameList
         // with an empty list, so moving the reset above this line would submit an empty ticket.
-        string sends = JsonConvert.SerializeObject(playedGameList.ToArray());
+        string jsonData = JsonConvert.SerializeObject(playedGameList.ToArray());
         wWWForm = new WWWForm();
-        wWWForm.AddField("playData", sends);
+        wWWForm.AddField("playData", jsonData);
         print(variables.baseUrl + variables.userClient + "playGameNows/");
         //to clear game
         btnResetClicked();
