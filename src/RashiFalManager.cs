@@ -286,9 +286,9 @@ public class RashiFalManager : MonoBehaviour
 
     void btnScrollClicked()
     {
-        int Result_Num = UnityEngine.Random.Range(1, 12);
-        int Result_Ex = UnityEngine.Random.Range(0, 10);
-        print("Result Number : " + Result_Num + " Result Ex: " + Result_Ex);
+        int resultNumber = UnityEngine.Random.Range(1, 12);
+        int resultEx = UnityEngine.Random.Range(0, 10);
+        print("Result Number : " + resultNumber + " Result Ex: " + resultEx);
         if(spinScrollRutine != null)
         {
             StopCoroutine(spinScrollRutine);
@@ -407,14 +407,13 @@ public class RashiFalManager : MonoBehaviour
                 {
                     // Stakes are rebuilt from each button's playValue, not from the list kept by
                     // addPlayedListForPlay. Every entry shares this one new barcode.
-                    int number = NextBarcodeNumber();
-                    barcode = number.ToString();
+                    barcode = NextBarcodeNumber().ToString();
                     playedGameList.Clear();
                     playedGameList = new List<PlayModel>();
 
 
                     int total = 0;
-                    PlayerModel playerModel = localStorage.getUsers();
+                    PlayerModel userInfo = localStorage.getUsers();
                     for (int i = 0; i < playButtons.Length; i++)
                     {
                         int val = playButtons[i].transform.GetComponent<RsiNumberButton>().playValue;
@@ -424,7 +423,7 @@ public class RashiFalManager : MonoBehaviour
 
                             PlayModel playModel = new PlayModel();
                             playModel.barcode = barcode;
-                            playModel.ur_id = playerModel.ur_id;
+                            playModel.ur_id = userInfo.ur_id;
                             playModel.gm_id = gm_id;
                             playModel.slote_id = slote_id;
                             playModel.pred_game = pred;
@@ -443,7 +442,7 @@ public class RashiFalManager : MonoBehaviour
                     {
                         // total is the sum just read from the buttons. The ticket goes ahead only
                         // when the saved balance covers it.
-                        if (int.Parse(playerModel.point) >= total)
+                        if (int.Parse(userInfo.point) >= total)
                         {
                             btnPrint.interactable = false;
                             barcode = "";
@@ -536,10 +535,10 @@ public class RashiFalManager : MonoBehaviour
 
     IEnumerator drawAllClaim()
     {
-        PlayerModel playerModel = localStorage.getUsers();
+        PlayerModel userInfo = localStorage.getUsers();
         wWWForm = new WWWForm();
         wWWForm.AddField("gm_id", gm_id);
-        wWWForm.AddField("ur_id", playerModel.ur_id);
+        wWWForm.AddField("ur_id", userInfo.ur_id);
 
         UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "drawClaimAll/", wWWForm);
         yield return www.SendWebRequest();
@@ -609,12 +608,12 @@ public class RashiFalManager : MonoBehaviour
 
     public void removeInPlayedList(string pred, string point)
     {
-        DateTime dt = DateTime.Now;
-        string tdy_date = dt.ToString("yyyy-MM-dd");
-        string tdy_time = dt.ToString("HH:mm:ss");
+        DateTime now = DateTime.Now;
+        string curDate = now.ToString("yyyy-MM-dd");
+        string curTime = now.ToString("HH:mm:ss");
 
 
-        PlayerModel playerModel = localStorage.getUsers();
+        PlayerModel userInfo = localStorage.getUsers();
 
         for (int i = 0; i < playedGameList.Count; i++)
         {
@@ -630,13 +629,13 @@ public class RashiFalManager : MonoBehaviour
                 else
                 {
                     playedGameList[i].ur_id = barcode;
-                    playedGameList[i].ur_id = playerModel.ur_id;
+                    playedGameList[i].ur_id = userInfo.ur_id;
                     playedGameList[i].gm_id = gm_id;
                     playedGameList[i].slote_id = slote_id;
                     playedGameList[i].pred_game = pred;
                     playedGameList[i].point = (int.Parse(playedGameList[i].point) - int.Parse(point)).ToString();
-                    playedGameList[i].date = tdy_date;
-                    playedGameList[i].time = tdy_time;
+                    playedGameList[i].date = curDate;
+                    playedGameList[i].time = curTime;
                     playedGameList[i].draw_date = draw_date;
                     playedGameList[i].draw_time = draw_time;
 
@@ -652,27 +651,26 @@ public class RashiFalManager : MonoBehaviour
     public void addPlayedListForPlay(string pred,string points)
     {
 
-        DateTime dt = DateTime.Now;
-        string tdy_date = dt.ToString("yyyy-MM-dd");
-        string tdy_time = dt.ToString("HH:mm:ss");
+        DateTime now = DateTime.Now;
+        string curDate = now.ToString("yyyy-MM-dd");
+        string curTime = now.ToString("HH:mm:ss");
 
         // point is the on-screen balance. Chips are deducted from it locally before the server
         // sees the ticket.
         point -= int.Parse(points);
         totalPlayCount += int.Parse(points);
 
-        PlayerModel playerModel = localStorage.getUsers();
+        PlayerModel userInfo = localStorage.getUsers();
 
 
-        int number = 0;
-        bool isPlus = false;
+        int index = 0;
+        bool isPresent = false;
        
         // One barcode per ticket: it is created on the first chip and reused for every later chip
         // until btnResetClicked clears it.
         if (barcode == "")
         {
-            int num = NextBarcodeNumber();
-            barcode = num.ToString();
+            barcode = NextBarcodeNumber().ToString();
         }
 
         // Stakes on the same sign are merged into one entry, so each pred appears at most once.
@@ -680,37 +678,37 @@ public class RashiFalManager : MonoBehaviour
         {
             if (playedGameList[i].pred_game == pred)
             {
-                isPlus = true;
-                number = i;
+                isPresent = true;
+                index = i;
                 break;
             }
         }
 
-        if (isPlus == true)
+        if (isPresent == true)
         {
-            playedGameList[number].ur_id = barcode;
-            playedGameList[number].ur_id = playerModel.ur_id;
-            playedGameList[number].gm_id = gm_id;
-            playedGameList[number].slote_id = slote_id;
-            playedGameList[number].pred_game = pred;
-            playedGameList[number].point = (int.Parse(playedGameList[number].point) + int.Parse(points)).ToString();
-            playedGameList[number].date = tdy_date;
-            playedGameList[number].time = tdy_time;
-            playedGameList[number].draw_date = draw_date;
-            playedGameList[number].draw_time = draw_time;
+            playedGameList[index].ur_id = barcode;
+            playedGameList[index].ur_id = userInfo.ur_id;
+            playedGameList[index].gm_id = gm_id;
+            playedGameList[index].slote_id = slote_id;
+            playedGameList[index].pred_game = pred;
+            playedGameList[index].point = (int.Parse(playedGameList[index].point) + int.Parse(points)).ToString();
+            playedGameList[index].date = curDate;
+            playedGameList[index].time = curTime;
+            playedGameList[index].draw_date = draw_date;
+            playedGameList[index].draw_time = draw_time;
 
         }
         else
         {
             PlayModel playModel = new PlayModel();
             playModel.barcode = barcode;
-            playModel.ur_id = playerModel.ur_id;
+            playModel.ur_id = userInfo.ur_id;
             playModel.gm_id = gm_id;
             playModel.slote_id = slote_id;
             playModel.pred_game = pred;
             playModel.point = points;
-            playModel.date = tdy_date;
-            playModel.time = tdy_time;
+            playModel.date = curDate;
+            playModel.time = curTime;
             playModel.draw_date = draw_date;
             playModel.draw_time = draw_time;
 
@@ -756,9 +754,9 @@ public class RashiFalManager : MonoBehaviour
 
         // Serialize before btnResetClicked on the next line. That call replaces playedGameList
         // with an empty list, so moving the reset above this line would submit an empty ticket.
-        string sends = JsonConvert.SerializeObject(playedGameList.ToArray());
+        string jsonData = JsonConvert.SerializeObject(playedGameList.ToArray());
         wWWForm = new WWWForm();
-        wWWForm.AddField("playData", sends);
+        wWWForm.AddField("playData", jsonData);
         print(variables.baseUrl + variables.userClient + "playGameNows/");
         //to clear game
         btnResetClicked();
@@ -811,13 +809,13 @@ public class RashiFalManager : MonoBehaviour
 
     IEnumerator getPrintInfo(string bar_codes, string slotes_id, string pdate)
     {
-        PlayerModel playerModel = localStorage.getUsers();
+        PlayerModel userInfo = localStorage.getUsers();
         wWWForm = new WWWForm();
         wWWForm.AddField("gm_id", gm_id);
         wWWForm.AddField("bar_code", bar_codes);
         wWWForm.AddField("slote_id", slotes_id);
         wWWForm.AddField("p_date", pdate);
-        wWWForm.AddField("ur_id", playerModel.ur_id);
+        wWWForm.AddField("ur_id", userInfo.ur_id);
 
         UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getDrawRePrint/", wWWForm);
         yield return www.SendWebRequest();
@@ -842,14 +840,14 @@ public class RashiFalManager : MonoBehaviour
     public void PrintTicket()
     {
 
-        PlayerModel playerModel = localStorage.getUsers();
+        PlayerModel userInfo = localStorage.getUsers();
         BarcodeGenerator barcodeGenerate = new BarcodeGenerator();
         Texture2D texture2D = barcodeGenerate.GenerateBarcode(playedGameList[0].barcode, 500, 30);
         Debug.Log("Why on earh is this never called?");
-        DateTime dt = DateTime.Now;
-        string tdy_date = dt.ToString("yyyy-MM-dd");
-        string tdy_time = dt.ToString("HH:mm:ss");
-        string ss = dt.ToString("dd-MM-yyyy") + " " + dt.ToString("hh:mm:ss");
+        DateTime now = DateTime.Now;
+        string curDate = now.ToString("yyyy-MM-dd");
+        string curTime = now.ToString("HH:mm:ss");
+        string printDate = now.ToString("dd-MM-yyyy") + " " + now.ToString("hh:mm:ss");
 
         int total = 0;
         for (int i = 0; i < playedGameList.Count; i++)
@@ -878,7 +876,7 @@ public class RashiFalManager : MonoBehaviour
         printer.SetPrintPosition(1, 13);
         printer.SetTextFontSize(1.8f);
         printer.SetTextFontStyle(TextFontStyle.Regular);
-        printer.PrintText("PLAYER ID :" + playerModel.userid, 0, 0, TextHorizAlignment.Left, TextVertAlignment.Top);
+        printer.PrintText("PLAYER ID :" + userInfo.userid, 0, 0, TextHorizAlignment.Left, TextVertAlignment.Top);
 
         printer.SetPrintPosition(1, 17);
         printer.SetTextFontSize(1.8f);
@@ -893,7 +891,7 @@ public class RashiFalManager : MonoBehaviour
         printer.SetPrintPosition(1, 25);
         printer.SetTextFontSize(1.8f);
         printer.SetTextFontStyle(TextFontStyle.Regular);
-        printer.PrintText("TICKET TIME :  " + ss, 0, 0, TextHorizAlignment.Left, TextVertAlignment.Top);
+        printer.PrintText("TICKET TIME :  " + printDate, 0, 0, TextHorizAlignment.Left, TextVertAlignment.Top);
 
         printer.SetPrintPosition(1, 30);
         printer.SetTextFontSize(1.8f);
@@ -1031,8 +1029,8 @@ public class RashiFalManager : MonoBehaviour
             playedGameList[i].slote_id = playedGameList[i].slote_id;
             playedGameList[i].pred_game = playedGameList[i].pred_game;
             playedGameList[i].point = playedGameList[i].point;
-            playedGameList[i].date = tdy_date;
-            playedGameList[i].time = tdy_time;
+            playedGameList[i].date = curDate;
+            playedGameList[i].time = curTime;
             playedGameList[i].draw_date = draw_date;
             playedGameList[i].draw_time = draw_time;
         }
@@ -1051,7 +1049,7 @@ public class RashiFalManager : MonoBehaviour
             // JsonUtility cannot parse a top-level JSON array, so the raw array from the server is
             // first wrapped as the betInfoModels field of an object.
             betInfoModelList printModelList = JsonUtility.FromJson<betInfoModelList>("{\"betInfoModels\":" + printData + "}");
-            PlayerModel playerModel = localStorage.getUsers();
+            PlayerModel userInfo = localStorage.getUsers();
             BarcodeGenerator barcodeGenerate = new BarcodeGenerator();
             Texture2D texture2D = barcodeGenerate.GenerateBarcode(printModelList.betInfoModels[0].bar_code, 500, 30);
             Debug.Log("Why on earh is this never called?");
@@ -1059,14 +1057,14 @@ public class RashiFalManager : MonoBehaviour
 
             // DateTime.Parse uses the current culture and throws on text it cannot read. p_date
             // and p_time are parsed separately and joined only for the printed ticket time.
-            DateTime dts = DateTime.Parse(printModelList.betInfoModels[0].p_date);
-            DateTime dtt = DateTime.Parse(printModelList.betInfoModels[0].p_time);
+            DateTime pDate = DateTime.Parse(printModelList.betInfoModels[0].p_date);
+            DateTime pTime = DateTime.Parse(printModelList.betInfoModels[0].p_time);
 
-            string tdy_date = dts.ToString("yyyy-MM-dd\\Z");
-            string tdy_time = dtt.ToString("HH:mm:ss\\Z");
+            string uploadDate = pDate.ToString("yyyy-MM-dd\\Z");
+            string uploadTime = pTime.ToString("HH:mm:ss\\Z");
 
 
-            string ss = dts.ToString("dd-MM-yyyy") + " " + dtt.ToString("hh:mm:ss tt");
+            string printDate = pDate.ToString("dd-MM-yyyy") + " " + pTime.ToString("hh:mm:ss tt");
 
 
             int total = 0;
@@ -1096,7 +1094,7 @@ public class RashiFalManager : MonoBehaviour
             printer.SetPrintPosition(1, 13);
             printer.SetTextFontSize(1.8f);
             printer.SetTextFontStyle(TextFontStyle.Regular);
-            printer.PrintText("PLAYER ID :" + playerModel.userid, 0, 0, TextHorizAlignment.Left, TextVertAlignment.Top);
+            printer.PrintText("PLAYER ID :" + userInfo.userid, 0, 0, TextHorizAlignment.Left, TextVertAlignment.Top);
 
             printer.SetPrintPosition(1, 17);
             printer.SetTextFontSize(1.8f);
@@ -1116,7 +1114,7 @@ public class RashiFalManager : MonoBehaviour
             printer.SetPrintPosition(1, 30);
             printer.SetTextFontSize(1.8f);
             printer.SetTextFontStyle(TextFontStyle.Regular);
-            printer.PrintText("TICKET TIME :  " + ss, 0, 0, TextHorizAlignment.Left, TextVertAlignment.Top);
+            printer.PrintText("TICKET TIME :  " + printDate, 0, 0, TextHorizAlignment.Left, TextVertAlignment.Top);
 
             printer.SetPrintPosition(1, 35);
             printer.SetTextFontSize(1.8f);
@@ -1250,7 +1248,7 @@ public class RashiFalManager : MonoBehaviour
     {
         if (localStorage.getPrint() == true)
         {
-            PlayerModel playerModel = localStorage.getUsers();
+            PlayerModel userInfo = localStorage.getUsers();
 
             printer.StartDocument();
 
@@ -1281,7 +1279,7 @@ public class RashiFalManager : MonoBehaviour
             printer.SetPrintPosition(1, 17);
             printer.SetTextFontSize(1.8f);
             printer.SetTextFontStyle(TextFontStyle.Regular);
-            printer.PrintText("PLAYER ID :" + playerModel.userid, 0, 0, TextHorizAlignment.Left, TextVertAlignment.Top);
+            printer.PrintText("PLAYER ID :" + userInfo.userid, 0, 0, TextHorizAlignment.Left, TextVertAlignment.Top);
 
 
 
@@ -1344,9 +1342,9 @@ public class RashiFalManager : MonoBehaviour
 
     IEnumerator getUserInfo()
     {
-        PlayerModel localData = localStorage.getUsers();
+        PlayerModel userInfo = localStorage.getUsers();
         wWWForm = new WWWForm();
-        wWWForm.AddField("userid", localData.userid);
+        wWWForm.AddField("userid", userInfo.userid);
 
         UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getUserByUserid/", wWWForm);
         yield return www.SendWebRequest();
@@ -1357,14 +1355,14 @@ public class RashiFalManager : MonoBehaviour
         }
         else
         {
-            PlayerModel playerModel = JsonUtility.FromJson<PlayerModel>(www.downloadHandler.text);
-            localStorage.saveUsers(playerModel);
+            PlayerModel infoResponse = JsonUtility.FromJson<PlayerModel>(www.downloadHandler.text);
+            localStorage.saveUsers(infoResponse);
             setPlayerINfo();
 
             if (getUserInfoRutine != null) StopCoroutine(getUserInfoRutine);
 
             // A blocked user is saved locally first, then sent to Login.
-            if (playerModel.is_blocked == "1")
+            if (infoResponse.is_blocked == "1")
             {
                 SceneManager.LoadScene("Login");
             }
@@ -1377,9 +1375,9 @@ public class RashiFalManager : MonoBehaviour
     /// </summary>
     IEnumerator getBarcodeLength()
     {
-        PlayerModel localData = localStorage.getUsers();
+        PlayerModel userInfo = localStorage.getUsers();
         wWWForm = new WWWForm();
-        wWWForm.AddField("userid", localData.userid);
+        wWWForm.AddField("userid", userInfo.userid);
 
         UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getBarcodeLen/", wWWForm);
         yield return www.SendWebRequest();
@@ -1407,9 +1405,9 @@ public class RashiFalManager : MonoBehaviour
         DateTime dt = DateTime.Now;
         draw_date = dt.ToString("dd-MM-yyyy");
 
-        PlayerModel localData = localStorage.getUsers();
-        balanceText.text = localData.point;
-        point = int.Parse(localData.point);
+        PlayerModel userInfo = localStorage.getUsers();
+        balanceText.text = userInfo.point;
+        point = int.Parse(userInfo.point);
     }
 
     IEnumerator getResults()
@@ -1524,7 +1522,7 @@ public class RashiFalManager : MonoBehaviour
         int minutes = int.Parse(sec) / 60;
         int seconds = int.Parse(sec) % 60;
 
-        string ss = minutes.ToString("00") + ":" + seconds.ToString("00");
+        string displaySec = minutes.ToString("00") + ":" + seconds.ToString("00");
 
         if (slote_id != slot_ids)
         {
@@ -1557,7 +1555,7 @@ public class RashiFalManager : MonoBehaviour
             SoundManager.sm.playSound(1);
         }
 
-        timerText.text = ss;
+        timerText.text = displaySec;
     }
 
     /// <summary>
@@ -1629,59 +1627,59 @@ public class RashiFalManager : MonoBehaviour
 
         // The Animator bool names are the English number words. A result outside 1..12 sets
         // "zero".
-        string rety = "zero";
+        string animBoolName = "zero";
 
         if (ress==1)
         {
-            rety = "one";
+            animBoolName = "one";
         }
         else if (ress == 2)
         {
-            rety = "two";
+            animBoolName = "two";
         }
         else if (ress == 3)
         {
-            rety = "three";
+            animBoolName = "three";
         }
         else if (ress == 4)
         {
-            rety = "four";
+            animBoolName = "four";
         }
         else if (ress == 5)
         {
-            rety = "five";
+            animBoolName = "five";
         }
         else if (ress == 6)
         {
-            rety = "six";
+            animBoolName = "six";
         }
         else if (ress == 7)
         {
-            rety = "seven";
+            animBoolName = "seven";
         }
         else if (ress == 8)
         {
-            rety = "eight";
+            animBoolName = "eight";
         }
         else if (ress == 9)
         {
-            rety = "nine";
+            animBoolName = "nine";
         }
         else if (ress == 10)
         {
-            rety = "ten";
+            animBoolName = "ten";
         }
         else if (ress == 11)
         {
-            rety = "eleven";
+            animBoolName = "eleven";
         }
         else if (ress == 12)
         {
-            rety = "twelve";
+            animBoolName = "twelve";
         }
 
 
-        spinWheelAnim.transform.GetComponent<Animator>().SetBool(rety, true);
+        spinWheelAnim.transform.GetComponent<Animator>().SetBool(animBoolName, true);
         arrowAnim.SetActive(true);
 
         // The wheel animation gets 8 s before snapping to the final angle. ShowResultWin's 7 s
@@ -1722,9 +1720,9 @@ public class RashiFalManager : MonoBehaviour
 
     IEnumerator checkWin(string sl_id)
     {
-        PlayerModel playerModel = localStorage.getUsers();
+        PlayerModel userInfo = localStorage.getUsers();
         wWWForm = new WWWForm();
-        wWWForm.AddField("ur_id", playerModel.ur_id);
+        wWWForm.AddField("ur_id", userInfo.ur_id);
         wWWForm.AddField("gm_id", gm_id);
         wWWForm.AddField("slote_id", sl_id);
 
@@ -1759,10 +1757,10 @@ public class RashiFalManager : MonoBehaviour
     }
     IEnumerator drawClaim()
     {
-        PlayerModel playerModel = localStorage.getUsers();
+        PlayerModel userInfo = localStorage.getUsers();
         wWWForm = new WWWForm();
         wWWForm.AddField("bar_code", barcodeInput.text);
-        wWWForm.AddField("ur_id", playerModel.ur_id);
+        wWWForm.AddField("ur_id", userInfo.ur_id);
         UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "drawClaim/", wWWForm);
         yield return www.SendWebRequest();
         if (www.error != null)
@@ -1931,9 +1929,9 @@ public class RashiFalManager : MonoBehaviour
 
     IEnumerator getRewinRes(string sl_id)
     {
-        PlayerModel playerModel = localStorage.getUsers();
+        PlayerModel userInfo = localStorage.getUsers();
         wWWForm = new WWWForm();
-        wWWForm.AddField("ur_id", playerModel.ur_id);
+        wWWForm.AddField("ur_id", userInfo.ur_id);
         wWWForm.AddField("gm_id", gm_id);
         wWWForm.AddField("slote_id", sl_id);
 
