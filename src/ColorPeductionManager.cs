@@ -311,7 +311,7 @@ public class ColorPeductionManager : MonoBehaviour
         setPlayerINfo();
     }
 
-    private static int NewBarcodeNumber()
+    private static int NextBarcodeNumber()
     {
         byte[] bytes = new byte[4];
         using (RandomNumberGenerator rng = RandomNumberGenerator.Create())
@@ -337,7 +337,7 @@ public class ColorPeductionManager : MonoBehaviour
                 {
                     // A new barcode is drawn for every submit, and all bets in one submit share
                     // it.
-                    int barcodeNumber = NewBarcodeNumber();
+                    int barcodeNumber = NextBarcodeNumber();
                     barcode = barcodeNumber.ToString();
                     playedGameList.Clear();
                     playedGameList = new List<PlayModel>();
@@ -544,7 +544,7 @@ public class ColorPeductionManager : MonoBehaviour
         // All bets placed before a submit share one barcode, which is created on the first chip.
         if (barcode == "")
         {
-            int barcodeNumber = NewBarcodeNumber();
+            int barcodeNumber = NextBarcodeNumber();
             barcode = barcodeNumber.ToString();
         }
         for (int i = 0; i < playedGameList.Count; i++)
@@ -1381,7 +1381,7 @@ public class ColorPeductionManager : MonoBehaviour
 
     public void drawClaimIn()
     {
-        // Accepts only 9-character codes, the length NewBarcodeNumber produces.
+        // Accepts only 9-character codes, the length NextBarcodeNumber produces.
         if (barcodeInput.text != "" && barcodeInput.text.Length == 9)
         {
             StartCoroutine(drawClaim());
