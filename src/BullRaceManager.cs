@@ -402,8 +402,7 @@ public class BullRaceManager : MonoBehaviour
                 {
                     // Every submit gets a fresh barcode, and every PlayModel in one submit shares
                     // it.
-                    int rnd = NextBarcodeNumber();
-                    barcode = rnd.ToString();
+                    barcode = NextBarcodeNumber().ToString();
                     playedGameList.Clear();
                     playedGameList = new List<PlayModel>();
                     int totalpoint = 0;
@@ -650,8 +649,7 @@ public class BullRaceManager : MonoBehaviour
         // The barcode is created lazily on the first chip placed after a reset.
         if (barcode == "")
         {
-            int rnd = NextBarcodeNumber();
-            barcode = rnd.ToString();
+            barcode = NextBarcodeNumber().ToString();
         }
         for (int i = 0; i < playedGameList.Count; i++)
         {

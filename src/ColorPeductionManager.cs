@@ -337,8 +337,7 @@ public class ColorPeductionManager : MonoBehaviour
                 {
                     // A new barcode is drawn for every submit, and all bets in one submit share
                     // it.
-                    int barcodeNumber = NextBarcodeNumber();
-                    barcode = barcodeNumber.ToString();
+                    barcode = NextBarcodeNumber().ToString();
                     playedGameList.Clear();
                     playedGameList = new List<PlayModel>();
                     int totalPoints = 0;
@@ -544,8 +543,7 @@ public class ColorPeductionManager : MonoBehaviour
         // All bets placed before a submit share one barcode, which is created on the first chip.
         if (barcode == "")
         {
-            int barcodeNumber = NextBarcodeNumber();
-            barcode = barcodeNumber.ToString();
+            barcode = NextBarcodeNumber().ToString();
         }
         for (int i = 0; i < playedGameList.Count; i++)
         {

@@ -325,8 +325,7 @@ public class FruitGameManager : MonoBehaviour
                     // A fresh barcode is drawn and the bet list is rebuilt from the buttons'
                     // current chip values, so amounts staked earlier through the add/remove
                     // helpers are replaced.
-                    int otpRand = NextBarcodeNumber();
-                    barcode = otpRand.ToString();
+                    barcode = NextBarcodeNumber().ToString();
                     playedGameList.Clear();
                     playedGameList = new List<PlayModel>();
 
@@ -598,8 +597,7 @@ public class FruitGameManager : MonoBehaviour
         // carry the same barcode.
         if (barcode == "")
         {
-            int otpRand = NextBarcodeNumber();
-            barcode = otpRand.ToString();
+            barcode = NextBarcodeNumber().ToString();
         }
 
         for (int i = 0; i < playedGameList.Count; i++)
