@@ -413,18 +413,18 @@ public class BullRaceManager : MonoBehaviour
                         if (value != 0)
                         {
                             string predictedBull = playButtons[i].transform.GetComponent<BNumButtons>().cardName;
-                            var model = new PlayModel();
-                            model.barcode = barcode;
-                            model.ur_id = userInfo.ur_id;
-                            model.gm_id = gm_id;
-                            model.slote_id = slote_id;
-                            model.pred_game = predictedBull;
-                            model.point = value.ToString();
-                            model.date = draw_date;
-                            model.time = draw_time;
-                            model.draw_date = draw_date;
-                            model.draw_time = draw_time;
-                            playedGameList.Add(model);
+                            var playModel = new PlayModel();
+                            playModel.barcode = barcode;
+                            playModel.ur_id = userInfo.ur_id;
+                            playModel.gm_id = gm_id;
+                            playModel.slote_id = slote_id;
+                            playModel.pred_game = predictedBull;
+                            playModel.point = value.ToString();
+                            playModel.date = draw_date;
+                            playModel.time = draw_time;
+                            playModel.draw_date = draw_date;
+                            playModel.draw_time = draw_time;
+                            playedGameList.Add(playModel);
                             totalpoint += value;
                         }
                     }
@@ -679,19 +679,19 @@ public class BullRaceManager : MonoBehaviour
         }
         else
         {
-            var model = new PlayModel();
-            model.barcode = barcode;
-            model.ur_id = userInfo.ur_id;
-            model.gm_id = gm_id;
-            model.slote_id = slote_id;
-            model.pred_game = pred;
-            model.point = points;
-            model.date = curDate;
-            model.time = curTime;
+            var playModel = new PlayModel();
+            playModel.barcode = barcode;
+            playModel.ur_id = userInfo.ur_id;
+            playModel.gm_id = gm_id;
+            playModel.slote_id = slote_id;
+            playModel.pred_game = pred;
+            playModel.point = points;
+            playModel.date = curDate;
+            playModel.time = curTime;
 
-            model.draw_date = draw_date;
-            model.draw_time = draw_time;
-            playedGameList.Add(model);
+            playModel.draw_date = draw_date;
+            playModel.draw_time = draw_time;
+            playedGameList.Add(playModel);
         }
 
         balanceText.text = point.ToString();

@@ -350,18 +350,18 @@ public class ColorPeductionManager : MonoBehaviour
                         if (playValue != 0)
                         {
                             string cardName = playButtons[i].transform.GetComponent<CPNumberButton>().cardName;
-                            PlayModel play = new PlayModel();
-                            play.barcode = barcode;
-                            play.ur_id = user.ur_id;
-                            play.gm_id = gm_id;
-                            play.slote_id = slote_id;
-                            play.pred_game = cardName;
-                            play.point = playValue.ToString();
-                            play.date = draw_date;
-                            play.time = draw_time;
-                            play.draw_date = draw_date;
-                            play.draw_time = draw_time;
-                            playedGameList.Add(play);
+                            PlayModel playModel = new PlayModel();
+                            playModel.barcode = barcode;
+                            playModel.ur_id = user.ur_id;
+                            playModel.gm_id = gm_id;
+                            playModel.slote_id = slote_id;
+                            playModel.pred_game = cardName;
+                            playModel.point = playValue.ToString();
+                            playModel.date = draw_date;
+                            playModel.time = draw_time;
+                            playModel.draw_date = draw_date;
+                            playModel.draw_time = draw_time;
+                            playedGameList.Add(playModel);
                             totalPoints += playValue;
                         }
                     }
@@ -569,18 +569,18 @@ public class ColorPeductionManager : MonoBehaviour
         }
         else
         {
-            PlayModel play = new PlayModel();
-            play.barcode = barcode;
-            play.ur_id = user.ur_id;
-            play.gm_id = gm_id;
-            play.slote_id = slote_id;
-            play.pred_game = pred;
-            play.point = points;
-            play.date = date;
-            play.time = time;
-            play.draw_date = draw_date;
-            play.draw_time = draw_time;
-            playedGameList.Add(play);
+            PlayModel playModel = new PlayModel();
+            playModel.barcode = barcode;
+            playModel.ur_id = user.ur_id;
+            playModel.gm_id = gm_id;
+            playModel.slote_id = slote_id;
+            playModel.pred_game = pred;
+            playModel.point = points;
+            playModel.date = date;
+            playModel.time = time;
+            playModel.draw_date = draw_date;
+            playModel.draw_time = draw_time;
+            playedGameList.Add(playModel);
         }
         balanceText.text = point.ToString();
         resetCounter();

@@ -339,18 +339,18 @@ public class FruitGameManager : MonoBehaviour
                         if (value != 0)
                         {
                             var part = playButtons[i].transform.GetComponent<FtNumButtons>().cardName;
-                            PlayModel _playData = new PlayModel();
-                            _playData.barcode = barcode;
-                            _playData.ur_id = players.ur_id;
-                            _playData.gm_id = gm_id;
-                            _playData.slote_id = slote_id;
-                            _playData.pred_game = part;
-                            _playData.point = value.ToString();
-                            _playData.date = draw_date;
-                            _playData.time = draw_time;
-                            _playData.draw_date = draw_date;
-                            _playData.draw_time = draw_time;
-                            playedGameList.Add(_playData);
+                            PlayModel playModel = new PlayModel();
+                            playModel.barcode = barcode;
+                            playModel.ur_id = players.ur_id;
+                            playModel.gm_id = gm_id;
+                            playModel.slote_id = slote_id;
+                            playModel.pred_game = part;
+                            playModel.point = value.ToString();
+                            playModel.date = draw_date;
+                            playModel.time = draw_time;
+                            playModel.draw_date = draw_date;
+                            playModel.draw_time = draw_time;
+                            playedGameList.Add(playModel);
 
 
                             totalBal = totalBal + value;
@@ -625,20 +625,20 @@ public class FruitGameManager : MonoBehaviour
         }
         else
         {
-            PlayModel _playData = new PlayModel();
+            PlayModel playModel = new PlayModel();
 
-            _playData.barcode = barcode;
-            _playData.ur_id = players.ur_id;
-            _playData.gm_id = gm_id;
-            _playData.slote_id = slote_id;
-            _playData.pred_game = pred;
-            _playData.point = points;
-            _playData.date = date;
-            _playData.time = time;
-            _playData.draw_date = draw_date;
-            _playData.draw_time = draw_time;
+            playModel.barcode = barcode;
+            playModel.ur_id = players.ur_id;
+            playModel.gm_id = gm_id;
+            playModel.slote_id = slote_id;
+            playModel.pred_game = pred;
+            playModel.point = points;
+            playModel.date = date;
+            playModel.time = time;
+            playModel.draw_date = draw_date;
+            playModel.draw_time = draw_time;
 
-            playedGameList.Add(_playData);
+            playedGameList.Add(playModel);
         }
 
 
