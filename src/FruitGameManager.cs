@@ -330,7 +330,7 @@ public class FruitGameManager : MonoBehaviour
                     playedGameList = new List<PlayModel>();
 
                     int totalBal = 0;
-                    PlayerModel players = localStorage.getUsers();
+                    PlayerModel userInfo = localStorage.getUsers();
                     for (int i = 0; i < playButtons.Length; i++)
                     {
 
@@ -341,7 +341,7 @@ public class FruitGameManager : MonoBehaviour
                             var part = playButtons[i].transform.GetComponent<FtNumButtons>().cardName;
                             PlayModel playModel = new PlayModel();
                             playModel.barcode = barcode;
-                            playModel.ur_id = players.ur_id;
+                            playModel.ur_id = userInfo.ur_id;
                             playModel.gm_id = gm_id;
                             playModel.slote_id = slote_id;
                             playModel.pred_game = part;
@@ -360,7 +360,7 @@ public class FruitGameManager : MonoBehaviour
 
                     if (playedGameList.Count > 0)
                     {
-                        if (int.Parse(players.point) < totalBal)
+                        if (int.Parse(userInfo.point) < totalBal)
                         {
                             betInfoText.text = "Sorry Insufficient Balance";
                             btnPrint.interactable = true;
@@ -458,10 +458,10 @@ public class FruitGameManager : MonoBehaviour
 
     private IEnumerator drawAllClaim()
     {
-        PlayerModel players = localStorage.getUsers();
+        PlayerModel userInfo = localStorage.getUsers();
         wWWForm = new WWWForm();
         wWWForm.AddField("gm_id", gm_id);
-        wWWForm.AddField("ur_id", players.ur_id);
+        wWWForm.AddField("ur_id", userInfo.ur_id);
 
         using UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "drawClaimAll/", wWWForm);
         yield return www.SendWebRequest(); // wait they will get response from server
@@ -542,7 +542,7 @@ public class FruitGameManager : MonoBehaviour
         string date = myDate.ToString("yyyy-MM-dd");
         string time = myDate.ToString("HH:mm:ss");
 
-        PlayerModel players = localStorage.getUsers();
+        PlayerModel userInfo = localStorage.getUsers();
         for (int i = 0; i < playedGameList.Count; i++)
         {
             if (playedGameList[i].pred_game == pred)
@@ -556,7 +556,7 @@ public class FruitGameManager : MonoBehaviour
                 else
                 {
                     playedGameList[i].ur_id = barcode;
-                    playedGameList[i].ur_id = players.ur_id;
+                    playedGameList[i].ur_id = userInfo.ur_id;
                     playedGameList[i].gm_id = gm_id;
                     playedGameList[i].slote_id = slote_id;
                     playedGameList[i].pred_game = pred;
@@ -588,7 +588,7 @@ public class FruitGameManager : MonoBehaviour
         totalPlayCount = totalPlayCount + int.Parse(points);
 
 
-        PlayerModel players = localStorage.getUsers();
+        PlayerModel userInfo = localStorage.getUsers();
 
         int index = 0;
         bool isSameValue = false;
@@ -613,7 +613,7 @@ public class FruitGameManager : MonoBehaviour
         if (isSameValue)
         {
             playedGameList[index].ur_id = barcode;
-            playedGameList[index].ur_id = players.ur_id;
+            playedGameList[index].ur_id = userInfo.ur_id;
             playedGameList[index].gm_id = gm_id;
             playedGameList[index].slote_id = slote_id;
             playedGameList[index].pred_game = pred;
@@ -628,7 +628,7 @@ public class FruitGameManager : MonoBehaviour
             PlayModel playModel = new PlayModel();
 
             playModel.barcode = barcode;
-            playModel.ur_id = players.ur_id;
+            playModel.ur_id = userInfo.ur_id;
             playModel.gm_id = gm_id;
             playModel.slote_id = slote_id;
             playModel.pred_game = pred;
@@ -756,13 +756,13 @@ public class FruitGameManager : MonoBehaviour
 
     private IEnumerator getPrintInfo(string bar_codes, string slotes_id, string pdate)
     {
-        PlayerModel players = localStorage.getUsers();
+        PlayerModel userInfo = localStorage.getUsers();
         wWWForm = new WWWForm();
         wWWForm.AddField("gm_id", gm_id);
         wWWForm.AddField("bar_code", bar_codes);
         wWWForm.AddField("slote_id", slotes_id);
         wWWForm.AddField("p_date", pdate);
-        wWWForm.AddField("ur_id", players.ur_id);
+        wWWForm.AddField("ur_id", userInfo.ur_id);
 
         using UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getDrawRePrint/", wWWForm);
         yield return www.SendWebRequest(); // wait they will get response from server
@@ -787,7 +787,7 @@ public class FruitGameManager : MonoBehaviour
 
     public void PrintTicket()
     {
-        PlayerModel players = localStorage.getUsers();
+        PlayerModel userInfo = localStorage.getUsers();
 
         BarcodeGenerator barcodeGenerator = new BarcodeGenerator();
 
@@ -827,7 +827,7 @@ public class FruitGameManager : MonoBehaviour
         printer.SetPrintPosition(1f, 13);
         printer.SetTextFontSize(1.8f);
         printer.SetTextFontStyle(TextFontStyle.Regular);
-        printer.PrintText("PLAYER ID :" + players.userid, 0f, 0f, TextHorizAlignment.Left, TextVertAlignment.Top);
+        printer.PrintText("PLAYER ID :" + userInfo.userid, 0f, 0f, TextHorizAlignment.Left, TextVertAlignment.Top);
 
         printer.SetPrintPosition(1f, 17);
         printer.SetTextFontSize(1.8f);
@@ -962,7 +962,7 @@ public class FruitGameManager : MonoBehaviour
             // {"betInfoModels": [...]} before deserializing. The same wrapping is used for results
             // in getResults.
             betInfoModelList palyInfoModel = JsonUtility.FromJson<betInfoModelList>("{\"betInfoModels\":" + printData + "}");
-            PlayerModel players = localStorage.getUsers();
+            PlayerModel userInfo = localStorage.getUsers();
             BarcodeGenerator barcodeGenerator = new BarcodeGenerator();
 
             // Call the GenerateBarcode function
@@ -1003,7 +1003,7 @@ public class FruitGameManager : MonoBehaviour
             printer.SetPrintPosition(1f, 13);
             printer.SetTextFontSize(1.8f);
             printer.SetTextFontStyle(TextFontStyle.Regular);
-            printer.PrintText("PLAYER ID :" + players.userid, 0f, 0f, TextHorizAlignment.Left, TextVertAlignment.Top);
+            printer.PrintText("PLAYER ID :" + userInfo.userid, 0f, 0f, TextHorizAlignment.Left, TextVertAlignment.Top);
 
             printer.SetPrintPosition(1f, 17);
             printer.SetTextFontSize(1.8f);
@@ -1134,7 +1134,7 @@ public class FruitGameManager : MonoBehaviour
         if (localStorage.getPrint())
         {
 
-            PlayerModel players = localStorage.getUsers();
+            PlayerModel userInfo = localStorage.getUsers();
 
             printer.StartDocument();
             printer.SetPrintPosition(1f, 5);
@@ -1159,7 +1159,7 @@ public class FruitGameManager : MonoBehaviour
             printer.SetPrintPosition(1f, 17);
             printer.SetTextFontSize(1.8f);
             printer.SetTextFontStyle(TextFontStyle.Regular);
-            printer.PrintText("PLAYER ID :" + players.userid, 0f, 0f, TextHorizAlignment.Left, TextVertAlignment.Top);
+            printer.PrintText("PLAYER ID :" + userInfo.userid, 0f, 0f, TextHorizAlignment.Left, TextVertAlignment.Top);
 
             printer.SetPrintPosition(1f, 21);
             printer.SetTextFontSize(1.8f);
@@ -1218,9 +1218,9 @@ public class FruitGameManager : MonoBehaviour
 
     private IEnumerator getUserInfo()
     {
-        PlayerModel players = localStorage.getUsers();
+        PlayerModel userInfo = localStorage.getUsers();
         wWWForm = new WWWForm();
-        wWWForm.AddField("userid", players.userid);
+        wWWForm.AddField("userid", userInfo.userid);
 
         using UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getUserByUserid/", wWWForm);
         yield return www.SendWebRequest(); // wait they will get response from server
@@ -1261,10 +1261,10 @@ public class FruitGameManager : MonoBehaviour
         System.DateTime myDate = System.DateTime.Now;
         draw_date = myDate.ToString("dd-MM-yyyy");
 
-        PlayerModel players = localStorage.getUsers();
+        PlayerModel userInfo = localStorage.getUsers();
 
-        balanceText.text = players.point;
-        point = int.Parse(players.point);
+        balanceText.text = userInfo.point;
+        point = int.Parse(userInfo.point);
 
     }
 
@@ -1563,10 +1563,10 @@ public class FruitGameManager : MonoBehaviour
     }
     private IEnumerator checkWin(string sl_id)
     {
-        PlayerModel players = localStorage.getUsers();
+        PlayerModel userInfo = localStorage.getUsers();
 
         wWWForm = new WWWForm();
-        wWWForm.AddField("ur_id", players.ur_id);
+        wWWForm.AddField("ur_id", userInfo.ur_id);
         wWWForm.AddField("gm_id", gm_id);
         wWWForm.AddField("slote_id", sl_id);
 
@@ -1610,11 +1610,11 @@ public class FruitGameManager : MonoBehaviour
 
     private IEnumerator drawClaim()
     {
-        PlayerModel players = localStorage.getUsers();
+        PlayerModel userInfo = localStorage.getUsers();
 
         wWWForm = new WWWForm();
         wWWForm.AddField("bar_code", barcodeInput.text);
-        wWWForm.AddField("ur_id", players.ur_id);
+        wWWForm.AddField("ur_id", userInfo.ur_id);
 
         using UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "drawClaim/", wWWForm);
         yield return www.SendWebRequest(); // wait they will get response from server
@@ -1828,10 +1828,10 @@ public class FruitGameManager : MonoBehaviour
 
     private IEnumerator getRewinRes(string sl_id)
     {
-        PlayerModel players = localStorage.getUsers();
+        PlayerModel userInfo = localStorage.getUsers();
 
         wWWForm = new WWWForm();
-        wWWForm.AddField("ur_id", players.ur_id);
+        wWWForm.AddField("ur_id", userInfo.ur_id);
         wWWForm.AddField("gm_id", gm_id);
         wWWForm.AddField("slote_id", sl_id);
 
@@ -1933,9 +1933,9 @@ public class FruitGameManager : MonoBehaviour
 
     private IEnumerator getBarcodeLength()
     {
-        PlayerModel players = localStorage.getUsers();
+        PlayerModel userInfo = localStorage.getUsers();
         wWWForm = new WWWForm();
-        wWWForm.AddField("userid", players.userid);
+        wWWForm.AddField("userid", userInfo.userid);
 
         using UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getBarcodeLen/", wWWForm);
         yield return www.SendWebRequest(); // wait they will get response from server
