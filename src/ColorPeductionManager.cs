@@ -494,8 +494,8 @@ public class ColorPeductionManager : MonoBehaviour
     public void removeInPlayedList(string pred, string point)
     {
         DateTime now = DateTime.Now;
-        string date = now.ToString("yyyy-MM-dd");
-        string time = now.ToString("HH:mm:ss");
+        string curDate = now.ToString("yyyy-MM-dd");
+        string curTime = now.ToString("HH:mm:ss");
         PlayerModel user = localStorage.getUsers();
         for (int i = 0; i < playedGameList.Count; i++)
         {
@@ -516,8 +516,8 @@ public class ColorPeductionManager : MonoBehaviour
                     playedGameList[i].slote_id = slote_id;
                     playedGameList[i].pred_game = pred;
                     playedGameList[i].point = (int.Parse(playedGameList[i].point) - int.Parse(point)).ToString();
-                    playedGameList[i].date = date;
-                    playedGameList[i].time = time;
+                    playedGameList[i].date = curDate;
+                    playedGameList[i].time = curTime;
                     playedGameList[i].draw_date = draw_date;
                     playedGameList[i].draw_time = draw_time;
                 }
@@ -533,13 +533,13 @@ public class ColorPeductionManager : MonoBehaviour
     public void addPlayedListForPlay(string pred, string points)
     {
         DateTime now = DateTime.Now;
-        string date = now.ToString("yyyy-MM-dd");
-        string time = now.ToString("HH:mm:ss");
+        string curDate = now.ToString("yyyy-MM-dd");
+        string curTime = now.ToString("HH:mm:ss");
         point -= int.Parse(points);
         totalPlayCount += int.Parse(points);
         PlayerModel user = localStorage.getUsers();
         int index = 0;
-        bool found = false;
+        bool isPresent = false;
         // All bets placed before a submit share one barcode, which is created on the first chip.
         if (barcode == "")
         {
@@ -549,12 +549,12 @@ public class ColorPeductionManager : MonoBehaviour
         {
             if (playedGameList[i].pred_game == pred)
             {
-                found = true;
+                isPresent = true;
                 index = i;
                 break;
             }
         }
-        if (found)
+        if (isPresent)
         {
             playedGameList[index].ur_id = barcode;
             playedGameList[index].ur_id = user.ur_id;
@@ -562,8 +562,8 @@ public class ColorPeductionManager : MonoBehaviour
             playedGameList[index].slote_id = slote_id;
             playedGameList[index].pred_game = pred;
             playedGameList[index].point = (int.Parse(playedGameList[index].point) + int.Parse(points)).ToString();
-            playedGameList[index].date = date;
-            playedGameList[index].time = time;
+            playedGameList[index].date = curDate;
+            playedGameList[index].time = curTime;
             playedGameList[index].draw_date = draw_date;
             playedGameList[index].draw_time = draw_time;
         }
@@ -576,8 +576,8 @@ public class ColorPeductionManager : MonoBehaviour
             playModel.slote_id = slote_id;
             playModel.pred_game = pred;
             playModel.point = points;
-            playModel.date = date;
-            playModel.time = time;
+            playModel.date = curDate;
+            playModel.time = curTime;
             playModel.draw_date = draw_date;
             playModel.draw_time = draw_time;
             playedGameList.Add(playModel);

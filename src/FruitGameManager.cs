@@ -539,8 +539,8 @@ public class FruitGameManager : MonoBehaviour
     public void removeInPlayedList(string pred, string point)
     {
         System.DateTime myDate = System.DateTime.Now;
-        string date = myDate.ToString("yyyy-MM-dd");
-        string time = myDate.ToString("HH:mm:ss");
+        string curDate = myDate.ToString("yyyy-MM-dd");
+        string curTime = myDate.ToString("HH:mm:ss");
 
         PlayerModel userInfo = localStorage.getUsers();
         for (int i = 0; i < playedGameList.Count; i++)
@@ -561,8 +561,8 @@ public class FruitGameManager : MonoBehaviour
                     playedGameList[i].slote_id = slote_id;
                     playedGameList[i].pred_game = pred;
                     playedGameList[i].point = (int.Parse(playedGameList[i].point) - int.Parse(point)).ToString();
-                    playedGameList[i].date = date;
-                    playedGameList[i].time = time;
+                    playedGameList[i].date = curDate;
+                    playedGameList[i].time = curTime;
                     playedGameList[i].draw_date = draw_date;
                     playedGameList[i].draw_time = draw_time;
                 }
@@ -579,8 +579,8 @@ public class FruitGameManager : MonoBehaviour
         System.DateTime myDate = System.DateTime.Now;
 
         // Convert the date and time components to the desired format
-        string date = myDate.ToString("yyyy-MM-dd");
-        string time = myDate.ToString("HH:mm:ss");
+        string curDate = myDate.ToString("yyyy-MM-dd");
+        string curTime = myDate.ToString("HH:mm:ss");
 
         // Deducts the stake from the displayed balance and adds it to the running play total. Bets
         // on a symbol already in the list are merged into its single entry.
@@ -591,7 +591,7 @@ public class FruitGameManager : MonoBehaviour
         PlayerModel userInfo = localStorage.getUsers();
 
         int index = 0;
-        bool isSameValue = false;
+        bool isPresent = false;
 
         // One barcode is shared by every bet until it is cleared, so all entries from one round
         // carry the same barcode.
@@ -604,13 +604,13 @@ public class FruitGameManager : MonoBehaviour
         {
             if (playedGameList[i].pred_game == pred)
             {
-                isSameValue = true;
+                isPresent = true;
                 index = i;
                 break;
             }
         }
 
-        if (isSameValue)
+        if (isPresent)
         {
             playedGameList[index].ur_id = barcode;
             playedGameList[index].ur_id = userInfo.ur_id;
@@ -618,8 +618,8 @@ public class FruitGameManager : MonoBehaviour
             playedGameList[index].slote_id = slote_id;
             playedGameList[index].pred_game = pred;
             playedGameList[index].point = (int.Parse(playedGameList[index].point) + int.Parse(points)).ToString();
-            playedGameList[index].date = date;
-            playedGameList[index].time = time;
+            playedGameList[index].date = curDate;
+            playedGameList[index].time = curTime;
             playedGameList[index].draw_date = draw_date;
             playedGameList[index].draw_time = draw_time;
         }
@@ -633,8 +633,8 @@ public class FruitGameManager : MonoBehaviour
             playModel.slote_id = slote_id;
             playModel.pred_game = pred;
             playModel.point = points;
-            playModel.date = date;
-            playModel.time = time;
+            playModel.date = curDate;
+            playModel.time = curTime;
             playModel.draw_date = draw_date;
             playModel.draw_time = draw_time;
 
