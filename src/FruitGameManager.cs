@@ -329,7 +329,7 @@ public class FruitGameManager : MonoBehaviour
                     playedGameList.Clear();
                     playedGameList = new List<PlayModel>();
 
-                    int totalBal = 0;
+                    int totalPoints = 0;
                     PlayerModel userInfo = localStorage.getUsers();
                     for (int i = 0; i < playButtons.Length; i++)
                     {
@@ -338,13 +338,13 @@ public class FruitGameManager : MonoBehaviour
                         // Symbols with no chips are skipped, so only staked symbols are submitted.
                         if (value != 0)
                         {
-                            var part = playButtons[i].transform.GetComponent<FtNumButtons>().cardName;
+                            var cardName = playButtons[i].transform.GetComponent<FtNumButtons>().cardName;
                             PlayModel playModel = new PlayModel();
                             playModel.barcode = barcode;
                             playModel.ur_id = userInfo.ur_id;
                             playModel.gm_id = gm_id;
                             playModel.slote_id = slote_id;
-                            playModel.pred_game = part;
+                            playModel.pred_game = cardName;
                             playModel.point = value.ToString();
                             playModel.date = draw_date;
                             playModel.time = draw_time;
@@ -353,14 +353,14 @@ public class FruitGameManager : MonoBehaviour
                             playedGameList.Add(playModel);
 
 
-                            totalBal = totalBal + value;
+                            totalPoints = totalPoints + value;
 
                         }
                     }
 
                     if (playedGameList.Count > 0)
                     {
-                        if (int.Parse(userInfo.point) < totalBal)
+                        if (int.Parse(userInfo.point) < totalPoints)
                         {
                             betInfoText.text = "Sorry Insufficient Balance";
                             btnPrint.interactable = true;
