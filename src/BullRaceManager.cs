@@ -1277,10 +1277,10 @@ public class BullRaceManager : MonoBehaviour
             }
             else
             {
-                Response getUserInfoRes = JsonUtility.FromJson<Response>(w.downloadHandler.text);
+                Response response = JsonUtility.FromJson<Response>(w.downloadHandler.text);
                 // The barcode length arrives in the code field of the generic Response, not in a
                 // dedicated field.
-                barcodelen = getUserInfoRes.code;
+                barcodelen = response.code;
 
                 // StopCoroutine with a null Coroutine throws; this line has no null check, unlike
                 // the others.
@@ -1458,13 +1458,13 @@ public class BullRaceManager : MonoBehaviour
 
     public void logOut(string message)
     {
-        Response userInfo = JsonUtility.FromJson<Response>(message);
+        Response response = JsonUtility.FromJson<Response>(message);
 
         string userid = localStorage.getUsers().userid;
         string device_id = SystemInfo.deviceUniqueIdentifier;
         // Logs out only when the message names this user and a different device id, meaning the
         // account is now active on another device.
-        if (userid == userInfo.code && device_id != userInfo.message)
+        if (userid == response.code && device_id != response.message)
         {
 
             localStorage.logOut();

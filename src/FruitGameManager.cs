@@ -1543,9 +1543,9 @@ public class FruitGameManager : MonoBehaviour
     {
         Response response = JsonUtility.FromJson<Response>(message);
 
-        string USERID = localStorage.getUsers().userid;
-        string deviceuuid = SystemInfo.deviceUniqueIdentifier;
-        if (USERID == response.code && deviceuuid != response.message)
+        string userId = localStorage.getUsers().userid;
+        string deviceId = SystemInfo.deviceUniqueIdentifier;
+        if (userId == response.code && deviceId != response.message)
         {
             localStorage.logOut();
             SceneManager.LoadScene("Login");
