@@ -296,17 +296,17 @@ public class BullRaceManager : MonoBehaviour
 
     public void setPrinterName()
     {
-        int a = printer.GetPrinterCount();
+        int printerCount = printer.GetPrinterCount();
         printers = new List<string>();
-        for (int i = 0; i < a; i++)
+        for (int i = 0; i < printerCount; i++)
         {
-            String s = printer.GetPrinterName(i);
-            printers.Add(s);
+            String printerName = printer.GetPrinterName(i);
+            printers.Add(printerName);
         }
-        if (a > 0)
+        if (printerCount > 0)
         {
-            String s = printer.GetDefaultPrinterName();
-            printersname = s;
+            String defaultPrinter = printer.GetDefaultPrinterName();
+            printersname = defaultPrinter;
             printerNameText.text = printersname;
         }
     }

@@ -213,8 +213,8 @@ public class FruitGameManager : MonoBehaviour
         // the label keeps its previous text.
         if (printerCount > 0)
         {
-            string printerName = printer.GetDefaultPrinterName();
-            printersname = printerName;
+            string defaultPrinter = printer.GetDefaultPrinterName();
+            printersname = defaultPrinter;
             printerNameText.text = printersname;
         }
 
