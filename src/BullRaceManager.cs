@@ -353,22 +353,22 @@ public class BullRaceManager : MonoBehaviour
     private void btnAccountClicked()
     {
         SoundManager.sm.playSound(0);
-        GameObject obj = Instantiate(AccountDialogBox, DialogHolder);
-        obj.GetComponent<AccountInfo>().setGameID(gm_id);
+        GameObject dialog = Instantiate(AccountDialogBox, DialogHolder);
+        dialog.GetComponent<AccountInfo>().setGameID(gm_id);
     }
 
     private void btnReprintClicked()
     {
         SoundManager.sm.playSound(0);
-        GameObject obj = Instantiate(ReprintDialogBox, DialogHolder);
-        obj.GetComponent<ReprintBox>().setGameID(gm_id, slote_id);
+        GameObject dialog = Instantiate(ReprintDialogBox, DialogHolder);
+        dialog.GetComponent<ReprintBox>().setGameID(gm_id, slote_id);
     }
 
     private void btnCancelClicked()
     {
         SoundManager.sm.playSound(0);
-        GameObject obj = Instantiate(CancelDialogBox, DialogHolder);
-        obj.GetComponent<CancelPrintBox>().setGameID(gm_id, slote_id,isGameStart);
+        GameObject dialog = Instantiate(CancelDialogBox, DialogHolder);
+        dialog.GetComponent<CancelPrintBox>().setGameID(gm_id, slote_id,isGameStart);
     }
 
     private void btnResetClicked()
@@ -1337,9 +1337,9 @@ public class BullRaceManager : MonoBehaviour
 
                 for (int i = 0; i < gResultModel.gameResultData.Length; i++)
                 {
-                    GameObject obj = Instantiate(this.ResBox, resultContainer.transform);
+                    GameObject resBox = Instantiate(this.ResBox, resultContainer.transform);
                     print("Game Ex: " + gResultModel.gameResultData[i].ex);
-                    obj.transform.GetComponent<ResBox>().setImage(gResultModel.gameResultData[i].result_no, gResultModel.gameResultData[i].ex, gResultModel.gameResultData[i].date_g);
+                    resBox.transform.GetComponent<ResBox>().setImage(gResultModel.gameResultData[i].result_no, gResultModel.gameResultData[i].ex, gResultModel.gameResultData[i].date_g);
                 }
                 if (getResultRutine != null)
                 {

@@ -269,25 +269,25 @@ public class FruitGameManager : MonoBehaviour
     private void btnAccountClicked()
     {
         SoundManager.sm.playSound(0);
-        GameObject Dialog = Instantiate(AccountDialogBox, DialogHolder);
-        AccountInfo accountInfo = Dialog.GetComponent<AccountInfo>();
+        GameObject dialog = Instantiate(AccountDialogBox, DialogHolder);
+        AccountInfo accountInfo = dialog.GetComponent<AccountInfo>();
         accountInfo.setGameID(gm_id);
     }
 
     private void btnReprintClicked()
     {
         SoundManager.sm.playSound(0);
-        GameObject Dialog = Instantiate(ReprintDialogBox, DialogHolder);
-        ReprintBox reprintBox = Dialog.GetComponent<ReprintBox>();
+        GameObject dialog = Instantiate(ReprintDialogBox, DialogHolder);
+        ReprintBox reprintBox = dialog.GetComponent<ReprintBox>();
         reprintBox.setGameID(gm_id, slote_id);
     }
 
     private void btnCancelClicked()
     {
         SoundManager.sm.playSound(0);
-        GameObject Dialog = Instantiate(CancelDialogBox, DialogHolder);
-        CancelPrintBox reprintBox = Dialog.GetComponent<CancelPrintBox>();
-        reprintBox.setGameID(gm_id, slote_id, isGameStart);
+        GameObject dialog = Instantiate(CancelDialogBox, DialogHolder);
+        CancelPrintBox cancelPrintBox = dialog.GetComponent<CancelPrintBox>();
+        cancelPrintBox.setGameID(gm_id, slote_id, isGameStart);
     }
 
 
