@@ -1437,9 +1437,9 @@ public class BullRaceManager : MonoBehaviour
 
     public void updateResult(GameResultResponse gameResultResponse)
     {
-        string resNo = gameResultResponse.result_no;
-        string slo_ids = gameResultResponse.slote_id;
-        predNum = int.Parse(resNo);
+        string resultNo = gameResultResponse.result_no;
+        string slotId = gameResultResponse.slote_id;
+        predNum = int.Parse(resultNo);
         // An ex of "0" means no bonus, shown as an empty string.
         if (gameResultResponse.ex != "0")
         {
@@ -1450,9 +1450,9 @@ public class BullRaceManager : MonoBehaviour
             bonus = "";
         }
 
-        StartCoroutine(checkWin(slo_ids));
+        StartCoroutine(checkWin(slotId));
         GameObject bullObj = Instantiate(BullRaceBox, gameObject.transform);
-        bullObj.transform.GetComponent<BullRaceAnimation>().setAnimation(resNo.ToString());
+        bullObj.transform.GetComponent<BullRaceAnimation>().setAnimation(resultNo.ToString());
     }
 
 

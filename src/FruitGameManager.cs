@@ -1446,9 +1446,9 @@ public class FruitGameManager : MonoBehaviour
     /// </summary>
     public void updateResult(GameResultResponse gameResultResponse)
     {
-        string ress = gameResultResponse.result_no;
-        string sl_id = gameResultResponse.slote_id;
-        predNum = int.Parse(ress);
+        string resultNo = gameResultResponse.result_no;
+        string slotId = gameResultResponse.slote_id;
+        predNum = int.Parse(resultNo);
 
         if (gameResultResponse.ex != "0")
         {
@@ -1474,7 +1474,7 @@ public class FruitGameManager : MonoBehaviour
         {
             StopCoroutine(spinScrollRutine);
         }
-        spinScrollRutine = StartCoroutine(resultScrollAnimation(int.Parse(gameResultResponse.result_no), ex, sl_id));
+        spinScrollRutine = StartCoroutine(resultScrollAnimation(int.Parse(gameResultResponse.result_no), ex, slotId));
     }
 
     /// <summary>
