@@ -1452,7 +1452,7 @@ public class BullRaceManager : MonoBehaviour
 
         StartCoroutine(checkWin(slotId));
         GameObject bullObj = Instantiate(BullRaceBox, gameObject.transform);
-        bullObj.transform.GetComponent<BullRaceAnimation>().setAnimation(resultNo.ToString());
+        bullObj.transform.GetComponent<BullRaceAnimation>().setAnimation(resultNo);
     }
 
 
