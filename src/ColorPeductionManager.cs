@@ -1259,49 +1259,49 @@ public class ColorPeductionManager : MonoBehaviour
         spinScrollRutine = StartCoroutine(resultScrollAnimation(int.Parse(gameResultResponse.result_no), multiplier, slotId));
     }
 
-    private IEnumerator resultScrollAnimation(int ress, int exs, string sl_id)
+    private IEnumerator resultScrollAnimation(int resultNumber, int multiplier, string sl_id)
     {
         SoundManager.sm.playSound(18);
         spinWheelAnim.SetActive(true);
         // Any result outside 0..9 keeps the "zero" animation.
         string animName = "zero";
-        if (ress == 1)
+        if (resultNumber == 1)
         {
             animName = "one";
         }
-        else if (ress == 2)
+        else if (resultNumber == 2)
         {
             animName = "two";
         }
-        else if (ress == 3)
+        else if (resultNumber == 3)
         {
             animName = "three";
         }
-        else if (ress == 4)
+        else if (resultNumber == 4)
         {
             animName = "four";
         }
-        else if (ress == 5)
+        else if (resultNumber == 5)
         {
             animName = "five";
         }
-        else if (ress == 6)
+        else if (resultNumber == 6)
         {
             animName = "six";
         }
-        else if (ress == 7)
+        else if (resultNumber == 7)
         {
             animName = "seven";
         }
-        else if (ress == 8)
+        else if (resultNumber == 8)
         {
             animName = "eight";
         }
-        else if (ress == 9)
+        else if (resultNumber == 9)
         {
             animName = "nine";
         }
-        else if (ress == 0)
+        else if (resultNumber == 0)
         {
             animName = "zero";
         }
@@ -1309,9 +1309,9 @@ public class ColorPeductionManager : MonoBehaviour
         yield return new WaitForSeconds(8f);
         // Snaps the static wheel to the result's angle in zero time, after the 8-second spin
         // animation has played.
-        float angle = float.Parse(spinAngleList[ress]);
+        float angle = float.Parse(spinAngleList[resultNumber]);
         spinWheel.transform.DORotate(new Vector3(0f, 0f, angle), 0f, RotateMode.Fast);
-        exText.text = exs.ToString() + "X";
+        exText.text = multiplier.ToString() + "X";
         spinWheelAnim.SetActive(false);
         // The win check uses the slot id captured when the spin began, not the current slote_id,
         // which may already belong to the next draw.

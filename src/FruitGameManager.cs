@@ -1479,10 +1479,10 @@ public class FruitGameManager : MonoBehaviour
 
     /// <summary>
     /// Shows the spinning strips, then after 0.5 s loads the target sprites under them. After
-    /// another 8 s the final box is revealed. exs must be at least 1, since sprite index exs - 1
-    /// would be out of range below that.
+    /// another 8 s the final box is revealed. multiplier must be at least 1, since sprite index
+    /// multiplier - 1 would be out of range below that.
     /// </summary>
-    private IEnumerator resultScrollAnimation(int ress, int exs, string sl_id)
+    private IEnumerator resultScrollAnimation(int resultNumber, int multiplier, string sl_id)
     {
         isWheelRun = true;
         resScollImage.SetActive(true);
@@ -1492,19 +1492,19 @@ public class FruitGameManager : MonoBehaviour
         SoundManager.sm.playSound(8);
         yield return new WaitForSeconds(0.5f);
 
-        resImage.sprite = resImageList[ress];
-        numImage.sprite = numImageList[ress];
-        exImage.sprite = exImageList[exs - 1];
+        resImage.sprite = resImageList[resultNumber];
+        numImage.sprite = numImageList[resultNumber];
+        exImage.sprite = exImageList[multiplier - 1];
 
         yield return new WaitForSeconds(8);
         isWheelRun = false;
 
         FinalResBox.SetActive(true);
 
-        resImg.sprite = resImagesList[ress];
-        res.text = ress.ToString();
+        resImg.sprite = resImagesList[resultNumber];
+        res.text = resultNumber.ToString();
 
-        resType.text = exs.ToString() + "X";
+        resType.text = multiplier.ToString() + "X";
 
         resScollImage.SetActive(false);
         numScollImage.SetActive(false);
