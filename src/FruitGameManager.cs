@@ -1458,14 +1458,14 @@ public class FruitGameManager : MonoBehaviour
         {
             bonus = "";
         }
-        int ex = 1;
+        int multiplier = 1;
         if (gameResultResponse.ex == "" || gameResultResponse.ex == "0")
         {
-            ex = 1;
+            multiplier = 1;
         }
         else
         {
-            ex = int.Parse(gameResultResponse.ex);
+            multiplier = int.Parse(gameResultResponse.ex);
         }
 
         // Any running spin is stopped first, so a second result arriving mid-spin restarts the
@@ -1474,7 +1474,7 @@ public class FruitGameManager : MonoBehaviour
         {
             StopCoroutine(spinScrollRutine);
         }
-        spinScrollRutine = StartCoroutine(resultScrollAnimation(int.Parse(gameResultResponse.result_no), ex, slotId));
+        spinScrollRutine = StartCoroutine(resultScrollAnimation(int.Parse(gameResultResponse.result_no), multiplier, slotId));
     }
 
     /// <summary>
@@ -1857,16 +1857,16 @@ public class FruitGameManager : MonoBehaviour
             {
                 // In this reply, code carries the result number, message carries the multiplier
                 // ("" or "0" means 1X), and extaData carries the win total.
-                int ex = 1;
+                int multiplier = 1;
                 if (response.message == "" || response.message == "0")
                 {
-                    ex = 1;
+                    multiplier = 1;
                 }
                 else
                 {
-                    ex = int.Parse(response.message);
+                    multiplier = int.Parse(response.message);
                 }
-                spinScrollRutine = StartCoroutine(resultScrollAnimation(int.Parse(response.code), ex, sl_id));
+                spinScrollRutine = StartCoroutine(resultScrollAnimation(int.Parse(response.code), multiplier, sl_id));
                 if (sowResultRutine != null)
                 {
                     StopCoroutine(sowResultRutine);
