@@ -232,9 +232,9 @@ public class FruitGameManager : MonoBehaviour
     private void btnScrollClicked()
     {
 
-        int pr = UnityEngine.Random.Range(1, 12);
-        int ex = UnityEngine.Random.Range(0, 10);
-        print("Result Number : " + pr.ToString() + " Result Ex: " + ex.ToString());
+        int resultNumber = UnityEngine.Random.Range(1, 12);
+        int resultEx = UnityEngine.Random.Range(0, 10);
+        print("Result Number : " + resultNumber.ToString() + " Result Ex: " + resultEx.ToString());
 
         if (spinScrollRutine != null)
         {
