@@ -802,13 +802,13 @@ public class FruitGameManager : MonoBehaviour
         string date = myDate.ToString("yyyy-MM-dd");
         string time = myDate.ToString("HH:mm:ss");
         string realDateTimet = myDate.ToString("dd-MM-yyyy") + " " + myDate.ToString("hh:mm:ss");
-        int point = 0;
+        int totalPoint = 0;
         // Ticket total is the sum of each bet's point string. A non-numeric point makes int.Parse
         // throw before anything is printed.
         for (int i = 0; i < playedGameList.Count; i++)
         {
             var pBets = int.Parse(playedGameList[i].point);
-            point = point + pBets;
+            totalPoint = totalPoint + pBets;
         }
 
         printer.StartDocument();
@@ -847,7 +847,7 @@ public class FruitGameManager : MonoBehaviour
         printer.SetPrintPosition(1f, 30);
         printer.SetTextFontSize(1.8f);
         printer.SetTextFontStyle(TextFontStyle.Bold);
-        printer.PrintText("Total Point :  " + point, 0f, 0f, TextHorizAlignment.Left, TextVertAlignment.Top);
+        printer.PrintText("Total Point :  " + totalPoint, 0f, 0f, TextHorizAlignment.Left, TextVertAlignment.Top);
 
         printer.SetPrintPosition(1f, 35);
         printer.SetTextFontSize(1.8f);
@@ -980,11 +980,11 @@ public class FruitGameManager : MonoBehaviour
             // Built from the separate p_date and p_time fields, giving for example "05-03-2024
             // 02:05:09 PM".
             string realDateTimet = pDate.ToString("dd-MM-yyyy") + " " + pTime.ToString("hh:mm:ss tt");
-            int point = 0;
+            int totalPoint = 0;
             for (int i = 0; i < palyInfoModel.betInfoModels.Length; i++)
             {
                 var pBets = int.Parse(palyInfoModel.betInfoModels[i].point);
-                point = point + pBets;
+                totalPoint = totalPoint + pBets;
             }
 
             printer.StartDocument();
@@ -1028,7 +1028,7 @@ public class FruitGameManager : MonoBehaviour
             printer.SetPrintPosition(1f, 35);
             printer.SetTextFontSize(1.8f);
             printer.SetTextFontStyle(TextFontStyle.Bold);
-            printer.PrintText("Total Point :  " + point, 0f, 0f, TextHorizAlignment.Left, TextVertAlignment.Top);
+            printer.PrintText("Total Point :  " + totalPoint, 0f, 0f, TextHorizAlignment.Left, TextVertAlignment.Top);
 
             printer.SetPrintPosition(1f, 40);
             printer.SetTextFontSize(1.8f);
