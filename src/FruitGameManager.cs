@@ -801,7 +801,7 @@ public class FruitGameManager : MonoBehaviour
         // Convert the date and time components to the desired format
         string date = myDate.ToString("yyyy-MM-dd");
         string time = myDate.ToString("HH:mm:ss");
-        string realDateTimet = myDate.ToString("dd-MM-yyyy") + " " + myDate.ToString("hh:mm:ss");
+        string ticketTime = myDate.ToString("dd-MM-yyyy") + " " + myDate.ToString("hh:mm:ss");
         int totalPoint = 0;
         // Ticket total is the sum of each bet's point string. A non-numeric point makes int.Parse
         // throw before anything is printed.
@@ -842,7 +842,7 @@ public class FruitGameManager : MonoBehaviour
         printer.SetPrintPosition(1f, 25);
         printer.SetTextFontSize(1.8f);
         printer.SetTextFontStyle(TextFontStyle.Regular);
-        printer.PrintText("TICKET TIME :  " + realDateTimet, 0f, 0f, TextHorizAlignment.Left, TextVertAlignment.Top);
+        printer.PrintText("TICKET TIME :  " + ticketTime, 0f, 0f, TextHorizAlignment.Left, TextVertAlignment.Top);
 
         printer.SetPrintPosition(1f, 30);
         printer.SetTextFontSize(1.8f);
@@ -979,7 +979,7 @@ public class FruitGameManager : MonoBehaviour
             string time = pTime.ToString("HH:mm:ss\\Z");
             // Built from the separate p_date and p_time fields, giving for example "05-03-2024
             // 02:05:09 PM".
-            string realDateTimet = pDate.ToString("dd-MM-yyyy") + " " + pTime.ToString("hh:mm:ss tt");
+            string ticketTime = pDate.ToString("dd-MM-yyyy") + " " + pTime.ToString("hh:mm:ss tt");
             int totalPoint = 0;
             for (int i = 0; i < palyInfoModel.betInfoModels.Length; i++)
             {
@@ -1023,7 +1023,7 @@ public class FruitGameManager : MonoBehaviour
             printer.SetPrintPosition(1f, 30);
             printer.SetTextFontSize(1.8f);
             printer.SetTextFontStyle(TextFontStyle.Regular);
-            printer.PrintText("TICKET TIME :  " + realDateTimet, 0f, 0f, TextHorizAlignment.Left, TextVertAlignment.Top);
+            printer.PrintText("TICKET TIME :  " + ticketTime, 0f, 0f, TextHorizAlignment.Left, TextVertAlignment.Top);
 
             printer.SetPrintPosition(1f, 35);
             printer.SetTextFontSize(1.8f);
