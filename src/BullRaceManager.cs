@@ -839,8 +839,7 @@ public class BullRaceManager : MonoBehaviour
 
         for (int i = 0; i < playedGameList.Count; i++)
         {
-            int val = int.Parse(playedGameList[i].point);
-            total += val;
+            total += int.Parse(playedGameList[i].point);
         }
         {
             printer.StartDocument();
@@ -997,8 +996,7 @@ public class BullRaceManager : MonoBehaviour
 
             for (int i = 0; i < betInfoModelList.betInfoModels.Length; i++)
             {
-                int val = int.Parse(betInfoModelList.betInfoModels[i].point);
-                total += val;
+                total += int.Parse(betInfoModelList.betInfoModels[i].point);
             }
 
             {

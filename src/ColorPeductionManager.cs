@@ -722,8 +722,7 @@ public class ColorPeductionManager : MonoBehaviour
         int posY, posX, column;
         for (int i = 0; i < playedGameList.Count; i++)
         {
-            int value = int.Parse(playedGameList[i].point);
-            totalPoint += value;
+            totalPoint += int.Parse(playedGameList[i].point);
         }
         printer.StartDocument();
         printer.SetPrintPosition(1f, 5f);
@@ -857,8 +856,7 @@ public class ColorPeductionManager : MonoBehaviour
             int posY, posX, column;
             for (int i = 0; i < betInfo.betInfoModels.Length; i++)
             {
-                int value = int.Parse(betInfo.betInfoModels[i].point);
-                totalPoint += value;
+                totalPoint += int.Parse(betInfo.betInfoModels[i].point);
             }
             printer.StartDocument();
             printer.SetPrintPosition(1f, 5f);

@@ -807,8 +807,7 @@ public class FruitGameManager : MonoBehaviour
         // throw before anything is printed.
         for (int i = 0; i < playedGameList.Count; i++)
         {
-            var pBets = int.Parse(playedGameList[i].point);
-            totalPoint = totalPoint + pBets;
+            totalPoint = totalPoint + int.Parse(playedGameList[i].point);
         }
 
         printer.StartDocument();
@@ -983,8 +982,7 @@ public class FruitGameManager : MonoBehaviour
             int totalPoint = 0;
             for (int i = 0; i < palyInfoModel.betInfoModels.Length; i++)
             {
-                var pBets = int.Parse(palyInfoModel.betInfoModels[i].point);
-                totalPoint = totalPoint + pBets;
+                totalPoint = totalPoint + int.Parse(palyInfoModel.betInfoModels[i].point);
             }
 
             printer.StartDocument();
