@@ -828,7 +828,7 @@ public class BullRaceManager : MonoBehaviour
         PlayerModel userInfo = localStorage.getUsers();
         BarcodeGenerator generator = new BarcodeGenerator();
         // playedGameList must hold at least one entry, or the index throws.
-        Texture2D generatedQR = generator.GenerateBarcode(playedGameList[0].barcode, 500, 30);
+        Texture2D barcodeTexture = generator.GenerateBarcode(playedGameList[0].barcode, 500, 30);
         Debug.Log("Why on earh is this never called?");
         var cur = DateTime.Now;
         string currentdate = cur.ToString("yyyy-MM-dd");
@@ -952,7 +952,7 @@ public class BullRaceManager : MonoBehaviour
             // that.
             row += 9;
             printer.SetPrintPosition(1, row);
-            printer.PrintTexture(generatedQR, 40, 7);
+            printer.PrintTexture(barcodeTexture, 40, 7);
 
             row += 7;
             printer.SetPrintPosition(8, row);
@@ -983,7 +983,7 @@ public class BullRaceManager : MonoBehaviour
             PlayerModel userInfo = localStorage.getUsers();
             BarcodeGenerator generator = new BarcodeGenerator();
             // The reprint data must hold at least one bet, or the index throws.
-            Texture2D generatedQR = generator.GenerateBarcode(betInfoModelList.betInfoModels[0].bar_code, 500, 30);
+            Texture2D barcodeTexture = generator.GenerateBarcode(betInfoModelList.betInfoModels[0].bar_code, 500, 30);
             Debug.Log("Why on earh is this never called?");
             // p_date and p_time are parsed with the current culture's DateTime.Parse, which throws
             // on text it cannot read.
@@ -1111,7 +1111,7 @@ public class BullRaceManager : MonoBehaviour
 
                 row += 9;
                 printer.SetPrintPosition(1, row);
-                printer.PrintTexture(generatedQR, 40, 7);
+                printer.PrintTexture(barcodeTexture, 40, 7);
 
                 row += 7;
                 printer.SetPrintPosition(8, row);
