@@ -97,16 +97,16 @@ public class BNumButtons : MonoBehaviour, IPointerClickHandler
     {
         if (oldPlay>0)
         {
-            int oldPlays = oldPlay;
+            int playVal = oldPlay;
             oldPlay = 0;
             if (BullRaceManager.brm.isGameStart)
             {
-                if (BullRaceManager.brm.point >= oldPlays)
+                if (BullRaceManager.brm.point >= playVal)
                 {
-                    if (playValue + oldPlays <= 5000)
+                    if (playValue + playVal <= 5000)
                     {
-                        playValue = playValue + oldPlays;
-                        BullRaceManager.brm.point = BullRaceManager.brm.point - oldPlays;
+                        playValue = playValue + playVal;
+                        BullRaceManager.brm.point = BullRaceManager.brm.point - playVal;
                         playValueText.text = "" + playValue;
                         BullRaceManager.brm.resetCounter();
                     }
@@ -131,15 +131,15 @@ public class BNumButtons : MonoBehaviour, IPointerClickHandler
     /// </summary>
     public void playDouble()
     {
-        int playss = playValue;
+        int playVal = playValue;
         if (playValue>0 && BullRaceManager.brm.isGameStart)
         {
-            if (BullRaceManager.brm.point >= playss)
+            if (BullRaceManager.brm.point >= playVal)
             {
-                if (playValue + playss <= 5000)
+                if (playValue + playVal <= 5000)
                 {
-                    playValue = playValue + playss;
-                    BullRaceManager.brm.point = BullRaceManager.brm.point - playss;
+                    playValue = playValue + playVal;
+                    BullRaceManager.brm.point = BullRaceManager.brm.point - playVal;
                     playValueText.text = "" + playValue;
                     BullRaceManager.brm.resetCounter();
                 }

@@ -72,17 +72,17 @@ public class CPNumberButton : MonoBehaviour, IPointerClickHandler
     {
         if (oldPlay > 0)
         {
-            int plays = oldPlay;
+            int playVal = oldPlay;
             oldPlay = 0;
             if (ColorPeductionManager.cpm.isGameStart)
             {
-                if (ColorPeductionManager.cpm.point >= plays)
+                if (ColorPeductionManager.cpm.point >= playVal)
                 {
-                    if (playValue + plays <= 5000)
+                    if (playValue + playVal <= 5000)
                     {
-                        playValue = playValue + plays;
+                        playValue = playValue + playVal;
                         playValueText.text = playValue.ToString();
-                        ColorPeductionManager.cpm.point -= plays;
+                        ColorPeductionManager.cpm.point -= playVal;
                         ColorPeductionManager.cpm.resetCounter();
                     }
                     else
@@ -100,17 +100,17 @@ public class CPNumberButton : MonoBehaviour, IPointerClickHandler
     }
     public void playDouble()
     {
-        int plays = playValue;
+        int playVal = playValue;
         if (playValue > 0)
         {
             if (ColorPeductionManager.cpm.isGameStart)
             {
-                if (ColorPeductionManager.cpm.point >= plays)
+                if (ColorPeductionManager.cpm.point >= playVal)
                 {
-                    if (playValue + plays <= 5000)
+                    if (playValue + playVal <= 5000)
                     {
-                        playValue = playValue + plays;
-                        ColorPeductionManager.cpm.point -= plays;
+                        playValue = playValue + playVal;
+                        ColorPeductionManager.cpm.point -= playVal;
                         playValueText.text = playValue.ToString();
                         ColorPeductionManager.cpm.resetCounter();
                     }

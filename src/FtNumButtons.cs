@@ -91,18 +91,18 @@ public class FtNumButtons : MonoBehaviour, IPointerClickHandler
     {
         if (oldPlay > 0)
         {
-            int p = oldPlay;
+            int playVal = oldPlay;
             oldPlay = 0;
             if (FruitGameManager.fgm.isGameStart)
             {
-                if (FruitGameManager.fgm.point >= p)
+                if (FruitGameManager.fgm.point >= playVal)
                 {
                     // The repeated amount is added to any current stake while the stake stays at
                     // most 5000.
-                    if ((playValue + p) <= 5000)
+                    if ((playValue + playVal) <= 5000)
                     {
-                        playValue = playValue + p;
-                        FruitGameManager.fgm.point = FruitGameManager.fgm.point - p;
+                        playValue = playValue + playVal;
+                        FruitGameManager.fgm.point = FruitGameManager.fgm.point - playVal;
                         playValueText.text = playValue.ToString();
                         FruitGameManager.fgm.resetCounter();
                     }
@@ -125,15 +125,15 @@ public class FtNumButtons : MonoBehaviour, IPointerClickHandler
     /// </summary>
     public void playDouble()
     {
-        int p = playValue;
+        int playVal = playValue;
         if ((playValue > 0) && (FruitGameManager.fgm.isGameStart))
         {
-            if (FruitGameManager.fgm.point >= p)
+            if (FruitGameManager.fgm.point >= playVal)
             {
-                if ((playValue + p) <= 5000)
+                if ((playValue + playVal) <= 5000)
                 {
-                    playValue = playValue + p;
-                    FruitGameManager.fgm.point = FruitGameManager.fgm.point - p;
+                    playValue = playValue + playVal;
+                    FruitGameManager.fgm.point = FruitGameManager.fgm.point - playVal;
                     playValueText.text = playValue.ToString();
                     FruitGameManager.fgm.resetCounter();
                 }
