@@ -1233,8 +1233,8 @@ public class FruitGameManager : MonoBehaviour
         }
         else
         {
-            PlayerModel Player = JsonUtility.FromJson<PlayerModel>(www.downloadHandler.text);
-            localStorage.saveUsers(Player);
+            PlayerModel player = JsonUtility.FromJson<PlayerModel>(www.downloadHandler.text);
+            localStorage.saveUsers(player);
             setPlayerINfo();
             if (getUserInfoRutine != null)
             {
@@ -1242,7 +1242,7 @@ public class FruitGameManager : MonoBehaviour
             }
             // A blocked account is sent back to Login only after the fetched profile has been
             // saved locally.
-            if (Player.is_blocked == "1")
+            if (player.is_blocked == "1")
             {
                 SceneManager.LoadScene("Login");
             }
