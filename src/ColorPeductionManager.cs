@@ -168,8 +168,7 @@ public class ColorPeductionManager : MonoBehaviour
     private void UpdateDateTimeAndTimer()
     {
         // Uses the 12-hour hh with no AM/PM marker.
-        string now = DateTime.Now.ToString("dddd dd-MM-yyyy hh:mm:ss");
-        drawTimeText.text = now;
+        drawTimeText.text = DateTime.Now.ToString("dddd dd-MM-yyyy hh:mm:ss");
     }
 
     /// <summary>
