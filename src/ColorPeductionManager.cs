@@ -340,7 +340,7 @@ public class ColorPeductionManager : MonoBehaviour
                     playedGameList.Clear();
                     playedGameList = new List<PlayModel>();
                     int totalPoints = 0;
-                    PlayerModel user = localStorage.getUsers();
+                    PlayerModel userInfo = localStorage.getUsers();
                     // Rebuilds the bet list from the button states rather than from the running
                     // list, so only buttons with a non-zero playValue are sent.
                     for (int i = 0; i < playButtons.Length; i++)
@@ -351,7 +351,7 @@ public class ColorPeductionManager : MonoBehaviour
                             string cardName = playButtons[i].transform.GetComponent<CPNumberButton>().cardName;
                             PlayModel playModel = new PlayModel();
                             playModel.barcode = barcode;
-                            playModel.ur_id = user.ur_id;
+                            playModel.ur_id = userInfo.ur_id;
                             playModel.gm_id = gm_id;
                             playModel.slote_id = slote_id;
                             playModel.pred_game = cardName;
@@ -368,7 +368,7 @@ public class ColorPeductionManager : MonoBehaviour
                     {
                         // Submits only when the saved balance covers the total of chips on the
                         // buttons. Otherwise it reports insufficient balance.
-                        if (int.Parse(user.point) >= totalPoints)
+                        if (int.Parse(userInfo.point) >= totalPoints)
                         {
                             btnPrint.interactable = false;
                             barcode = "";
@@ -424,10 +424,10 @@ public class ColorPeductionManager : MonoBehaviour
 
     private IEnumerator drawAllClaim()
     {
-        PlayerModel user = localStorage.getUsers();
+        PlayerModel userInfo = localStorage.getUsers();
         wWWForm = new WWWForm();
         wWWForm.AddField("gm_id", gm_id);
-        wWWForm.AddField("ur_id", user.ur_id);
+        wWWForm.AddField("ur_id", userInfo.ur_id);
         using UnityWebRequest w = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "drawClaimAll/", wWWForm);
         yield return w.SendWebRequest();
         if (w.error != null)
@@ -495,7 +495,7 @@ public class ColorPeductionManager : MonoBehaviour
         DateTime now = DateTime.Now;
         string curDate = now.ToString("yyyy-MM-dd");
         string curTime = now.ToString("HH:mm:ss");
-        PlayerModel user = localStorage.getUsers();
+        PlayerModel userInfo = localStorage.getUsers();
         for (int i = 0; i < playedGameList.Count; i++)
         {
             if (playedGameList[i].pred_game == pred)
@@ -510,7 +510,7 @@ public class ColorPeductionManager : MonoBehaviour
                 else
                 {
                     playedGameList[i].ur_id = barcode;
-                    playedGameList[i].ur_id = user.ur_id;
+                    playedGameList[i].ur_id = userInfo.ur_id;
                     playedGameList[i].gm_id = gm_id;
                     playedGameList[i].slote_id = slote_id;
                     playedGameList[i].pred_game = pred;
@@ -536,7 +536,7 @@ public class ColorPeductionManager : MonoBehaviour
         string curTime = now.ToString("HH:mm:ss");
         point -= int.Parse(points);
         totalPlayCount += int.Parse(points);
-        PlayerModel user = localStorage.getUsers();
+        PlayerModel userInfo = localStorage.getUsers();
         int index = 0;
         bool isPresent = false;
         // All bets placed before a submit share one barcode, which is created on the first chip.
@@ -556,7 +556,7 @@ public class ColorPeductionManager : MonoBehaviour
         if (isPresent)
         {
             playedGameList[index].ur_id = barcode;
-            playedGameList[index].ur_id = user.ur_id;
+            playedGameList[index].ur_id = userInfo.ur_id;
             playedGameList[index].gm_id = gm_id;
             playedGameList[index].slote_id = slote_id;
             playedGameList[index].pred_game = pred;
@@ -570,7 +570,7 @@ public class ColorPeductionManager : MonoBehaviour
         {
             PlayModel playModel = new PlayModel();
             playModel.barcode = barcode;
-            playModel.ur_id = user.ur_id;
+            playModel.ur_id = userInfo.ur_id;
             playModel.gm_id = gm_id;
             playModel.slote_id = slote_id;
             playModel.pred_game = pred;
@@ -679,13 +679,13 @@ public class ColorPeductionManager : MonoBehaviour
 
     private IEnumerator getPrintInfo(string bar_codes, string slotes_id, string pdate)
     {
-        PlayerModel user = localStorage.getUsers();
+        PlayerModel userInfo = localStorage.getUsers();
         wWWForm = new WWWForm();
         wWWForm.AddField("gm_id", gm_id);
         wWWForm.AddField("bar_code", bar_codes);
         wWWForm.AddField("slote_id", slotes_id);
         wWWForm.AddField("p_date", pdate);
-        wWWForm.AddField("ur_id", user.ur_id);
+        wWWForm.AddField("ur_id", userInfo.ur_id);
         using UnityWebRequest w = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getDrawRePrint/", wWWForm);
         yield return w.SendWebRequest();
         if (w.error != null)
@@ -708,7 +708,7 @@ public class ColorPeductionManager : MonoBehaviour
 
     public void PrintTicket()
     {
-        PlayerModel user = localStorage.getUsers();
+        PlayerModel userInfo = localStorage.getUsers();
         BarcodeGenerator generator = new BarcodeGenerator();
         Texture2D barcodeTexture = generator.GenerateBarcode(playedGameList[0].barcode, 500, 30);
         Debug.Log("Why on earh is this never called?");
@@ -737,7 +737,7 @@ public class ColorPeductionManager : MonoBehaviour
         printer.SetPrintPosition(1f, 13f);
         printer.SetTextFontSize(1.8f);
         printer.SetTextFontStyle(PrintLib.TextFontStyle.Regular);
-        printer.PrintText("PLAYER ID :" + user.userid, 0f, 0f, PrintLib.TextHorizAlignment.Left, PrintLib.TextVertAlignment.Top);
+        printer.PrintText("PLAYER ID :" + userInfo.userid, 0f, 0f, PrintLib.TextHorizAlignment.Left, PrintLib.TextVertAlignment.Top);
         printer.SetPrintPosition(1f, 17f);
         printer.SetTextFontSize(1.8f);
         printer.SetTextFontStyle(PrintLib.TextFontStyle.Regular);
@@ -842,7 +842,7 @@ public class ColorPeductionManager : MonoBehaviour
             // JsonUtility cannot parse a top-level JSON array, so the server's array is wrapped in
             // an object with a betInfoModels field.
             betInfoModelList betInfo = JsonUtility.FromJson<betInfoModelList>("{\"betInfoModels\":" + printData + "}");
-            PlayerModel user = localStorage.getUsers();
+            PlayerModel userInfo = localStorage.getUsers();
             BarcodeGenerator generator = new BarcodeGenerator();
             Texture2D barcodeTexture = generator.GenerateBarcode(betInfo.betInfoModels[0].bar_code, 500, 30);
             Debug.Log("Why on earh is this never called?");
@@ -871,7 +871,7 @@ public class ColorPeductionManager : MonoBehaviour
             printer.SetPrintPosition(1f, 13f);
             printer.SetTextFontSize(1.8f);
             printer.SetTextFontStyle(PrintLib.TextFontStyle.Regular);
-            printer.PrintText("PLAYER ID :" + user.userid, 0f, 0f, PrintLib.TextHorizAlignment.Left, PrintLib.TextVertAlignment.Top);
+            printer.PrintText("PLAYER ID :" + userInfo.userid, 0f, 0f, PrintLib.TextHorizAlignment.Left, PrintLib.TextVertAlignment.Top);
             printer.SetPrintPosition(1f, 17f);
             printer.SetTextFontSize(1.8f);
             printer.SetTextFontStyle(PrintLib.TextFontStyle.Regular);
@@ -972,7 +972,7 @@ public class ColorPeductionManager : MonoBehaviour
     {
         if (localStorage.getPrint())
         {
-            PlayerModel user = localStorage.getUsers();
+            PlayerModel userInfo = localStorage.getUsers();
             printer.StartDocument();
             printer.SetPrintPosition(1f, 5f);
             printer.SetTextFontFamily("Times New Roman");
@@ -993,7 +993,7 @@ public class ColorPeductionManager : MonoBehaviour
             printer.SetPrintPosition(1f, 17f);
             printer.SetTextFontSize(1.8f);
             printer.SetTextFontStyle(PrintLib.TextFontStyle.Regular);
-            printer.PrintText("PLAYER ID :" + user.userid, 0f, 0f, PrintLib.TextHorizAlignment.Left, PrintLib.TextVertAlignment.Top);
+            printer.PrintText("PLAYER ID :" + userInfo.userid, 0f, 0f, PrintLib.TextHorizAlignment.Left, PrintLib.TextVertAlignment.Top);
             printer.SetPrintPosition(1f, 21f);
             printer.SetTextFontSize(1.8f);
             printer.SetTextFontStyle(PrintLib.TextFontStyle.Regular);
@@ -1041,9 +1041,9 @@ public class ColorPeductionManager : MonoBehaviour
 
     private IEnumerator getUserInfo()
     {
-        PlayerModel user = localStorage.getUsers();
+        PlayerModel userInfo = localStorage.getUsers();
         wWWForm = new WWWForm();
-        wWWForm.AddField("userid", user.userid);
+        wWWForm.AddField("userid", userInfo.userid);
         using UnityWebRequest w = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getUserByUserid/", wWWForm);
         yield return w.SendWebRequest();
         if (w.error != null)
@@ -1080,9 +1080,9 @@ public class ColorPeductionManager : MonoBehaviour
         localStorage = new LocalStorage();
         DateTime now = DateTime.Now;
         draw_date = now.ToString("dd-MM-yyyy");
-        PlayerModel user = localStorage.getUsers();
-        balanceText.text = user.point;
-        point = int.Parse(user.point);
+        PlayerModel userInfo = localStorage.getUsers();
+        balanceText.text = userInfo.point;
+        point = int.Parse(userInfo.point);
     }
 
     private IEnumerator getResults()
@@ -1349,9 +1349,9 @@ public class ColorPeductionManager : MonoBehaviour
 
     private IEnumerator checkWin(string sl_id)
     {
-        PlayerModel user = localStorage.getUsers();
+        PlayerModel userInfo = localStorage.getUsers();
         wWWForm = new WWWForm();
-        wWWForm.AddField("ur_id", user.ur_id);
+        wWWForm.AddField("ur_id", userInfo.ur_id);
         wWWForm.AddField("gm_id", gm_id);
         wWWForm.AddField("slote_id", sl_id);
         using UnityWebRequest w = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "checkWin/", wWWForm);
@@ -1385,10 +1385,10 @@ public class ColorPeductionManager : MonoBehaviour
 
     private IEnumerator drawClaim()
     {
-        PlayerModel user = localStorage.getUsers();
+        PlayerModel userInfo = localStorage.getUsers();
         wWWForm = new WWWForm();
         wWWForm.AddField("bar_code", barcodeInput.text);
-        wWWForm.AddField("ur_id", user.ur_id);
+        wWWForm.AddField("ur_id", userInfo.ur_id);
         using UnityWebRequest w = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "drawClaim/", wWWForm);
         yield return w.SendWebRequest();
         if (w.error != null)
@@ -1554,9 +1554,9 @@ public class ColorPeductionManager : MonoBehaviour
 
     private IEnumerator getRewinRes(string sl_id)
     {
-        PlayerModel user = localStorage.getUsers();
+        PlayerModel userInfo = localStorage.getUsers();
         wWWForm = new WWWForm();
-        wWWForm.AddField("ur_id", user.ur_id);
+        wWWForm.AddField("ur_id", userInfo.ur_id);
         wWWForm.AddField("gm_id", gm_id);
         wWWForm.AddField("slote_id", sl_id);
         using UnityWebRequest w = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getRewinRes/", wWWForm);
@@ -1643,9 +1643,9 @@ public class ColorPeductionManager : MonoBehaviour
 
     private IEnumerator getBarcodeLength()
     {
-        PlayerModel user = localStorage.getUsers();
+        PlayerModel userInfo = localStorage.getUsers();
         wWWForm = new WWWForm();
-        wWWForm.AddField("userid", user.userid);
+        wWWForm.AddField("userid", userInfo.userid);
         using UnityWebRequest w = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getBarcodeLen/", wWWForm);
         yield return w.SendWebRequest();
         if (w.error != null)
