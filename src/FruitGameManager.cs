@@ -792,7 +792,7 @@ public class FruitGameManager : MonoBehaviour
         BarcodeGenerator barcodeGenerator = new BarcodeGenerator();
 
         // Call the GenerateBarcode function
-        Texture2D resultTexture = barcodeGenerator.GenerateBarcode(playedGameList[0].barcode, 500, 30);
+        Texture2D barcodeTexture = barcodeGenerator.GenerateBarcode(playedGameList[0].barcode, 500, 30);
 
         Debug.Log("Why on earh is this never called?");
 
@@ -916,7 +916,7 @@ public class FruitGameManager : MonoBehaviour
 
         printYpoint = printYpoint + 9;
         printer.SetPrintPosition(1, printYpoint);
-        printer.PrintTexture(resultTexture, 40, 7);
+        printer.PrintTexture(barcodeTexture, 40, 7);
         printYpoint = printYpoint + 7;
         printer.SetPrintPosition(8f, printYpoint);
         printer.SetTextFontSize(2f);
@@ -965,7 +965,7 @@ public class FruitGameManager : MonoBehaviour
             BarcodeGenerator barcodeGenerator = new BarcodeGenerator();
 
             // Call the GenerateBarcode function
-            Texture2D resultTexture = barcodeGenerator.GenerateBarcode(palyInfoModel.betInfoModels[0].bar_code, 500, 30);
+            Texture2D barcodeTexture = barcodeGenerator.GenerateBarcode(palyInfoModel.betInfoModels[0].bar_code, 500, 30);
 
             Debug.Log("Why on earh is this never called?");
 
@@ -1097,7 +1097,7 @@ public class FruitGameManager : MonoBehaviour
             // units below that, and a closing mark 15 units further down.
             printYpoint = printYpoint + 9;
             printer.SetPrintPosition(1, printYpoint);
-            printer.PrintTexture(resultTexture, 40, 7);
+            printer.PrintTexture(barcodeTexture, 40, 7);
             printYpoint = printYpoint + 7;
             printer.SetPrintPosition(8f, printYpoint);
             printer.SetTextFontSize(2f);
