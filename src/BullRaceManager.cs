@@ -296,17 +296,17 @@ public class BullRaceManager : MonoBehaviour
 
     public void setPrinterName()
     {
-        int a = printer.GetPrinterCount();
+        int printerCount = printer.GetPrinterCount();
         printers = new List<string>();
-        for (int i = 0; i < a; i++)
+        for (int i = 0; i < printerCount; i++)
         {
-            String s = printer.GetPrinterName(i);
-            printers.Add(s);
+            String printerName = printer.GetPrinterName(i);
+            printers.Add(printerName);
         }
-        if (a > 0)
+        if (printerCount > 0)
         {
-            String s = printer.GetDefaultPrinterName();
-            printersname = s;
+            String defaultPrinter = printer.GetDefaultPrinterName();
+            printersname = defaultPrinter;
             printerNameText.text = printersname;
         }
     }
@@ -353,22 +353,22 @@ public class BullRaceManager : MonoBehaviour
     private void btnAccountClicked()
     {
         SoundManager.sm.playSound(0);
-        GameObject obj = Instantiate(AccountDialogBox, DialogHolder);
-        obj.GetComponent<AccountInfo>().setGameID(gm_id);
+        GameObject dialog = Instantiate(AccountDialogBox, DialogHolder);
+        dialog.GetComponent<AccountInfo>().setGameID(gm_id);
     }
 
     private void btnReprintClicked()
     {
         SoundManager.sm.playSound(0);
-        GameObject obj = Instantiate(ReprintDialogBox, DialogHolder);
-        obj.GetComponent<ReprintBox>().setGameID(gm_id, slote_id);
+        GameObject dialog = Instantiate(ReprintDialogBox, DialogHolder);
+        dialog.GetComponent<ReprintBox>().setGameID(gm_id, slote_id);
     }
 
     private void btnCancelClicked()
     {
         SoundManager.sm.playSound(0);
-        GameObject obj = Instantiate(CancelDialogBox, DialogHolder);
-        obj.GetComponent<CancelPrintBox>().setGameID(gm_id, slote_id,isGameStart);
+        GameObject dialog = Instantiate(CancelDialogBox, DialogHolder);
+        dialog.GetComponent<CancelPrintBox>().setGameID(gm_id, slote_id,isGameStart);
     }
 
     private void btnResetClicked()
@@ -402,8 +402,7 @@ public class BullRaceManager : MonoBehaviour
                 {
                     // Every submit gets a fresh barcode, and every PlayModel in one submit shares
                     // it.
-                    int rnd = NextBarcodeNumber();
-                    barcode = rnd.ToString();
+                    barcode = NextBarcodeNumber().ToString();
                     playedGameList.Clear();
                     playedGameList = new List<PlayModel>();
                     int totalpoint = 0;
@@ -414,18 +413,18 @@ public class BullRaceManager : MonoBehaviour
                         if (value != 0)
                         {
                             string predictedBull = playButtons[i].transform.GetComponent<BNumButtons>().cardName;
-                            var model = new PlayModel();
-                            model.barcode = barcode;
-                            model.ur_id = userInfo.ur_id;
-                            model.gm_id = gm_id;
-                            model.slote_id = slote_id;
-                            model.pred_game = predictedBull;
-                            model.point = value.ToString();
-                            model.date = draw_date;
-                            model.time = draw_time;
-                            model.draw_date = draw_date;
-                            model.draw_time = draw_time;
-                            playedGameList.Add(model);
+                            var playModel = new PlayModel();
+                            playModel.barcode = barcode;
+                            playModel.ur_id = userInfo.ur_id;
+                            playModel.gm_id = gm_id;
+                            playModel.slote_id = slote_id;
+                            playModel.pred_game = predictedBull;
+                            playModel.point = value.ToString();
+                            playModel.date = draw_date;
+                            playModel.time = draw_time;
+                            playModel.draw_date = draw_date;
+                            playModel.draw_time = draw_time;
+                            playedGameList.Add(playModel);
                             totalpoint += value;
                         }
                     }
@@ -650,8 +649,7 @@ public class BullRaceManager : MonoBehaviour
         // The barcode is created lazily on the first chip placed after a reset.
         if (barcode == "")
         {
-            int rnd = NextBarcodeNumber();
-            barcode = rnd.ToString();
+            barcode = NextBarcodeNumber().ToString();
         }
         for (int i = 0; i < playedGameList.Count; i++)
         {
@@ -681,19 +679,19 @@ public class BullRaceManager : MonoBehaviour
         }
         else
         {
-            var model = new PlayModel();
-            model.barcode = barcode;
-            model.ur_id = userInfo.ur_id;
-            model.gm_id = gm_id;
-            model.slote_id = slote_id;
-            model.pred_game = pred;
-            model.point = points;
-            model.date = curDate;
-            model.time = curTime;
+            var playModel = new PlayModel();
+            playModel.barcode = barcode;
+            playModel.ur_id = userInfo.ur_id;
+            playModel.gm_id = gm_id;
+            playModel.slote_id = slote_id;
+            playModel.pred_game = pred;
+            playModel.point = points;
+            playModel.date = curDate;
+            playModel.time = curTime;
 
-            model.draw_date = draw_date;
-            model.draw_time = draw_time;
-            playedGameList.Add(model);
+            playModel.draw_date = draw_date;
+            playModel.draw_time = draw_time;
+            playedGameList.Add(playModel);
         }
 
         balanceText.text = point.ToString();
@@ -830,7 +828,7 @@ public class BullRaceManager : MonoBehaviour
         PlayerModel userInfo = localStorage.getUsers();
         BarcodeGenerator generator = new BarcodeGenerator();
         // playedGameList must hold at least one entry, or the index throws.
-        Texture2D generatedQR = generator.GenerateBarcode(playedGameList[0].barcode, 500, 30);
+        Texture2D barcodeTexture = generator.GenerateBarcode(playedGameList[0].barcode, 500, 30);
         Debug.Log("Why on earh is this never called?");
         var cur = DateTime.Now;
         string currentdate = cur.ToString("yyyy-MM-dd");
@@ -841,8 +839,7 @@ public class BullRaceManager : MonoBehaviour
 
         for (int i = 0; i < playedGameList.Count; i++)
         {
-            int val = int.Parse(playedGameList[i].point);
-            total += val;
+            total += int.Parse(playedGameList[i].point);
         }
         {
             printer.StartDocument();
@@ -955,7 +952,7 @@ public class BullRaceManager : MonoBehaviour
             // that.
             row += 9;
             printer.SetPrintPosition(1, row);
-            printer.PrintTexture(generatedQR, 40, 7);
+            printer.PrintTexture(barcodeTexture, 40, 7);
 
             row += 7;
             printer.SetPrintPosition(8, row);
@@ -986,7 +983,7 @@ public class BullRaceManager : MonoBehaviour
             PlayerModel userInfo = localStorage.getUsers();
             BarcodeGenerator generator = new BarcodeGenerator();
             // The reprint data must hold at least one bet, or the index throws.
-            Texture2D generatedQR = generator.GenerateBarcode(betInfoModelList.betInfoModels[0].bar_code, 500, 30);
+            Texture2D barcodeTexture = generator.GenerateBarcode(betInfoModelList.betInfoModels[0].bar_code, 500, 30);
             Debug.Log("Why on earh is this never called?");
             // p_date and p_time are parsed with the current culture's DateTime.Parse, which throws
             // on text it cannot read.
@@ -999,8 +996,7 @@ public class BullRaceManager : MonoBehaviour
 
             for (int i = 0; i < betInfoModelList.betInfoModels.Length; i++)
             {
-                int val = int.Parse(betInfoModelList.betInfoModels[i].point);
-                total += val;
+                total += int.Parse(betInfoModelList.betInfoModels[i].point);
             }
 
             {
@@ -1115,7 +1111,7 @@ public class BullRaceManager : MonoBehaviour
 
                 row += 9;
                 printer.SetPrintPosition(1, row);
-                printer.PrintTexture(generatedQR, 40, 7);
+                printer.PrintTexture(barcodeTexture, 40, 7);
 
                 row += 7;
                 printer.SetPrintPosition(8, row);
@@ -1279,10 +1275,10 @@ public class BullRaceManager : MonoBehaviour
             }
             else
             {
-                Response getUserInfoRes = JsonUtility.FromJson<Response>(w.downloadHandler.text);
+                Response response = JsonUtility.FromJson<Response>(w.downloadHandler.text);
                 // The barcode length arrives in the code field of the generic Response, not in a
                 // dedicated field.
-                barcodelen = getUserInfoRes.code;
+                barcodelen = response.code;
 
                 // StopCoroutine with a null Coroutine throws; this line has no null check, unlike
                 // the others.
@@ -1339,9 +1335,9 @@ public class BullRaceManager : MonoBehaviour
 
                 for (int i = 0; i < gResultModel.gameResultData.Length; i++)
                 {
-                    GameObject obj = Instantiate(this.ResBox, resultContainer.transform);
+                    GameObject resBox = Instantiate(this.ResBox, resultContainer.transform);
                     print("Game Ex: " + gResultModel.gameResultData[i].ex);
-                    obj.transform.GetComponent<ResBox>().setImage(gResultModel.gameResultData[i].result_no, gResultModel.gameResultData[i].ex, gResultModel.gameResultData[i].date_g);
+                    resBox.transform.GetComponent<ResBox>().setImage(gResultModel.gameResultData[i].result_no, gResultModel.gameResultData[i].ex, gResultModel.gameResultData[i].date_g);
                 }
                 if (getResultRutine != null)
                 {
@@ -1439,9 +1435,9 @@ public class BullRaceManager : MonoBehaviour
 
     public void updateResult(GameResultResponse gameResultResponse)
     {
-        string resNo = gameResultResponse.result_no;
-        string slo_ids = gameResultResponse.slote_id;
-        predNum = int.Parse(resNo);
+        string resultNo = gameResultResponse.result_no;
+        string slotId = gameResultResponse.slote_id;
+        predNum = int.Parse(resultNo);
         // An ex of "0" means no bonus, shown as an empty string.
         if (gameResultResponse.ex != "0")
         {
@@ -1452,21 +1448,21 @@ public class BullRaceManager : MonoBehaviour
             bonus = "";
         }
 
-        StartCoroutine(checkWin(slo_ids));
+        StartCoroutine(checkWin(slotId));
         GameObject bullObj = Instantiate(BullRaceBox, gameObject.transform);
-        bullObj.transform.GetComponent<BullRaceAnimation>().setAnimation(resNo.ToString());
+        bullObj.transform.GetComponent<BullRaceAnimation>().setAnimation(resultNo);
     }
 
 
     public void logOut(string message)
     {
-        Response userInfo = JsonUtility.FromJson<Response>(message);
+        Response response = JsonUtility.FromJson<Response>(message);
 
         string userid = localStorage.getUsers().userid;
         string device_id = SystemInfo.deviceUniqueIdentifier;
         // Logs out only when the message names this user and a different device id, meaning the
         // account is now active on another device.
-        if (userid == userInfo.code && device_id != userInfo.message)
+        if (userid == response.code && device_id != response.message)
         {
 
             localStorage.logOut();

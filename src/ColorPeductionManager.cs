@@ -168,8 +168,7 @@ public class ColorPeductionManager : MonoBehaviour
     private void UpdateDateTimeAndTimer()
     {
         // Uses the 12-hour hh with no AM/PM marker.
-        string now = DateTime.Now.ToString("dddd dd-MM-yyyy hh:mm:ss");
-        drawTimeText.text = now;
+        drawTimeText.text = DateTime.Now.ToString("dddd dd-MM-yyyy hh:mm:ss");
     }
 
     /// <summary>
@@ -311,7 +310,7 @@ public class ColorPeductionManager : MonoBehaviour
         setPlayerINfo();
     }
 
-    private static int NewBarcodeNumber()
+    private static int NextBarcodeNumber()
     {
         byte[] bytes = new byte[4];
         using (RandomNumberGenerator rng = RandomNumberGenerator.Create())
@@ -337,12 +336,11 @@ public class ColorPeductionManager : MonoBehaviour
                 {
                     // A new barcode is drawn for every submit, and all bets in one submit share
                     // it.
-                    int barcodeNumber = NewBarcodeNumber();
-                    barcode = barcodeNumber.ToString();
+                    barcode = NextBarcodeNumber().ToString();
                     playedGameList.Clear();
                     playedGameList = new List<PlayModel>();
                     int totalPoints = 0;
-                    PlayerModel user = localStorage.getUsers();
+                    PlayerModel userInfo = localStorage.getUsers();
                     // Rebuilds the bet list from the button states rather than from the running
                     // list, so only buttons with a non-zero playValue are sent.
                     for (int i = 0; i < playButtons.Length; i++)
@@ -351,18 +349,18 @@ public class ColorPeductionManager : MonoBehaviour
                         if (playValue != 0)
                         {
                             string cardName = playButtons[i].transform.GetComponent<CPNumberButton>().cardName;
-                            PlayModel play = new PlayModel();
-                            play.barcode = barcode;
-                            play.ur_id = user.ur_id;
-                            play.gm_id = gm_id;
-                            play.slote_id = slote_id;
-                            play.pred_game = cardName;
-                            play.point = playValue.ToString();
-                            play.date = draw_date;
-                            play.time = draw_time;
-                            play.draw_date = draw_date;
-                            play.draw_time = draw_time;
-                            playedGameList.Add(play);
+                            PlayModel playModel = new PlayModel();
+                            playModel.barcode = barcode;
+                            playModel.ur_id = userInfo.ur_id;
+                            playModel.gm_id = gm_id;
+                            playModel.slote_id = slote_id;
+                            playModel.pred_game = cardName;
+                            playModel.point = playValue.ToString();
+                            playModel.date = draw_date;
+                            playModel.time = draw_time;
+                            playModel.draw_date = draw_date;
+                            playModel.draw_time = draw_time;
+                            playedGameList.Add(playModel);
                             totalPoints += playValue;
                         }
                     }
@@ -370,7 +368,7 @@ public class ColorPeductionManager : MonoBehaviour
                     {
                         // Submits only when the saved balance covers the total of chips on the
                         // buttons. Otherwise it reports insufficient balance.
-                        if (int.Parse(user.point) >= totalPoints)
+                        if (int.Parse(userInfo.point) >= totalPoints)
                         {
                             btnPrint.interactable = false;
                             barcode = "";
@@ -426,10 +424,10 @@ public class ColorPeductionManager : MonoBehaviour
 
     private IEnumerator drawAllClaim()
     {
-        PlayerModel user = localStorage.getUsers();
+        PlayerModel userInfo = localStorage.getUsers();
         wWWForm = new WWWForm();
         wWWForm.AddField("gm_id", gm_id);
-        wWWForm.AddField("ur_id", user.ur_id);
+        wWWForm.AddField("ur_id", userInfo.ur_id);
         using UnityWebRequest w = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "drawClaimAll/", wWWForm);
         yield return w.SendWebRequest();
         if (w.error != null)
@@ -495,9 +493,9 @@ public class ColorPeductionManager : MonoBehaviour
     public void removeInPlayedList(string pred, string point)
     {
         DateTime now = DateTime.Now;
-        string date = now.ToString("yyyy-MM-dd");
-        string time = now.ToString("HH:mm:ss");
-        PlayerModel user = localStorage.getUsers();
+        string curDate = now.ToString("yyyy-MM-dd");
+        string curTime = now.ToString("HH:mm:ss");
+        PlayerModel userInfo = localStorage.getUsers();
         for (int i = 0; i < playedGameList.Count; i++)
         {
             if (playedGameList[i].pred_game == pred)
@@ -512,13 +510,13 @@ public class ColorPeductionManager : MonoBehaviour
                 else
                 {
                     playedGameList[i].ur_id = barcode;
-                    playedGameList[i].ur_id = user.ur_id;
+                    playedGameList[i].ur_id = userInfo.ur_id;
                     playedGameList[i].gm_id = gm_id;
                     playedGameList[i].slote_id = slote_id;
                     playedGameList[i].pred_game = pred;
                     playedGameList[i].point = (int.Parse(playedGameList[i].point) - int.Parse(point)).ToString();
-                    playedGameList[i].date = date;
-                    playedGameList[i].time = time;
+                    playedGameList[i].date = curDate;
+                    playedGameList[i].time = curTime;
                     playedGameList[i].draw_date = draw_date;
                     playedGameList[i].draw_time = draw_time;
                 }
@@ -534,55 +532,54 @@ public class ColorPeductionManager : MonoBehaviour
     public void addPlayedListForPlay(string pred, string points)
     {
         DateTime now = DateTime.Now;
-        string date = now.ToString("yyyy-MM-dd");
-        string time = now.ToString("HH:mm:ss");
+        string curDate = now.ToString("yyyy-MM-dd");
+        string curTime = now.ToString("HH:mm:ss");
         point -= int.Parse(points);
         totalPlayCount += int.Parse(points);
-        PlayerModel user = localStorage.getUsers();
+        PlayerModel userInfo = localStorage.getUsers();
         int index = 0;
-        bool found = false;
+        bool isPresent = false;
         // All bets placed before a submit share one barcode, which is created on the first chip.
         if (barcode == "")
         {
-            int barcodeNumber = NewBarcodeNumber();
-            barcode = barcodeNumber.ToString();
+            barcode = NextBarcodeNumber().ToString();
         }
         for (int i = 0; i < playedGameList.Count; i++)
         {
             if (playedGameList[i].pred_game == pred)
             {
-                found = true;
+                isPresent = true;
                 index = i;
                 break;
             }
         }
-        if (found)
+        if (isPresent)
         {
             playedGameList[index].ur_id = barcode;
-            playedGameList[index].ur_id = user.ur_id;
+            playedGameList[index].ur_id = userInfo.ur_id;
             playedGameList[index].gm_id = gm_id;
             playedGameList[index].slote_id = slote_id;
             playedGameList[index].pred_game = pred;
             playedGameList[index].point = (int.Parse(playedGameList[index].point) + int.Parse(points)).ToString();
-            playedGameList[index].date = date;
-            playedGameList[index].time = time;
+            playedGameList[index].date = curDate;
+            playedGameList[index].time = curTime;
             playedGameList[index].draw_date = draw_date;
             playedGameList[index].draw_time = draw_time;
         }
         else
         {
-            PlayModel play = new PlayModel();
-            play.barcode = barcode;
-            play.ur_id = user.ur_id;
-            play.gm_id = gm_id;
-            play.slote_id = slote_id;
-            play.pred_game = pred;
-            play.point = points;
-            play.date = date;
-            play.time = time;
-            play.draw_date = draw_date;
-            play.draw_time = draw_time;
-            playedGameList.Add(play);
+            PlayModel playModel = new PlayModel();
+            playModel.barcode = barcode;
+            playModel.ur_id = userInfo.ur_id;
+            playModel.gm_id = gm_id;
+            playModel.slote_id = slote_id;
+            playModel.pred_game = pred;
+            playModel.point = points;
+            playModel.date = curDate;
+            playModel.time = curTime;
+            playModel.draw_date = draw_date;
+            playModel.draw_time = draw_time;
+            playedGameList.Add(playModel);
         }
         balanceText.text = point.ToString();
         resetCounter();
@@ -682,13 +679,13 @@ public class ColorPeductionManager : MonoBehaviour
 
     private IEnumerator getPrintInfo(string bar_codes, string slotes_id, string pdate)
     {
-        PlayerModel user = localStorage.getUsers();
+        PlayerModel userInfo = localStorage.getUsers();
         wWWForm = new WWWForm();
         wWWForm.AddField("gm_id", gm_id);
         wWWForm.AddField("bar_code", bar_codes);
         wWWForm.AddField("slote_id", slotes_id);
         wWWForm.AddField("p_date", pdate);
-        wWWForm.AddField("ur_id", user.ur_id);
+        wWWForm.AddField("ur_id", userInfo.ur_id);
         using UnityWebRequest w = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getDrawRePrint/", wWWForm);
         yield return w.SendWebRequest();
         if (w.error != null)
@@ -711,7 +708,7 @@ public class ColorPeductionManager : MonoBehaviour
 
     public void PrintTicket()
     {
-        PlayerModel user = localStorage.getUsers();
+        PlayerModel userInfo = localStorage.getUsers();
         BarcodeGenerator generator = new BarcodeGenerator();
         Texture2D barcodeTexture = generator.GenerateBarcode(playedGameList[0].barcode, 500, 30);
         Debug.Log("Why on earh is this never called?");
@@ -724,8 +721,7 @@ public class ColorPeductionManager : MonoBehaviour
         int posY, posX, column;
         for (int i = 0; i < playedGameList.Count; i++)
         {
-            int value = int.Parse(playedGameList[i].point);
-            totalPoint += value;
+            totalPoint += int.Parse(playedGameList[i].point);
         }
         printer.StartDocument();
         printer.SetPrintPosition(1f, 5f);
@@ -741,7 +737,7 @@ public class ColorPeductionManager : MonoBehaviour
         printer.SetPrintPosition(1f, 13f);
         printer.SetTextFontSize(1.8f);
         printer.SetTextFontStyle(PrintLib.TextFontStyle.Regular);
-        printer.PrintText("PLAYER ID :" + user.userid, 0f, 0f, PrintLib.TextHorizAlignment.Left, PrintLib.TextVertAlignment.Top);
+        printer.PrintText("PLAYER ID :" + userInfo.userid, 0f, 0f, PrintLib.TextHorizAlignment.Left, PrintLib.TextVertAlignment.Top);
         printer.SetPrintPosition(1f, 17f);
         printer.SetTextFontSize(1.8f);
         printer.SetTextFontStyle(PrintLib.TextFontStyle.Regular);
@@ -846,7 +842,7 @@ public class ColorPeductionManager : MonoBehaviour
             // JsonUtility cannot parse a top-level JSON array, so the server's array is wrapped in
             // an object with a betInfoModels field.
             betInfoModelList betInfo = JsonUtility.FromJson<betInfoModelList>("{\"betInfoModels\":" + printData + "}");
-            PlayerModel user = localStorage.getUsers();
+            PlayerModel userInfo = localStorage.getUsers();
             BarcodeGenerator generator = new BarcodeGenerator();
             Texture2D barcodeTexture = generator.GenerateBarcode(betInfo.betInfoModels[0].bar_code, 500, 30);
             Debug.Log("Why on earh is this never called?");
@@ -859,8 +855,7 @@ public class ColorPeductionManager : MonoBehaviour
             int posY, posX, column;
             for (int i = 0; i < betInfo.betInfoModels.Length; i++)
             {
-                int value = int.Parse(betInfo.betInfoModels[i].point);
-                totalPoint += value;
+                totalPoint += int.Parse(betInfo.betInfoModels[i].point);
             }
             printer.StartDocument();
             printer.SetPrintPosition(1f, 5f);
@@ -876,7 +871,7 @@ public class ColorPeductionManager : MonoBehaviour
             printer.SetPrintPosition(1f, 13f);
             printer.SetTextFontSize(1.8f);
             printer.SetTextFontStyle(PrintLib.TextFontStyle.Regular);
-            printer.PrintText("PLAYER ID :" + user.userid, 0f, 0f, PrintLib.TextHorizAlignment.Left, PrintLib.TextVertAlignment.Top);
+            printer.PrintText("PLAYER ID :" + userInfo.userid, 0f, 0f, PrintLib.TextHorizAlignment.Left, PrintLib.TextVertAlignment.Top);
             printer.SetPrintPosition(1f, 17f);
             printer.SetTextFontSize(1.8f);
             printer.SetTextFontStyle(PrintLib.TextFontStyle.Regular);
@@ -977,7 +972,7 @@ public class ColorPeductionManager : MonoBehaviour
     {
         if (localStorage.getPrint())
         {
-            PlayerModel user = localStorage.getUsers();
+            PlayerModel userInfo = localStorage.getUsers();
             printer.StartDocument();
             printer.SetPrintPosition(1f, 5f);
             printer.SetTextFontFamily("Times New Roman");
@@ -998,7 +993,7 @@ public class ColorPeductionManager : MonoBehaviour
             printer.SetPrintPosition(1f, 17f);
             printer.SetTextFontSize(1.8f);
             printer.SetTextFontStyle(PrintLib.TextFontStyle.Regular);
-            printer.PrintText("PLAYER ID :" + user.userid, 0f, 0f, PrintLib.TextHorizAlignment.Left, PrintLib.TextVertAlignment.Top);
+            printer.PrintText("PLAYER ID :" + userInfo.userid, 0f, 0f, PrintLib.TextHorizAlignment.Left, PrintLib.TextVertAlignment.Top);
             printer.SetPrintPosition(1f, 21f);
             printer.SetTextFontSize(1.8f);
             printer.SetTextFontStyle(PrintLib.TextFontStyle.Regular);
@@ -1046,9 +1041,9 @@ public class ColorPeductionManager : MonoBehaviour
 
     private IEnumerator getUserInfo()
     {
-        PlayerModel user = localStorage.getUsers();
+        PlayerModel userInfo = localStorage.getUsers();
         wWWForm = new WWWForm();
-        wWWForm.AddField("userid", user.userid);
+        wWWForm.AddField("userid", userInfo.userid);
         using UnityWebRequest w = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getUserByUserid/", wWWForm);
         yield return w.SendWebRequest();
         if (w.error != null)
@@ -1085,9 +1080,9 @@ public class ColorPeductionManager : MonoBehaviour
         localStorage = new LocalStorage();
         DateTime now = DateTime.Now;
         draw_date = now.ToString("dd-MM-yyyy");
-        PlayerModel user = localStorage.getUsers();
-        balanceText.text = user.point;
-        point = int.Parse(user.point);
+        PlayerModel userInfo = localStorage.getUsers();
+        balanceText.text = userInfo.point;
+        point = int.Parse(userInfo.point);
     }
 
     private IEnumerator getResults()
@@ -1261,49 +1256,49 @@ public class ColorPeductionManager : MonoBehaviour
         spinScrollRutine = StartCoroutine(resultScrollAnimation(int.Parse(gameResultResponse.result_no), multiplier, slotId));
     }
 
-    private IEnumerator resultScrollAnimation(int ress, int exs, string sl_id)
+    private IEnumerator resultScrollAnimation(int resultNumber, int multiplier, string sl_id)
     {
         SoundManager.sm.playSound(18);
         spinWheelAnim.SetActive(true);
         // Any result outside 0..9 keeps the "zero" animation.
         string animName = "zero";
-        if (ress == 1)
+        if (resultNumber == 1)
         {
             animName = "one";
         }
-        else if (ress == 2)
+        else if (resultNumber == 2)
         {
             animName = "two";
         }
-        else if (ress == 3)
+        else if (resultNumber == 3)
         {
             animName = "three";
         }
-        else if (ress == 4)
+        else if (resultNumber == 4)
         {
             animName = "four";
         }
-        else if (ress == 5)
+        else if (resultNumber == 5)
         {
             animName = "five";
         }
-        else if (ress == 6)
+        else if (resultNumber == 6)
         {
             animName = "six";
         }
-        else if (ress == 7)
+        else if (resultNumber == 7)
         {
             animName = "seven";
         }
-        else if (ress == 8)
+        else if (resultNumber == 8)
         {
             animName = "eight";
         }
-        else if (ress == 9)
+        else if (resultNumber == 9)
         {
             animName = "nine";
         }
-        else if (ress == 0)
+        else if (resultNumber == 0)
         {
             animName = "zero";
         }
@@ -1311,9 +1306,9 @@ public class ColorPeductionManager : MonoBehaviour
         yield return new WaitForSeconds(8f);
         // Snaps the static wheel to the result's angle in zero time, after the 8-second spin
         // animation has played.
-        float angle = float.Parse(spinAngleList[ress]);
+        float angle = float.Parse(spinAngleList[resultNumber]);
         spinWheel.transform.DORotate(new Vector3(0f, 0f, angle), 0f, RotateMode.Fast);
-        exText.text = exs.ToString() + "X";
+        exText.text = multiplier.ToString() + "X";
         spinWheelAnim.SetActive(false);
         // The win check uses the slot id captured when the spin began, not the current slote_id,
         // which may already belong to the next draw.
@@ -1354,9 +1349,9 @@ public class ColorPeductionManager : MonoBehaviour
 
     private IEnumerator checkWin(string sl_id)
     {
-        PlayerModel user = localStorage.getUsers();
+        PlayerModel userInfo = localStorage.getUsers();
         wWWForm = new WWWForm();
-        wWWForm.AddField("ur_id", user.ur_id);
+        wWWForm.AddField("ur_id", userInfo.ur_id);
         wWWForm.AddField("gm_id", gm_id);
         wWWForm.AddField("slote_id", sl_id);
         using UnityWebRequest w = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "checkWin/", wWWForm);
@@ -1381,7 +1376,7 @@ public class ColorPeductionManager : MonoBehaviour
 
     public void drawClaimIn()
     {
-        // Accepts only 9-character codes, the length NewBarcodeNumber produces.
+        // Accepts only 9-character codes, the length NextBarcodeNumber produces.
         if (barcodeInput.text != "" && barcodeInput.text.Length == 9)
         {
             StartCoroutine(drawClaim());
@@ -1390,10 +1385,10 @@ public class ColorPeductionManager : MonoBehaviour
 
     private IEnumerator drawClaim()
     {
-        PlayerModel user = localStorage.getUsers();
+        PlayerModel userInfo = localStorage.getUsers();
         wWWForm = new WWWForm();
         wWWForm.AddField("bar_code", barcodeInput.text);
-        wWWForm.AddField("ur_id", user.ur_id);
+        wWWForm.AddField("ur_id", userInfo.ur_id);
         using UnityWebRequest w = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "drawClaim/", wWWForm);
         yield return w.SendWebRequest();
         if (w.error != null)
@@ -1559,9 +1554,9 @@ public class ColorPeductionManager : MonoBehaviour
 
     private IEnumerator getRewinRes(string sl_id)
     {
-        PlayerModel user = localStorage.getUsers();
+        PlayerModel userInfo = localStorage.getUsers();
         wWWForm = new WWWForm();
-        wWWForm.AddField("ur_id", user.ur_id);
+        wWWForm.AddField("ur_id", userInfo.ur_id);
         wWWForm.AddField("gm_id", gm_id);
         wWWForm.AddField("slote_id", sl_id);
         using UnityWebRequest w = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getRewinRes/", wWWForm);
@@ -1648,9 +1643,9 @@ public class ColorPeductionManager : MonoBehaviour
 
     private IEnumerator getBarcodeLength()
     {
-        PlayerModel user = localStorage.getUsers();
+        PlayerModel userInfo = localStorage.getUsers();
         wWWForm = new WWWForm();
-        wWWForm.AddField("userid", user.userid);
+        wWWForm.AddField("userid", userInfo.userid);
         using UnityWebRequest w = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getBarcodeLen/", wWWForm);
         yield return w.SendWebRequest();
         if (w.error != null)

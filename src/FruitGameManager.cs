@@ -213,8 +213,8 @@ public class FruitGameManager : MonoBehaviour
         // the label keeps its previous text.
         if (printerCount > 0)
         {
-            string printerName = printer.GetDefaultPrinterName();
-            printersname = printerName;
+            string defaultPrinter = printer.GetDefaultPrinterName();
+            printersname = defaultPrinter;
             printerNameText.text = printersname;
         }
 
@@ -232,9 +232,9 @@ public class FruitGameManager : MonoBehaviour
     private void btnScrollClicked()
     {
 
-        int pr = UnityEngine.Random.Range(1, 12);
-        int ex = UnityEngine.Random.Range(0, 10);
-        print("Result Number : " + pr.ToString() + " Result Ex: " + ex.ToString());
+        int resultNumber = UnityEngine.Random.Range(1, 12);
+        int resultEx = UnityEngine.Random.Range(0, 10);
+        print("Result Number : " + resultNumber.ToString() + " Result Ex: " + resultEx.ToString());
 
         if (spinScrollRutine != null)
         {
@@ -269,25 +269,25 @@ public class FruitGameManager : MonoBehaviour
     private void btnAccountClicked()
     {
         SoundManager.sm.playSound(0);
-        GameObject Dialog = Instantiate(AccountDialogBox, DialogHolder);
-        AccountInfo accountInfo = Dialog.GetComponent<AccountInfo>();
+        GameObject dialog = Instantiate(AccountDialogBox, DialogHolder);
+        AccountInfo accountInfo = dialog.GetComponent<AccountInfo>();
         accountInfo.setGameID(gm_id);
     }
 
     private void btnReprintClicked()
     {
         SoundManager.sm.playSound(0);
-        GameObject Dialog = Instantiate(ReprintDialogBox, DialogHolder);
-        ReprintBox reprintBox = Dialog.GetComponent<ReprintBox>();
+        GameObject dialog = Instantiate(ReprintDialogBox, DialogHolder);
+        ReprintBox reprintBox = dialog.GetComponent<ReprintBox>();
         reprintBox.setGameID(gm_id, slote_id);
     }
 
     private void btnCancelClicked()
     {
         SoundManager.sm.playSound(0);
-        GameObject Dialog = Instantiate(CancelDialogBox, DialogHolder);
-        CancelPrintBox reprintBox = Dialog.GetComponent<CancelPrintBox>();
-        reprintBox.setGameID(gm_id, slote_id, isGameStart);
+        GameObject dialog = Instantiate(CancelDialogBox, DialogHolder);
+        CancelPrintBox cancelPrintBox = dialog.GetComponent<CancelPrintBox>();
+        cancelPrintBox.setGameID(gm_id, slote_id, isGameStart);
     }
 
 
@@ -325,13 +325,12 @@ public class FruitGameManager : MonoBehaviour
                     // A fresh barcode is drawn and the bet list is rebuilt from the buttons'
                     // current chip values, so amounts staked earlier through the add/remove
                     // helpers are replaced.
-                    int otpRand = NextBarcodeNumber();
-                    barcode = otpRand.ToString();
+                    barcode = NextBarcodeNumber().ToString();
                     playedGameList.Clear();
                     playedGameList = new List<PlayModel>();
 
-                    int totalBal = 0;
-                    PlayerModel players = localStorage.getUsers();
+                    int totalPoints = 0;
+                    PlayerModel userInfo = localStorage.getUsers();
                     for (int i = 0; i < playButtons.Length; i++)
                     {
 
@@ -339,29 +338,29 @@ public class FruitGameManager : MonoBehaviour
                         // Symbols with no chips are skipped, so only staked symbols are submitted.
                         if (value != 0)
                         {
-                            var part = playButtons[i].transform.GetComponent<FtNumButtons>().cardName;
-                            PlayModel _playData = new PlayModel();
-                            _playData.barcode = barcode;
-                            _playData.ur_id = players.ur_id;
-                            _playData.gm_id = gm_id;
-                            _playData.slote_id = slote_id;
-                            _playData.pred_game = part;
-                            _playData.point = value.ToString();
-                            _playData.date = draw_date;
-                            _playData.time = draw_time;
-                            _playData.draw_date = draw_date;
-                            _playData.draw_time = draw_time;
-                            playedGameList.Add(_playData);
+                            var cardName = playButtons[i].transform.GetComponent<FtNumButtons>().cardName;
+                            PlayModel playModel = new PlayModel();
+                            playModel.barcode = barcode;
+                            playModel.ur_id = userInfo.ur_id;
+                            playModel.gm_id = gm_id;
+                            playModel.slote_id = slote_id;
+                            playModel.pred_game = cardName;
+                            playModel.point = value.ToString();
+                            playModel.date = draw_date;
+                            playModel.time = draw_time;
+                            playModel.draw_date = draw_date;
+                            playModel.draw_time = draw_time;
+                            playedGameList.Add(playModel);
 
 
-                            totalBal = totalBal + value;
+                            totalPoints = totalPoints + value;
 
                         }
                     }
 
                     if (playedGameList.Count > 0)
                     {
-                        if (int.Parse(players.point) < totalBal)
+                        if (int.Parse(userInfo.point) < totalPoints)
                         {
                             betInfoText.text = "Sorry Insufficient Balance";
                             btnPrint.interactable = true;
@@ -459,10 +458,10 @@ public class FruitGameManager : MonoBehaviour
 
     private IEnumerator drawAllClaim()
     {
-        PlayerModel players = localStorage.getUsers();
+        PlayerModel userInfo = localStorage.getUsers();
         wWWForm = new WWWForm();
         wWWForm.AddField("gm_id", gm_id);
-        wWWForm.AddField("ur_id", players.ur_id);
+        wWWForm.AddField("ur_id", userInfo.ur_id);
 
         using UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "drawClaimAll/", wWWForm);
         yield return www.SendWebRequest(); // wait they will get response from server
@@ -540,10 +539,10 @@ public class FruitGameManager : MonoBehaviour
     public void removeInPlayedList(string pred, string point)
     {
         System.DateTime myDate = System.DateTime.Now;
-        string date = myDate.ToString("yyyy-MM-dd");
-        string time = myDate.ToString("HH:mm:ss");
+        string curDate = myDate.ToString("yyyy-MM-dd");
+        string curTime = myDate.ToString("HH:mm:ss");
 
-        PlayerModel players = localStorage.getUsers();
+        PlayerModel userInfo = localStorage.getUsers();
         for (int i = 0; i < playedGameList.Count; i++)
         {
             if (playedGameList[i].pred_game == pred)
@@ -557,13 +556,13 @@ public class FruitGameManager : MonoBehaviour
                 else
                 {
                     playedGameList[i].ur_id = barcode;
-                    playedGameList[i].ur_id = players.ur_id;
+                    playedGameList[i].ur_id = userInfo.ur_id;
                     playedGameList[i].gm_id = gm_id;
                     playedGameList[i].slote_id = slote_id;
                     playedGameList[i].pred_game = pred;
                     playedGameList[i].point = (int.Parse(playedGameList[i].point) - int.Parse(point)).ToString();
-                    playedGameList[i].date = date;
-                    playedGameList[i].time = time;
+                    playedGameList[i].date = curDate;
+                    playedGameList[i].time = curTime;
                     playedGameList[i].draw_date = draw_date;
                     playedGameList[i].draw_time = draw_time;
                 }
@@ -580,8 +579,8 @@ public class FruitGameManager : MonoBehaviour
         System.DateTime myDate = System.DateTime.Now;
 
         // Convert the date and time components to the desired format
-        string date = myDate.ToString("yyyy-MM-dd");
-        string time = myDate.ToString("HH:mm:ss");
+        string curDate = myDate.ToString("yyyy-MM-dd");
+        string curTime = myDate.ToString("HH:mm:ss");
 
         // Deducts the stake from the displayed balance and adds it to the running play total. Bets
         // on a symbol already in the list are merged into its single entry.
@@ -589,58 +588,57 @@ public class FruitGameManager : MonoBehaviour
         totalPlayCount = totalPlayCount + int.Parse(points);
 
 
-        PlayerModel players = localStorage.getUsers();
+        PlayerModel userInfo = localStorage.getUsers();
 
         int index = 0;
-        bool isSameValue = false;
+        bool isPresent = false;
 
         // One barcode is shared by every bet until it is cleared, so all entries from one round
         // carry the same barcode.
         if (barcode == "")
         {
-            int otpRand = NextBarcodeNumber();
-            barcode = otpRand.ToString();
+            barcode = NextBarcodeNumber().ToString();
         }
 
         for (int i = 0; i < playedGameList.Count; i++)
         {
             if (playedGameList[i].pred_game == pred)
             {
-                isSameValue = true;
+                isPresent = true;
                 index = i;
                 break;
             }
         }
 
-        if (isSameValue)
+        if (isPresent)
         {
             playedGameList[index].ur_id = barcode;
-            playedGameList[index].ur_id = players.ur_id;
+            playedGameList[index].ur_id = userInfo.ur_id;
             playedGameList[index].gm_id = gm_id;
             playedGameList[index].slote_id = slote_id;
             playedGameList[index].pred_game = pred;
             playedGameList[index].point = (int.Parse(playedGameList[index].point) + int.Parse(points)).ToString();
-            playedGameList[index].date = date;
-            playedGameList[index].time = time;
+            playedGameList[index].date = curDate;
+            playedGameList[index].time = curTime;
             playedGameList[index].draw_date = draw_date;
             playedGameList[index].draw_time = draw_time;
         }
         else
         {
-            PlayModel _playData = new PlayModel();
+            PlayModel playModel = new PlayModel();
 
-            _playData.barcode = barcode;
-            _playData.ur_id = players.ur_id;
-            _playData.gm_id = gm_id;
-            _playData.slote_id = slote_id;
-            _playData.pred_game = pred;
-            _playData.point = points;
-            _playData.date = date;
-            _playData.time = time;
-            _playData.draw_date = draw_date;
-            _playData.draw_time = draw_time;
+            playModel.barcode = barcode;
+            playModel.ur_id = userInfo.ur_id;
+            playModel.gm_id = gm_id;
+            playModel.slote_id = slote_id;
+            playModel.pred_game = pred;
+            playModel.point = points;
+            playModel.date = curDate;
+            playModel.time = curTime;
+            playModel.draw_date = draw_date;
+            playModel.draw_time = draw_time;
 
-            playedGameList.Add(_playData);
+            playedGameList.Add(playModel);
         }
 
 
@@ -758,13 +756,13 @@ public class FruitGameManager : MonoBehaviour
 
     private IEnumerator getPrintInfo(string bar_codes, string slotes_id, string pdate)
     {
-        PlayerModel players = localStorage.getUsers();
+        PlayerModel userInfo = localStorage.getUsers();
         wWWForm = new WWWForm();
         wWWForm.AddField("gm_id", gm_id);
         wWWForm.AddField("bar_code", bar_codes);
         wWWForm.AddField("slote_id", slotes_id);
         wWWForm.AddField("p_date", pdate);
-        wWWForm.AddField("ur_id", players.ur_id);
+        wWWForm.AddField("ur_id", userInfo.ur_id);
 
         using UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getDrawRePrint/", wWWForm);
         yield return www.SendWebRequest(); // wait they will get response from server
@@ -789,12 +787,12 @@ public class FruitGameManager : MonoBehaviour
 
     public void PrintTicket()
     {
-        PlayerModel players = localStorage.getUsers();
+        PlayerModel userInfo = localStorage.getUsers();
 
         BarcodeGenerator barcodeGenerator = new BarcodeGenerator();
 
         // Call the GenerateBarcode function
-        Texture2D resultTexture = barcodeGenerator.GenerateBarcode(playedGameList[0].barcode, 500, 30);
+        Texture2D barcodeTexture = barcodeGenerator.GenerateBarcode(playedGameList[0].barcode, 500, 30);
 
         Debug.Log("Why on earh is this never called?");
 
@@ -803,14 +801,13 @@ public class FruitGameManager : MonoBehaviour
         // Convert the date and time components to the desired format
         string date = myDate.ToString("yyyy-MM-dd");
         string time = myDate.ToString("HH:mm:ss");
-        string realDateTimet = myDate.ToString("dd-MM-yyyy") + " " + myDate.ToString("hh:mm:ss");
-        int point = 0;
+        string ticketTime = myDate.ToString("dd-MM-yyyy") + " " + myDate.ToString("hh:mm:ss");
+        int totalPoint = 0;
         // Ticket total is the sum of each bet's point string. A non-numeric point makes int.Parse
         // throw before anything is printed.
         for (int i = 0; i < playedGameList.Count; i++)
         {
-            var pBets = int.Parse(playedGameList[i].point);
-            point = point + pBets;
+            totalPoint = totalPoint + int.Parse(playedGameList[i].point);
         }
 
         printer.StartDocument();
@@ -829,7 +826,7 @@ public class FruitGameManager : MonoBehaviour
         printer.SetPrintPosition(1f, 13);
         printer.SetTextFontSize(1.8f);
         printer.SetTextFontStyle(TextFontStyle.Regular);
-        printer.PrintText("PLAYER ID :" + players.userid, 0f, 0f, TextHorizAlignment.Left, TextVertAlignment.Top);
+        printer.PrintText("PLAYER ID :" + userInfo.userid, 0f, 0f, TextHorizAlignment.Left, TextVertAlignment.Top);
 
         printer.SetPrintPosition(1f, 17);
         printer.SetTextFontSize(1.8f);
@@ -844,12 +841,12 @@ public class FruitGameManager : MonoBehaviour
         printer.SetPrintPosition(1f, 25);
         printer.SetTextFontSize(1.8f);
         printer.SetTextFontStyle(TextFontStyle.Regular);
-        printer.PrintText("TICKET TIME :  " + realDateTimet, 0f, 0f, TextHorizAlignment.Left, TextVertAlignment.Top);
+        printer.PrintText("TICKET TIME :  " + ticketTime, 0f, 0f, TextHorizAlignment.Left, TextVertAlignment.Top);
 
         printer.SetPrintPosition(1f, 30);
         printer.SetTextFontSize(1.8f);
         printer.SetTextFontStyle(TextFontStyle.Bold);
-        printer.PrintText("Total Point :  " + point, 0f, 0f, TextHorizAlignment.Left, TextVertAlignment.Top);
+        printer.PrintText("Total Point :  " + totalPoint, 0f, 0f, TextHorizAlignment.Left, TextVertAlignment.Top);
 
         printer.SetPrintPosition(1f, 35);
         printer.SetTextFontSize(1.8f);
@@ -919,7 +916,7 @@ public class FruitGameManager : MonoBehaviour
 
         printYpoint = printYpoint + 9;
         printer.SetPrintPosition(1, printYpoint);
-        printer.PrintTexture(resultTexture, 40, 7);
+        printer.PrintTexture(barcodeTexture, 40, 7);
         printYpoint = printYpoint + 7;
         printer.SetPrintPosition(8f, printYpoint);
         printer.SetTextFontSize(2f);
@@ -964,11 +961,11 @@ public class FruitGameManager : MonoBehaviour
             // {"betInfoModels": [...]} before deserializing. The same wrapping is used for results
             // in getResults.
             betInfoModelList palyInfoModel = JsonUtility.FromJson<betInfoModelList>("{\"betInfoModels\":" + printData + "}");
-            PlayerModel players = localStorage.getUsers();
+            PlayerModel userInfo = localStorage.getUsers();
             BarcodeGenerator barcodeGenerator = new BarcodeGenerator();
 
             // Call the GenerateBarcode function
-            Texture2D resultTexture = barcodeGenerator.GenerateBarcode(palyInfoModel.betInfoModels[0].bar_code, 500, 30);
+            Texture2D barcodeTexture = barcodeGenerator.GenerateBarcode(palyInfoModel.betInfoModels[0].bar_code, 500, 30);
 
             Debug.Log("Why on earh is this never called?");
 
@@ -981,12 +978,11 @@ public class FruitGameManager : MonoBehaviour
             string time = pTime.ToString("HH:mm:ss\\Z");
             // Built from the separate p_date and p_time fields, giving for example "05-03-2024
             // 02:05:09 PM".
-            string realDateTimet = pDate.ToString("dd-MM-yyyy") + " " + pTime.ToString("hh:mm:ss tt");
-            int point = 0;
+            string ticketTime = pDate.ToString("dd-MM-yyyy") + " " + pTime.ToString("hh:mm:ss tt");
+            int totalPoint = 0;
             for (int i = 0; i < palyInfoModel.betInfoModels.Length; i++)
             {
-                var pBets = int.Parse(palyInfoModel.betInfoModels[i].point);
-                point = point + pBets;
+                totalPoint = totalPoint + int.Parse(palyInfoModel.betInfoModels[i].point);
             }
 
             printer.StartDocument();
@@ -1005,7 +1001,7 @@ public class FruitGameManager : MonoBehaviour
             printer.SetPrintPosition(1f, 13);
             printer.SetTextFontSize(1.8f);
             printer.SetTextFontStyle(TextFontStyle.Regular);
-            printer.PrintText("PLAYER ID :" + players.userid, 0f, 0f, TextHorizAlignment.Left, TextVertAlignment.Top);
+            printer.PrintText("PLAYER ID :" + userInfo.userid, 0f, 0f, TextHorizAlignment.Left, TextVertAlignment.Top);
 
             printer.SetPrintPosition(1f, 17);
             printer.SetTextFontSize(1.8f);
@@ -1025,12 +1021,12 @@ public class FruitGameManager : MonoBehaviour
             printer.SetPrintPosition(1f, 30);
             printer.SetTextFontSize(1.8f);
             printer.SetTextFontStyle(TextFontStyle.Regular);
-            printer.PrintText("TICKET TIME :  " + realDateTimet, 0f, 0f, TextHorizAlignment.Left, TextVertAlignment.Top);
+            printer.PrintText("TICKET TIME :  " + ticketTime, 0f, 0f, TextHorizAlignment.Left, TextVertAlignment.Top);
 
             printer.SetPrintPosition(1f, 35);
             printer.SetTextFontSize(1.8f);
             printer.SetTextFontStyle(TextFontStyle.Bold);
-            printer.PrintText("Total Point :  " + point, 0f, 0f, TextHorizAlignment.Left, TextVertAlignment.Top);
+            printer.PrintText("Total Point :  " + totalPoint, 0f, 0f, TextHorizAlignment.Left, TextVertAlignment.Top);
 
             printer.SetPrintPosition(1f, 40);
             printer.SetTextFontSize(1.8f);
@@ -1101,7 +1097,7 @@ public class FruitGameManager : MonoBehaviour
             // units below that, and a closing mark 15 units further down.
             printYpoint = printYpoint + 9;
             printer.SetPrintPosition(1, printYpoint);
-            printer.PrintTexture(resultTexture, 40, 7);
+            printer.PrintTexture(barcodeTexture, 40, 7);
             printYpoint = printYpoint + 7;
             printer.SetPrintPosition(8f, printYpoint);
             printer.SetTextFontSize(2f);
@@ -1136,7 +1132,7 @@ public class FruitGameManager : MonoBehaviour
         if (localStorage.getPrint())
         {
 
-            PlayerModel players = localStorage.getUsers();
+            PlayerModel userInfo = localStorage.getUsers();
 
             printer.StartDocument();
             printer.SetPrintPosition(1f, 5);
@@ -1161,7 +1157,7 @@ public class FruitGameManager : MonoBehaviour
             printer.SetPrintPosition(1f, 17);
             printer.SetTextFontSize(1.8f);
             printer.SetTextFontStyle(TextFontStyle.Regular);
-            printer.PrintText("PLAYER ID :" + players.userid, 0f, 0f, TextHorizAlignment.Left, TextVertAlignment.Top);
+            printer.PrintText("PLAYER ID :" + userInfo.userid, 0f, 0f, TextHorizAlignment.Left, TextVertAlignment.Top);
 
             printer.SetPrintPosition(1f, 21);
             printer.SetTextFontSize(1.8f);
@@ -1220,9 +1216,9 @@ public class FruitGameManager : MonoBehaviour
 
     private IEnumerator getUserInfo()
     {
-        PlayerModel players = localStorage.getUsers();
+        PlayerModel userInfo = localStorage.getUsers();
         wWWForm = new WWWForm();
-        wWWForm.AddField("userid", players.userid);
+        wWWForm.AddField("userid", userInfo.userid);
 
         using UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getUserByUserid/", wWWForm);
         yield return www.SendWebRequest(); // wait they will get response from server
@@ -1237,8 +1233,8 @@ public class FruitGameManager : MonoBehaviour
         }
         else
         {
-            PlayerModel Player = JsonUtility.FromJson<PlayerModel>(www.downloadHandler.text);
-            localStorage.saveUsers(Player);
+            PlayerModel player = JsonUtility.FromJson<PlayerModel>(www.downloadHandler.text);
+            localStorage.saveUsers(player);
             setPlayerINfo();
             if (getUserInfoRutine != null)
             {
@@ -1246,7 +1242,7 @@ public class FruitGameManager : MonoBehaviour
             }
             // A blocked account is sent back to Login only after the fetched profile has been
             // saved locally.
-            if (Player.is_blocked == "1")
+            if (player.is_blocked == "1")
             {
                 SceneManager.LoadScene("Login");
             }
@@ -1263,10 +1259,10 @@ public class FruitGameManager : MonoBehaviour
         System.DateTime myDate = System.DateTime.Now;
         draw_date = myDate.ToString("dd-MM-yyyy");
 
-        PlayerModel players = localStorage.getUsers();
+        PlayerModel userInfo = localStorage.getUsers();
 
-        balanceText.text = players.point;
-        point = int.Parse(players.point);
+        balanceText.text = userInfo.point;
+        point = int.Parse(userInfo.point);
 
     }
 
@@ -1448,9 +1444,9 @@ public class FruitGameManager : MonoBehaviour
     /// </summary>
     public void updateResult(GameResultResponse gameResultResponse)
     {
-        string ress = gameResultResponse.result_no;
-        string sl_id = gameResultResponse.slote_id;
-        predNum = int.Parse(ress);
+        string resultNo = gameResultResponse.result_no;
+        string slotId = gameResultResponse.slote_id;
+        predNum = int.Parse(resultNo);
 
         if (gameResultResponse.ex != "0")
         {
@@ -1460,14 +1456,14 @@ public class FruitGameManager : MonoBehaviour
         {
             bonus = "";
         }
-        int ex = 1;
+        int multiplier = 1;
         if (gameResultResponse.ex == "" || gameResultResponse.ex == "0")
         {
-            ex = 1;
+            multiplier = 1;
         }
         else
         {
-            ex = int.Parse(gameResultResponse.ex);
+            multiplier = int.Parse(gameResultResponse.ex);
         }
 
         // Any running spin is stopped first, so a second result arriving mid-spin restarts the
@@ -1476,15 +1472,15 @@ public class FruitGameManager : MonoBehaviour
         {
             StopCoroutine(spinScrollRutine);
         }
-        spinScrollRutine = StartCoroutine(resultScrollAnimation(int.Parse(gameResultResponse.result_no), ex, sl_id));
+        spinScrollRutine = StartCoroutine(resultScrollAnimation(int.Parse(gameResultResponse.result_no), multiplier, slotId));
     }
 
     /// <summary>
     /// Shows the spinning strips, then after 0.5 s loads the target sprites under them. After
-    /// another 8 s the final box is revealed. exs must be at least 1, since sprite index exs - 1
-    /// would be out of range below that.
+    /// another 8 s the final box is revealed. multiplier must be at least 1, since sprite index
+    /// multiplier - 1 would be out of range below that.
     /// </summary>
-    private IEnumerator resultScrollAnimation(int ress, int exs, string sl_id)
+    private IEnumerator resultScrollAnimation(int resultNumber, int multiplier, string sl_id)
     {
         isWheelRun = true;
         resScollImage.SetActive(true);
@@ -1494,19 +1490,19 @@ public class FruitGameManager : MonoBehaviour
         SoundManager.sm.playSound(8);
         yield return new WaitForSeconds(0.5f);
 
-        resImage.sprite = resImageList[ress];
-        numImage.sprite = numImageList[ress];
-        exImage.sprite = exImageList[exs - 1];
+        resImage.sprite = resImageList[resultNumber];
+        numImage.sprite = numImageList[resultNumber];
+        exImage.sprite = exImageList[multiplier - 1];
 
         yield return new WaitForSeconds(8);
         isWheelRun = false;
 
         FinalResBox.SetActive(true);
 
-        resImg.sprite = resImagesList[ress];
-        res.text = ress.ToString();
+        resImg.sprite = resImagesList[resultNumber];
+        res.text = resultNumber.ToString();
 
-        resType.text = exs.ToString() + "X";
+        resType.text = multiplier.ToString() + "X";
 
         resScollImage.SetActive(false);
         numScollImage.SetActive(false);
@@ -1545,9 +1541,9 @@ public class FruitGameManager : MonoBehaviour
     {
         Response response = JsonUtility.FromJson<Response>(message);
 
-        string USERID = localStorage.getUsers().userid;
-        string deviceuuid = SystemInfo.deviceUniqueIdentifier;
-        if (USERID == response.code && deviceuuid != response.message)
+        string userId = localStorage.getUsers().userid;
+        string deviceId = SystemInfo.deviceUniqueIdentifier;
+        if (userId == response.code && deviceId != response.message)
         {
             localStorage.logOut();
             SceneManager.LoadScene("Login");
@@ -1565,10 +1561,10 @@ public class FruitGameManager : MonoBehaviour
     }
     private IEnumerator checkWin(string sl_id)
     {
-        PlayerModel players = localStorage.getUsers();
+        PlayerModel userInfo = localStorage.getUsers();
 
         wWWForm = new WWWForm();
-        wWWForm.AddField("ur_id", players.ur_id);
+        wWWForm.AddField("ur_id", userInfo.ur_id);
         wWWForm.AddField("gm_id", gm_id);
         wWWForm.AddField("slote_id", sl_id);
 
@@ -1612,11 +1608,11 @@ public class FruitGameManager : MonoBehaviour
 
     private IEnumerator drawClaim()
     {
-        PlayerModel players = localStorage.getUsers();
+        PlayerModel userInfo = localStorage.getUsers();
 
         wWWForm = new WWWForm();
         wWWForm.AddField("bar_code", barcodeInput.text);
-        wWWForm.AddField("ur_id", players.ur_id);
+        wWWForm.AddField("ur_id", userInfo.ur_id);
 
         using UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "drawClaim/", wWWForm);
         yield return www.SendWebRequest(); // wait they will get response from server
@@ -1830,10 +1826,10 @@ public class FruitGameManager : MonoBehaviour
 
     private IEnumerator getRewinRes(string sl_id)
     {
-        PlayerModel players = localStorage.getUsers();
+        PlayerModel userInfo = localStorage.getUsers();
 
         wWWForm = new WWWForm();
-        wWWForm.AddField("ur_id", players.ur_id);
+        wWWForm.AddField("ur_id", userInfo.ur_id);
         wWWForm.AddField("gm_id", gm_id);
         wWWForm.AddField("slote_id", sl_id);
 
@@ -1859,16 +1855,16 @@ public class FruitGameManager : MonoBehaviour
             {
                 // In this reply, code carries the result number, message carries the multiplier
                 // ("" or "0" means 1X), and extaData carries the win total.
-                int ex = 1;
+                int multiplier = 1;
                 if (response.message == "" || response.message == "0")
                 {
-                    ex = 1;
+                    multiplier = 1;
                 }
                 else
                 {
-                    ex = int.Parse(response.message);
+                    multiplier = int.Parse(response.message);
                 }
-                spinScrollRutine = StartCoroutine(resultScrollAnimation(int.Parse(response.code), ex, sl_id));
+                spinScrollRutine = StartCoroutine(resultScrollAnimation(int.Parse(response.code), multiplier, sl_id));
                 if (sowResultRutine != null)
                 {
                     StopCoroutine(sowResultRutine);
@@ -1935,9 +1931,9 @@ public class FruitGameManager : MonoBehaviour
 
     private IEnumerator getBarcodeLength()
     {
-        PlayerModel players = localStorage.getUsers();
+        PlayerModel userInfo = localStorage.getUsers();
         wWWForm = new WWWForm();
-        wWWForm.AddField("userid", players.userid);
+        wWWForm.AddField("userid", userInfo.userid);
 
         using UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getBarcodeLen/", wWWForm);
         yield return www.SendWebRequest(); // wait they will get response from server
