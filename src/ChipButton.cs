@@ -9,7 +9,7 @@ public class ChipButton : MonoBehaviour
 
 	private void Start()
 	{
-		((Component)((Component)this).transform).GetComponent<Button>().onClick.AddListener(ClickMe);
+		transform.GetComponent<Button>().onClick.AddListener(ClickMe);
 	}
 
 	private void ClickMe()
