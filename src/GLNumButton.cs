@@ -34,15 +34,15 @@ public class GLNumButton : MonoBehaviour, IPointerClickHandler
     /// </summary>
     public void playRepeat() {
         if(oldPlay > 0) {
-            int oldPlay_ = oldPlay;
+            int playVal = oldPlay;
             oldPlay =0;
             if(GoldenChakriManager.gcm.isGameStart) {
                 // The full previous stake is re-added only when the balance covers all of it and
                 // the total stays within the 5000 cap of PlayNo.
-                if(GoldenChakriManager.gcm.point >= oldPlay_) {
-                    if(playValue + oldPlay_ <= 5000) {
-                        playValue += oldPlay_;
-                        GoldenChakriManager.gcm.point = GoldenChakriManager.gcm.point - oldPlay_;
+                if(GoldenChakriManager.gcm.point >= playVal) {
+                    if(playValue + playVal <= 5000) {
+                        playValue += playVal;
+                        GoldenChakriManager.gcm.point = GoldenChakriManager.gcm.point - playVal;
                         playValueText.text = playValue.ToString();
                         GoldenChakriManager.gcm.resetCounter();
                     }else {
@@ -60,14 +60,14 @@ public class GLNumButton : MonoBehaviour, IPointerClickHandler
     public void playDouble() {
         // The current stake is taken before adding, so 200 becomes 400 and costs 200 from the
         // balance.
-        int val = playValue;
+        int playVal = playValue;
 
         if(playValue > 0) {
             if(GoldenChakriManager.gcm.isGameStart) {
-                if(GoldenChakriManager.gcm.point >= val) {
-                    if(playValue + val <= 5000) {
-                        playValue += val;
-                        GoldenChakriManager.gcm.point = GoldenChakriManager.gcm.point - val;
+                if(GoldenChakriManager.gcm.point >= playVal) {
+                    if(playValue + playVal <= 5000) {
+                        playValue += playVal;
+                        GoldenChakriManager.gcm.point = GoldenChakriManager.gcm.point - playVal;
                         playValueText.text = playValue.ToString();
                         GoldenChakriManager.gcm.resetCounter();
                     }else {
