@@ -138,8 +138,8 @@ public class HorseRaceAnimation : MonoBehaviour
 
         // res must parse to 1 through 12. Any other value throws here, and the getResult and
         // RestartGame steps below never run.
-        int res1 = Int32.Parse(res) - 1;
-        resImage.sprite = resList[res1];
+        int resIndex = Int32.Parse(res) - 1;
+        resImage.sprite = resList[resIndex];
 
         if(ex == "" || ex == "0")
         {
