@@ -230,8 +230,7 @@ public class GoldenChakriManager : MonoBehaviour
                 {
                     // Random.Range with ints excludes the upper bound, so the barcode is always
                     // nine digits, from 111111111 to 999999998.
-                    int randomBarcode = Random.Range(111111111, 999999999);
-                    barcode = randomBarcode.ToString();
+                    barcode = Random.Range(111111111, 999999999).ToString();
                     // The list is rebuilt from the current button values, not from the entries
                     // gathered while clicking. The buttons are the source of truth for what gets
                     // submitted.
@@ -607,8 +606,7 @@ public class GoldenChakriManager : MonoBehaviour
         // submit. Later bets reuse it until barcode is cleared.
         if (barcode == "")
         {
-            int randomBarcode = Random.Range(111111111, 999999999);
-            barcode = randomBarcode.ToString();
+            barcode = Random.Range(111111111, 999999999).ToString();
         }
 
         // Repeated bets on the same number merge into one entry. For example, 10 points and then 5

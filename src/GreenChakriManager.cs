@@ -268,8 +268,7 @@ public class GreenChakriManager : MonoBehaviour
                 if (isGameStart)
                 {
 
-                    int ranNum = Random.Range(111111111, 999999999);
-                    barcode = ranNum.ToString();
+                    barcode = Random.Range(111111111, 999999999).ToString();
 
                     playedGameList.Clear();
                     playedGameList = new List<PlayModel>();
@@ -707,8 +706,7 @@ public class GreenChakriManager : MonoBehaviour
 
         if (barcode == "")
         {
-            int ranNum = Random.Range(111111111, 999999999);
-            barcode = ranNum.ToString();
+            barcode = Random.Range(111111111, 999999999).ToString();
         }
 
         for (int i = 0; i < playedGameList.Count; i++)

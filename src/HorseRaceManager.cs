@@ -398,8 +398,7 @@ public class HorseRaceManager : MonoBehaviour
                     // The barcode is a random nine-digit number from 111111111 up to 999999998,
                     // because the upper bound of Range is exclusive for ints. It is not checked
                     // against earlier tickets.
-                    int barcoNo = UnityEngine.Random.Range(111111111, 999999999);
-                    barcode = barcoNo.ToString();
+                    barcode = UnityEngine.Random.Range(111111111, 999999999).ToString();
                     playedGameList.Clear();
                     playedGameList = new List<PlayModel>();
                     int totalSum = 0;
@@ -633,8 +632,7 @@ public class HorseRaceManager : MonoBehaviour
         // One barcode is shared by all bets until a reset or a submit clears it.
         if (barcode == "")
         {
-            int barcoNo = UnityEngine.Random.Range(111111111, 999999999);
-            barcode = barcoNo.ToString();
+            barcode = UnityEngine.Random.Range(111111111, 999999999).ToString();
         }
         for (int i = 0; i < playedGameList.Count; i++)
         {
