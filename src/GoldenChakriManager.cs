@@ -244,18 +244,18 @@ public class GoldenChakriManager : MonoBehaviour
                         if (playVal != 0)
                         {
                             string cardName = playButtons[i].transform.GetComponent<GLNumButton>().cardName;
-                            PlayModel objm = new PlayModel();
-                            objm.barcode = barcode;
-                            objm.ur_id = users.ur_id;
-                            objm.gm_id = gm_id;
-                            objm.slote_id = slote_id;
-                            objm.pred_game = cardName;
-                            objm.point = playVal.ToString();
-                            objm.date = draw_date;
-                            objm.time = draw_time;
-                            objm.draw_date = draw_date;
-                            objm.draw_time = draw_time;
-                            playedGameList.Add(objm);
+                            PlayModel model = new PlayModel();
+                            model.barcode = barcode;
+                            model.ur_id = users.ur_id;
+                            model.gm_id = gm_id;
+                            model.slote_id = slote_id;
+                            model.pred_game = cardName;
+                            model.point = playVal.ToString();
+                            model.date = draw_date;
+                            model.time = draw_time;
+                            model.draw_date = draw_date;
+                            model.draw_time = draw_time;
+                            playedGameList.Add(model);
                             sPoints += playVal;
                         }
                     }
@@ -552,9 +552,9 @@ public class GoldenChakriManager : MonoBehaviour
 
     public void removeInPlayedList(string pred, string point)
     {
-        System.DateTime dateTime = System.DateTime.Now;
-        string date = dateTime.ToString("yyyy-MM-dd");
-        string time = dateTime.ToString("HH:mm:ss");
+        System.DateTime now = System.DateTime.Now;
+        string curDate = now.ToString("yyyy-MM-dd");
+        string curTime = now.ToString("HH:mm:ss");
 
         PlayerModel users = localStorage.getUsers();
 
@@ -577,8 +577,8 @@ public class GoldenChakriManager : MonoBehaviour
                     playedGameList[i].slote_id = slote_id;
                     playedGameList[i].pred_game = pred;
                     playedGameList[i].point = (int.Parse(playedGameList[i].point) - int.Parse(point)).ToString();
-                    playedGameList[i].date = date;
-                    playedGameList[i].time = time;
+                    playedGameList[i].date = curDate;
+                    playedGameList[i].time = curTime;
                     playedGameList[i].draw_date = draw_date;
                     playedGameList[i].draw_time = draw_time;
                 }
@@ -589,9 +589,9 @@ public class GoldenChakriManager : MonoBehaviour
 
     public void addPlayedListForPlay(string pred, string points)
     {
-        System.DateTime dateTime = System.DateTime.Now;
-        string date = dateTime.ToString("yyyy-MM-dd");
-        string time = dateTime.ToString("HH:mm:ss");
+        System.DateTime now = System.DateTime.Now;
+        string curDate = now.ToString("yyyy-MM-dd");
+        string curTime = now.ToString("HH:mm:ss");
 
         // This deduction only changes the displayed balance. btnResetClicked reloads the stored
         // balance and discards it.
@@ -600,7 +600,7 @@ public class GoldenChakriManager : MonoBehaviour
 
         PlayerModel users = localStorage.getUsers();
         int findIndex = 0;
-        bool isFind = false;
+        bool isPresent = false;
 
         // Each ticket gets one barcode, created lazily by the first bet placed after a reset or
         // submit. Later bets reuse it until barcode is cleared.
@@ -615,14 +615,14 @@ public class GoldenChakriManager : MonoBehaviour
         {
             if (playedGameList[i].pred_game == pred)
             {
-                isFind = true;
+                isPresent = true;
                 findIndex = i;
                 break;
             }
 
         }
 
-        if (isFind)
+        if (isPresent)
         {
             playedGameList[findIndex].barcode = barcode;
             playedGameList[findIndex].ur_id = users.ur_id;
@@ -630,25 +630,25 @@ public class GoldenChakriManager : MonoBehaviour
             playedGameList[findIndex].slote_id = slote_id;
             playedGameList[findIndex].pred_game = pred;
             playedGameList[findIndex].point = (int.Parse(playedGameList[findIndex].point) + int.Parse(points)).ToString();
-            playedGameList[findIndex].date = date;
-            playedGameList[findIndex].time = time;
+            playedGameList[findIndex].date = curDate;
+            playedGameList[findIndex].time = curTime;
             playedGameList[findIndex].draw_date = draw_date;
             playedGameList[findIndex].draw_time = draw_time;
         }
         else
         {
-            PlayModel objm = new PlayModel();
-            objm.barcode = barcode;
-            objm.ur_id = users.ur_id;
-            objm.gm_id = gm_id;
-            objm.slote_id = slote_id;
-            objm.pred_game = pred;
-            objm.point = points;
-            objm.date = date;
-            objm.time = time;
-            objm.draw_date = draw_date;
-            objm.draw_time = draw_time;
-            playedGameList.Add(objm);
+            PlayModel model = new PlayModel();
+            model.barcode = barcode;
+            model.ur_id = users.ur_id;
+            model.gm_id = gm_id;
+            model.slote_id = slote_id;
+            model.pred_game = pred;
+            model.point = points;
+            model.date = curDate;
+            model.time = curTime;
+            model.draw_date = draw_date;
+            model.draw_time = draw_time;
+            playedGameList.Add(model);
         }
 
         balanceText.text = point.ToString();
