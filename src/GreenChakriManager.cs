@@ -282,21 +282,21 @@ public class GreenChakriManager : MonoBehaviour
                         int value = (playButtons[i].transform.GetComponent<NumButton>().playValue);
                         if (value != 0)
                         {
-                            string name = (playButtons[i].transform.GetComponent<NumButton>().cardName);
+                            string cardName = (playButtons[i].transform.GetComponent<NumButton>().cardName);
 
-                            PlayModel pm = new PlayModel();
-                            pm.barcode = barcode;
-                            pm.ur_id = users.ur_id;
-                            pm.gm_id = gm_id;
-                            pm.slote_id = slote_id;
-                            pm.pred_game = name;
-                            pm.point = value.ToString();
-                            pm.date = draw_date;
-                            pm.time = draw_time;
-                            pm.draw_date = draw_date;
-                            pm.draw_time = draw_time;
+                            PlayModel model = new PlayModel();
+                            model.barcode = barcode;
+                            model.ur_id = users.ur_id;
+                            model.gm_id = gm_id;
+                            model.slote_id = slote_id;
+                            model.pred_game = cardName;
+                            model.point = value.ToString();
+                            model.date = draw_date;
+                            model.time = draw_time;
+                            model.draw_date = draw_date;
+                            model.draw_time = draw_time;
 
-                            playedGameList.Add(pm);
+                            playedGameList.Add(model);
 
                             curPoint += value;
 
@@ -735,18 +735,18 @@ public class GreenChakriManager : MonoBehaviour
         }
         else
         {
-            PlayModel pm = new PlayModel();
-            pm.barcode = barcode;
-            pm.ur_id = users.ur_id;
-            pm.gm_id = gm_id;
-            pm.slote_id = slote_id;
-            pm.pred_game = pred;
-            pm.point = points;
-            pm.date = currDate;
-            pm.time = currTime;
-            pm.draw_date = draw_date;
-            pm.draw_time = draw_time;
-            playedGameList.Add(pm);
+            PlayModel model = new PlayModel();
+            model.barcode = barcode;
+            model.ur_id = users.ur_id;
+            model.gm_id = gm_id;
+            model.slote_id = slote_id;
+            model.pred_game = pred;
+            model.point = points;
+            model.date = currDate;
+            model.time = currTime;
+            model.draw_date = draw_date;
+            model.draw_time = draw_time;
+            playedGameList.Add(model);
 
         }
 
