@@ -579,8 +579,8 @@ public class HorseRaceManager : MonoBehaviour
     public void removeInPlayedList(string pred, string point)
     {
         DateTime now = System.DateTime.Now;
-        string date = now.ToString("yyyy-MM-dd");
-        string time = now.ToString("HH:mm:ss");
+        string curDate = now.ToString("yyyy-MM-dd");
+        string curTime = now.ToString("HH:mm:ss");
         PlayerModel playerModel = localStorage.getUsers();
         for (int i = 0; i < playedGameList.Count; i++)
         {
@@ -603,8 +603,8 @@ public class HorseRaceManager : MonoBehaviour
                     playedGameList[i].slote_id = slote_id;
                     playedGameList[i].pred_game = pred;
                     playedGameList[i].point = (int.Parse(playedGameList[i].point) - int.Parse(point)).ToString();
-                    playedGameList[i].date = date;
-                    playedGameList[i].time = time;
+                    playedGameList[i].date = curDate;
+                    playedGameList[i].time = curTime;
                     playedGameList[i].draw_date = draw_date;
                     playedGameList[i].draw_time = draw_time;
 
@@ -622,13 +622,13 @@ public class HorseRaceManager : MonoBehaviour
     public void addPlayedListForPlay(string pred, string points)
     {
         DateTime now = System.DateTime.Now;
-        string date = now.ToString("yyyy-MM-dd");
-        string time = now.ToString("HH:mm:ss");
+        string curDate = now.ToString("yyyy-MM-dd");
+        string curTime = now.ToString("HH:mm:ss");
         point -= int.Parse(points);
         totalPlayCount += int.Parse(points);
         PlayerModel playerModel = localStorage.getUsers();
-        int con = 0;
-        bool isW = false;
+        int index = 0;
+        bool isPresent = false;
         // One barcode is shared by all bets until a reset or a submit clears it.
         if (barcode == "")
         {
@@ -638,25 +638,25 @@ public class HorseRaceManager : MonoBehaviour
         {
             if (playedGameList[i].pred_game == pred)
             {
-                isW = true;
-                con = i;
+                isPresent = true;
+                index = i;
                 break;
             }
         }
-        if (isW)
+        if (isPresent)
         {
             // Only barcode, and never ur_id, should hold the barcode. The next line overwrites
             // ur_id, so the existing entry keeps its original barcode.
-            playedGameList[con].ur_id = barcode;
-            playedGameList[con].ur_id = playerModel.ur_id;
-            playedGameList[con].gm_id = gm_id;
-            playedGameList[con].slote_id = slote_id;
-            playedGameList[con].pred_game = pred;
-            playedGameList[con].point = (int.Parse(playedGameList[con].point) + int.Parse(points)).ToString();
-            playedGameList[con].date = date;
-            playedGameList[con].time = time;
-            playedGameList[con].draw_date = draw_date;
-            playedGameList[con].draw_time = draw_time;
+            playedGameList[index].ur_id = barcode;
+            playedGameList[index].ur_id = playerModel.ur_id;
+            playedGameList[index].gm_id = gm_id;
+            playedGameList[index].slote_id = slote_id;
+            playedGameList[index].pred_game = pred;
+            playedGameList[index].point = (int.Parse(playedGameList[index].point) + int.Parse(points)).ToString();
+            playedGameList[index].date = curDate;
+            playedGameList[index].time = curTime;
+            playedGameList[index].draw_date = draw_date;
+            playedGameList[index].draw_time = draw_time;
         }
         else
         {
@@ -667,8 +667,8 @@ public class HorseRaceManager : MonoBehaviour
             playModel.slote_id = slote_id;
             playModel.pred_game = pred;
             playModel.point = points;
-            playModel.date = date;
-            playModel.time = time;
+            playModel.date = curDate;
+            playModel.time = curTime;
             playModel.draw_date = draw_date;
             playModel.draw_time = draw_time;
             playedGameList.Add(playModel);
