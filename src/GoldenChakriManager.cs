@@ -193,14 +193,12 @@ public class GoldenChakriManager : MonoBehaviour
         printers = new List<string>();
         for (int i = 0; i < count; i++)
         {
-            string name = printer.GetPrinterName(i);
-            printers.Add(name);
+            printers.Add(printer.GetPrinterName(i));
         }
         // printersname keeps its previous value when no printer is installed.
         if (count > 0)
         {
-            string defaultName = printer.GetDefaultPrinterName();
-            printersname = defaultName;
+            printersname = printer.GetDefaultPrinterName();
         }
     }
 

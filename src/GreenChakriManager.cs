@@ -233,14 +233,12 @@ public class GreenChakriManager : MonoBehaviour
 
         for (int i = 0; i < count; ++i)
         {
-            string name = printer.GetPrinterName(i);
-            printers.Add(name);
+            printers.Add(printer.GetPrinterName(i));
         }
 
         if (count > 0)
         {
-            string defName = printer.GetDefaultPrinterName();
-            printersname = defName;
+            printersname = printer.GetDefaultPrinterName();
         }
 
     }

@@ -252,13 +252,11 @@ public class HorseRaceManager : MonoBehaviour
         printers = new List<string>();
         for (int i = 0; i < printersCount; i++)
         {
-            string printerNames = printer.GetPrinterName(i);
-            printers.Add(printerNames);
+            printers.Add(printer.GetPrinterName(i));
         }
         if (printersCount > 0)
         {
-            string def = printer.GetDefaultPrinterName();
-            printersname = def;
+            printersname = printer.GetDefaultPrinterName();
             printerNameText.text = printersname;
         }
     }
