@@ -164,16 +164,16 @@ public class GoldenChakriManager : MonoBehaviour
     public void joinGameRoom()
     {
         print("Join New Room");
-        var js1 = new RoomData
+        var message = new RoomData
         {
             roomId = variables.GAME_NAME,
             message = variables.GAME_NAME+" JOIN ROOM"
         };
-        var data = JsonConvert.SerializeObject(js1);
+        var jsonString = JsonConvert.SerializeObject(message);
         // Deserializing without a target type turns the payload into a JSON object, so EmitData
         // receives that instead of the RoomData instance.
-        var str = JsonConvert.DeserializeObject(data);
-        gameSocketf.EmitData("joinRoom", str);
+        var data = JsonConvert.DeserializeObject(jsonString);
+        gameSocketf.EmitData("joinRoom", data);
     }
 
     public void btnCloseClicked()
