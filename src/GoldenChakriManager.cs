@@ -1414,24 +1414,24 @@ public class GoldenChakriManager : MonoBehaviour
         // JsonUtility cannot parse a top-level array, so the server's array is wrapped as the
         // betInfoModels field. The first record supplies the barcode, slot and dates, so the
         // response must hold at least one record.
-        betInfoModelList bankInfoModels = JsonUtility.FromJson<betInfoModelList>("{\"betInfoModels\":" + printData + "}");
+        betInfoModelList betInfoList = JsonUtility.FromJson<betInfoModelList>("{\"betInfoModels\":" + printData + "}");
         PlayerModel users = localStorage.getUsers();
 
         BarcodeGenerator barcodeGenerator = new BarcodeGenerator();
-        Texture2D barcodePrint = barcodeGenerator.GenerateBarcode(bankInfoModels.betInfoModels[0].bar_code, 500, 30);
+        Texture2D barcodePrint = barcodeGenerator.GenerateBarcode(betInfoList.betInfoModels[0].bar_code, 500, 30);
         Debug.Log("Why on earh is this never called?");
 
         // DateTime.Parse uses the current culture, so p_date and p_time must be in a format that
         // culture accepts. Otherwise it throws.
-        System.DateTime noww = System.DateTime.Parse(bankInfoModels.betInfoModels[0].p_date);
-        System.DateTime noww2 = System.DateTime.Parse(bankInfoModels.betInfoModels[0].p_time);
+        System.DateTime p_date = System.DateTime.Parse(betInfoList.betInfoModels[0].p_date);
+        System.DateTime p_time = System.DateTime.Parse(betInfoList.betInfoModels[0].p_time);
         // The ticket shows a 12-hour time with an AM/PM marker, taken from the server's p_time.
-        string ticketDatetime = noww.ToString("dd-MM-yyyy") + " " + noww2.ToString("hh:mm:ss tt");
+        string ticketDatetime = p_date.ToString("dd-MM-yyyy") + " " + p_time.ToString("hh:mm:ss tt");
 
         int sumPoint = 0;
-        for (int i = 0; i < bankInfoModels.betInfoModels.Length; i++)
+        for (int i = 0; i < betInfoList.betInfoModels.Length; i++)
         {
-            int pt = int.Parse(bankInfoModels.betInfoModels[i].point);
+            int pt = int.Parse(betInfoList.betInfoModels[i].point);
             sumPoint = sumPoint + pt;
         }
 
@@ -1453,7 +1453,7 @@ public class GoldenChakriManager : MonoBehaviour
         printer.SetPrintPosition(1, 17);
         printer.SetTextFontSize(1.8f);
         printer.SetTextFontStyle(TextFontStyle.Regular);
-        printer.PrintText("GAME ID :  " + bankInfoModels.betInfoModels[0].slote_id, 0, 0, TextHorizAlignment.Left, TextVertAlignment.Top);
+        printer.PrintText("GAME ID :  " + betInfoList.betInfoModels[0].slote_id, 0, 0, TextHorizAlignment.Left, TextVertAlignment.Top);
         printer.SetPrintPosition(1, 21);
         printer.SetTextFontSize(1.8f);
         printer.SetTextFontStyle(TextFontStyle.Regular);
@@ -1461,7 +1461,7 @@ public class GoldenChakriManager : MonoBehaviour
         printer.SetPrintPosition(1, 25);
         printer.SetTextFontSize(1.8f);
         printer.SetTextFontStyle(TextFontStyle.Regular);
-        printer.PrintText("DRAW TIME :  " + bankInfoModels.betInfoModels[0].p_date_time, 0, 0, TextHorizAlignment.Left, TextVertAlignment.Top);
+        printer.PrintText("DRAW TIME :  " + betInfoList.betInfoModels[0].p_date_time, 0, 0, TextHorizAlignment.Left, TextVertAlignment.Top);
 
         printer.SetPrintPosition(1, 30);
         printer.SetTextFontSize(1.8f);
@@ -1514,7 +1514,7 @@ public class GoldenChakriManager : MonoBehaviour
         int countY = 0;
 
 
-        for (int i = 0; i < bankInfoModels.betInfoModels.Length; i++)
+        for (int i = 0; i < betInfoList.betInfoModels.Length; i++)
         {
             if (countY == 3)
             {
@@ -1525,7 +1525,7 @@ public class GoldenChakriManager : MonoBehaviour
             printer.SetPrintPosition(count, rootPrint);
             printer.SetTextFontSize(1.8f);
             printer.SetTextFontStyle(TextFontStyle.Bold);
-            printer.PrintText(bankInfoModels.betInfoModels[i].pred_game, 0, 0, TextHorizAlignment.Left, TextVertAlignment.Top);
+            printer.PrintText(betInfoList.betInfoModels[i].pred_game, 0, 0, TextHorizAlignment.Left, TextVertAlignment.Top);
             if (count == 1)
             {
                 count = 0;
@@ -1534,7 +1534,7 @@ public class GoldenChakriManager : MonoBehaviour
             printer.SetPrintPosition(count, rootPrint);
             printer.SetTextFontSize(1.8f);
             printer.SetTextFontStyle(TextFontStyle.Bold);
-            printer.PrintText(bankInfoModels.betInfoModels[i].point, 0, 0, TextHorizAlignment.Left, TextVertAlignment.Top);
+            printer.PrintText(betInfoList.betInfoModels[i].point, 0, 0, TextHorizAlignment.Left, TextVertAlignment.Top);
             count = count + 7;
             countY++;
         }
@@ -1548,7 +1548,7 @@ public class GoldenChakriManager : MonoBehaviour
         printer.SetPrintPosition(8, rootPrint);
         printer.SetTextFontSize(2f);
         printer.SetTextFontStyle(TextFontStyle.Bold);
-        printer.PrintText(bankInfoModels.betInfoModels[0].bar_code, 0, 0, TextHorizAlignment.Left, TextVertAlignment.Top);
+        printer.PrintText(betInfoList.betInfoModels[0].bar_code, 0, 0, TextHorizAlignment.Left, TextVertAlignment.Top);
 
         rootPrint = rootPrint + 15;
         printer.SetPrintPosition(5, rootPrint);

@@ -1497,11 +1497,11 @@ public class GreenChakriManager : MonoBehaviour
 
         Debug.Log("Why on earh is this never called?");
 
-        var t1 = System.DateTime.Parse(betInfoListModel.betInfoModels[0].p_date);
-        var t2 = System.DateTime.Parse(betInfoListModel.betInfoModels[0].p_time);
+        var p_date = System.DateTime.Parse(betInfoListModel.betInfoModels[0].p_date);
+        var p_time = System.DateTime.Parse(betInfoListModel.betInfoModels[0].p_time);
 
 
-        string ticketTime = t1.ToString("dd-MM-yyyy") + " " + t2.ToString("hh:mm:ss tt");
+        string ticketTime = p_date.ToString("dd-MM-yyyy") + " " + p_time.ToString("hh:mm:ss tt");
 
 
         int totalPoint = 0;

@@ -965,13 +965,13 @@ public class HorseRaceManager : MonoBehaviour
             // here.
             Texture2D texture2D = barcodeGenerator.GenerateBarcode(betInfoList.betInfoModels[0].bar_code, 500, 30);
             Debug.Log("Why on earh is this never called?");
-            DateTime dt = DateTime.Parse(betInfoList.betInfoModels[0].p_date);
-            DateTime dt2 = DateTime.Parse(betInfoList.betInfoModels[0].p_time);
-            string date = dt.ToString("yyyy-MM-ddZ");
-            string time = dt2.ToString("HH:mm:ssZ");
+            DateTime p_date = DateTime.Parse(betInfoList.betInfoModels[0].p_date);
+            DateTime p_time = DateTime.Parse(betInfoList.betInfoModels[0].p_time);
+            string date = p_date.ToString("yyyy-MM-ddZ");
+            string time = p_time.ToString("HH:mm:ssZ");
             // The ticket time uses a 12-hour clock with AM/PM, while the date and time built just
             // above use 24-hour form with a Z suffix.
-            string dateTicket = dt.ToString("dd-MM-yyyy") + " " + dt2.ToString("hh:mm:ss tt");
+            string dateTicket = p_date.ToString("dd-MM-yyyy") + " " + p_time.ToString("hh:mm:ss tt");
             int totalPointPrint = 0;
             for (int i = 0; i < betInfoList.betInfoModels.Length; i++)
             {
