@@ -758,7 +758,7 @@ public class GoldenChakriManager : MonoBehaviour
     public Button btnCloseResult;
     public GameObject resultShowObj;
 
-    private IEnumerator startWheelAnimSpin(string resss,string extra,string sl_id)
+    private IEnumerator startWheelAnimSpin(string resNo,string extra,string sl_id)
     {
         SoundManager.sm.playSound(15);
         yield return new WaitForSeconds(0f);
@@ -768,43 +768,43 @@ public class GoldenChakriManager : MonoBehaviour
         string animationName = "";
         // The bool names must match the Animator's parameters exactly, including "tree" for 3. A
         // result outside "0"–"9" leaves the name empty.
-        if (resss == "0")
+        if (resNo == "0")
         {
             animationName = "zero";
         }
-        else if (resss == "1")
+        else if (resNo == "1")
         {
             animationName = "one";
         }
-        else if(resss == "2")
+        else if(resNo == "2")
         {
             animationName = "two";
         }
-        else if (resss == "3")
+        else if (resNo == "3")
         {
             animationName = "tree";
         }
-        else if (resss == "4")
+        else if (resNo == "4")
         {
             animationName = "four";
         }
-        else if (resss == "5")
+        else if (resNo == "5")
         {
             animationName = "five";
         }
-        else if (resss == "6")
+        else if (resNo == "6")
         {
             animationName = "six";
         }
-        else if (resss == "7")
+        else if (resNo == "7")
         {
             animationName = "seven";
         }
-        else if (resss == "8")
+        else if (resNo == "8")
         {
             animationName = "eight";
         }
-        else if (resss == "9")
+        else if (resNo == "9")
         {
             animationName = "nine";
         }
@@ -826,7 +826,7 @@ public class GoldenChakriManager : MonoBehaviour
 
         // A zero-duration rotate sets the wheel's resting angle at once. It is what remains
         // visible after the spin animation objects are hidden.
-        float angle = float.Parse(spinAngle[int.Parse(resss)]);
+        float angle = float.Parse(spinAngle[int.Parse(resNo)]);
         SpinWheelRunner.transform.DORotate(new Vector3(0, 0, angle), 0f);
         // Timeline after the spin starts: the result shows at 7 s and the number blinks for 5 s.
         // At 8 s the wheel animation hides and the results and balance refresh. The coroutine ends
@@ -834,7 +834,7 @@ public class GoldenChakriManager : MonoBehaviour
         yield return new WaitForSeconds(7f);
         CenterIconAnim.SetActive(false);
         isNumberAnimate = true;
-        StartCoroutine(startNumberAnimation(int.Parse(resss)));
+        StartCoroutine(startNumberAnimation(int.Parse(resNo)));
         StartCoroutine(startWaitTimer());
         StartCoroutine(checkWin(sl_id));
         yield return new WaitForSeconds(1f);

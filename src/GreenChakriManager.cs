@@ -895,7 +895,7 @@ public class GreenChakriManager : MonoBehaviour
 
     }
 
-    IEnumerator startWheelAnimSpin(string resss, string extra, string sl_id)
+    IEnumerator startWheelAnimSpin(string resNo, string extra, string sl_id)
     {
         isWheelRun = true;
         SoundManager.sm.playSound(14);
@@ -903,50 +903,50 @@ public class GreenChakriManager : MonoBehaviour
         SpinWheelAnim.SetActive(true);
         CenterIconAnim.SetActive(true);
 
-        string numPos = "";
+        string animationName = "";
 
-        if (resss == "0")
+        if (resNo == "0")
         {
-            numPos = "zero";
+            animationName = "zero";
         }
-        else if (resss == "1")
+        else if (resNo == "1")
         {
-            numPos = "one";
+            animationName = "one";
         }
-        else if (resss == "2")
+        else if (resNo == "2")
         {
-            numPos = "two";
+            animationName = "two";
         }
-        else if (resss == "3")
+        else if (resNo == "3")
         {
-            numPos = "tree";
+            animationName = "tree";
         }
-        else if (resss == "4")
+        else if (resNo == "4")
         {
-            numPos = "four";
+            animationName = "four";
         }
-        else if (resss == "5")
+        else if (resNo == "5")
         {
-            numPos = "five";
+            animationName = "five";
         }
-        else if (resss == "6")
+        else if (resNo == "6")
         {
-            numPos = "six";
+            animationName = "six";
         }
-        else if (resss == "7")
+        else if (resNo == "7")
         {
-            numPos = "seven";
+            animationName = "seven";
         }
-        else if (resss == "8")
+        else if (resNo == "8")
         {
-            numPos = "eight";
+            animationName = "eight";
         }
-        else if (resss == "9")
+        else if (resNo == "9")
         {
-            numPos = "nine";
+            animationName = "nine";
         }
 
-        SpinWheelAnim.transform.GetComponent<Animator>().SetBool(numPos, true);
+        SpinWheelAnim.transform.GetComponent<Animator>().SetBool(animationName, true);
 
         if (extra == "2")
         {
@@ -963,7 +963,7 @@ public class GreenChakriManager : MonoBehaviour
 
         }
 
-        float angle = float.Parse(spinAngle[int.Parse(resss)]);
+        float angle = float.Parse(spinAngle[int.Parse(resNo)]);
         SpinWheelRunner.transform.DORotate(new Vector3(0f, 0f, angle), 0f, RotateMode.Fast);
 
         yield return new WaitForSeconds(7f);
