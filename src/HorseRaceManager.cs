@@ -1446,9 +1446,9 @@ public class HorseRaceManager : MonoBehaviour
         DateTime dts = System.DateTime.ParseExact(draw_times, "HH:mm:ss", null);
         dts.ToString("hh:mm tt");
         // Minutes and seconds are split out for display. For example, "75" shows "01:15".
-        int seconds = (int.Parse(sec) / 60);
-        int reSec = int.Parse(sec) % 60;
-        string times = seconds.ToString("00") + ":" + reSec.ToString("00");
+        int minutes = (int.Parse(sec) / 60);
+        int seconds = int.Parse(sec) % 60;
+        string displaySec = minutes.ToString("00") + ":" + seconds.ToString("00");
         if (slote_id != slot_ids)
         {
             slote_id = slot_ids;
@@ -1481,7 +1481,7 @@ public class HorseRaceManager : MonoBehaviour
             SoundManager.sm.playSound(1);
         }
 
-        timerText.text = times;
+        timerText.text = displaySec;
     }
 
     public void gameEnd(GameResponse gameResponse)
