@@ -1513,8 +1513,7 @@ public class HorseRaceManager : MonoBehaviour
         // animation finishes.
         StartCoroutine(checkWin(gameId));
         GameObject obj = Instantiate(BullRaceBox, gameObject.transform);
-        HorseRaceAnimation h = obj.transform.GetComponent<HorseRaceAnimation>();
-        h.startHorseRace(result.ToString(), bonus);
+        obj.transform.GetComponent<HorseRaceAnimation>().startHorseRace(result.ToString(), bonus);
     }
 
     /// <summary>
@@ -1818,10 +1817,8 @@ public class HorseRaceManager : MonoBehaviour
             {
                 // For a finished draw, code carries the winning number, message carries the bonus
                 // and extaData carries the win total shown later.
-                string bonus = response.message;
                 GameObject obj = Instantiate(BullRaceBox, gameObject.transform);
-                HorseRaceAnimation h = obj.transform.GetComponent<HorseRaceAnimation>();
-                h.startHorseRace(response.code.ToString(), bonus);
+                obj.transform.GetComponent<HorseRaceAnimation>().startHorseRace(response.code.ToString(), response.message);
                 if (sowResultRutine != null)
                 {
                     StopCoroutine(sowResultRutine);
