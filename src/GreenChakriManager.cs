@@ -1799,12 +1799,12 @@ public class GreenChakriManager : MonoBehaviour
     public void logOut(string message)
     {
 
-        Response signData = JsonUtility.FromJson<Response>(message);
+        Response response = JsonUtility.FromJson<Response>(message);
 
         var userId = localStorage.getUsers().userid;
-        var isSame = SystemInfo.deviceUniqueIdentifier;
+        var device_id = SystemInfo.deviceUniqueIdentifier;
 
-        if (userId == signData.code && isSame != signData.message)
+        if (userId == response.code && device_id != response.message)
         {
             localStorage.logOut();
             SceneManager.LoadScene("Login");
