@@ -310,13 +310,13 @@ public class GoldenChakriManager : MonoBehaviour
         Texture2D barcodePrint = barcodeGenerator.GenerateBarcode(playedGameList[0].barcode, 500, 30);
         Debug.Log("Why on earh is this never called?");
 
-        System.DateTime dateTime = System.DateTime.Now;
-        string date = dateTime.ToString("yyyy-MM-dd");
-        string time = dateTime.ToString("HH:mm:ss");
+        System.DateTime cur = System.DateTime.Now;
+        string date = cur.ToString("yyyy-MM-dd");
+        string time = cur.ToString("HH:mm:ss");
 
         // The ticket time uses "hh", a 12-hour clock with no AM/PM marker. ReprintTicket adds the
         // marker.
-        string ticketDatetime = dateTime.ToString("dd-MM-yyyy") + " " + dateTime.ToString("hh:mm:ss");
+        string ticketDatetime = cur.ToString("dd-MM-yyyy") + " " + cur.ToString("hh:mm:ss");
 
         int sumPoint = 0;
         for (int i = 0; i < playedGameList.Count; i++)
@@ -512,9 +512,9 @@ public class GoldenChakriManager : MonoBehaviour
     public void setPlayerINfo()
     {
         localStorage = new LocalStorage();
-        System.DateTime dateTime = System.DateTime.Now;
+        System.DateTime cur = System.DateTime.Now;
         // draw_date is the terminal's local date in dd-MM-yyyy, not a value from the server.
-        draw_date = dateTime.ToString("dd-MM-yyyy");
+        draw_date = cur.ToString("dd-MM-yyyy");
         PlayerModel users = localStorage.getUsers();
         balanceText.text = users.point;
         // int.Parse throws if the stored point is not numeric.
