@@ -1216,10 +1216,10 @@ public class GoldenChakriManager : MonoBehaviour
         betInfoText.text = "Please Wait For Bet Submit";
         // The bets are serialized and added to the form before btnResetClicked below empties
         // playedGameList. Moving the reset above this line would send an empty array.
-        string printData = JsonConvert.SerializeObject(playedGameList.ToArray());
-        print("printData:"+printData);
+        string jsonData = JsonConvert.SerializeObject(playedGameList.ToArray());
+        print("printData:"+jsonData);
         wWWForm = new WWWForm();
-        wWWForm.AddField("playData", printData);
+        wWWForm.AddField("playData", jsonData);
         print(variables.baseUrl + variables.userClient + "playGameNows/");
         // This clears the selection and reloads the balance from local storage while the request
         // is in flight. The payload was already captured above.

@@ -1235,11 +1235,11 @@ public class GreenChakriManager : MonoBehaviour
         isGameStart = false;
         betInfoText.text = "Please Wait For Bet Submit";
 
-        string dataArray = JsonConvert.SerializeObject(playedGameList.ToArray());
-        print("printData:" + dataArray);
+        string jsonData = JsonConvert.SerializeObject(playedGameList.ToArray());
+        print("printData:" + jsonData);
 
         wWWForm = new WWWForm();
-        wWWForm.AddField("playData", dataArray);
+        wWWForm.AddField("playData", jsonData);
         print(variables.baseUrl + variables.userClient + "playGameNows/");
 
         btnResetClicked();
