@@ -321,8 +321,7 @@ public class GoldenChakriManager : MonoBehaviour
         int sumPoint = 0;
         for (int i = 0; i < playedGameList.Count; i++)
         {
-            int pt = int.Parse(playedGameList[i].point);
-            sumPoint = sumPoint + pt;
+            sumPoint = sumPoint + int.Parse(playedGameList[i].point);
         }
 
 
@@ -1431,8 +1430,7 @@ public class GoldenChakriManager : MonoBehaviour
         int sumPoint = 0;
         for (int i = 0; i < betInfoList.betInfoModels.Length; i++)
         {
-            int pt = int.Parse(betInfoList.betInfoModels[i].point);
-            sumPoint = sumPoint + pt;
+            sumPoint = sumPoint + int.Parse(betInfoList.betInfoModels[i].point);
         }
 
         printer.StartDocument();

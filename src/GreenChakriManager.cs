@@ -383,8 +383,7 @@ public class GreenChakriManager : MonoBehaviour
 
         for (int i = 0; i < playedGameList.Count; i++)
         {
-            int val = (int.Parse(playedGameList[i].point));
-            totalPoint += val;
+            totalPoint += int.Parse(playedGameList[i].point);
         }
 
         printer.StartDocument();
@@ -1508,8 +1507,7 @@ public class GreenChakriManager : MonoBehaviour
 
         for (int i = 0; i < betInfoListModel.betInfoModels.Length; i++)
         {
-            int val = (int.Parse(betInfoListModel.betInfoModels[i].point));
-            totalPoint += val;
+            totalPoint += int.Parse(betInfoListModel.betInfoModels[i].point);
         }
 
         printer.StartDocument();

@@ -829,8 +829,7 @@ public class HorseRaceManager : MonoBehaviour
         int totalPointPrint = 0;
         for (int i = 0; i < playedGameList.Count; i++)
         {
-            int playeyet = int.Parse(playedGameList[i].point);
-            totalPointPrint += playeyet;
+            totalPointPrint += int.Parse(playedGameList[i].point);
         }
         printer.StartDocument();
         printer.SetPrintPosition(1, 5);
@@ -975,8 +974,7 @@ public class HorseRaceManager : MonoBehaviour
             int totalPointPrint = 0;
             for (int i = 0; i < betInfoList.betInfoModels.Length; i++)
             {
-                int playeyet = int.Parse(betInfoList.betInfoModels[i].point);
-                totalPointPrint += playeyet;
+                totalPointPrint += int.Parse(betInfoList.betInfoModels[i].point);
             }
             printer.StartDocument();
             printer.SetPrintPosition(1, 5);
