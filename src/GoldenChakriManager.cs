@@ -561,8 +561,7 @@ public class GoldenChakriManager : MonoBehaviour
             {
                 // An entry whose remaining points reach 0 or below is dropped; otherwise it is
                 // reduced. For example, an entry of 50 with 20 removed becomes 30.
-                int totalp = int.Parse(playedGameList[i].point) - int.Parse(point);
-                if (totalp <= 0)
+                if (int.Parse(playedGameList[i].point) - int.Parse(point) <= 0)
                 {
                     playedGameList.RemoveAt(i);
                 }

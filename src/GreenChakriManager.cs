@@ -1813,8 +1813,7 @@ public class GreenChakriManager : MonoBehaviour
 
     public void RestartGame()
     {
-        var scene = SceneManager.GetActiveScene();
-        SceneManager.LoadScene(scene.buildIndex);
+        SceneManager.LoadScene(SceneManager.GetActiveScene().buildIndex);
     }
 
 
