@@ -565,22 +565,22 @@ public class GreenChakriManager : MonoBehaviour
     void btnAccountClicked()
     {
         SoundManager.sm.playSound(0);
-        GameObject temp = Instantiate(AccountDialogBox, DialogHolder);
-        temp.GetComponent<AccountInfo>().setGameID(gm_id);
+        GameObject obj = Instantiate(AccountDialogBox, DialogHolder);
+        obj.GetComponent<AccountInfo>().setGameID(gm_id);
     }
 
     void btnReprintClicked()
     {
         SoundManager.sm.playSound(0);
-        GameObject temp = Instantiate(ReprintDialogBox, DialogHolder);
-        temp.GetComponent<ReprintBox>().setGameID(gm_id, slote_id);
+        GameObject obj = Instantiate(ReprintDialogBox, DialogHolder);
+        obj.GetComponent<ReprintBox>().setGameID(gm_id, slote_id);
     }
 
     void btnCancelClicked()
     {
         SoundManager.sm.playSound(0);
-        GameObject temp = Instantiate(CancelDialogBox, DialogHolder);
-        temp.GetComponent<CancelPrintBox>().setGameID(gm_id, slote_id, isGameStart);
+        GameObject obj = Instantiate(CancelDialogBox, DialogHolder);
+        obj.GetComponent<CancelPrintBox>().setGameID(gm_id, slote_id, isGameStart);
     }
 
     public void setPlayerINfo()
@@ -1033,14 +1033,14 @@ public class GreenChakriManager : MonoBehaviour
             for (int i = 0; i < gameResultModel.gameResultData.Length; i++)
             {
 
-                var temp = Instantiate(ResBox, resultContainer.transform);
+                var obj = Instantiate(ResBox, resultContainer.transform);
                 if (gameResultModel.gameResultData[i].ex == "")
                 {
-                    temp.transform.GetComponent<GResBox>().setResult(gameResultModel.gameResultData[i].result_no, "X", gameResultModel.gameResultData[i].date_g);
+                    obj.transform.GetComponent<GResBox>().setResult(gameResultModel.gameResultData[i].result_no, "X", gameResultModel.gameResultData[i].date_g);
                 }
                 else
                 {
-                    temp.transform.GetComponent<GResBox>().setResult(gameResultModel.gameResultData[i].result_no, gameResultModel.gameResultData[i].ex + "X", gameResultModel.gameResultData[i].date_g);
+                    obj.transform.GetComponent<GResBox>().setResult(gameResultModel.gameResultData[i].result_no, gameResultModel.gameResultData[i].ex + "X", gameResultModel.gameResultData[i].date_g);
                 }
 
                 if (!isFirstTime)
