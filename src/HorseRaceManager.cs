@@ -888,8 +888,8 @@ public class HorseRaceManager : MonoBehaviour
         printer.PrintText(("PNT"), 0, 0, TextHorizAlignment.Left, TextVertAlignment.Top);
 
         // This uses the same three-pairs-per-row grid as ReprintTicket, starting at y = 40.
-        int cc = 40;
-        int chk = 1;
+        int row = 40;
+        int column = 1;
         int count = 0;
         for (int i = 0; i < playedGameList.Count; i++)
         {
@@ -897,35 +897,35 @@ public class HorseRaceManager : MonoBehaviour
             if (count == 3)
             {
                 count = 0;
-                cc = cc + 4;
-                chk = 1;
+                row = row + 4;
+                column = 1;
             }
-            printer.SetPrintPosition(chk, cc);
+            printer.SetPrintPosition(column, row);
             printer.SetTextFontSize(1.8f);
             printer.SetTextFontStyle(TextFontStyle.Bold);
             printer.PrintText(playedGameList[i].pred_game, 0, 0, TextHorizAlignment.Left, TextVertAlignment.Top);
-            if (chk == 1)
+            if (column == 1)
             {
-                chk = 0;
+                column = 0;
             }
-            chk = chk + 7;
-            printer.SetPrintPosition(chk, cc);
+            column = column + 7;
+            printer.SetPrintPosition(column, row);
             printer.SetTextFontSize(1.8f);
             printer.SetTextFontStyle(TextFontStyle.Bold);
             printer.PrintText(playedGameList[i].point, 0, 0, TextHorizAlignment.Left, TextVertAlignment.Top);
-            chk = chk + 7;
+            column = column + 7;
             count++;
         }
-        cc = cc + 9;
-        printer.SetPrintPosition(1, cc);
+        row = row + 9;
+        printer.SetPrintPosition(1, row);
         printer.PrintTexture(texture2D, 40, 7);
-        cc = cc + 7;
-        printer.SetPrintPosition(8, cc);
+        row = row + 7;
+        printer.SetPrintPosition(8, row);
         printer.SetTextFontSize(2f);
         printer.SetTextFontStyle(TextFontStyle.Bold);
         printer.PrintText(playedGameList[0].barcode, 0, 0, TextHorizAlignment.Left, TextVertAlignment.Top);
-        cc = cc + 15;
-        printer.SetPrintPosition(5, cc);
+        row = row + 15;
+        printer.SetPrintPosition(5, row);
         printer.SetTextFontSize(2f);
         printer.SetTextFontStyle(TextFontStyle.Bold);
         printer.PrintText((".."), 0, 0, TextHorizAlignment.Left, TextVertAlignment.Top);
@@ -1038,8 +1038,8 @@ public class HorseRaceManager : MonoBehaviour
 
             // Bet rows start 5 units lower than in PrintTicket because this layout has an extra
             // GAME ID line.
-            int cc = 45;
-            int chk = 1;
+            int row = 45;
+            int column = 1;
             int count = 0;
             // Three number/points pairs go on each row, 4 units apart. The columns sit at x = 1,
             // 7, 14, 21, 28 and 35. For example, the fourth bet starts a new row at y = 49.
@@ -1049,39 +1049,39 @@ public class HorseRaceManager : MonoBehaviour
                 if (count == 3)
                 {
                     count = 0;
-                    cc = cc + 4;
-                    chk = 1;
+                    row = row + 4;
+                    column = 1;
                 }
-                printer.SetPrintPosition(chk, cc);
+                printer.SetPrintPosition(column, row);
                 printer.SetTextFontSize(1.8f);
                 printer.SetTextFontStyle(TextFontStyle.Bold);
                 printer.PrintText(betInfoList.betInfoModels[i].pred_game, 0, 0, TextHorizAlignment.Left, TextVertAlignment.Top);
                 // The first number column sits at 1, not 0, so it is reset to 0 before adding 7.
                 // Its points land at 7 rather than 8, in line with the headers.
-                if (chk == 1)
+                if (column == 1)
                 {
-                    chk = 0;
+                    column = 0;
                 }
-                chk = chk + 7;
-                printer.SetPrintPosition(chk, cc);
+                column = column + 7;
+                printer.SetPrintPosition(column, row);
                 printer.SetTextFontSize(1.8f);
                 printer.SetTextFontStyle(TextFontStyle.Bold);
                 printer.PrintText(betInfoList.betInfoModels[i].point, 0, 0, TextHorizAlignment.Left, TextVertAlignment.Top);
-                chk = chk + 7;
+                column = column + 7;
                 count++;
             }
             // The barcode image goes 9 units below the last bet row, and its digits go 7 units
             // below that.
-            cc = cc + 9;
-            printer.SetPrintPosition(1, cc);
+            row = row + 9;
+            printer.SetPrintPosition(1, row);
             printer.PrintTexture(texture2D, 40, 7);
-            cc = cc + 7;
-            printer.SetPrintPosition(8, cc);
+            row = row + 7;
+            printer.SetPrintPosition(8, row);
             printer.SetTextFontSize(2f);
             printer.SetTextFontStyle(TextFontStyle.Bold);
             printer.PrintText(betInfoList.betInfoModels[0].bar_code, 0, 0, TextHorizAlignment.Left, TextVertAlignment.Top);
-            cc = cc + 15;
-            printer.SetPrintPosition(5, cc);
+            row = row + 15;
+            printer.SetPrintPosition(5, row);
             printer.SetTextFontSize(2f);
             printer.SetTextFontStyle(TextFontStyle.Bold);
             printer.PrintText((".."), 0, 0, TextHorizAlignment.Left, TextVertAlignment.Top);
