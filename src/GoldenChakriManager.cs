@@ -389,57 +389,57 @@ public class GoldenChakriManager : MonoBehaviour
         printer.SetTextFontStyle(TextFontStyle.Bold);
         printer.PrintText("PNT", 0, 0, TextHorizAlignment.Left, TextVertAlignment.Top);
 
-        int rootPrint = 40;
-        int count = 1;
-        int countY = 0;
+        int row = 40;
+        int column = 1;
+        int cnt = 0;
 
 
         // Three number/point pairs fit on each row, matching the header columns at x = 1, 7, 14,
-        // 21, 28, 35. The first number is at x = 1. Resetting count to 0 puts its points at 7.
+        // 21, 28, 35. The first number is at x = 1. Resetting column to 0 puts its points at 7.
         // Each later step adds 7, giving 14, 21, 28 and 35. For example, 7 bets use rows y = 40,
         // 44 and 48, and the seventh bet sits alone on y = 48.
         for (int i = 0; i < playedGameList.Count; i++)
         {
-            if (countY == 3)
+            if (cnt == 3)
             {
-                countY = 0;
-                rootPrint += 4;
-                count = 1;
+                cnt = 0;
+                row += 4;
+                column = 1;
             }
-            printer.SetPrintPosition(count, rootPrint);
+            printer.SetPrintPosition(column, row);
             printer.SetTextFontSize(1.8f);
             printer.SetTextFontStyle(TextFontStyle.Bold);
             printer.PrintText(playedGameList[i].pred_game, 0, 0, TextHorizAlignment.Left, TextVertAlignment.Top);
-            // Only the first column starts at 1. Zeroing count here keeps the points columns on
+            // Only the first column starts at 1. Zeroing column here keeps the points columns on
             // multiples of 7.
-            if (count == 1)
+            if (column == 1)
             {
-                count = 0;
+                column = 0;
             }
-            count = count + 7;
-            printer.SetPrintPosition(count, rootPrint);
+            column = column + 7;
+            printer.SetPrintPosition(column, row);
             printer.SetTextFontSize(1.8f);
             printer.SetTextFontStyle(TextFontStyle.Bold);
             printer.PrintText(playedGameList[i].point, 0, 0, TextHorizAlignment.Left, TextVertAlignment.Top);
-            count = count + 7;
-            countY++;
+            column = column + 7;
+            cnt++;
         }
 
         // The barcode image goes 9 units below the last bet row. Its text goes 7 units below that,
         // and the trailing ".." goes 15 units further down.
-        rootPrint = rootPrint + 9;
+        row = row + 9;
 
-        printer.SetPrintPosition(1, rootPrint);
+        printer.SetPrintPosition(1, row);
         printer.PrintTexture(barcodePrint, 40, 7);
 
-        rootPrint = rootPrint + 7;
-        printer.SetPrintPosition(8, rootPrint);
+        row = row + 7;
+        printer.SetPrintPosition(8, row);
         printer.SetTextFontSize(2f);
         printer.SetTextFontStyle(TextFontStyle.Bold);
         printer.PrintText(playedGameList[0].barcode, 0, 0, TextHorizAlignment.Left, TextVertAlignment.Top);
 
-        rootPrint = rootPrint + 15;
-        printer.SetPrintPosition(5, rootPrint);
+        row = row + 15;
+        printer.SetPrintPosition(5, row);
         printer.SetTextFontSize(2f);
         printer.SetTextFontStyle(TextFontStyle.Bold);
         printer.PrintText("..", 0, 0, TextHorizAlignment.Left, TextVertAlignment.Top);
@@ -1506,49 +1506,49 @@ public class GoldenChakriManager : MonoBehaviour
 
         // The header here has an extra GAME NAME line, so every row below it sits 5 units lower
         // than in PrintTicket. The grid starts at 45 instead of 40.
-        int rootPrint = 45;
-        int count = 1;
-        int countY = 0;
+        int row = 45;
+        int column = 1;
+        int cnt = 0;
 
 
         for (int i = 0; i < betInfoList.betInfoModels.Length; i++)
         {
-            if (countY == 3)
+            if (cnt == 3)
             {
-                countY = 0;
-                rootPrint += 4;
-                count = 1;
+                cnt = 0;
+                row += 4;
+                column = 1;
             }
-            printer.SetPrintPosition(count, rootPrint);
+            printer.SetPrintPosition(column, row);
             printer.SetTextFontSize(1.8f);
             printer.SetTextFontStyle(TextFontStyle.Bold);
             printer.PrintText(betInfoList.betInfoModels[i].pred_game, 0, 0, TextHorizAlignment.Left, TextVertAlignment.Top);
-            if (count == 1)
+            if (column == 1)
             {
-                count = 0;
+                column = 0;
             }
-            count = count + 7;
-            printer.SetPrintPosition(count, rootPrint);
+            column = column + 7;
+            printer.SetPrintPosition(column, row);
             printer.SetTextFontSize(1.8f);
             printer.SetTextFontStyle(TextFontStyle.Bold);
             printer.PrintText(betInfoList.betInfoModels[i].point, 0, 0, TextHorizAlignment.Left, TextVertAlignment.Top);
-            count = count + 7;
-            countY++;
+            column = column + 7;
+            cnt++;
         }
 
-        rootPrint = rootPrint + 9;
+        row = row + 9;
 
-        printer.SetPrintPosition(1, rootPrint);
+        printer.SetPrintPosition(1, row);
         printer.PrintTexture(barcodePrint, 40, 7);
 
-        rootPrint = rootPrint + 7;
-        printer.SetPrintPosition(8, rootPrint);
+        row = row + 7;
+        printer.SetPrintPosition(8, row);
         printer.SetTextFontSize(2f);
         printer.SetTextFontStyle(TextFontStyle.Bold);
         printer.PrintText(betInfoList.betInfoModels[0].bar_code, 0, 0, TextHorizAlignment.Left, TextVertAlignment.Top);
 
-        rootPrint = rootPrint + 15;
-        printer.SetPrintPosition(5, rootPrint);
+        row = row + 15;
+        printer.SetPrintPosition(5, row);
         printer.SetTextFontSize(2f);
         printer.SetTextFontStyle(TextFontStyle.Bold);
         printer.PrintText("..", 0, 0, TextHorizAlignment.Left, TextVertAlignment.Top);
