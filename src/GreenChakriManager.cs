@@ -455,7 +455,7 @@ public class GreenChakriManager : MonoBehaviour
         printer.SetTextFontStyle(PrintLib.TextFontStyle.Bold);
         printer.PrintText("PNT", 0, 0, PrintLib.TextHorizAlignment.Left, PrintLib.TextVertAlignment.Top);
 
-        int nextVal = 40;
+        int row = 40;
 
         int xpos = 1;
 
@@ -465,11 +465,11 @@ public class GreenChakriManager : MonoBehaviour
             if (tempCount == 3)
             {
                 tempCount = 0;
-                nextVal += 4;
+                row += 4;
                 xpos = 1;
             }
 
-            printer.SetPrintPosition(xpos, nextVal);
+            printer.SetPrintPosition(xpos, row);
             printer.SetTextFontSize(1.8f);
             printer.SetTextFontStyle(PrintLib.TextFontStyle.Bold);
             printer.PrintText(playedGameList[i].pred_game, 0, 0, PrintLib.TextHorizAlignment.Left, PrintLib.TextVertAlignment.Top);
@@ -480,7 +480,7 @@ public class GreenChakriManager : MonoBehaviour
             }
 
             xpos += 7;
-            printer.SetPrintPosition(xpos, nextVal);
+            printer.SetPrintPosition(xpos, row);
             printer.SetTextFontSize(1.8f);
             printer.SetTextFontStyle(PrintLib.TextFontStyle.Bold);
             printer.PrintText(playedGameList[i].point, 0, 0, PrintLib.TextHorizAlignment.Left, PrintLib.TextVertAlignment.Top);
@@ -489,20 +489,20 @@ public class GreenChakriManager : MonoBehaviour
             tempCount++;
         }
 
-        nextVal += 9;
+        row += 9;
 
-        printer.SetPrintPosition(1, nextVal);
+        printer.SetPrintPosition(1, row);
         printer.PrintTexture(bcText, 40, 7);
 
-        nextVal += 7;
+        row += 7;
 
-        printer.SetPrintPosition(8, nextVal);
+        printer.SetPrintPosition(8, row);
         printer.SetTextFontSize(2f);
         printer.SetTextFontStyle(PrintLib.TextFontStyle.Bold);
         printer.PrintText(playedGameList[0].barcode, 0, 0, PrintLib.TextHorizAlignment.Left, PrintLib.TextVertAlignment.Top);
 
-        nextVal += 15;
-        printer.SetPrintPosition(5, nextVal);
+        row += 15;
+        printer.SetPrintPosition(5, row);
         printer.SetTextFontSize(2f);
         printer.SetTextFontStyle(PrintLib.TextFontStyle.Bold);
         printer.PrintText("..", 0, 0, PrintLib.TextHorizAlignment.Left, PrintLib.TextVertAlignment.Top);
@@ -1583,7 +1583,7 @@ public class GreenChakriManager : MonoBehaviour
         printer.SetTextFontStyle(PrintLib.TextFontStyle.Bold);
         printer.PrintText("PNT", 0, 0, PrintLib.TextHorizAlignment.Left, PrintLib.TextVertAlignment.Top);
 
-        int nextVal = 45;
+        int row = 45;
 
         int xpos = 1;
 
@@ -1593,11 +1593,11 @@ public class GreenChakriManager : MonoBehaviour
             if (tempCount == 3)
             {
                 tempCount = 0;
-                nextVal += 4;
+                row += 4;
                 xpos = 1;
             }
 
-            printer.SetPrintPosition(xpos, nextVal);
+            printer.SetPrintPosition(xpos, row);
             printer.SetTextFontSize(1.8f);
             printer.SetTextFontStyle(PrintLib.TextFontStyle.Bold);
             printer.PrintText(betInfoListModel.betInfoModels[i].pred_game, 0, 0, PrintLib.TextHorizAlignment.Left, PrintLib.TextVertAlignment.Top);
@@ -1608,7 +1608,7 @@ public class GreenChakriManager : MonoBehaviour
             }
 
             xpos += 7;
-            printer.SetPrintPosition(xpos, nextVal);
+            printer.SetPrintPosition(xpos, row);
             printer.SetTextFontSize(1.8f);
             printer.SetTextFontStyle(PrintLib.TextFontStyle.Bold);
             printer.PrintText(betInfoListModel.betInfoModels[i].point, 0, 0, PrintLib.TextHorizAlignment.Left, PrintLib.TextVertAlignment.Top);
@@ -1617,20 +1617,20 @@ public class GreenChakriManager : MonoBehaviour
             tempCount++;
         }
 
-        nextVal += 9;
+        row += 9;
 
-        printer.SetPrintPosition(1, nextVal);
+        printer.SetPrintPosition(1, row);
         printer.PrintTexture(bcText, 40, 7);
 
-        nextVal += 7;
+        row += 7;
 
-        printer.SetPrintPosition(8, nextVal);
+        printer.SetPrintPosition(8, row);
         printer.SetTextFontSize(2f);
         printer.SetTextFontStyle(PrintLib.TextFontStyle.Bold);
         printer.PrintText(betInfoListModel.betInfoModels[0].bar_code, 0, 0, PrintLib.TextHorizAlignment.Left, PrintLib.TextVertAlignment.Top);
 
-        nextVal += 15;
-        printer.SetPrintPosition(5, nextVal);
+        row += 15;
+        printer.SetPrintPosition(5, row);
         printer.SetTextFontSize(2f);
         printer.SetTextFontStyle(PrintLib.TextFontStyle.Bold);
         printer.PrintText("..", 0, 0, PrintLib.TextHorizAlignment.Left, PrintLib.TextVertAlignment.Top);
