@@ -697,14 +697,14 @@ public class GoldenChakriManager : MonoBehaviour
         {
             // The server's user record replaces the stored one. setPlayerINfo then shows its
             // balance, and a blocked user is sent back to Login.
-            PlayerModel users1 = JsonUtility.FromJson<PlayerModel>(www.downloadHandler.text);
-            localStorage.saveUsers(users1);
+            PlayerModel infoResponse = JsonUtility.FromJson<PlayerModel>(www.downloadHandler.text);
+            localStorage.saveUsers(infoResponse);
             setPlayerINfo();
             if (getUserInfoRutine != null)
             {
                 StopCoroutine(getUserInfoRutine);
             }
-            if (users1.is_blocked == "1")
+            if (infoResponse.is_blocked == "1")
             {
                 SceneManager.LoadScene("Login");
             }

@@ -1192,14 +1192,14 @@ public class HorseRaceManager : MonoBehaviour
         }
         else
         {
-            PlayerModel playerModelup = JsonUtility.FromJson<PlayerModel>(www.downloadHandler.text);
-            localStorage.saveUsers(playerModelup);
+            PlayerModel infoResponse = JsonUtility.FromJson<PlayerModel>(www.downloadHandler.text);
+            localStorage.saveUsers(infoResponse);
             setPlayerINfo();
             if (getUserInfoRutine != null)
             {
                 StopCoroutine(getUserInfoRutine);
             }
-            if (playerModelup.is_blocked == "1")
+            if (infoResponse.is_blocked == "1")
             {
                 SceneManager.LoadScene("Login");
             }
