@@ -1290,95 +1290,95 @@ public class HorseRaceManager : MonoBehaviour
     /// are red and even numbers are black. Any other value falls back to sprite 0 with an empty
     /// name.
     /// </summary>
-    public void setCurrentResult(string predRes, string drawTimes, string exE)
+    public void setCurrentResult(string predRes, string drawTimes, string ex)
     {
-        int images = 0;
-        string hgame = "";
+        int spriteNo = 0;
+        string horseName = "";
         string colors = "black";
         if (predRes == "1")
         {
-            images = 0;
-            hgame = "CHETAK";
+            spriteNo = 0;
+            horseName = "CHETAK";
             colors = "red";
         }
         else if (predRes == "2")
         {
-            images = 1;
-            hgame = "LUCKY";
+            spriteNo = 1;
+            horseName = "LUCKY";
             colors = "black";
         }
         else if (predRes == "3")
         {
-            images = 2;
-            hgame = "BAAZIGAR";
+            spriteNo = 2;
+            horseName = "BAAZIGAR";
             colors = "red";
         }
         else if (predRes == "4")
         {
-            images = 3;
-            hgame = "JEET";
+            spriteNo = 3;
+            horseName = "JEET";
             colors = "black";
         }
         else if (predRes == "5")
         {
-            images = 4;
-            hgame = "TIGER";
+            spriteNo = 4;
+            horseName = "TIGER";
             colors = "red";
         }
         else if (predRes == "6")
         {
-            images = 5;
-            hgame = "ROCKY";
+            spriteNo = 5;
+            horseName = "ROCKY";
             colors = "black";
         }
         else if (predRes == "7")
         {
-            images = 6;
-            hgame = "TOOFAN";
+            spriteNo = 6;
+            horseName = "TOOFAN";
             colors = "red";
         }
         else if (predRes == "8")
         {
-            images = 7;
-            hgame = "RANGEELA";
+            spriteNo = 7;
+            horseName = "RANGEELA";
             colors = "black";
         }
         else if (predRes == "9")
         {
-            images = 8;
-            hgame = "ARJUN";
+            spriteNo = 8;
+            horseName = "ARJUN";
             colors = "red";
         }
         else if (predRes == "10")
         {
-            images = 9;
-            hgame = "ROYAL";
+            spriteNo = 9;
+            horseName = "ROYAL";
             colors = "black";
         }
         else if (predRes == "11")
         {
-            images = 10;
-            hgame = "TARJAN";
+            spriteNo = 10;
+            horseName = "TARJAN";
             colors = "red";
         }
         else if (predRes == "12")
         {
-            images = 11;
-            hgame = "STAR";
+            spriteNo = 11;
+            horseName = "STAR";
             colors = "black";
         }
-        resImage.sprite = ResultSprits[images];
-        resNames.text = hgame;
+        resImage.sprite = ResultSprits[spriteNo];
+        resNames.text = horseName;
         resValue.text = predRes;
         resDrawTime.text = drawTimes;
         // A missing or zero multiplier is shown as "1x".
-        if (exE == "" || exE == "0")
+        if (ex == "" || ex == "0")
         {
             resEx.text = "1x";
         }
         else
         {
-            resEx.text = exE + "x";
+            resEx.text = ex + "x";
         }
         if (colors == "red")
         {
