@@ -341,24 +341,21 @@ public class HorseRaceManager : MonoBehaviour
     {
         SoundManager.sm.playSound(0);
         GameObject obj = Instantiate(AccountDialogBox, DialogHolder);
-        AccountInfo accountInfo = obj.GetComponent<AccountInfo>();
-        accountInfo.setGameID(gm_id);
+        obj.GetComponent<AccountInfo>().setGameID(gm_id);
     }
 
     private void btnReprintClicked()
     {
         SoundManager.sm.playSound(0);
         GameObject obj = Instantiate(ReprintDialogBox, DialogHolder);
-        ReprintBox reprintBox = obj.GetComponent<ReprintBox>();
-        reprintBox.setGameID(gm_id, slote_id);
+        obj.GetComponent<ReprintBox>().setGameID(gm_id, slote_id);
     }
 
     private void btnCancelClicked()
     {
         SoundManager.sm.playSound(0);
         GameObject obj = Instantiate(CancelDialogBox, DialogHolder);
-        CancelPrintBox cancelPrintBox = obj.GetComponent<CancelPrintBox>();
-        cancelPrintBox.setGameID(gm_id, slote_id, isGameStart);
+        obj.GetComponent<CancelPrintBox>().setGameID(gm_id, slote_id, isGameStart);
     }
 
     /// <summary>
