@@ -1399,44 +1399,44 @@ public class GreenChakriManager : MonoBehaviour
             Response res = JsonUtility.FromJson<Response>(www.downloadHandler.text);
             barcodeInput.text = "";
 
-            string mess = "";
+            string message = "";
 
             if (res.code == "success")
             {
                 totalWinText.text = "0";
                 sgetUserInfo();
 
-                mess = "Wining Point : " + res.message;
+                message = "Wining Point : " + res.message;
 
             }
             else if (res.code == "exist")
             {
-                mess = "Barcode Already Claimed";
+                message = "Barcode Already Claimed";
             }
             else if (res.code == "invalid")
             {
-                mess = "Invalid Barcode.. try another";
+                message = "Invalid Barcode.. try another";
             }
             else if (res.code == "waiting")
             {
-                mess = "Waiting For Result";
+                message = "Waiting For Result";
             }
             else if (res.code == "loss")
             {
-                mess = "Better luck Next time..";
+                message = "Better luck Next time..";
             }
             else if (res.code == "cancel")
             {
-                mess = "Ticket Cancel";
+                message = "Ticket Cancel";
             }
 
             if (res.code == "success")
             {
-                openPopup("Win", mess, "", "");
+                openPopup("Win", message, "", "");
             }
             else
             {
-                openPopup("Claim", mess, res.message, res.extaData);
+                openPopup("Claim", message, res.message, res.extaData);
             }
 
 
