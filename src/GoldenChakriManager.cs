@@ -164,16 +164,16 @@ public class GoldenChakriManager : MonoBehaviour
     public void joinGameRoom()
     {
         print("Join New Room");
-        var js1 = new RoomData
+        var message = new RoomData
         {
             roomId = variables.GAME_NAME,
             message = variables.GAME_NAME+" JOIN ROOM"
         };
-        var data = JsonConvert.SerializeObject(js1);
+        var jsonString = JsonConvert.SerializeObject(message);
         // Deserializing without a target type turns the payload into a JSON object, so EmitData
         // receives that instead of the RoomData instance.
-        var str = JsonConvert.DeserializeObject(data);
-        gameSocketf.EmitData("joinRoom", str);
+        var data = JsonConvert.DeserializeObject(jsonString);
+        gameSocketf.EmitData("joinRoom", data);
     }
 
     public void btnCloseClicked()
@@ -193,14 +193,12 @@ public class GoldenChakriManager : MonoBehaviour
         printers = new List<string>();
         for (int i = 0; i < count; i++)
         {
-            string name = printer.GetPrinterName(i);
-            printers.Add(name);
+            printers.Add(printer.GetPrinterName(i));
         }
         // printersname keeps its previous value when no printer is installed.
         if (count > 0)
         {
-            string defaultName = printer.GetDefaultPrinterName();
-            printersname = defaultName;
+            printersname = printer.GetDefaultPrinterName();
         }
     }
 
@@ -230,8 +228,7 @@ public class GoldenChakriManager : MonoBehaviour
                 {
                     // Random.Range with ints excludes the upper bound, so the barcode is always
                     // nine digits, from 111111111 to 999999998.
-                    int randomBarcode = Random.Range(111111111, 999999999);
-                    barcode = randomBarcode.ToString();
+                    barcode = Random.Range(111111111, 999999999).ToString();
                     // The list is rebuilt from the current button values, not from the entries
                     // gathered while clicking. The buttons are the source of truth for what gets
                     // submitted.
@@ -245,18 +242,18 @@ public class GoldenChakriManager : MonoBehaviour
                         if (playVal != 0)
                         {
                             string cardName = playButtons[i].transform.GetComponent<GLNumButton>().cardName;
-                            PlayModel objm = new PlayModel();
-                            objm.barcode = barcode;
-                            objm.ur_id = users.ur_id;
-                            objm.gm_id = gm_id;
-                            objm.slote_id = slote_id;
-                            objm.pred_game = cardName;
-                            objm.point = playVal.ToString();
-                            objm.date = draw_date;
-                            objm.time = draw_time;
-                            objm.draw_date = draw_date;
-                            objm.draw_time = draw_time;
-                            playedGameList.Add(objm);
+                            PlayModel model = new PlayModel();
+                            model.barcode = barcode;
+                            model.ur_id = users.ur_id;
+                            model.gm_id = gm_id;
+                            model.slote_id = slote_id;
+                            model.pred_game = cardName;
+                            model.point = playVal.ToString();
+                            model.date = draw_date;
+                            model.time = draw_time;
+                            model.draw_date = draw_date;
+                            model.draw_time = draw_time;
+                            playedGameList.Add(model);
                             sPoints += playVal;
                         }
                     }
@@ -313,19 +310,18 @@ public class GoldenChakriManager : MonoBehaviour
         Texture2D barcodePrint = barcodeGenerator.GenerateBarcode(playedGameList[0].barcode, 500, 30);
         Debug.Log("Why on earh is this never called?");
 
-        System.DateTime dateTime = System.DateTime.Now;
-        string date = dateTime.ToString("yyyy-MM-dd");
-        string time = dateTime.ToString("HH:mm:ss");
+        System.DateTime cur = System.DateTime.Now;
+        string date = cur.ToString("yyyy-MM-dd");
+        string time = cur.ToString("HH:mm:ss");
 
         // The ticket time uses "hh", a 12-hour clock with no AM/PM marker. ReprintTicket adds the
         // marker.
-        string ticketDatetime = dateTime.ToString("dd-MM-yyyy") + " " + dateTime.ToString("hh:mm:ss");
+        string ticketDatetime = cur.ToString("dd-MM-yyyy") + " " + cur.ToString("hh:mm:ss");
 
         int sumPoint = 0;
         for (int i = 0; i < playedGameList.Count; i++)
         {
-            int pt = int.Parse(playedGameList[i].point);
-            sumPoint = sumPoint + pt;
+            sumPoint = sumPoint + int.Parse(playedGameList[i].point);
         }
 
 
@@ -393,57 +389,57 @@ public class GoldenChakriManager : MonoBehaviour
         printer.SetTextFontStyle(TextFontStyle.Bold);
         printer.PrintText("PNT", 0, 0, TextHorizAlignment.Left, TextVertAlignment.Top);
 
-        int rootPrint = 40;
-        int count = 1;
-        int countY = 0;
+        int row = 40;
+        int column = 1;
+        int cnt = 0;
 
 
         // Three number/point pairs fit on each row, matching the header columns at x = 1, 7, 14,
-        // 21, 28, 35. The first number is at x = 1. Resetting count to 0 puts its points at 7.
+        // 21, 28, 35. The first number is at x = 1. Resetting column to 0 puts its points at 7.
         // Each later step adds 7, giving 14, 21, 28 and 35. For example, 7 bets use rows y = 40,
         // 44 and 48, and the seventh bet sits alone on y = 48.
         for (int i = 0; i < playedGameList.Count; i++)
         {
-            if (countY == 3)
+            if (cnt == 3)
             {
-                countY = 0;
-                rootPrint += 4;
-                count = 1;
+                cnt = 0;
+                row += 4;
+                column = 1;
             }
-            printer.SetPrintPosition(count, rootPrint);
+            printer.SetPrintPosition(column, row);
             printer.SetTextFontSize(1.8f);
             printer.SetTextFontStyle(TextFontStyle.Bold);
             printer.PrintText(playedGameList[i].pred_game, 0, 0, TextHorizAlignment.Left, TextVertAlignment.Top);
-            // Only the first column starts at 1. Zeroing count here keeps the points columns on
+            // Only the first column starts at 1. Zeroing column here keeps the points columns on
             // multiples of 7.
-            if (count == 1)
+            if (column == 1)
             {
-                count = 0;
+                column = 0;
             }
-            count = count + 7;
-            printer.SetPrintPosition(count, rootPrint);
+            column = column + 7;
+            printer.SetPrintPosition(column, row);
             printer.SetTextFontSize(1.8f);
             printer.SetTextFontStyle(TextFontStyle.Bold);
             printer.PrintText(playedGameList[i].point, 0, 0, TextHorizAlignment.Left, TextVertAlignment.Top);
-            count = count + 7;
-            countY++;
+            column = column + 7;
+            cnt++;
         }
 
         // The barcode image goes 9 units below the last bet row. Its text goes 7 units below that,
         // and the trailing ".." goes 15 units further down.
-        rootPrint = rootPrint + 9;
+        row = row + 9;
 
-        printer.SetPrintPosition(1, rootPrint);
+        printer.SetPrintPosition(1, row);
         printer.PrintTexture(barcodePrint, 40, 7);
 
-        rootPrint = rootPrint + 7;
-        printer.SetPrintPosition(8, rootPrint);
+        row = row + 7;
+        printer.SetPrintPosition(8, row);
         printer.SetTextFontSize(2f);
         printer.SetTextFontStyle(TextFontStyle.Bold);
         printer.PrintText(playedGameList[0].barcode, 0, 0, TextHorizAlignment.Left, TextVertAlignment.Top);
 
-        rootPrint = rootPrint + 15;
-        printer.SetPrintPosition(5, rootPrint);
+        row = row + 15;
+        printer.SetPrintPosition(5, row);
         printer.SetTextFontSize(2f);
         printer.SetTextFontStyle(TextFontStyle.Bold);
         printer.PrintText("..", 0, 0, TextHorizAlignment.Left, TextVertAlignment.Top);
@@ -515,9 +511,9 @@ public class GoldenChakriManager : MonoBehaviour
     public void setPlayerINfo()
     {
         localStorage = new LocalStorage();
-        System.DateTime dateTime = System.DateTime.Now;
+        System.DateTime cur = System.DateTime.Now;
         // draw_date is the terminal's local date in dd-MM-yyyy, not a value from the server.
-        draw_date = dateTime.ToString("dd-MM-yyyy");
+        draw_date = cur.ToString("dd-MM-yyyy");
         PlayerModel users = localStorage.getUsers();
         balanceText.text = users.point;
         // int.Parse throws if the stored point is not numeric.
@@ -553,9 +549,9 @@ public class GoldenChakriManager : MonoBehaviour
 
     public void removeInPlayedList(string pred, string point)
     {
-        System.DateTime dateTime = System.DateTime.Now;
-        string date = dateTime.ToString("yyyy-MM-dd");
-        string time = dateTime.ToString("HH:mm:ss");
+        System.DateTime now = System.DateTime.Now;
+        string curDate = now.ToString("yyyy-MM-dd");
+        string curTime = now.ToString("HH:mm:ss");
 
         PlayerModel users = localStorage.getUsers();
 
@@ -565,8 +561,7 @@ public class GoldenChakriManager : MonoBehaviour
             {
                 // An entry whose remaining points reach 0 or below is dropped; otherwise it is
                 // reduced. For example, an entry of 50 with 20 removed becomes 30.
-                int totalp = int.Parse(playedGameList[i].point) - int.Parse(point);
-                if (totalp <= 0)
+                if (int.Parse(playedGameList[i].point) - int.Parse(point) <= 0)
                 {
                     playedGameList.RemoveAt(i);
                 }
@@ -578,8 +573,8 @@ public class GoldenChakriManager : MonoBehaviour
                     playedGameList[i].slote_id = slote_id;
                     playedGameList[i].pred_game = pred;
                     playedGameList[i].point = (int.Parse(playedGameList[i].point) - int.Parse(point)).ToString();
-                    playedGameList[i].date = date;
-                    playedGameList[i].time = time;
+                    playedGameList[i].date = curDate;
+                    playedGameList[i].time = curTime;
                     playedGameList[i].draw_date = draw_date;
                     playedGameList[i].draw_time = draw_time;
                 }
@@ -590,9 +585,9 @@ public class GoldenChakriManager : MonoBehaviour
 
     public void addPlayedListForPlay(string pred, string points)
     {
-        System.DateTime dateTime = System.DateTime.Now;
-        string date = dateTime.ToString("yyyy-MM-dd");
-        string time = dateTime.ToString("HH:mm:ss");
+        System.DateTime now = System.DateTime.Now;
+        string curDate = now.ToString("yyyy-MM-dd");
+        string curTime = now.ToString("HH:mm:ss");
 
         // This deduction only changes the displayed balance. btnResetClicked reloads the stored
         // balance and discards it.
@@ -601,14 +596,13 @@ public class GoldenChakriManager : MonoBehaviour
 
         PlayerModel users = localStorage.getUsers();
         int findIndex = 0;
-        bool isFind = false;
+        bool isPresent = false;
 
         // Each ticket gets one barcode, created lazily by the first bet placed after a reset or
         // submit. Later bets reuse it until barcode is cleared.
         if (barcode == "")
         {
-            int randomBarcode = Random.Range(111111111, 999999999);
-            barcode = randomBarcode.ToString();
+            barcode = Random.Range(111111111, 999999999).ToString();
         }
 
         // Repeated bets on the same number merge into one entry. For example, 10 points and then 5
@@ -617,14 +611,14 @@ public class GoldenChakriManager : MonoBehaviour
         {
             if (playedGameList[i].pred_game == pred)
             {
-                isFind = true;
+                isPresent = true;
                 findIndex = i;
                 break;
             }
 
         }
 
-        if (isFind)
+        if (isPresent)
         {
             playedGameList[findIndex].barcode = barcode;
             playedGameList[findIndex].ur_id = users.ur_id;
@@ -632,25 +626,25 @@ public class GoldenChakriManager : MonoBehaviour
             playedGameList[findIndex].slote_id = slote_id;
             playedGameList[findIndex].pred_game = pred;
             playedGameList[findIndex].point = (int.Parse(playedGameList[findIndex].point) + int.Parse(points)).ToString();
-            playedGameList[findIndex].date = date;
-            playedGameList[findIndex].time = time;
+            playedGameList[findIndex].date = curDate;
+            playedGameList[findIndex].time = curTime;
             playedGameList[findIndex].draw_date = draw_date;
             playedGameList[findIndex].draw_time = draw_time;
         }
         else
         {
-            PlayModel objm = new PlayModel();
-            objm.barcode = barcode;
-            objm.ur_id = users.ur_id;
-            objm.gm_id = gm_id;
-            objm.slote_id = slote_id;
-            objm.pred_game = pred;
-            objm.point = points;
-            objm.date = date;
-            objm.time = time;
-            objm.draw_date = draw_date;
-            objm.draw_time = draw_time;
-            playedGameList.Add(objm);
+            PlayModel model = new PlayModel();
+            model.barcode = barcode;
+            model.ur_id = users.ur_id;
+            model.gm_id = gm_id;
+            model.slote_id = slote_id;
+            model.pred_game = pred;
+            model.point = points;
+            model.date = curDate;
+            model.time = curTime;
+            model.draw_date = draw_date;
+            model.draw_time = draw_time;
+            playedGameList.Add(model);
         }
 
         balanceText.text = point.ToString();
@@ -703,14 +697,14 @@ public class GoldenChakriManager : MonoBehaviour
         {
             // The server's user record replaces the stored one. setPlayerINfo then shows its
             // balance, and a blocked user is sent back to Login.
-            PlayerModel users1 = JsonUtility.FromJson<PlayerModel>(www.downloadHandler.text);
-            localStorage.saveUsers(users1);
+            PlayerModel infoResponse = JsonUtility.FromJson<PlayerModel>(www.downloadHandler.text);
+            localStorage.saveUsers(infoResponse);
             setPlayerINfo();
             if (getUserInfoRutine != null)
             {
                 StopCoroutine(getUserInfoRutine);
             }
-            if (users1.is_blocked == "1")
+            if (infoResponse.is_blocked == "1")
             {
                 SceneManager.LoadScene("Login");
             }
@@ -762,7 +756,7 @@ public class GoldenChakriManager : MonoBehaviour
     public Button btnCloseResult;
     public GameObject resultShowObj;
 
-    private IEnumerator startWheelAnimSpin(string resss,string extra,string sl_id)
+    private IEnumerator startWheelAnimSpin(string resNo,string extra,string sl_id)
     {
         SoundManager.sm.playSound(15);
         yield return new WaitForSeconds(0f);
@@ -772,43 +766,43 @@ public class GoldenChakriManager : MonoBehaviour
         string animationName = "";
         // The bool names must match the Animator's parameters exactly, including "tree" for 3. A
         // result outside "0"–"9" leaves the name empty.
-        if (resss == "0")
+        if (resNo == "0")
         {
             animationName = "zero";
         }
-        else if (resss == "1")
+        else if (resNo == "1")
         {
             animationName = "one";
         }
-        else if(resss == "2")
+        else if(resNo == "2")
         {
             animationName = "two";
         }
-        else if (resss == "3")
+        else if (resNo == "3")
         {
             animationName = "tree";
         }
-        else if (resss == "4")
+        else if (resNo == "4")
         {
             animationName = "four";
         }
-        else if (resss == "5")
+        else if (resNo == "5")
         {
             animationName = "five";
         }
-        else if (resss == "6")
+        else if (resNo == "6")
         {
             animationName = "six";
         }
-        else if (resss == "7")
+        else if (resNo == "7")
         {
             animationName = "seven";
         }
-        else if (resss == "8")
+        else if (resNo == "8")
         {
             animationName = "eight";
         }
-        else if (resss == "9")
+        else if (resNo == "9")
         {
             animationName = "nine";
         }
@@ -830,7 +824,7 @@ public class GoldenChakriManager : MonoBehaviour
 
         // A zero-duration rotate sets the wheel's resting angle at once. It is what remains
         // visible after the spin animation objects are hidden.
-        float angle = float.Parse(spinAngle[int.Parse(resss)]);
+        float angle = float.Parse(spinAngle[int.Parse(resNo)]);
         SpinWheelRunner.transform.DORotate(new Vector3(0, 0, angle), 0f);
         // Timeline after the spin starts: the result shows at 7 s and the number blinks for 5 s.
         // At 8 s the wheel animation hides and the results and balance refresh. The coroutine ends
@@ -838,7 +832,7 @@ public class GoldenChakriManager : MonoBehaviour
         yield return new WaitForSeconds(7f);
         CenterIconAnim.SetActive(false);
         isNumberAnimate = true;
-        StartCoroutine(startNumberAnimation(int.Parse(resss)));
+        StartCoroutine(startNumberAnimation(int.Parse(resNo)));
         StartCoroutine(startWaitTimer());
         StartCoroutine(checkWin(sl_id));
         yield return new WaitForSeconds(1f);
@@ -1220,10 +1214,10 @@ public class GoldenChakriManager : MonoBehaviour
         betInfoText.text = "Please Wait For Bet Submit";
         // The bets are serialized and added to the form before btnResetClicked below empties
         // playedGameList. Moving the reset above this line would send an empty array.
-        string printData = JsonConvert.SerializeObject(playedGameList.ToArray());
-        print("printData:"+printData);
+        string jsonData = JsonConvert.SerializeObject(playedGameList.ToArray());
+        print("printData:"+jsonData);
         wWWForm = new WWWForm();
-        wWWForm.AddField("playData", printData);
+        wWWForm.AddField("playData", jsonData);
         print(variables.baseUrl + variables.userClient + "playGameNows/");
         // This clears the selection and reloads the balance from local storage while the request
         // is in flight. The payload was already captured above.
@@ -1418,25 +1412,24 @@ public class GoldenChakriManager : MonoBehaviour
         // JsonUtility cannot parse a top-level array, so the server's array is wrapped as the
         // betInfoModels field. The first record supplies the barcode, slot and dates, so the
         // response must hold at least one record.
-        betInfoModelList bankInfoModels = JsonUtility.FromJson<betInfoModelList>("{\"betInfoModels\":" + printData + "}");
+        betInfoModelList betInfoList = JsonUtility.FromJson<betInfoModelList>("{\"betInfoModels\":" + printData + "}");
         PlayerModel users = localStorage.getUsers();
 
         BarcodeGenerator barcodeGenerator = new BarcodeGenerator();
-        Texture2D barcodePrint = barcodeGenerator.GenerateBarcode(bankInfoModels.betInfoModels[0].bar_code, 500, 30);
+        Texture2D barcodePrint = barcodeGenerator.GenerateBarcode(betInfoList.betInfoModels[0].bar_code, 500, 30);
         Debug.Log("Why on earh is this never called?");
 
         // DateTime.Parse uses the current culture, so p_date and p_time must be in a format that
         // culture accepts. Otherwise it throws.
-        System.DateTime noww = System.DateTime.Parse(bankInfoModels.betInfoModels[0].p_date);
-        System.DateTime noww2 = System.DateTime.Parse(bankInfoModels.betInfoModels[0].p_time);
+        System.DateTime p_date = System.DateTime.Parse(betInfoList.betInfoModels[0].p_date);
+        System.DateTime p_time = System.DateTime.Parse(betInfoList.betInfoModels[0].p_time);
         // The ticket shows a 12-hour time with an AM/PM marker, taken from the server's p_time.
-        string ticketDatetime = noww.ToString("dd-MM-yyyy") + " " + noww2.ToString("hh:mm:ss tt");
+        string ticketDatetime = p_date.ToString("dd-MM-yyyy") + " " + p_time.ToString("hh:mm:ss tt");
 
         int sumPoint = 0;
-        for (int i = 0; i < bankInfoModels.betInfoModels.Length; i++)
+        for (int i = 0; i < betInfoList.betInfoModels.Length; i++)
         {
-            int pt = int.Parse(bankInfoModels.betInfoModels[i].point);
-            sumPoint = sumPoint + pt;
+            sumPoint = sumPoint + int.Parse(betInfoList.betInfoModels[i].point);
         }
 
         printer.StartDocument();
@@ -1457,7 +1450,7 @@ public class GoldenChakriManager : MonoBehaviour
         printer.SetPrintPosition(1, 17);
         printer.SetTextFontSize(1.8f);
         printer.SetTextFontStyle(TextFontStyle.Regular);
-        printer.PrintText("GAME ID :  " + bankInfoModels.betInfoModels[0].slote_id, 0, 0, TextHorizAlignment.Left, TextVertAlignment.Top);
+        printer.PrintText("GAME ID :  " + betInfoList.betInfoModels[0].slote_id, 0, 0, TextHorizAlignment.Left, TextVertAlignment.Top);
         printer.SetPrintPosition(1, 21);
         printer.SetTextFontSize(1.8f);
         printer.SetTextFontStyle(TextFontStyle.Regular);
@@ -1465,7 +1458,7 @@ public class GoldenChakriManager : MonoBehaviour
         printer.SetPrintPosition(1, 25);
         printer.SetTextFontSize(1.8f);
         printer.SetTextFontStyle(TextFontStyle.Regular);
-        printer.PrintText("DRAW TIME :  " + bankInfoModels.betInfoModels[0].p_date_time, 0, 0, TextHorizAlignment.Left, TextVertAlignment.Top);
+        printer.PrintText("DRAW TIME :  " + betInfoList.betInfoModels[0].p_date_time, 0, 0, TextHorizAlignment.Left, TextVertAlignment.Top);
 
         printer.SetPrintPosition(1, 30);
         printer.SetTextFontSize(1.8f);
@@ -1513,49 +1506,49 @@ public class GoldenChakriManager : MonoBehaviour
 
         // The header here has an extra GAME NAME line, so every row below it sits 5 units lower
         // than in PrintTicket. The grid starts at 45 instead of 40.
-        int rootPrint = 45;
-        int count = 1;
-        int countY = 0;
+        int row = 45;
+        int column = 1;
+        int cnt = 0;
 
 
-        for (int i = 0; i < bankInfoModels.betInfoModels.Length; i++)
+        for (int i = 0; i < betInfoList.betInfoModels.Length; i++)
         {
-            if (countY == 3)
+            if (cnt == 3)
             {
-                countY = 0;
-                rootPrint += 4;
-                count = 1;
+                cnt = 0;
+                row += 4;
+                column = 1;
             }
-            printer.SetPrintPosition(count, rootPrint);
+            printer.SetPrintPosition(column, row);
             printer.SetTextFontSize(1.8f);
             printer.SetTextFontStyle(TextFontStyle.Bold);
-            printer.PrintText(bankInfoModels.betInfoModels[i].pred_game, 0, 0, TextHorizAlignment.Left, TextVertAlignment.Top);
-            if (count == 1)
+            printer.PrintText(betInfoList.betInfoModels[i].pred_game, 0, 0, TextHorizAlignment.Left, TextVertAlignment.Top);
+            if (column == 1)
             {
-                count = 0;
+                column = 0;
             }
-            count = count + 7;
-            printer.SetPrintPosition(count, rootPrint);
+            column = column + 7;
+            printer.SetPrintPosition(column, row);
             printer.SetTextFontSize(1.8f);
             printer.SetTextFontStyle(TextFontStyle.Bold);
-            printer.PrintText(bankInfoModels.betInfoModels[i].point, 0, 0, TextHorizAlignment.Left, TextVertAlignment.Top);
-            count = count + 7;
-            countY++;
+            printer.PrintText(betInfoList.betInfoModels[i].point, 0, 0, TextHorizAlignment.Left, TextVertAlignment.Top);
+            column = column + 7;
+            cnt++;
         }
 
-        rootPrint = rootPrint + 9;
+        row = row + 9;
 
-        printer.SetPrintPosition(1, rootPrint);
+        printer.SetPrintPosition(1, row);
         printer.PrintTexture(barcodePrint, 40, 7);
 
-        rootPrint = rootPrint + 7;
-        printer.SetPrintPosition(8, rootPrint);
+        row = row + 7;
+        printer.SetPrintPosition(8, row);
         printer.SetTextFontSize(2f);
         printer.SetTextFontStyle(TextFontStyle.Bold);
-        printer.PrintText(bankInfoModels.betInfoModels[0].bar_code, 0, 0, TextHorizAlignment.Left, TextVertAlignment.Top);
+        printer.PrintText(betInfoList.betInfoModels[0].bar_code, 0, 0, TextHorizAlignment.Left, TextVertAlignment.Top);
 
-        rootPrint = rootPrint + 15;
-        printer.SetPrintPosition(5, rootPrint);
+        row = row + 15;
+        printer.SetPrintPosition(5, row);
         printer.SetTextFontSize(2f);
         printer.SetTextFontStyle(TextFontStyle.Bold);
         printer.PrintText("..", 0, 0, TextHorizAlignment.Left, TextVertAlignment.Top);

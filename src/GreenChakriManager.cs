@@ -233,14 +233,12 @@ public class GreenChakriManager : MonoBehaviour
 
         for (int i = 0; i < count; ++i)
         {
-            string name = printer.GetPrinterName(i);
-            printers.Add(name);
+            printers.Add(printer.GetPrinterName(i));
         }
 
         if (count > 0)
         {
-            string defName = printer.GetDefaultPrinterName();
-            printersname = defName;
+            printersname = printer.GetDefaultPrinterName();
         }
 
     }
@@ -268,8 +266,7 @@ public class GreenChakriManager : MonoBehaviour
                 if (isGameStart)
                 {
 
-                    int ranNum = Random.Range(111111111, 999999999);
-                    barcode = ranNum.ToString();
+                    barcode = Random.Range(111111111, 999999999).ToString();
 
                     playedGameList.Clear();
                     playedGameList = new List<PlayModel>();
@@ -283,21 +280,21 @@ public class GreenChakriManager : MonoBehaviour
                         int value = (playButtons[i].transform.GetComponent<NumButton>().playValue);
                         if (value != 0)
                         {
-                            string name = (playButtons[i].transform.GetComponent<NumButton>().cardName);
+                            string cardName = (playButtons[i].transform.GetComponent<NumButton>().cardName);
 
-                            PlayModel pm = new PlayModel();
-                            pm.barcode = barcode;
-                            pm.ur_id = users.ur_id;
-                            pm.gm_id = gm_id;
-                            pm.slote_id = slote_id;
-                            pm.pred_game = name;
-                            pm.point = value.ToString();
-                            pm.date = draw_date;
-                            pm.time = draw_time;
-                            pm.draw_date = draw_date;
-                            pm.draw_time = draw_time;
+                            PlayModel model = new PlayModel();
+                            model.barcode = barcode;
+                            model.ur_id = users.ur_id;
+                            model.gm_id = gm_id;
+                            model.slote_id = slote_id;
+                            model.pred_game = cardName;
+                            model.point = value.ToString();
+                            model.date = draw_date;
+                            model.time = draw_time;
+                            model.draw_date = draw_date;
+                            model.draw_time = draw_time;
 
-                            playedGameList.Add(pm);
+                            playedGameList.Add(model);
 
                             curPoint += value;
 
@@ -386,8 +383,7 @@ public class GreenChakriManager : MonoBehaviour
 
         for (int i = 0; i < playedGameList.Count; i++)
         {
-            int val = (int.Parse(playedGameList[i].point));
-            totalPoint += val;
+            totalPoint += int.Parse(playedGameList[i].point);
         }
 
         printer.StartDocument();
@@ -459,7 +455,7 @@ public class GreenChakriManager : MonoBehaviour
         printer.SetTextFontStyle(PrintLib.TextFontStyle.Bold);
         printer.PrintText("PNT", 0, 0, PrintLib.TextHorizAlignment.Left, PrintLib.TextVertAlignment.Top);
 
-        int nextVal = 40;
+        int row = 40;
 
         int xpos = 1;
 
@@ -469,11 +465,11 @@ public class GreenChakriManager : MonoBehaviour
             if (tempCount == 3)
             {
                 tempCount = 0;
-                nextVal += 4;
+                row += 4;
                 xpos = 1;
             }
 
-            printer.SetPrintPosition(xpos, nextVal);
+            printer.SetPrintPosition(xpos, row);
             printer.SetTextFontSize(1.8f);
             printer.SetTextFontStyle(PrintLib.TextFontStyle.Bold);
             printer.PrintText(playedGameList[i].pred_game, 0, 0, PrintLib.TextHorizAlignment.Left, PrintLib.TextVertAlignment.Top);
@@ -484,7 +480,7 @@ public class GreenChakriManager : MonoBehaviour
             }
 
             xpos += 7;
-            printer.SetPrintPosition(xpos, nextVal);
+            printer.SetPrintPosition(xpos, row);
             printer.SetTextFontSize(1.8f);
             printer.SetTextFontStyle(PrintLib.TextFontStyle.Bold);
             printer.PrintText(playedGameList[i].point, 0, 0, PrintLib.TextHorizAlignment.Left, PrintLib.TextVertAlignment.Top);
@@ -493,20 +489,20 @@ public class GreenChakriManager : MonoBehaviour
             tempCount++;
         }
 
-        nextVal += 9;
+        row += 9;
 
-        printer.SetPrintPosition(1, nextVal);
+        printer.SetPrintPosition(1, row);
         printer.PrintTexture(bcText, 40, 7);
 
-        nextVal += 7;
+        row += 7;
 
-        printer.SetPrintPosition(8, nextVal);
+        printer.SetPrintPosition(8, row);
         printer.SetTextFontSize(2f);
         printer.SetTextFontStyle(PrintLib.TextFontStyle.Bold);
         printer.PrintText(playedGameList[0].barcode, 0, 0, PrintLib.TextHorizAlignment.Left, PrintLib.TextVertAlignment.Top);
 
-        nextVal += 15;
-        printer.SetPrintPosition(5, nextVal);
+        row += 15;
+        printer.SetPrintPosition(5, row);
         printer.SetTextFontSize(2f);
         printer.SetTextFontStyle(PrintLib.TextFontStyle.Bold);
         printer.PrintText("..", 0, 0, PrintLib.TextHorizAlignment.Left, PrintLib.TextVertAlignment.Top);
@@ -569,22 +565,22 @@ public class GreenChakriManager : MonoBehaviour
     void btnAccountClicked()
     {
         SoundManager.sm.playSound(0);
-        GameObject temp = Instantiate(AccountDialogBox, DialogHolder);
-        temp.GetComponent<AccountInfo>().setGameID(gm_id);
+        GameObject obj = Instantiate(AccountDialogBox, DialogHolder);
+        obj.GetComponent<AccountInfo>().setGameID(gm_id);
     }
 
     void btnReprintClicked()
     {
         SoundManager.sm.playSound(0);
-        GameObject temp = Instantiate(ReprintDialogBox, DialogHolder);
-        temp.GetComponent<ReprintBox>().setGameID(gm_id, slote_id);
+        GameObject obj = Instantiate(ReprintDialogBox, DialogHolder);
+        obj.GetComponent<ReprintBox>().setGameID(gm_id, slote_id);
     }
 
     void btnCancelClicked()
     {
         SoundManager.sm.playSound(0);
-        GameObject temp = Instantiate(CancelDialogBox, DialogHolder);
-        temp.GetComponent<CancelPrintBox>().setGameID(gm_id, slote_id, isGameStart);
+        GameObject obj = Instantiate(CancelDialogBox, DialogHolder);
+        obj.GetComponent<CancelPrintBox>().setGameID(gm_id, slote_id, isGameStart);
     }
 
     public void setPlayerINfo()
@@ -707,8 +703,7 @@ public class GreenChakriManager : MonoBehaviour
 
         if (barcode == "")
         {
-            int ranNum = Random.Range(111111111, 999999999);
-            barcode = ranNum.ToString();
+            barcode = Random.Range(111111111, 999999999).ToString();
         }
 
         for (int i = 0; i < playedGameList.Count; i++)
@@ -737,18 +732,18 @@ public class GreenChakriManager : MonoBehaviour
         }
         else
         {
-            PlayModel pm = new PlayModel();
-            pm.barcode = barcode;
-            pm.ur_id = users.ur_id;
-            pm.gm_id = gm_id;
-            pm.slote_id = slote_id;
-            pm.pred_game = pred;
-            pm.point = points;
-            pm.date = currDate;
-            pm.time = currTime;
-            pm.draw_date = draw_date;
-            pm.draw_time = draw_time;
-            playedGameList.Add(pm);
+            PlayModel model = new PlayModel();
+            model.barcode = barcode;
+            model.ur_id = users.ur_id;
+            model.gm_id = gm_id;
+            model.slote_id = slote_id;
+            model.pred_game = pred;
+            model.point = points;
+            model.date = currDate;
+            model.time = currTime;
+            model.draw_date = draw_date;
+            model.draw_time = draw_time;
+            playedGameList.Add(model);
 
         }
 
@@ -899,7 +894,7 @@ public class GreenChakriManager : MonoBehaviour
 
     }
 
-    IEnumerator startWheelAnimSpin(string resss, string extra, string sl_id)
+    IEnumerator startWheelAnimSpin(string resNo, string extra, string sl_id)
     {
         isWheelRun = true;
         SoundManager.sm.playSound(14);
@@ -907,50 +902,50 @@ public class GreenChakriManager : MonoBehaviour
         SpinWheelAnim.SetActive(true);
         CenterIconAnim.SetActive(true);
 
-        string numPos = "";
+        string animationName = "";
 
-        if (resss == "0")
+        if (resNo == "0")
         {
-            numPos = "zero";
+            animationName = "zero";
         }
-        else if (resss == "1")
+        else if (resNo == "1")
         {
-            numPos = "one";
+            animationName = "one";
         }
-        else if (resss == "2")
+        else if (resNo == "2")
         {
-            numPos = "two";
+            animationName = "two";
         }
-        else if (resss == "3")
+        else if (resNo == "3")
         {
-            numPos = "tree";
+            animationName = "tree";
         }
-        else if (resss == "4")
+        else if (resNo == "4")
         {
-            numPos = "four";
+            animationName = "four";
         }
-        else if (resss == "5")
+        else if (resNo == "5")
         {
-            numPos = "five";
+            animationName = "five";
         }
-        else if (resss == "6")
+        else if (resNo == "6")
         {
-            numPos = "six";
+            animationName = "six";
         }
-        else if (resss == "7")
+        else if (resNo == "7")
         {
-            numPos = "seven";
+            animationName = "seven";
         }
-        else if (resss == "8")
+        else if (resNo == "8")
         {
-            numPos = "eight";
+            animationName = "eight";
         }
-        else if (resss == "9")
+        else if (resNo == "9")
         {
-            numPos = "nine";
+            animationName = "nine";
         }
 
-        SpinWheelAnim.transform.GetComponent<Animator>().SetBool(numPos, true);
+        SpinWheelAnim.transform.GetComponent<Animator>().SetBool(animationName, true);
 
         if (extra == "2")
         {
@@ -967,7 +962,7 @@ public class GreenChakriManager : MonoBehaviour
 
         }
 
-        float angle = float.Parse(spinAngle[int.Parse(resss)]);
+        float angle = float.Parse(spinAngle[int.Parse(resNo)]);
         SpinWheelRunner.transform.DORotate(new Vector3(0f, 0f, angle), 0f, RotateMode.Fast);
 
         yield return new WaitForSeconds(7f);
@@ -1038,14 +1033,14 @@ public class GreenChakriManager : MonoBehaviour
             for (int i = 0; i < gameResultModel.gameResultData.Length; i++)
             {
 
-                var temp = Instantiate(ResBox, resultContainer.transform);
+                var obj = Instantiate(ResBox, resultContainer.transform);
                 if (gameResultModel.gameResultData[i].ex == "")
                 {
-                    temp.transform.GetComponent<GResBox>().setResult(gameResultModel.gameResultData[i].result_no, "X", gameResultModel.gameResultData[i].date_g);
+                    obj.transform.GetComponent<GResBox>().setResult(gameResultModel.gameResultData[i].result_no, "X", gameResultModel.gameResultData[i].date_g);
                 }
                 else
                 {
-                    temp.transform.GetComponent<GResBox>().setResult(gameResultModel.gameResultData[i].result_no, gameResultModel.gameResultData[i].ex + "X", gameResultModel.gameResultData[i].date_g);
+                    obj.transform.GetComponent<GResBox>().setResult(gameResultModel.gameResultData[i].result_no, gameResultModel.gameResultData[i].ex + "X", gameResultModel.gameResultData[i].date_g);
                 }
 
                 if (!isFirstTime)
@@ -1239,11 +1234,11 @@ public class GreenChakriManager : MonoBehaviour
         isGameStart = false;
         betInfoText.text = "Please Wait For Bet Submit";
 
-        string dataArray = JsonConvert.SerializeObject(playedGameList.ToArray());
-        print("printData:" + dataArray);
+        string jsonData = JsonConvert.SerializeObject(playedGameList.ToArray());
+        print("printData:" + jsonData);
 
         wWWForm = new WWWForm();
-        wWWForm.AddField("playData", dataArray);
+        wWWForm.AddField("playData", jsonData);
         print(variables.baseUrl + variables.userClient + "playGameNows/");
 
         btnResetClicked();
@@ -1404,44 +1399,44 @@ public class GreenChakriManager : MonoBehaviour
             Response res = JsonUtility.FromJson<Response>(www.downloadHandler.text);
             barcodeInput.text = "";
 
-            string mess = "";
+            string message = "";
 
             if (res.code == "success")
             {
                 totalWinText.text = "0";
                 sgetUserInfo();
 
-                mess = "Wining Point : " + res.message;
+                message = "Wining Point : " + res.message;
 
             }
             else if (res.code == "exist")
             {
-                mess = "Barcode Already Claimed";
+                message = "Barcode Already Claimed";
             }
             else if (res.code == "invalid")
             {
-                mess = "Invalid Barcode.. try another";
+                message = "Invalid Barcode.. try another";
             }
             else if (res.code == "waiting")
             {
-                mess = "Waiting For Result";
+                message = "Waiting For Result";
             }
             else if (res.code == "loss")
             {
-                mess = "Better luck Next time..";
+                message = "Better luck Next time..";
             }
             else if (res.code == "cancel")
             {
-                mess = "Ticket Cancel";
+                message = "Ticket Cancel";
             }
 
             if (res.code == "success")
             {
-                openPopup("Win", mess, "", "");
+                openPopup("Win", message, "", "");
             }
             else
             {
-                openPopup("Claim", mess, res.message, res.extaData);
+                openPopup("Claim", message, res.message, res.extaData);
             }
 
 
@@ -1501,19 +1496,18 @@ public class GreenChakriManager : MonoBehaviour
 
         Debug.Log("Why on earh is this never called?");
 
-        var t1 = System.DateTime.Parse(betInfoListModel.betInfoModels[0].p_date);
-        var t2 = System.DateTime.Parse(betInfoListModel.betInfoModels[0].p_time);
+        var p_date = System.DateTime.Parse(betInfoListModel.betInfoModels[0].p_date);
+        var p_time = System.DateTime.Parse(betInfoListModel.betInfoModels[0].p_time);
 
 
-        string ticketTime = t1.ToString("dd-MM-yyyy") + " " + t2.ToString("hh:mm:ss tt");
+        string ticketTime = p_date.ToString("dd-MM-yyyy") + " " + p_time.ToString("hh:mm:ss tt");
 
 
         int totalPoint = 0;
 
         for (int i = 0; i < betInfoListModel.betInfoModels.Length; i++)
         {
-            int val = (int.Parse(betInfoListModel.betInfoModels[i].point));
-            totalPoint += val;
+            totalPoint += int.Parse(betInfoListModel.betInfoModels[i].point);
         }
 
         printer.StartDocument();
@@ -1589,7 +1583,7 @@ public class GreenChakriManager : MonoBehaviour
         printer.SetTextFontStyle(PrintLib.TextFontStyle.Bold);
         printer.PrintText("PNT", 0, 0, PrintLib.TextHorizAlignment.Left, PrintLib.TextVertAlignment.Top);
 
-        int nextVal = 45;
+        int row = 45;
 
         int xpos = 1;
 
@@ -1599,11 +1593,11 @@ public class GreenChakriManager : MonoBehaviour
             if (tempCount == 3)
             {
                 tempCount = 0;
-                nextVal += 4;
+                row += 4;
                 xpos = 1;
             }
 
-            printer.SetPrintPosition(xpos, nextVal);
+            printer.SetPrintPosition(xpos, row);
             printer.SetTextFontSize(1.8f);
             printer.SetTextFontStyle(PrintLib.TextFontStyle.Bold);
             printer.PrintText(betInfoListModel.betInfoModels[i].pred_game, 0, 0, PrintLib.TextHorizAlignment.Left, PrintLib.TextVertAlignment.Top);
@@ -1614,7 +1608,7 @@ public class GreenChakriManager : MonoBehaviour
             }
 
             xpos += 7;
-            printer.SetPrintPosition(xpos, nextVal);
+            printer.SetPrintPosition(xpos, row);
             printer.SetTextFontSize(1.8f);
             printer.SetTextFontStyle(PrintLib.TextFontStyle.Bold);
             printer.PrintText(betInfoListModel.betInfoModels[i].point, 0, 0, PrintLib.TextHorizAlignment.Left, PrintLib.TextVertAlignment.Top);
@@ -1623,20 +1617,20 @@ public class GreenChakriManager : MonoBehaviour
             tempCount++;
         }
 
-        nextVal += 9;
+        row += 9;
 
-        printer.SetPrintPosition(1, nextVal);
+        printer.SetPrintPosition(1, row);
         printer.PrintTexture(bcText, 40, 7);
 
-        nextVal += 7;
+        row += 7;
 
-        printer.SetPrintPosition(8, nextVal);
+        printer.SetPrintPosition(8, row);
         printer.SetTextFontSize(2f);
         printer.SetTextFontStyle(PrintLib.TextFontStyle.Bold);
         printer.PrintText(betInfoListModel.betInfoModels[0].bar_code, 0, 0, PrintLib.TextHorizAlignment.Left, PrintLib.TextVertAlignment.Top);
 
-        nextVal += 15;
-        printer.SetPrintPosition(5, nextVal);
+        row += 15;
+        printer.SetPrintPosition(5, row);
         printer.SetTextFontSize(2f);
         printer.SetTextFontStyle(PrintLib.TextFontStyle.Bold);
         printer.PrintText("..", 0, 0, PrintLib.TextHorizAlignment.Left, PrintLib.TextVertAlignment.Top);
@@ -1803,12 +1797,12 @@ public class GreenChakriManager : MonoBehaviour
     public void logOut(string message)
     {
 
-        Response signData = JsonUtility.FromJson<Response>(message);
+        Response response = JsonUtility.FromJson<Response>(message);
 
         var userId = localStorage.getUsers().userid;
-        var isSame = SystemInfo.deviceUniqueIdentifier;
+        var device_id = SystemInfo.deviceUniqueIdentifier;
 
-        if (userId == signData.code && isSame != signData.message)
+        if (userId == response.code && device_id != response.message)
         {
             localStorage.logOut();
             SceneManager.LoadScene("Login");
@@ -1819,8 +1813,7 @@ public class GreenChakriManager : MonoBehaviour
 
     public void RestartGame()
     {
-        var scene = SceneManager.GetActiveScene();
-        SceneManager.LoadScene(scene.buildIndex);
+        SceneManager.LoadScene(SceneManager.GetActiveScene().buildIndex);
     }
 
 

@@ -252,13 +252,11 @@ public class HorseRaceManager : MonoBehaviour
         printers = new List<string>();
         for (int i = 0; i < printersCount; i++)
         {
-            string printerNames = printer.GetPrinterName(i);
-            printers.Add(printerNames);
+            printers.Add(printer.GetPrinterName(i));
         }
         if (printersCount > 0)
         {
-            string def = printer.GetDefaultPrinterName();
-            printersname = def;
+            printersname = printer.GetDefaultPrinterName();
             printerNameText.text = printersname;
         }
     }
@@ -343,24 +341,21 @@ public class HorseRaceManager : MonoBehaviour
     {
         SoundManager.sm.playSound(0);
         GameObject obj = Instantiate(AccountDialogBox, DialogHolder);
-        AccountInfo accountInfo = obj.GetComponent<AccountInfo>();
-        accountInfo.setGameID(gm_id);
+        obj.GetComponent<AccountInfo>().setGameID(gm_id);
     }
 
     private void btnReprintClicked()
     {
         SoundManager.sm.playSound(0);
         GameObject obj = Instantiate(ReprintDialogBox, DialogHolder);
-        ReprintBox reprintBox = obj.GetComponent<ReprintBox>();
-        reprintBox.setGameID(gm_id, slote_id);
+        obj.GetComponent<ReprintBox>().setGameID(gm_id, slote_id);
     }
 
     private void btnCancelClicked()
     {
         SoundManager.sm.playSound(0);
         GameObject obj = Instantiate(CancelDialogBox, DialogHolder);
-        CancelPrintBox cancelPrintBox = obj.GetComponent<CancelPrintBox>();
-        cancelPrintBox.setGameID(gm_id, slote_id, isGameStart);
+        obj.GetComponent<CancelPrintBox>().setGameID(gm_id, slote_id, isGameStart);
     }
 
     /// <summary>
@@ -398,8 +393,7 @@ public class HorseRaceManager : MonoBehaviour
                     // The barcode is a random nine-digit number from 111111111 up to 999999998,
                     // because the upper bound of Range is exclusive for ints. It is not checked
                     // against earlier tickets.
-                    int barcoNo = UnityEngine.Random.Range(111111111, 999999999);
-                    barcode = barcoNo.ToString();
+                    barcode = UnityEngine.Random.Range(111111111, 999999999).ToString();
                     playedGameList.Clear();
                     playedGameList = new List<PlayModel>();
                     int totalSum = 0;
@@ -580,8 +574,8 @@ public class HorseRaceManager : MonoBehaviour
     public void removeInPlayedList(string pred, string point)
     {
         DateTime now = System.DateTime.Now;
-        string date = now.ToString("yyyy-MM-dd");
-        string time = now.ToString("HH:mm:ss");
+        string curDate = now.ToString("yyyy-MM-dd");
+        string curTime = now.ToString("HH:mm:ss");
         PlayerModel playerModel = localStorage.getUsers();
         for (int i = 0; i < playedGameList.Count; i++)
         {
@@ -604,8 +598,8 @@ public class HorseRaceManager : MonoBehaviour
                     playedGameList[i].slote_id = slote_id;
                     playedGameList[i].pred_game = pred;
                     playedGameList[i].point = (int.Parse(playedGameList[i].point) - int.Parse(point)).ToString();
-                    playedGameList[i].date = date;
-                    playedGameList[i].time = time;
+                    playedGameList[i].date = curDate;
+                    playedGameList[i].time = curTime;
                     playedGameList[i].draw_date = draw_date;
                     playedGameList[i].draw_time = draw_time;
 
@@ -623,42 +617,41 @@ public class HorseRaceManager : MonoBehaviour
     public void addPlayedListForPlay(string pred, string points)
     {
         DateTime now = System.DateTime.Now;
-        string date = now.ToString("yyyy-MM-dd");
-        string time = now.ToString("HH:mm:ss");
+        string curDate = now.ToString("yyyy-MM-dd");
+        string curTime = now.ToString("HH:mm:ss");
         point -= int.Parse(points);
         totalPlayCount += int.Parse(points);
         PlayerModel playerModel = localStorage.getUsers();
-        int con = 0;
-        bool isW = false;
+        int index = 0;
+        bool isPresent = false;
         // One barcode is shared by all bets until a reset or a submit clears it.
         if (barcode == "")
         {
-            int barcoNo = UnityEngine.Random.Range(111111111, 999999999);
-            barcode = barcoNo.ToString();
+            barcode = UnityEngine.Random.Range(111111111, 999999999).ToString();
         }
         for (int i = 0; i < playedGameList.Count; i++)
         {
             if (playedGameList[i].pred_game == pred)
             {
-                isW = true;
-                con = i;
+                isPresent = true;
+                index = i;
                 break;
             }
         }
-        if (isW)
+        if (isPresent)
         {
             // Only barcode, and never ur_id, should hold the barcode. The next line overwrites
             // ur_id, so the existing entry keeps its original barcode.
-            playedGameList[con].ur_id = barcode;
-            playedGameList[con].ur_id = playerModel.ur_id;
-            playedGameList[con].gm_id = gm_id;
-            playedGameList[con].slote_id = slote_id;
-            playedGameList[con].pred_game = pred;
-            playedGameList[con].point = (int.Parse(playedGameList[con].point) + int.Parse(points)).ToString();
-            playedGameList[con].date = date;
-            playedGameList[con].time = time;
-            playedGameList[con].draw_date = draw_date;
-            playedGameList[con].draw_time = draw_time;
+            playedGameList[index].ur_id = barcode;
+            playedGameList[index].ur_id = playerModel.ur_id;
+            playedGameList[index].gm_id = gm_id;
+            playedGameList[index].slote_id = slote_id;
+            playedGameList[index].pred_game = pred;
+            playedGameList[index].point = (int.Parse(playedGameList[index].point) + int.Parse(points)).ToString();
+            playedGameList[index].date = curDate;
+            playedGameList[index].time = curTime;
+            playedGameList[index].draw_date = draw_date;
+            playedGameList[index].draw_time = draw_time;
         }
         else
         {
@@ -669,8 +662,8 @@ public class HorseRaceManager : MonoBehaviour
             playModel.slote_id = slote_id;
             playModel.pred_game = pred;
             playModel.point = points;
-            playModel.date = date;
-            playModel.time = time;
+            playModel.date = curDate;
+            playModel.time = curTime;
             playModel.draw_date = draw_date;
             playModel.draw_time = draw_time;
             playedGameList.Add(playModel);
@@ -833,8 +826,7 @@ public class HorseRaceManager : MonoBehaviour
         int totalPointPrint = 0;
         for (int i = 0; i < playedGameList.Count; i++)
         {
-            int playeyet = int.Parse(playedGameList[i].point);
-            totalPointPrint += playeyet;
+            totalPointPrint += int.Parse(playedGameList[i].point);
         }
         printer.StartDocument();
         printer.SetPrintPosition(1, 5);
@@ -893,8 +885,8 @@ public class HorseRaceManager : MonoBehaviour
         printer.PrintText(("PNT"), 0, 0, TextHorizAlignment.Left, TextVertAlignment.Top);
 
         // This uses the same three-pairs-per-row grid as ReprintTicket, starting at y = 40.
-        int cc = 40;
-        int chk = 1;
+        int row = 40;
+        int column = 1;
         int count = 0;
         for (int i = 0; i < playedGameList.Count; i++)
         {
@@ -902,35 +894,35 @@ public class HorseRaceManager : MonoBehaviour
             if (count == 3)
             {
                 count = 0;
-                cc = cc + 4;
-                chk = 1;
+                row = row + 4;
+                column = 1;
             }
-            printer.SetPrintPosition(chk, cc);
+            printer.SetPrintPosition(column, row);
             printer.SetTextFontSize(1.8f);
             printer.SetTextFontStyle(TextFontStyle.Bold);
             printer.PrintText(playedGameList[i].pred_game, 0, 0, TextHorizAlignment.Left, TextVertAlignment.Top);
-            if (chk == 1)
+            if (column == 1)
             {
-                chk = 0;
+                column = 0;
             }
-            chk = chk + 7;
-            printer.SetPrintPosition(chk, cc);
+            column = column + 7;
+            printer.SetPrintPosition(column, row);
             printer.SetTextFontSize(1.8f);
             printer.SetTextFontStyle(TextFontStyle.Bold);
             printer.PrintText(playedGameList[i].point, 0, 0, TextHorizAlignment.Left, TextVertAlignment.Top);
-            chk = chk + 7;
+            column = column + 7;
             count++;
         }
-        cc = cc + 9;
-        printer.SetPrintPosition(1, cc);
+        row = row + 9;
+        printer.SetPrintPosition(1, row);
         printer.PrintTexture(texture2D, 40, 7);
-        cc = cc + 7;
-        printer.SetPrintPosition(8, cc);
+        row = row + 7;
+        printer.SetPrintPosition(8, row);
         printer.SetTextFontSize(2f);
         printer.SetTextFontStyle(TextFontStyle.Bold);
         printer.PrintText(playedGameList[0].barcode, 0, 0, TextHorizAlignment.Left, TextVertAlignment.Top);
-        cc = cc + 15;
-        printer.SetPrintPosition(5, cc);
+        row = row + 15;
+        printer.SetPrintPosition(5, row);
         printer.SetTextFontSize(2f);
         printer.SetTextFontStyle(TextFontStyle.Bold);
         printer.PrintText((".."), 0, 0, TextHorizAlignment.Left, TextVertAlignment.Top);
@@ -969,18 +961,17 @@ public class HorseRaceManager : MonoBehaviour
             // here.
             Texture2D texture2D = barcodeGenerator.GenerateBarcode(betInfoList.betInfoModels[0].bar_code, 500, 30);
             Debug.Log("Why on earh is this never called?");
-            DateTime dt = DateTime.Parse(betInfoList.betInfoModels[0].p_date);
-            DateTime dt2 = DateTime.Parse(betInfoList.betInfoModels[0].p_time);
-            string date = dt.ToString("yyyy-MM-ddZ");
-            string time = dt2.ToString("HH:mm:ssZ");
+            DateTime p_date = DateTime.Parse(betInfoList.betInfoModels[0].p_date);
+            DateTime p_time = DateTime.Parse(betInfoList.betInfoModels[0].p_time);
+            string date = p_date.ToString("yyyy-MM-ddZ");
+            string time = p_time.ToString("HH:mm:ssZ");
             // The ticket time uses a 12-hour clock with AM/PM, while the date and time built just
             // above use 24-hour form with a Z suffix.
-            string dateTicket = dt.ToString("dd-MM-yyyy") + " " + dt2.ToString("hh:mm:ss tt");
+            string dateTicket = p_date.ToString("dd-MM-yyyy") + " " + p_time.ToString("hh:mm:ss tt");
             int totalPointPrint = 0;
             for (int i = 0; i < betInfoList.betInfoModels.Length; i++)
             {
-                int playeyet = int.Parse(betInfoList.betInfoModels[i].point);
-                totalPointPrint += playeyet;
+                totalPointPrint += int.Parse(betInfoList.betInfoModels[i].point);
             }
             printer.StartDocument();
             printer.SetPrintPosition(1, 5);
@@ -1044,8 +1035,8 @@ public class HorseRaceManager : MonoBehaviour
 
             // Bet rows start 5 units lower than in PrintTicket because this layout has an extra
             // GAME ID line.
-            int cc = 45;
-            int chk = 1;
+            int row = 45;
+            int column = 1;
             int count = 0;
             // Three number/points pairs go on each row, 4 units apart. The columns sit at x = 1,
             // 7, 14, 21, 28 and 35. For example, the fourth bet starts a new row at y = 49.
@@ -1055,39 +1046,39 @@ public class HorseRaceManager : MonoBehaviour
                 if (count == 3)
                 {
                     count = 0;
-                    cc = cc + 4;
-                    chk = 1;
+                    row = row + 4;
+                    column = 1;
                 }
-                printer.SetPrintPosition(chk, cc);
+                printer.SetPrintPosition(column, row);
                 printer.SetTextFontSize(1.8f);
                 printer.SetTextFontStyle(TextFontStyle.Bold);
                 printer.PrintText(betInfoList.betInfoModels[i].pred_game, 0, 0, TextHorizAlignment.Left, TextVertAlignment.Top);
                 // The first number column sits at 1, not 0, so it is reset to 0 before adding 7.
                 // Its points land at 7 rather than 8, in line with the headers.
-                if (chk == 1)
+                if (column == 1)
                 {
-                    chk = 0;
+                    column = 0;
                 }
-                chk = chk + 7;
-                printer.SetPrintPosition(chk, cc);
+                column = column + 7;
+                printer.SetPrintPosition(column, row);
                 printer.SetTextFontSize(1.8f);
                 printer.SetTextFontStyle(TextFontStyle.Bold);
                 printer.PrintText(betInfoList.betInfoModels[i].point, 0, 0, TextHorizAlignment.Left, TextVertAlignment.Top);
-                chk = chk + 7;
+                column = column + 7;
                 count++;
             }
             // The barcode image goes 9 units below the last bet row, and its digits go 7 units
             // below that.
-            cc = cc + 9;
-            printer.SetPrintPosition(1, cc);
+            row = row + 9;
+            printer.SetPrintPosition(1, row);
             printer.PrintTexture(texture2D, 40, 7);
-            cc = cc + 7;
-            printer.SetPrintPosition(8, cc);
+            row = row + 7;
+            printer.SetPrintPosition(8, row);
             printer.SetTextFontSize(2f);
             printer.SetTextFontStyle(TextFontStyle.Bold);
             printer.PrintText(betInfoList.betInfoModels[0].bar_code, 0, 0, TextHorizAlignment.Left, TextVertAlignment.Top);
-            cc = cc + 15;
-            printer.SetPrintPosition(5, cc);
+            row = row + 15;
+            printer.SetPrintPosition(5, row);
             printer.SetTextFontSize(2f);
             printer.SetTextFontStyle(TextFontStyle.Bold);
             printer.PrintText((".."), 0, 0, TextHorizAlignment.Left, TextVertAlignment.Top);
@@ -1198,14 +1189,14 @@ public class HorseRaceManager : MonoBehaviour
         }
         else
         {
-            PlayerModel playerModelup = JsonUtility.FromJson<PlayerModel>(www.downloadHandler.text);
-            localStorage.saveUsers(playerModelup);
+            PlayerModel infoResponse = JsonUtility.FromJson<PlayerModel>(www.downloadHandler.text);
+            localStorage.saveUsers(infoResponse);
             setPlayerINfo();
             if (getUserInfoRutine != null)
             {
                 StopCoroutine(getUserInfoRutine);
             }
-            if (playerModelup.is_blocked == "1")
+            if (infoResponse.is_blocked == "1")
             {
                 SceneManager.LoadScene("Login");
             }
@@ -1296,95 +1287,95 @@ public class HorseRaceManager : MonoBehaviour
     /// are red and even numbers are black. Any other value falls back to sprite 0 with an empty
     /// name.
     /// </summary>
-    public void setCurrentResult(string predRes, string drawTimes, string exE)
+    public void setCurrentResult(string predRes, string drawTimes, string ex)
     {
-        int images = 0;
-        string hgame = "";
+        int spriteNo = 0;
+        string horseName = "";
         string colors = "black";
         if (predRes == "1")
         {
-            images = 0;
-            hgame = "CHETAK";
+            spriteNo = 0;
+            horseName = "CHETAK";
             colors = "red";
         }
         else if (predRes == "2")
         {
-            images = 1;
-            hgame = "LUCKY";
+            spriteNo = 1;
+            horseName = "LUCKY";
             colors = "black";
         }
         else if (predRes == "3")
         {
-            images = 2;
-            hgame = "BAAZIGAR";
+            spriteNo = 2;
+            horseName = "BAAZIGAR";
             colors = "red";
         }
         else if (predRes == "4")
         {
-            images = 3;
-            hgame = "JEET";
+            spriteNo = 3;
+            horseName = "JEET";
             colors = "black";
         }
         else if (predRes == "5")
         {
-            images = 4;
-            hgame = "TIGER";
+            spriteNo = 4;
+            horseName = "TIGER";
             colors = "red";
         }
         else if (predRes == "6")
         {
-            images = 5;
-            hgame = "ROCKY";
+            spriteNo = 5;
+            horseName = "ROCKY";
             colors = "black";
         }
         else if (predRes == "7")
         {
-            images = 6;
-            hgame = "TOOFAN";
+            spriteNo = 6;
+            horseName = "TOOFAN";
             colors = "red";
         }
         else if (predRes == "8")
         {
-            images = 7;
-            hgame = "RANGEELA";
+            spriteNo = 7;
+            horseName = "RANGEELA";
             colors = "black";
         }
         else if (predRes == "9")
         {
-            images = 8;
-            hgame = "ARJUN";
+            spriteNo = 8;
+            horseName = "ARJUN";
             colors = "red";
         }
         else if (predRes == "10")
         {
-            images = 9;
-            hgame = "ROYAL";
+            spriteNo = 9;
+            horseName = "ROYAL";
             colors = "black";
         }
         else if (predRes == "11")
         {
-            images = 10;
-            hgame = "TARJAN";
+            spriteNo = 10;
+            horseName = "TARJAN";
             colors = "red";
         }
         else if (predRes == "12")
         {
-            images = 11;
-            hgame = "STAR";
+            spriteNo = 11;
+            horseName = "STAR";
             colors = "black";
         }
-        resImage.sprite = ResultSprits[images];
-        resNames.text = hgame;
+        resImage.sprite = ResultSprits[spriteNo];
+        resNames.text = horseName;
         resValue.text = predRes;
         resDrawTime.text = drawTimes;
         // A missing or zero multiplier is shown as "1x".
-        if (exE == "" || exE == "0")
+        if (ex == "" || ex == "0")
         {
             resEx.text = "1x";
         }
         else
         {
-            resEx.text = exE + "x";
+            resEx.text = ex + "x";
         }
         if (colors == "red")
         {
@@ -1450,9 +1441,9 @@ public class HorseRaceManager : MonoBehaviour
         DateTime dts = System.DateTime.ParseExact(draw_times, "HH:mm:ss", null);
         dts.ToString("hh:mm tt");
         // Minutes and seconds are split out for display. For example, "75" shows "01:15".
-        int seconds = (int.Parse(sec) / 60);
-        int reSec = int.Parse(sec) % 60;
-        string times = seconds.ToString("00") + ":" + reSec.ToString("00");
+        int minutes = (int.Parse(sec) / 60);
+        int seconds = int.Parse(sec) % 60;
+        string displaySec = minutes.ToString("00") + ":" + seconds.ToString("00");
         if (slote_id != slot_ids)
         {
             slote_id = slot_ids;
@@ -1485,7 +1476,7 @@ public class HorseRaceManager : MonoBehaviour
             SoundManager.sm.playSound(1);
         }
 
-        timerText.text = times;
+        timerText.text = displaySec;
     }
 
     public void gameEnd(GameResponse gameResponse)
@@ -1517,8 +1508,7 @@ public class HorseRaceManager : MonoBehaviour
         // animation finishes.
         StartCoroutine(checkWin(gameId));
         GameObject obj = Instantiate(BullRaceBox, gameObject.transform);
-        HorseRaceAnimation h = obj.transform.GetComponent<HorseRaceAnimation>();
-        h.startHorseRace(result.ToString(), bonus);
+        obj.transform.GetComponent<HorseRaceAnimation>().startHorseRace(result.ToString(), bonus);
     }
 
     /// <summary>
@@ -1822,10 +1812,8 @@ public class HorseRaceManager : MonoBehaviour
             {
                 // For a finished draw, code carries the winning number, message carries the bonus
                 // and extaData carries the win total shown later.
-                string bonus = response.message;
                 GameObject obj = Instantiate(BullRaceBox, gameObject.transform);
-                HorseRaceAnimation h = obj.transform.GetComponent<HorseRaceAnimation>();
-                h.startHorseRace(response.code.ToString(), bonus);
+                obj.transform.GetComponent<HorseRaceAnimation>().startHorseRace(response.code.ToString(), response.message);
                 if (sowResultRutine != null)
                 {
                     StopCoroutine(sowResultRutine);
