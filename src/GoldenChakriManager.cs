@@ -242,18 +242,18 @@ public class GoldenChakriManager : MonoBehaviour
                         if (playVal != 0)
                         {
                             string cardName = playButtons[i].transform.GetComponent<GLNumButton>().cardName;
-                            PlayModel model = new PlayModel();
-                            model.barcode = barcode;
-                            model.ur_id = users.ur_id;
-                            model.gm_id = gm_id;
-                            model.slote_id = slote_id;
-                            model.pred_game = cardName;
-                            model.point = playVal.ToString();
-                            model.date = draw_date;
-                            model.time = draw_time;
-                            model.draw_date = draw_date;
-                            model.draw_time = draw_time;
-                            playedGameList.Add(model);
+                            PlayModel playModel = new PlayModel();
+                            playModel.barcode = barcode;
+                            playModel.ur_id = users.ur_id;
+                            playModel.gm_id = gm_id;
+                            playModel.slote_id = slote_id;
+                            playModel.pred_game = cardName;
+                            playModel.point = playVal.ToString();
+                            playModel.date = draw_date;
+                            playModel.time = draw_time;
+                            playModel.draw_date = draw_date;
+                            playModel.draw_time = draw_time;
+                            playedGameList.Add(playModel);
                             sPoints += playVal;
                         }
                     }
@@ -493,20 +493,20 @@ public class GoldenChakriManager : MonoBehaviour
     private void btnAccountClicked()
     {
         SoundManager.sm.playSound(0);
-        GameObject newObj = Instantiate(AccountDialogBox, DialogHolder);
-        newObj.GetComponent<AccountInfo>().setGameID(gm_id);
+        GameObject dialog = Instantiate(AccountDialogBox, DialogHolder);
+        dialog.GetComponent<AccountInfo>().setGameID(gm_id);
     }
     private void btnReprintClicked()
     {
         SoundManager.sm.playSound(0);
-        GameObject newObj = Instantiate(ReprintDialogBox, DialogHolder);
-        newObj.GetComponent<ReprintBox>().setGameID(gm_id,slote_id);
+        GameObject dialog = Instantiate(ReprintDialogBox, DialogHolder);
+        dialog.GetComponent<ReprintBox>().setGameID(gm_id,slote_id);
     }
     private void btnCancelClicked()
     {
         SoundManager.sm.playSound(0);
-        GameObject newObj = Instantiate(CancelDialogBox, DialogHolder);
-        newObj.GetComponent<CancelPrintBox>().setGameID(gm_id, slote_id,isGameStart);
+        GameObject dialog = Instantiate(CancelDialogBox, DialogHolder);
+        dialog.GetComponent<CancelPrintBox>().setGameID(gm_id, slote_id,isGameStart);
     }
     public void setPlayerINfo()
     {
@@ -633,18 +633,18 @@ public class GoldenChakriManager : MonoBehaviour
         }
         else
         {
-            PlayModel model = new PlayModel();
-            model.barcode = barcode;
-            model.ur_id = users.ur_id;
-            model.gm_id = gm_id;
-            model.slote_id = slote_id;
-            model.pred_game = pred;
-            model.point = points;
-            model.date = curDate;
-            model.time = curTime;
-            model.draw_date = draw_date;
-            model.draw_time = draw_time;
-            playedGameList.Add(model);
+            PlayModel playModel = new PlayModel();
+            playModel.barcode = barcode;
+            playModel.ur_id = users.ur_id;
+            playModel.gm_id = gm_id;
+            playModel.slote_id = slote_id;
+            playModel.pred_game = pred;
+            playModel.point = points;
+            playModel.date = curDate;
+            playModel.time = curTime;
+            playModel.draw_date = draw_date;
+            playModel.draw_time = draw_time;
+            playedGameList.Add(playModel);
         }
 
         balanceText.text = point.ToString();
@@ -987,16 +987,16 @@ public class GoldenChakriManager : MonoBehaviour
 
             for (int i = 0; i < game.gameResultData.Length; i++)
             {
-                GameObject newObj = Instantiate(ResBox, resultContainer.transform);
+                GameObject resBox = Instantiate(ResBox, resultContainer.transform);
                 // An empty ex shows as "X"; otherwise the multiplier is prefixed, so ex "2" shows
                 // "2X".
                 if (game.gameResultData[i].ex == "")
                 {
-                    newObj.transform.GetComponent<GLResBox>().setResult(game.gameResultData[i].result_no, "X", game.gameResultData[i].date_g);
+                    resBox.transform.GetComponent<GLResBox>().setResult(game.gameResultData[i].result_no, "X", game.gameResultData[i].date_g);
                 }
                 else
                 {
-                    newObj.transform.GetComponent<GLResBox>().setResult(game.gameResultData[i].result_no, game.gameResultData[i].ex + "X", game.gameResultData[i].date_g);
+                    resBox.transform.GetComponent<GLResBox>().setResult(game.gameResultData[i].result_no, game.gameResultData[i].ex + "X", game.gameResultData[i].date_g);
                 }
 
                 // isFirstTime is reset by gameStart. Only the first load after that snaps the
@@ -1047,14 +1047,14 @@ public class GoldenChakriManager : MonoBehaviour
 
             for (int i = 0; i < game.gameResultData.Length; i++)
             {
-                GameObject newObj = Instantiate(ResBox2, resultContainer2.transform);
+                GameObject resBox = Instantiate(ResBox2, resultContainer2.transform);
                 if (game.gameResultData[i].ex == "")
                 {
-                    newObj.transform.GetComponent<GLNResBox>().setResult(game.gameResultData[i].result_no, "X", game.gameResultData[i].date_g);
+                    resBox.transform.GetComponent<GLNResBox>().setResult(game.gameResultData[i].result_no, "X", game.gameResultData[i].date_g);
                 }
                 else
                 {
-                    newObj.transform.GetComponent<GLNResBox>().setResult(game.gameResultData[i].result_no, game.gameResultData[i].ex + "X", game.gameResultData[i].date_g);
+                    resBox.transform.GetComponent<GLNResBox>().setResult(game.gameResultData[i].result_no, game.gameResultData[i].ex + "X", game.gameResultData[i].date_g);
                 }
             }
 

@@ -282,19 +282,19 @@ public class GreenChakriManager : MonoBehaviour
                         {
                             string cardName = (playButtons[i].transform.GetComponent<NumButton>().cardName);
 
-                            PlayModel model = new PlayModel();
-                            model.barcode = barcode;
-                            model.ur_id = users.ur_id;
-                            model.gm_id = gm_id;
-                            model.slote_id = slote_id;
-                            model.pred_game = cardName;
-                            model.point = value.ToString();
-                            model.date = draw_date;
-                            model.time = draw_time;
-                            model.draw_date = draw_date;
-                            model.draw_time = draw_time;
+                            PlayModel playModel = new PlayModel();
+                            playModel.barcode = barcode;
+                            playModel.ur_id = users.ur_id;
+                            playModel.gm_id = gm_id;
+                            playModel.slote_id = slote_id;
+                            playModel.pred_game = cardName;
+                            playModel.point = value.ToString();
+                            playModel.date = draw_date;
+                            playModel.time = draw_time;
+                            playModel.draw_date = draw_date;
+                            playModel.draw_time = draw_time;
 
-                            playedGameList.Add(model);
+                            playedGameList.Add(playModel);
 
                             curPoint += value;
 
@@ -565,22 +565,22 @@ public class GreenChakriManager : MonoBehaviour
     void btnAccountClicked()
     {
         SoundManager.sm.playSound(0);
-        GameObject obj = Instantiate(AccountDialogBox, DialogHolder);
-        obj.GetComponent<AccountInfo>().setGameID(gm_id);
+        GameObject dialog = Instantiate(AccountDialogBox, DialogHolder);
+        dialog.GetComponent<AccountInfo>().setGameID(gm_id);
     }
 
     void btnReprintClicked()
     {
         SoundManager.sm.playSound(0);
-        GameObject obj = Instantiate(ReprintDialogBox, DialogHolder);
-        obj.GetComponent<ReprintBox>().setGameID(gm_id, slote_id);
+        GameObject dialog = Instantiate(ReprintDialogBox, DialogHolder);
+        dialog.GetComponent<ReprintBox>().setGameID(gm_id, slote_id);
     }
 
     void btnCancelClicked()
     {
         SoundManager.sm.playSound(0);
-        GameObject obj = Instantiate(CancelDialogBox, DialogHolder);
-        obj.GetComponent<CancelPrintBox>().setGameID(gm_id, slote_id, isGameStart);
+        GameObject dialog = Instantiate(CancelDialogBox, DialogHolder);
+        dialog.GetComponent<CancelPrintBox>().setGameID(gm_id, slote_id, isGameStart);
     }
 
     public void setPlayerINfo()
@@ -732,18 +732,18 @@ public class GreenChakriManager : MonoBehaviour
         }
         else
         {
-            PlayModel model = new PlayModel();
-            model.barcode = barcode;
-            model.ur_id = users.ur_id;
-            model.gm_id = gm_id;
-            model.slote_id = slote_id;
-            model.pred_game = pred;
-            model.point = points;
-            model.date = currDate;
-            model.time = currTime;
-            model.draw_date = draw_date;
-            model.draw_time = draw_time;
-            playedGameList.Add(model);
+            PlayModel playModel = new PlayModel();
+            playModel.barcode = barcode;
+            playModel.ur_id = users.ur_id;
+            playModel.gm_id = gm_id;
+            playModel.slote_id = slote_id;
+            playModel.pred_game = pred;
+            playModel.point = points;
+            playModel.date = currDate;
+            playModel.time = currTime;
+            playModel.draw_date = draw_date;
+            playModel.draw_time = draw_time;
+            playedGameList.Add(playModel);
 
         }
 
@@ -1033,14 +1033,14 @@ public class GreenChakriManager : MonoBehaviour
             for (int i = 0; i < gameResultModel.gameResultData.Length; i++)
             {
 
-                var obj = Instantiate(ResBox, resultContainer.transform);
+                var resBox = Instantiate(ResBox, resultContainer.transform);
                 if (gameResultModel.gameResultData[i].ex == "")
                 {
-                    obj.transform.GetComponent<GResBox>().setResult(gameResultModel.gameResultData[i].result_no, "X", gameResultModel.gameResultData[i].date_g);
+                    resBox.transform.GetComponent<GResBox>().setResult(gameResultModel.gameResultData[i].result_no, "X", gameResultModel.gameResultData[i].date_g);
                 }
                 else
                 {
-                    obj.transform.GetComponent<GResBox>().setResult(gameResultModel.gameResultData[i].result_no, gameResultModel.gameResultData[i].ex + "X", gameResultModel.gameResultData[i].date_g);
+                    resBox.transform.GetComponent<GResBox>().setResult(gameResultModel.gameResultData[i].result_no, gameResultModel.gameResultData[i].ex + "X", gameResultModel.gameResultData[i].date_g);
                 }
 
                 if (!isFirstTime)

@@ -340,22 +340,22 @@ public class HorseRaceManager : MonoBehaviour
     private void btnAccountClicked()
     {
         SoundManager.sm.playSound(0);
-        GameObject obj = Instantiate(AccountDialogBox, DialogHolder);
-        obj.GetComponent<AccountInfo>().setGameID(gm_id);
+        GameObject dialog = Instantiate(AccountDialogBox, DialogHolder);
+        dialog.GetComponent<AccountInfo>().setGameID(gm_id);
     }
 
     private void btnReprintClicked()
     {
         SoundManager.sm.playSound(0);
-        GameObject obj = Instantiate(ReprintDialogBox, DialogHolder);
-        obj.GetComponent<ReprintBox>().setGameID(gm_id, slote_id);
+        GameObject dialog = Instantiate(ReprintDialogBox, DialogHolder);
+        dialog.GetComponent<ReprintBox>().setGameID(gm_id, slote_id);
     }
 
     private void btnCancelClicked()
     {
         SoundManager.sm.playSound(0);
-        GameObject obj = Instantiate(CancelDialogBox, DialogHolder);
-        obj.GetComponent<CancelPrintBox>().setGameID(gm_id, slote_id, isGameStart);
+        GameObject dialog = Instantiate(CancelDialogBox, DialogHolder);
+        dialog.GetComponent<CancelPrintBox>().setGameID(gm_id, slote_id, isGameStart);
     }
 
     /// <summary>
@@ -1267,8 +1267,8 @@ public class HorseRaceManager : MonoBehaviour
             }
             for (int i = 0; i < gameResults.gameResultData.Length; i++)
             {
-                GameObject obj = Instantiate(ResBox, resultContainer.transform);
-                HResBox hResBox = obj.transform.GetComponent<HResBox>();
+                GameObject resBox = Instantiate(ResBox, resultContainer.transform);
+                HResBox hResBox = resBox.transform.GetComponent<HResBox>();
                 hResBox.setImage(gameResults.gameResultData[i].result_no, gameResults.gameResultData[i].date_g, gameResults.gameResultData[i].ex);
                 if (i == 0)
                 {

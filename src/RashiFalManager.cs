@@ -353,24 +353,24 @@ public class RashiFalManager : MonoBehaviour
     {
 
         SoundManager.sm.playSound(0);
-        GameObject obj = Instantiate(AccountDialogBox, DialogHolder);
-        obj.GetComponent<AccountInfo>().setGameID(gm_id);
+        GameObject dialog = Instantiate(AccountDialogBox, DialogHolder);
+        dialog.GetComponent<AccountInfo>().setGameID(gm_id);
     }
     private void btnReprintClicked()
     {
 
         SoundManager.sm.playSound(0);
-        GameObject obj = Instantiate(ReprintDialogBox, DialogHolder);
-        obj.GetComponent<ReprintBox>().setGameID(gm_id, slote_id);
+        GameObject dialog = Instantiate(ReprintDialogBox, DialogHolder);
+        dialog.GetComponent<ReprintBox>().setGameID(gm_id, slote_id);
     }
 
     private void btnCancelClicked()
     {
 
         SoundManager.sm.playSound(0);
-        GameObject obj = Instantiate(CancelDialogBox, DialogHolder);
+        GameObject dialog = Instantiate(CancelDialogBox, DialogHolder);
         // isGameStart is passed so the cancel dialog knows whether betting is still open.
-        obj.GetComponent<CancelPrintBox>().setGameID(gm_id, slote_id, isGameStart);
+        dialog.GetComponent<CancelPrintBox>().setGameID(gm_id, slote_id, isGameStart);
     }
 
     void btnResetClicked()
@@ -1436,9 +1436,9 @@ public class RashiFalManager : MonoBehaviour
             }
             for (int i = 0; i < gameResultModel.gameResultData.Length; i++)
             {
-                Transform transform = Instantiate(ResBox, resultContainer.transform).transform;
+                Transform resBox = Instantiate(ResBox, resultContainer.transform).transform;
 
-                transform.GetComponent<RsiResBox>().setResult(gameResultModel.gameResultData[i].date_g,
+                resBox.GetComponent<RsiResBox>().setResult(gameResultModel.gameResultData[i].date_g,
                                                               gameResultModel.gameResultData[i].result_no,
                                                               gameResultModel.gameResultData[i].ex,
                                                               i);

@@ -502,22 +502,22 @@ public class SoratManager : MonoBehaviour
     private void btnAccountClicked()
     {
         SoundManager.sm.playSound(0);
-        GameObject obj = Instantiate(AccountDialogBox, DialogHolder);
-        obj.GetComponent<AccountInfo>().setGameID(gm_id);
+        GameObject dialog = Instantiate(AccountDialogBox, DialogHolder);
+        dialog.GetComponent<AccountInfo>().setGameID(gm_id);
     }
 
     private void btnReprintClicked()
     {
         SoundManager.sm.playSound(0);
-        GameObject obj = Instantiate(ReprintDialogBox, DialogHolder);
-        obj.GetComponent<ReprintBox>().setGameID(gm_id, slote_id);
+        GameObject dialog = Instantiate(ReprintDialogBox, DialogHolder);
+        dialog.GetComponent<ReprintBox>().setGameID(gm_id, slote_id);
     }
 
     private void btnCancelClicked()
     {
         SoundManager.sm.playSound(0);
-        GameObject obj = Instantiate(CancelDialogBox, DialogHolder);
-        obj.GetComponent<CancelPrintBox>().setGameID(gm_id, slote_id, isGameStart);
+        GameObject dialog = Instantiate(CancelDialogBox, DialogHolder);
+        dialog.GetComponent<CancelPrintBox>().setGameID(gm_id, slote_id, isGameStart);
     }
 
     private void btnResetClicked()
@@ -814,7 +814,7 @@ public class SoratManager : MonoBehaviour
         }
         else
         {
-            PlayModel model = new PlayModel
+            PlayModel playModel = new PlayModel
             {
                 barcode = barcode,
                 ur_id = userInfo.ur_id,
@@ -827,7 +827,7 @@ public class SoratManager : MonoBehaviour
                 draw_date = draw_date,
                 draw_time = draw_time
             };
-            playedGameList.Add(model);
+            playedGameList.Add(playModel);
         }
         balanceText.text = point.ToString();
         resetCounter();
@@ -1360,8 +1360,8 @@ public class SoratManager : MonoBehaviour
         }
         for (int j = 0; j < gameResultModel.gameResultData.Length; j++)
         {
-            GameObject obj = Instantiate(ResBox, resultContainer.transform);
-            obj.transform.GetComponent<SoratResBox>().setResult(gameResultModel.gameResultData[j].date_g, gameResultModel.gameResultData[j].result_no, gameResultModel.gameResultData[j].ex, j);
+            GameObject resBox = Instantiate(ResBox, resultContainer.transform);
+            resBox.transform.GetComponent<SoratResBox>().setResult(gameResultModel.gameResultData[j].date_g, gameResultModel.gameResultData[j].result_no, gameResultModel.gameResultData[j].ex, j);
             // Only the newest result, the first element, drives the large result display.
             // result_no n uses sprite index n − 1.
             if (j == 0)
