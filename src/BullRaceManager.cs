@@ -987,11 +987,11 @@ public class BullRaceManager : MonoBehaviour
             Debug.Log("Why on earh is this never called?");
             // p_date and p_time are parsed with the current culture's DateTime.Parse, which throws
             // on text it cannot read.
-            DateTime time = DateTime.Parse(betInfoModelList.betInfoModels[0].p_date);
-            DateTime p_time = DateTime.Parse(betInfoModelList.betInfoModels[0].p_time);
-            string uploadDate = time.ToString("yyyy-MM-dd") + "Z";
-            string uplaodTime = p_time.ToString("HH:mm:ss") + "Z";
-            string printDate = time.ToString("dd-MM-yyyy") + " " + p_time.ToString("hh:mm:ss tt");
+            DateTime pDate = DateTime.Parse(betInfoModelList.betInfoModels[0].p_date);
+            DateTime pTime = DateTime.Parse(betInfoModelList.betInfoModels[0].p_time);
+            string uploadDate = pDate.ToString("yyyy-MM-dd") + "Z";
+            string uplaodTime = pTime.ToString("HH:mm:ss") + "Z";
+            string printDate = pDate.ToString("dd-MM-yyyy") + " " + pTime.ToString("hh:mm:ss tt");
             int total = 0;
 
             for (int i = 0; i < betInfoModelList.betInfoModels.Length; i++)

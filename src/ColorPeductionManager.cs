@@ -848,9 +848,9 @@ public class ColorPeductionManager : MonoBehaviour
             Debug.Log("Why on earh is this never called?");
             // The ticket time comes from the server's play date and time, not the local clock. The
             // first bet supplies barcode, slot and times for the whole ticket.
-            DateTime playDate = DateTime.Parse(betInfo.betInfoModels[0].p_date);
-            DateTime playTime = DateTime.Parse(betInfo.betInfoModels[0].p_time);
-            string ticketTime = playDate.ToString("dd-MM-yyyy") + " " + playTime.ToString("hh:mm:ss tt");
+            DateTime pDate = DateTime.Parse(betInfo.betInfoModels[0].p_date);
+            DateTime pTime = DateTime.Parse(betInfo.betInfoModels[0].p_time);
+            string ticketTime = pDate.ToString("dd-MM-yyyy") + " " + pTime.ToString("hh:mm:ss tt");
             int totalPoint = 0;
             int posY, posX, column;
             for (int i = 0; i < betInfo.betInfoModels.Length; i++)

@@ -1421,10 +1421,10 @@ public class GoldenChakriManager : MonoBehaviour
 
         // DateTime.Parse uses the current culture, so p_date and p_time must be in a format that
         // culture accepts. Otherwise it throws.
-        System.DateTime p_date = System.DateTime.Parse(betInfoList.betInfoModels[0].p_date);
-        System.DateTime p_time = System.DateTime.Parse(betInfoList.betInfoModels[0].p_time);
+        System.DateTime pDate = System.DateTime.Parse(betInfoList.betInfoModels[0].p_date);
+        System.DateTime pTime = System.DateTime.Parse(betInfoList.betInfoModels[0].p_time);
         // The ticket shows a 12-hour time with an AM/PM marker, taken from the server's p_time.
-        string ticketDatetime = p_date.ToString("dd-MM-yyyy") + " " + p_time.ToString("hh:mm:ss tt");
+        string ticketDatetime = pDate.ToString("dd-MM-yyyy") + " " + pTime.ToString("hh:mm:ss tt");
 
         int sumPoint = 0;
         for (int i = 0; i < betInfoList.betInfoModels.Length; i++)

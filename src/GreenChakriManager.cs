@@ -1496,11 +1496,11 @@ public class GreenChakriManager : MonoBehaviour
 
         Debug.Log("Why on earh is this never called?");
 
-        var p_date = System.DateTime.Parse(betInfoListModel.betInfoModels[0].p_date);
-        var p_time = System.DateTime.Parse(betInfoListModel.betInfoModels[0].p_time);
+        var pDate = System.DateTime.Parse(betInfoListModel.betInfoModels[0].p_date);
+        var pTime = System.DateTime.Parse(betInfoListModel.betInfoModels[0].p_time);
 
 
-        string ticketTime = p_date.ToString("dd-MM-yyyy") + " " + p_time.ToString("hh:mm:ss tt");
+        string ticketTime = pDate.ToString("dd-MM-yyyy") + " " + pTime.ToString("hh:mm:ss tt");
 
 
         int totalPoint = 0;

@@ -961,13 +961,13 @@ public class HorseRaceManager : MonoBehaviour
             // here.
             Texture2D texture2D = barcodeGenerator.GenerateBarcode(betInfoList.betInfoModels[0].bar_code, 500, 30);
             Debug.Log("Why on earh is this never called?");
-            DateTime p_date = DateTime.Parse(betInfoList.betInfoModels[0].p_date);
-            DateTime p_time = DateTime.Parse(betInfoList.betInfoModels[0].p_time);
-            string date = p_date.ToString("yyyy-MM-ddZ");
-            string time = p_time.ToString("HH:mm:ssZ");
+            DateTime pDate = DateTime.Parse(betInfoList.betInfoModels[0].p_date);
+            DateTime pTime = DateTime.Parse(betInfoList.betInfoModels[0].p_time);
+            string date = pDate.ToString("yyyy-MM-ddZ");
+            string time = pTime.ToString("HH:mm:ssZ");
             // The ticket time uses a 12-hour clock with AM/PM, while the date and time built just
             // above use 24-hour form with a Z suffix.
-            string dateTicket = p_date.ToString("dd-MM-yyyy") + " " + p_time.ToString("hh:mm:ss tt");
+            string dateTicket = pDate.ToString("dd-MM-yyyy") + " " + pTime.ToString("hh:mm:ss tt");
             int totalPointPrint = 0;
             for (int i = 0; i < betInfoList.betInfoModels.Length; i++)
             {
