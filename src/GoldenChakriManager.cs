@@ -728,10 +728,10 @@ public class GoldenChakriManager : MonoBehaviour
         } else
         {
             print(www.downloadHandler.text);
-            Response re = JsonUtility.FromJson<Response>(www.downloadHandler.text);
+            Response response = JsonUtility.FromJson<Response>(www.downloadHandler.text);
             // "waiting" means the draw has no result yet. The request is re-sent immediately, with
             // no delay between polls.
-            if (re.code == "waiting")
+            if (response.code == "waiting")
             {
                 StartCoroutine(getRewinRes(sl_id));
             }
@@ -743,7 +743,7 @@ public class GoldenChakriManager : MonoBehaviour
                 }
                 // re.code carries the drawn digit and re.extaData the multiplier code. Both are
                 // passed on to drive the wheel.
-                spingWheelAnimRutine = StartCoroutine(startWheelAnimSpin(re.code, re.extaData, sl_id));
+                spingWheelAnimRutine = StartCoroutine(startWheelAnimSpin(response.code, response.extaData, sl_id));
             }
         }
     }
@@ -926,9 +926,9 @@ public class GoldenChakriManager : MonoBehaviour
         else
         {
 
-            Response re = JsonUtility.FromJson<Response>(www.downloadHandler.text);
-            print("Win Text:- " + re.code);
-            totalWinText.text = re.code;
+            Response response = JsonUtility.FromJson<Response>(www.downloadHandler.text);
+            print("Win Text:- " + response.code);
+            totalWinText.text = response.code;
             if (getUserInfoRutine != null)
             {
                 StopCoroutine(getUserInfoRutine);
@@ -1241,8 +1241,8 @@ public class GoldenChakriManager : MonoBehaviour
             // On success, re.message is passed as the barcode, re.extaData as the slot and
             // re.extraInfo as the date. The printed ticket is rebuilt from the server's stored
             // record through getPrintInfo.
-            Response re = JsonUtility.FromJson<Response>(www.downloadHandler.text);
-            if (re.code == "success")
+            Response response = JsonUtility.FromJson<Response>(www.downloadHandler.text);
+            if (response.code == "success")
             {
                 // isGameStart is only restored on success, and only before the lock at 15 s. After
                 // a network error or a failed code it stays false until getDrawTime opens the next
@@ -1258,7 +1258,7 @@ public class GoldenChakriManager : MonoBehaviour
                 {
                     StopCoroutine(getPrintRutine);
                 }
-                getPrintRutine = StartCoroutine(getPrintInfo(re.message, re.extaData, re.extraInfo));
+                getPrintRutine = StartCoroutine(getPrintInfo(response.message, response.extaData, response.extraInfo));
                 if (getPlayGameRutine != null)
                 {
                     StopCoroutine(getPlayGameRutine);
@@ -1326,8 +1326,8 @@ public class GoldenChakriManager : MonoBehaviour
         }
         else
         {
-            Response re = JsonUtility.FromJson<Response>(www.downloadHandler.text);
-            if (re.code == "success")
+            Response response = JsonUtility.FromJson<Response>(www.downloadHandler.text);
+            if (response.code == "success")
             {
                 // After a successful claim, the win total is zeroed and the balance is re-fetched
                 // from the server.
@@ -1356,45 +1356,45 @@ public class GoldenChakriManager : MonoBehaviour
         else
         {
             
-            Response re = JsonUtility.FromJson<Response>(www.downloadHandler.text);
+            Response response = JsonUtility.FromJson<Response>(www.downloadHandler.text);
             barcodeInput.text = "";
             string message = "";
             // A code outside these six leaves the message empty.
-            if (re.code == "success")
+            if (response.code == "success")
             {
                 totalWinText.text = "0";
                 sgetUserInfo();
-                message = "Wining Point : " + re.message;
+                message = "Wining Point : " + response.message;
             }
-            else if (re.code == "exist")
+            else if (response.code == "exist")
             {
                 message = "Barcode Already Claimed";
             }
-            else if (re.code == "invalid")
+            else if (response.code == "invalid")
             {
                 message = "Invalid Barcode.. try another";
             }
-            else if (re.code == "waiting")
+            else if (response.code == "waiting")
             {
                 message = "Waiting For Result";
             }
-             else if (re.code == "loss")
+             else if (response.code == "loss")
             {
                 message = "Better luck Next time..";
             }
-             else if (re.code == "cancel")
+             else if (response.code == "cancel")
             {
                 message = "Ticket Cancel";
             }
             // A win uses the Win popup. Any other outcome uses the Claim popup, with re.message as
             // the prize and re.extaData as the date.
-            if (re.code == "success")
+            if (response.code == "success")
             {
                 openPopup("Win", message, "", "");
             }
             else
             {
-                openPopup("Claim", message,re.message,re.extaData);
+                openPopup("Claim", message,response.message,response.extaData);
             }
 
         }
@@ -1696,7 +1696,7 @@ public class GoldenChakriManager : MonoBehaviour
 
     public void logOut(string message)
     {
-        Response re = JsonUtility.FromJson<Response>(message);
+        Response response = JsonUtility.FromJson<Response>(message);
         PlayerModel user = localStorage.getUsers();
 
         string s_userId = user.userid;
@@ -1704,7 +1704,7 @@ public class GoldenChakriManager : MonoBehaviour
 
         // The message carries a user id in code and a device id in message. Only a message for
         // this user from a different device sends the terminal to Login.
-        if (s_userId == re.code && s_deviceId != re.message)
+        if (s_userId == response.code && s_deviceId != response.message)
         {
             SceneManager.LoadScene("Login");
         }
@@ -1751,9 +1751,9 @@ public class GoldenChakriManager : MonoBehaviour
         }
         else
         {
-            Response res= JsonUtility.FromJson<Response>(www.downloadHandler.text);
+            Response response= JsonUtility.FromJson<Response>(www.downloadHandler.text);
             // The server's code becomes the required claim barcode length.
-            barcodelen = res.code;
+            barcodelen = response.code;
             if (getBarcodeLenRutine != null)
             {
                 StopCoroutine(getBarcodeLenRutine);

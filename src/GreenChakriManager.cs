@@ -841,9 +841,9 @@ public class GreenChakriManager : MonoBehaviour
         else
         {
 
-            Response res = JsonUtility.FromJson<Response>(www.downloadHandler.text);
+            Response response = JsonUtility.FromJson<Response>(www.downloadHandler.text);
 
-            barcodelen = res.code;
+            barcodelen = response.code;
 
             StopCoroutine(getBarcodeLenRutine);
         }
@@ -870,9 +870,9 @@ public class GreenChakriManager : MonoBehaviour
         else
         {
             print(www.downloadHandler.text);
-            Response res = JsonUtility.FromJson<Response>(www.downloadHandler.text);
+            Response response = JsonUtility.FromJson<Response>(www.downloadHandler.text);
 
-            if (res.code == "waiting")
+            if (response.code == "waiting")
             {
                 StartCoroutine(getRewinRes(sl_id));
             }
@@ -883,7 +883,7 @@ public class GreenChakriManager : MonoBehaviour
                     StopCoroutine(spingWheelAnimRutine);
                 }
 
-                spingWheelAnimRutine = StartCoroutine(startWheelAnimSpin(res.code, res.extaData, sl_id));
+                spingWheelAnimRutine = StartCoroutine(startWheelAnimSpin(response.code, response.extaData, sl_id));
 
 
             }
@@ -1260,9 +1260,9 @@ public class GreenChakriManager : MonoBehaviour
         else
         {
             Debug.Log(www.downloadHandler.text);
-            Response res = JsonUtility.FromJson<Response>(www.downloadHandler.text);
+            Response response = JsonUtility.FromJson<Response>(www.downloadHandler.text);
 
-            if (res.code == "success")
+            if (response.code == "success")
             {
 
                 isGameStart = remain_sec > 14;
@@ -1279,7 +1279,7 @@ public class GreenChakriManager : MonoBehaviour
                     StopCoroutine(getPrintRutine);
                 }
 
-                getPrintRutine = StartCoroutine(getPrintInfo(res.message, res.extaData, res.extraInfo));
+                getPrintRutine = StartCoroutine(getPrintInfo(response.message, response.extaData, response.extraInfo));
 
                 if (getPlayGameRutine != null)
                 {
@@ -1361,8 +1361,8 @@ public class GreenChakriManager : MonoBehaviour
         else
         {
 
-            Response res = JsonUtility.FromJson<Response>(www.downloadHandler.text);
-            if (res.code == "success")
+            Response response = JsonUtility.FromJson<Response>(www.downloadHandler.text);
+            if (response.code == "success")
             {
                 totalWinText.text = "0";
                 if (getUserInfoRutine != null)
@@ -1396,47 +1396,47 @@ public class GreenChakriManager : MonoBehaviour
         else
         {
 
-            Response res = JsonUtility.FromJson<Response>(www.downloadHandler.text);
+            Response response = JsonUtility.FromJson<Response>(www.downloadHandler.text);
             barcodeInput.text = "";
 
             string message = "";
 
-            if (res.code == "success")
+            if (response.code == "success")
             {
                 totalWinText.text = "0";
                 sgetUserInfo();
 
-                message = "Wining Point : " + res.message;
+                message = "Wining Point : " + response.message;
 
             }
-            else if (res.code == "exist")
+            else if (response.code == "exist")
             {
                 message = "Barcode Already Claimed";
             }
-            else if (res.code == "invalid")
+            else if (response.code == "invalid")
             {
                 message = "Invalid Barcode.. try another";
             }
-            else if (res.code == "waiting")
+            else if (response.code == "waiting")
             {
                 message = "Waiting For Result";
             }
-            else if (res.code == "loss")
+            else if (response.code == "loss")
             {
                 message = "Better luck Next time..";
             }
-            else if (res.code == "cancel")
+            else if (response.code == "cancel")
             {
                 message = "Ticket Cancel";
             }
 
-            if (res.code == "success")
+            if (response.code == "success")
             {
                 openPopup("Win", message, "", "");
             }
             else
             {
-                openPopup("Claim", message, res.message, res.extaData);
+                openPopup("Claim", message, response.message, response.extaData);
             }
 
 
@@ -1461,9 +1461,9 @@ public class GreenChakriManager : MonoBehaviour
         }
         else
         {
-            Response res = JsonUtility.FromJson<Response>(www.downloadHandler.text);
-            print("Win Text:- " + res.code);
-            totalWinText.text = (res.code);
+            Response response = JsonUtility.FromJson<Response>(www.downloadHandler.text);
+            print("Win Text:- " + response.code);
+            totalWinText.text = (response.code);
 
             if (getUserInfoRutine != null)
             {

@@ -1216,9 +1216,9 @@ public class HorseRaceManager : MonoBehaviour
         }
         else
         {
-            Response playerPlayTime = JsonUtility.FromJson<Response>(www.downloadHandler.text);
+            Response response = JsonUtility.FromJson<Response>(www.downloadHandler.text);
             // The play time arrives in the code field and must parse as an integer.
-            gamePlayTimer = int.Parse(playerPlayTime.code);
+            gamePlayTimer = int.Parse(response.code);
         }
     }
 

@@ -1700,12 +1700,12 @@ public class RashiFalManager : MonoBehaviour
 
     public void logOut(string message)
     {
-        Response res = JsonUtility.FromJson<Response>(message);
+        Response response = JsonUtility.FromJson<Response>(message);
         string userid = localStorage.getUsers().userid;
         string deviceId = SystemInfo.deviceUniqueIdentifier;
         // The server message carries a user id in code and a device id in message. This device
         // logs out only when the same user is signed in on a different device.
-        if (userid == res.code && deviceId != res.message)
+        if (userid == response.code && deviceId != response.message)
         {
             localStorage.logOut();
             SceneManager.LoadScene("Login");
