@@ -852,8 +852,7 @@ public class RashiFalManager : MonoBehaviour
         int total = 0;
         for (int i = 0; i < playedGameList.Count; i++)
         {
-            int val = int.Parse(playedGameList[i].point);
-            total += val;
+            total += int.Parse(playedGameList[i].point);
         }
 
         printer.StartDocument();
@@ -1070,8 +1069,7 @@ public class RashiFalManager : MonoBehaviour
             int total = 0;
             for (int i = 0; i < printModelList.betInfoModels.Length; i++)
             {
-                int val = int.Parse(printModelList.betInfoModels[i].point);
-                total += val;
+                total += int.Parse(printModelList.betInfoModels[i].point);
             }
 
             printer.StartDocument();

@@ -963,8 +963,7 @@ public class SoratManager : MonoBehaviour
         int total = 0;
         for (int i = 0; i < playedGameList.Count; i++)
         {
-            int val = int.Parse(playedGameList[i].point);
-            total += val;
+            total += int.Parse(playedGameList[i].point);
         }
         printer.StartDocument();
         printer.SetPrintPosition(1f, 5f);
@@ -1104,8 +1103,7 @@ public class SoratManager : MonoBehaviour
             int total = 0;
             for (int i = 0; i < betInfoModelList.betInfoModels.Length; i++)
             {
-                int val = int.Parse(betInfoModelList.betInfoModels[i].point);
-                total += val;
+                total += int.Parse(betInfoModelList.betInfoModels[i].point);
             }
             printer.StartDocument();
             printer.SetPrintPosition(1f, 5f);
