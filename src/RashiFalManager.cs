@@ -1617,7 +1617,7 @@ public class RashiFalManager : MonoBehaviour
         spinScrollRutine = StartCoroutine(resultScrollAnimation(int.Parse(gameResultResponse.result_no), res_ex, sl_id));
     }
 
-    IEnumerator resultScrollAnimation(int ress, int exs , string sl_id)
+    IEnumerator resultScrollAnimation(int resultNumber, int multiplier , string sl_id)
     {
         SoundManager.sm.playSound(16);
         spinWheelAnim.SetActive(true);
@@ -1627,51 +1627,51 @@ public class RashiFalManager : MonoBehaviour
         // "zero".
         string animBoolName = "zero";
 
-        if (ress==1)
+        if (resultNumber==1)
         {
             animBoolName = "one";
         }
-        else if (ress == 2)
+        else if (resultNumber == 2)
         {
             animBoolName = "two";
         }
-        else if (ress == 3)
+        else if (resultNumber == 3)
         {
             animBoolName = "three";
         }
-        else if (ress == 4)
+        else if (resultNumber == 4)
         {
             animBoolName = "four";
         }
-        else if (ress == 5)
+        else if (resultNumber == 5)
         {
             animBoolName = "five";
         }
-        else if (ress == 6)
+        else if (resultNumber == 6)
         {
             animBoolName = "six";
         }
-        else if (ress == 7)
+        else if (resultNumber == 7)
         {
             animBoolName = "seven";
         }
-        else if (ress == 8)
+        else if (resultNumber == 8)
         {
             animBoolName = "eight";
         }
-        else if (ress == 9)
+        else if (resultNumber == 9)
         {
             animBoolName = "nine";
         }
-        else if (ress == 10)
+        else if (resultNumber == 10)
         {
             animBoolName = "ten";
         }
-        else if (ress == 11)
+        else if (resultNumber == 11)
         {
             animBoolName = "eleven";
         }
-        else if (ress == 12)
+        else if (resultNumber == 12)
         {
             animBoolName = "twelve";
         }
@@ -1684,7 +1684,7 @@ public class RashiFalManager : MonoBehaviour
         // delay is timed against this.
         yield return new WaitForSeconds(8f);
         
-        float angle = float.Parse(spinAngleList[ress - 1]);
+        float angle = float.Parse(spinAngleList[resultNumber - 1]);
         spinWheel.transform.DORotate(new Vector3(0f, 0f, angle), 0f, RotateMode.Fast);
         spinWheelAnim.SetActive(false);
         arrowAnim.SetActive(false);

@@ -1511,11 +1511,11 @@ public class SoratManager : MonoBehaviour
     }
 
     /// <summary>
-    /// ress and exs are 1-based. ress must be between 1 and the number of result sprites, and exs
-    /// between 1 and the number of multiplier sprites. Example: result 5 at 2x uses resImageList[4]
+    /// resultNumber and multiplier are 1-based. resultNumber must be between 1 and the number of
+    /// result sprites, and multiplier between 1 and the number of multiplier sprites. Example: result 5 at 2x uses resImageList[4]
     /// and exImageList[1] and shows "2X".
     /// </summary>
-    private IEnumerator resultScrollAnimation(int ress, int exs, string sl_id)
+    private IEnumerator resultScrollAnimation(int resultNumber, int multiplier, string sl_id)
     {
         isWheelRun = true;
         resScollImage.SetActive(value: true);
@@ -1526,15 +1526,15 @@ public class SoratManager : MonoBehaviour
         yield return new WaitForSeconds(0.5f);
         // The final sprites are set under the still-visible scrolling overlays, 0.5 s in. The
         // result is only revealed after the further 8 s wait.
-        resImage.sprite = resImageList[ress - 1];
-        numImage.sprite = numImageList[ress - 1];
-        exImage.sprite = exImageList[exs - 1];
+        resImage.sprite = resImageList[resultNumber - 1];
+        numImage.sprite = numImageList[resultNumber - 1];
+        exImage.sprite = exImageList[multiplier - 1];
         yield return new WaitForSeconds(8f);
         isWheelRun = false;
         FinalResBox.SetActive(value: true);
-        resImg.sprite = resImagesList[ress - 1];
-        res.text = ress.ToString();
-        resType.text = exs + "X";
+        resImg.sprite = resImagesList[resultNumber - 1];
+        res.text = resultNumber.ToString();
+        resType.text = multiplier + "X";
         resScollImage.SetActive(value: false);
         numScollImage.SetActive(value: false);
         exScollImage.SetActive(value: false);
