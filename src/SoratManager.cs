@@ -1492,22 +1492,22 @@ public class SoratManager : MonoBehaviour
         {
             bonus = "";
         }
-        int exs = 1;
+        int multiplier = 1;
         // An empty or "0" multiplier is treated as 1x. bonus stays empty for "0", so no bonus is
         // recorded.
         if (gameResultResponse.ex == "" || gameResultResponse.ex == "0")
         {
-            exs = 1;
+            multiplier = 1;
         }
         else
         {
-            exs = int.Parse(gameResultResponse.ex);
+            multiplier = int.Parse(gameResultResponse.ex);
         }
         if (spinScrollRutine != null)
         {
             StopCoroutine(spinScrollRutine);
         }
-        spinScrollRutine = StartCoroutine(resultScrollAnimation(int.Parse(gameResultResponse.result_no), exs, slote_id));
+        spinScrollRutine = StartCoroutine(resultScrollAnimation(int.Parse(gameResultResponse.result_no), multiplier, slote_id));
     }
 
     /// <summary>
@@ -1829,9 +1829,9 @@ public class SoratManager : MonoBehaviour
             StartCoroutine(getRewinRes(sl_id));
             yield break;
         }
-        int exs = 1;
-        exs = ((!(response.message == "") && !(response.message == "0")) ? int.Parse(response.message) : 1);
-        spinScrollRutine = StartCoroutine(resultScrollAnimation(int.Parse(response.code), exs, sl_id));
+        int multiplier = 1;
+        multiplier = ((!(response.message == "") && !(response.message == "0")) ? int.Parse(response.message) : 1);
+        spinScrollRutine = StartCoroutine(resultScrollAnimation(int.Parse(response.code), multiplier, sl_id));
         if (sowResultRutine != null)
         {
             StopCoroutine(sowResultRutine);
