@@ -1830,7 +1830,7 @@ public class SoratManager : MonoBehaviour
             yield break;
         }
         int multiplier = 1;
-        multiplier = ((!(response.message == "") && !(response.message == "0")) ? int.Parse(response.message) : 1);
+        multiplier = (response.message != "" && response.message != "0") ? int.Parse(response.message) : 1;
         spinScrollRutine = StartCoroutine(resultScrollAnimation(int.Parse(response.code), multiplier, sl_id));
         if (sowResultRutine != null)
         {
