@@ -235,7 +235,7 @@ public class GoldenChakriManager : MonoBehaviour
                     playedGameList.Clear();
                     playedGameList = new List<PlayModel>();
                     int sPoints = 0;
-                    PlayerModel users =  localStorage.getUsers();
+                    PlayerModel userInfo =  localStorage.getUsers();
                     for (int i = 0; i < playButtons.Length; i++)
                     {
                         var playVal = playButtons[i].transform.GetComponent<GLNumButton>().playValue;
@@ -244,7 +244,7 @@ public class GoldenChakriManager : MonoBehaviour
                             string cardName = playButtons[i].transform.GetComponent<GLNumButton>().cardName;
                             PlayModel playModel = new PlayModel();
                             playModel.barcode = barcode;
-                            playModel.ur_id = users.ur_id;
+                            playModel.ur_id = userInfo.ur_id;
                             playModel.gm_id = gm_id;
                             playModel.slote_id = slote_id;
                             playModel.pred_game = cardName;
@@ -303,7 +303,7 @@ public class GoldenChakriManager : MonoBehaviour
 
     public void PrintTicket()
     {
-        PlayerModel users = localStorage.getUsers();
+        PlayerModel userInfo = localStorage.getUsers();
         BarcodeGenerator barcodeGenerator = new BarcodeGenerator();
         // The bets must be non-empty, since index 0 supplies the barcode. The texture is generated
         // at 500×30 and printed at 40×7 printer units.
@@ -339,7 +339,7 @@ public class GoldenChakriManager : MonoBehaviour
         printer.SetPrintPosition(1, 13);
         printer.SetTextFontSize(1.8f);
         printer.SetTextFontStyle(TextFontStyle.Regular);
-        printer.PrintText("PLAYER ID :" + users.userid, 0, 0, TextHorizAlignment.Left, TextVertAlignment.Top);
+        printer.PrintText("PLAYER ID :" + userInfo.userid, 0, 0, TextHorizAlignment.Left, TextVertAlignment.Top);
         printer.SetPrintPosition(1, 17);
         printer.SetTextFontSize(1.8f);
         printer.SetTextFontStyle(TextFontStyle.Regular);
@@ -514,10 +514,10 @@ public class GoldenChakriManager : MonoBehaviour
         System.DateTime cur = System.DateTime.Now;
         // draw_date is the terminal's local date in dd-MM-yyyy, not a value from the server.
         draw_date = cur.ToString("dd-MM-yyyy");
-        PlayerModel users = localStorage.getUsers();
-        balanceText.text = users.point;
+        PlayerModel userInfo = localStorage.getUsers();
+        balanceText.text = userInfo.point;
         // int.Parse throws if the stored point is not numeric.
-        point = int.Parse(users.point);
+        point = int.Parse(userInfo.point);
     }
 
     public void nowRemovePlayGame(int value, string pred)
@@ -553,7 +553,7 @@ public class GoldenChakriManager : MonoBehaviour
         string curDate = now.ToString("yyyy-MM-dd");
         string curTime = now.ToString("HH:mm:ss");
 
-        PlayerModel users = localStorage.getUsers();
+        PlayerModel userInfo = localStorage.getUsers();
 
         for (int i = 0; i < playedGameList.Count; i++)
         {
@@ -568,7 +568,7 @@ public class GoldenChakriManager : MonoBehaviour
                 else
                 {
                     playedGameList[i].barcode = barcode;
-                    playedGameList[i].ur_id = users.ur_id;
+                    playedGameList[i].ur_id = userInfo.ur_id;
                     playedGameList[i].gm_id = gm_id;
                     playedGameList[i].slote_id = slote_id;
                     playedGameList[i].pred_game = pred;
@@ -594,7 +594,7 @@ public class GoldenChakriManager : MonoBehaviour
         point -= int.Parse(points);
         totalPlayCount += int.Parse(points);
 
-        PlayerModel users = localStorage.getUsers();
+        PlayerModel userInfo = localStorage.getUsers();
         int findIndex = 0;
         bool isPresent = false;
 
@@ -621,7 +621,7 @@ public class GoldenChakriManager : MonoBehaviour
         if (isPresent)
         {
             playedGameList[findIndex].barcode = barcode;
-            playedGameList[findIndex].ur_id = users.ur_id;
+            playedGameList[findIndex].ur_id = userInfo.ur_id;
             playedGameList[findIndex].gm_id = gm_id;
             playedGameList[findIndex].slote_id = slote_id;
             playedGameList[findIndex].pred_game = pred;
@@ -635,7 +635,7 @@ public class GoldenChakriManager : MonoBehaviour
         {
             PlayModel playModel = new PlayModel();
             playModel.barcode = barcode;
-            playModel.ur_id = users.ur_id;
+            playModel.ur_id = userInfo.ur_id;
             playModel.gm_id = gm_id;
             playModel.slote_id = slote_id;
             playModel.pred_game = pred;
@@ -681,8 +681,8 @@ public class GoldenChakriManager : MonoBehaviour
         variables = new Variables();
         wWWForm = new WWWForm();
         localStorage = new LocalStorage();
-        PlayerModel users = localStorage.getUsers();
-        wWWForm.AddField("userid", users.userid);
+        PlayerModel userInfo = localStorage.getUsers();
+        wWWForm.AddField("userid", userInfo.userid);
         UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getUserByUserid/", wWWForm);
         yield return www.SendWebRequest();
         if (www.error != null)
@@ -715,9 +715,9 @@ public class GoldenChakriManager : MonoBehaviour
 
     private IEnumerator getRewinRes(string sl_id)
     {
-        PlayerModel users = localStorage.getUsers();
+        PlayerModel userInfo = localStorage.getUsers();
         wWWForm = new WWWForm();
-        wWWForm.AddField("ur_id", users.ur_id);
+        wWWForm.AddField("ur_id", userInfo.ur_id);
         wWWForm.AddField("gm_id", gm_id);
         wWWForm.AddField("slote_id", sl_id);
         UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getRewinRes/", wWWForm);
@@ -912,9 +912,9 @@ public class GoldenChakriManager : MonoBehaviour
 
     private IEnumerator checkWin(string sl_id)
     {
-        PlayerModel users = localStorage.getUsers();
+        PlayerModel userInfo = localStorage.getUsers();
         wWWForm = new WWWForm();
-        wWWForm.AddField("ur_id", users.ur_id);
+        wWWForm.AddField("ur_id", userInfo.ur_id);
         wWWForm.AddField("gm_id", gm_id);
         wWWForm.AddField("slote_id", sl_id);
         UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "checkWin/", wWWForm);
@@ -1276,13 +1276,13 @@ public class GoldenChakriManager : MonoBehaviour
     public Coroutine getPrintRutine;
     private IEnumerator getPrintInfo(string bar_codes, string slote_ids, string p_dates)
     {
-        PlayerModel users = localStorage.getUsers();
+        PlayerModel userInfo = localStorage.getUsers();
         wWWForm = new WWWForm();
         wWWForm.AddField("gm_id", gm_id);
         wWWForm.AddField("bar_code", bar_codes);
         wWWForm.AddField("slote_id", slote_ids);
         wWWForm.AddField("p_date", p_dates);
-        wWWForm.AddField("ur_id", users.ur_id);
+        wWWForm.AddField("ur_id", userInfo.ur_id);
         UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getDrawRePrint/", wWWForm);
         yield return www.SendWebRequest();
         if (www.error != null)
@@ -1314,10 +1314,10 @@ public class GoldenChakriManager : MonoBehaviour
 
     private IEnumerator drawAllClaim()
     {
-        PlayerModel users = localStorage.getUsers();
+        PlayerModel userInfo = localStorage.getUsers();
         wWWForm = new WWWForm();
         wWWForm.AddField("gm_id", gm_id);
-        wWWForm.AddField("ur_id", users.ur_id);
+        wWWForm.AddField("ur_id", userInfo.ur_id);
         UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "drawClaimAll/", wWWForm);
         yield return www.SendWebRequest();
         if (www.error != null)
@@ -1343,10 +1343,10 @@ public class GoldenChakriManager : MonoBehaviour
     }
     private IEnumerator drawClaim()
     {
-        PlayerModel users = localStorage.getUsers();
+        PlayerModel userInfo = localStorage.getUsers();
         wWWForm = new WWWForm();
         wWWForm.AddField("bar_code", barcodeInput.text);
-        wWWForm.AddField("ur_id", users.ur_id);
+        wWWForm.AddField("ur_id", userInfo.ur_id);
         UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "drawClaim/", wWWForm); 
         yield return www.SendWebRequest();
         if (www.error != null)
@@ -1413,7 +1413,7 @@ public class GoldenChakriManager : MonoBehaviour
         // betInfoModels field. The first record supplies the barcode, slot and dates, so the
         // response must hold at least one record.
         betInfoModelList betInfoList = JsonUtility.FromJson<betInfoModelList>("{\"betInfoModels\":" + printData + "}");
-        PlayerModel users = localStorage.getUsers();
+        PlayerModel userInfo = localStorage.getUsers();
 
         BarcodeGenerator barcodeGenerator = new BarcodeGenerator();
         Texture2D barcodePrint = barcodeGenerator.GenerateBarcode(betInfoList.betInfoModels[0].bar_code, 500, 30);
@@ -1446,7 +1446,7 @@ public class GoldenChakriManager : MonoBehaviour
         printer.SetPrintPosition(1, 13);
         printer.SetTextFontSize(1.8f);
         printer.SetTextFontStyle(TextFontStyle.Regular);
-        printer.PrintText("PLAYER ID :" + users.userid, 0, 0, TextHorizAlignment.Left, TextVertAlignment.Top);
+        printer.PrintText("PLAYER ID :" + userInfo.userid, 0, 0, TextHorizAlignment.Left, TextVertAlignment.Top);
         printer.SetPrintPosition(1, 17);
         printer.SetTextFontSize(1.8f);
         printer.SetTextFontStyle(TextFontStyle.Regular);
@@ -1561,7 +1561,7 @@ public class GoldenChakriManager : MonoBehaviour
 
     public void TotalPrintTicket(string dateFrom, string dateTo, string totalPlay,string totalWin, string comm,string net,string netTotal)
     {
-        PlayerModel users = localStorage.getUsers();
+        PlayerModel userInfo = localStorage.getUsers();
 
         printer.StartDocument();
         printer.SetPrintPosition(1, 5);
@@ -1585,7 +1585,7 @@ public class GoldenChakriManager : MonoBehaviour
         printer.SetPrintPosition(1, 17);
         printer.SetTextFontSize(1.8f);
         printer.SetTextFontStyle(TextFontStyle.Regular);
-        printer.PrintText("PLAYER ID :" + users.userid, 0, 0, TextHorizAlignment.Left, TextVertAlignment.Top);
+        printer.PrintText("PLAYER ID :" + userInfo.userid, 0, 0, TextHorizAlignment.Left, TextVertAlignment.Top);
 
         printer.SetPrintPosition(1, 21);
         printer.SetTextFontSize(1.8f);
@@ -1736,9 +1736,9 @@ public class GoldenChakriManager : MonoBehaviour
     public string barcodelen = "17";
     private IEnumerator getBarcodeLength()
     {
-        PlayerModel users = localStorage.getUsers();
+        PlayerModel userInfo = localStorage.getUsers();
         wWWForm = new WWWForm();
-        wWWForm.AddField("userid", users.userid);
+        wWWForm.AddField("userid", userInfo.userid);
         UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getBarcodeLen/", wWWForm);
         yield return www.SendWebRequest();
         if (www.error != null)

@@ -273,7 +273,7 @@ public class GreenChakriManager : MonoBehaviour
 
                     int curPoint = 0;
 
-                    PlayerModel users = localStorage.getUsers();
+                    PlayerModel userInfo = localStorage.getUsers();
 
                     for (int i = 0; i < playButtons.Length; i++)
                     {
@@ -284,7 +284,7 @@ public class GreenChakriManager : MonoBehaviour
 
                             PlayModel playModel = new PlayModel();
                             playModel.barcode = barcode;
-                            playModel.ur_id = users.ur_id;
+                            playModel.ur_id = userInfo.ur_id;
                             playModel.gm_id = gm_id;
                             playModel.slote_id = slote_id;
                             playModel.pred_game = cardName;
@@ -365,7 +365,7 @@ public class GreenChakriManager : MonoBehaviour
     public void PrintTicket()
     {
 
-        PlayerModel users = localStorage.getUsers();
+        PlayerModel userInfo = localStorage.getUsers();
 
         BarcodeGenerator barcodeGenerator = new BarcodeGenerator();
         Texture2D bcText = barcodeGenerator.GenerateBarcode(playedGameList[0].barcode, 500, 30);
@@ -405,7 +405,7 @@ public class GreenChakriManager : MonoBehaviour
         printer.SetPrintPosition(1, 13);
         printer.SetTextFontSize(1.8f);
         printer.SetTextFontStyle(PrintLib.TextFontStyle.Regular);
-        printer.PrintText("PLAYER ID :" + users.userid, 0, 0, PrintLib.TextHorizAlignment.Left, PrintLib.TextVertAlignment.Top);
+        printer.PrintText("PLAYER ID :" + userInfo.userid, 0, 0, PrintLib.TextHorizAlignment.Left, PrintLib.TextVertAlignment.Top);
 
         printer.SetPrintPosition(1, 17);
         printer.SetTextFontSize(1.8f);
@@ -590,9 +590,9 @@ public class GreenChakriManager : MonoBehaviour
         System.DateTime todayDate = System.DateTime.Now;
         draw_date = todayDate.ToString("dd-MM-yyyy");
 
-        PlayerModel users = localStorage.getUsers();
-        balanceText.text = users.point;
-        point = (int.Parse(users.point));
+        PlayerModel userInfo = localStorage.getUsers();
+        balanceText.text = userInfo.point;
+        point = (int.Parse(userInfo.point));
 
     }
 
@@ -652,7 +652,7 @@ public class GreenChakriManager : MonoBehaviour
         string currTime = todayDate.ToString("HH:mm:ss");
 
 
-        PlayerModel users = localStorage.getUsers();
+        PlayerModel userInfo = localStorage.getUsers();
 
         for (int i = 0; i < playedGameList.Count; i++)
         {
@@ -667,7 +667,7 @@ public class GreenChakriManager : MonoBehaviour
                 else
                 {
                     playedGameList[i].barcode = barcode;
-                    playedGameList[i].ur_id = users.ur_id;
+                    playedGameList[i].ur_id = userInfo.ur_id;
                     playedGameList[i].gm_id = gm_id;
                     playedGameList[i].slote_id = slote_id;
                     playedGameList[i].pred_game = pred;
@@ -696,7 +696,7 @@ public class GreenChakriManager : MonoBehaviour
         point -= (int.Parse(points));
         totalPlayCount += (int.Parse(points));
 
-        PlayerModel users = localStorage.getUsers();
+        PlayerModel userInfo = localStorage.getUsers();
         int index = 0;
 
         bool isExist = false;
@@ -720,7 +720,7 @@ public class GreenChakriManager : MonoBehaviour
         if (isExist)
         {
             playedGameList[index].barcode = barcode;
-            playedGameList[index].ur_id = users.ur_id;
+            playedGameList[index].ur_id = userInfo.ur_id;
             playedGameList[index].gm_id = gm_id;
             playedGameList[index].slote_id = slote_id;
             playedGameList[index].pred_game = pred;
@@ -734,7 +734,7 @@ public class GreenChakriManager : MonoBehaviour
         {
             PlayModel playModel = new PlayModel();
             playModel.barcode = barcode;
-            playModel.ur_id = users.ur_id;
+            playModel.ur_id = userInfo.ur_id;
             playModel.gm_id = gm_id;
             playModel.slote_id = slote_id;
             playModel.pred_game = pred;
@@ -785,9 +785,9 @@ public class GreenChakriManager : MonoBehaviour
         wWWForm = new WWWForm();
         localStorage = new LocalStorage();
 
-        PlayerModel users = localStorage.getUsers();
+        PlayerModel userInfo = localStorage.getUsers();
 
-        wWWForm.AddField("userid", users.userid);
+        wWWForm.AddField("userid", userInfo.userid);
 
         UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getUserByUserid/", wWWForm);
         yield return www.SendWebRequest();
@@ -822,10 +822,10 @@ public class GreenChakriManager : MonoBehaviour
     IEnumerator getBarcodeLength()
     {
 
-        PlayerModel users = localStorage.getUsers();
+        PlayerModel userInfo = localStorage.getUsers();
 
         wWWForm = new WWWForm();
-        wWWForm.AddField("userid", users.userid);
+        wWWForm.AddField("userid", userInfo.userid);
 
         UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getBarcodeLen/", wWWForm);
         yield return www.SendWebRequest();
@@ -853,10 +853,10 @@ public class GreenChakriManager : MonoBehaviour
     IEnumerator getRewinRes(string sl_id)
     {
 
-        PlayerModel users = localStorage.getUsers();
+        PlayerModel userInfo = localStorage.getUsers();
 
         wWWForm = new WWWForm();
-        wWWForm.AddField("ur_id", users.ur_id);
+        wWWForm.AddField("ur_id", userInfo.ur_id);
         wWWForm.AddField("gm_id", gm_id);
         wWWForm.AddField("slote_id", sl_id);
 
@@ -1301,14 +1301,14 @@ public class GreenChakriManager : MonoBehaviour
     IEnumerator getPrintInfo(string bar_codes, string slote_ids, string p_dates)
     {
 
-        PlayerModel users = localStorage.getUsers();
+        PlayerModel userInfo = localStorage.getUsers();
 
         wWWForm = new WWWForm();
         wWWForm.AddField("gm_id", gm_id);
         wWWForm.AddField("bar_code", bar_codes);
         wWWForm.AddField("slote_id", slote_ids);
         wWWForm.AddField("p_date", p_dates);
-        wWWForm.AddField("ur_id", users.ur_id);
+        wWWForm.AddField("ur_id", userInfo.ur_id);
 
         UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "getDrawRePrint/", wWWForm);
         yield return www.SendWebRequest();
@@ -1347,10 +1347,10 @@ public class GreenChakriManager : MonoBehaviour
     IEnumerator drawAllClaim()
     {
 
-        PlayerModel users = localStorage.getUsers();
+        PlayerModel userInfo = localStorage.getUsers();
         wWWForm = new WWWForm();
         wWWForm.AddField("gm_id", gm_id);
-        wWWForm.AddField("ur_id", users.ur_id);
+        wWWForm.AddField("ur_id", userInfo.ur_id);
 
         UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "drawClaimAll/", wWWForm);
         yield return www.SendWebRequest();
@@ -1381,11 +1381,11 @@ public class GreenChakriManager : MonoBehaviour
     IEnumerator drawClaim()
     {
 
-        PlayerModel users = localStorage.getUsers();
+        PlayerModel userInfo = localStorage.getUsers();
 
         wWWForm = new WWWForm();
         wWWForm.AddField("bar_code", barcodeInput.text);
-        wWWForm.AddField("ur_id", users.ur_id);
+        wWWForm.AddField("ur_id", userInfo.ur_id);
 
         UnityWebRequest www = UnityWebRequest.Post(variables.baseUrl + variables.userClient + "drawClaim/", wWWForm);
         yield return www.SendWebRequest();
@@ -1446,10 +1446,10 @@ public class GreenChakriManager : MonoBehaviour
     IEnumerator checkWin(string sl_id)
     {
 
-        PlayerModel users = localStorage.getUsers();
+        PlayerModel userInfo = localStorage.getUsers();
 
         wWWForm = new WWWForm();
-        wWWForm.AddField("ur_id", users.ur_id);
+        wWWForm.AddField("ur_id", userInfo.ur_id);
         wWWForm.AddField("gm_id", gm_id);
         wWWForm.AddField("slote_id", sl_id);
 
@@ -1489,7 +1489,7 @@ public class GreenChakriManager : MonoBehaviour
 
         betInfoModelList betInfoListModel = JsonUtility.FromJson<betInfoModelList>(jsonString);
 
-        PlayerModel users = localStorage.getUsers();
+        PlayerModel userInfo = localStorage.getUsers();
 
         BarcodeGenerator barcodeGenerator = new BarcodeGenerator();
         Texture2D bcText = barcodeGenerator.GenerateBarcode(betInfoListModel.betInfoModels[0].bar_code, 500, 30);
@@ -1528,7 +1528,7 @@ public class GreenChakriManager : MonoBehaviour
         printer.SetPrintPosition(1, 13);
         printer.SetTextFontSize(1.8f);
         printer.SetTextFontStyle(PrintLib.TextFontStyle.Regular);
-        printer.PrintText("PLAYER ID :" + users.userid, 0, 0, PrintLib.TextHorizAlignment.Left, PrintLib.TextVertAlignment.Top);
+        printer.PrintText("PLAYER ID :" + userInfo.userid, 0, 0, PrintLib.TextHorizAlignment.Left, PrintLib.TextVertAlignment.Top);
 
         printer.SetPrintPosition(1, 17);
         printer.SetTextFontSize(1.8f);
@@ -1645,7 +1645,7 @@ public class GreenChakriManager : MonoBehaviour
     public void TotalPrintTicket(string dateFrom, string dateTo, string totalPlay, string totalWin, string comm, string net, string netTotal)
     {
 
-        PlayerModel users = localStorage.getUsers();
+        PlayerModel userInfo = localStorage.getUsers();
 
         printer.StartDocument();
 
@@ -1674,7 +1674,7 @@ public class GreenChakriManager : MonoBehaviour
         printer.SetPrintPosition(1, 17);
         printer.SetTextFontSize(1.8f);
         printer.SetTextFontStyle(PrintLib.TextFontStyle.Regular);
-        printer.PrintText("PLAYER ID :" + users.userid, 0, 0, PrintLib.TextHorizAlignment.Left, PrintLib.TextVertAlignment.Top);
+        printer.PrintText("PLAYER ID :" + userInfo.userid, 0, 0, PrintLib.TextHorizAlignment.Left, PrintLib.TextVertAlignment.Top);
 
         printer.SetPrintPosition(1, 21);
         printer.SetTextFontSize(1.8f);
