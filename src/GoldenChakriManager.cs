@@ -234,7 +234,7 @@ public class GoldenChakriManager : MonoBehaviour
                     // submitted.
                     playedGameList.Clear();
                     playedGameList = new List<PlayModel>();
-                    int sPoints = 0;
+                    int totalpoint = 0;
                     PlayerModel userInfo =  localStorage.getUsers();
                     for (int i = 0; i < playButtons.Length; i++)
                     {
@@ -254,13 +254,13 @@ public class GoldenChakriManager : MonoBehaviour
                             playModel.draw_date = draw_date;
                             playModel.draw_time = draw_time;
                             playedGameList.Add(playModel);
-                            sPoints += playVal;
+                            totalpoint += playVal;
                         }
                     }
 
                     if (playedGameList.Count > 0)
                     {
-                        if (sPoints >= totalPlayCount)
+                        if (totalpoint >= totalPlayCount)
                         {
                             btnBet.interactable = false;
                             // The barcode is cleared so the next selection gets a new one in

@@ -271,7 +271,7 @@ public class GreenChakriManager : MonoBehaviour
                     playedGameList.Clear();
                     playedGameList = new List<PlayModel>();
 
-                    int curPoint = 0;
+                    int totalpoint = 0;
 
                     PlayerModel userInfo = localStorage.getUsers();
 
@@ -296,14 +296,14 @@ public class GreenChakriManager : MonoBehaviour
 
                             playedGameList.Add(playModel);
 
-                            curPoint += value;
+                            totalpoint += value;
 
                         }
                     }
 
                     if (playedGameList.Count > 0)
                     {
-                        if (curPoint >= totalPlayCount)
+                        if (totalpoint >= totalPlayCount)
                         {
                             btnBet.interactable = false;
 
