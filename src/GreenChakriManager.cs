@@ -204,11 +204,11 @@ public class GreenChakriManager : MonoBehaviour
     public void joinGameRoom()
     {
         print("Join New Room");
-        RoomData rd = new RoomData();
-        rd.roomId = variables.GAME_NAME;
-        rd.message = variables.GAME_NAME + " JOIN ROOM";
+        RoomData roomData = new RoomData();
+        roomData.roomId = variables.GAME_NAME;
+        roomData.message = variables.GAME_NAME + " JOIN ROOM";
 
-        var rdForServer = JsonConvert.DeserializeObject(JsonConvert.SerializeObject(rd));
+        var rdForServer = JsonConvert.DeserializeObject(JsonConvert.SerializeObject(roomData));
         gameSocketf.EmitData("joinRoom", rdForServer);
     }
 
@@ -457,36 +457,36 @@ public class GreenChakriManager : MonoBehaviour
 
         int row = 40;
 
-        int xpos = 1;
+        int column = 1;
 
-        int tempCount = 0;
+        int cnt = 0;
         for (int i = 0; i < playedGameList.Count; i++)
         {
-            if (tempCount == 3)
+            if (cnt == 3)
             {
-                tempCount = 0;
+                cnt = 0;
                 row += 4;
-                xpos = 1;
+                column = 1;
             }
 
-            printer.SetPrintPosition(xpos, row);
+            printer.SetPrintPosition(column, row);
             printer.SetTextFontSize(1.8f);
             printer.SetTextFontStyle(PrintLib.TextFontStyle.Bold);
             printer.PrintText(playedGameList[i].pred_game, 0, 0, PrintLib.TextHorizAlignment.Left, PrintLib.TextVertAlignment.Top);
 
-            if (xpos == 1)
+            if (column == 1)
             {
-                xpos = 0;
+                column = 0;
             }
 
-            xpos += 7;
-            printer.SetPrintPosition(xpos, row);
+            column += 7;
+            printer.SetPrintPosition(column, row);
             printer.SetTextFontSize(1.8f);
             printer.SetTextFontStyle(PrintLib.TextFontStyle.Bold);
             printer.PrintText(playedGameList[i].point, 0, 0, PrintLib.TextHorizAlignment.Left, PrintLib.TextVertAlignment.Top);
-            xpos += 7;
+            column += 7;
 
-            tempCount++;
+            cnt++;
         }
 
         row += 9;
@@ -1585,36 +1585,36 @@ public class GreenChakriManager : MonoBehaviour
 
         int row = 45;
 
-        int xpos = 1;
+        int column = 1;
 
-        int tempCount = 0;
+        int cnt = 0;
         for (int i = 0; i < betInfoListModel.betInfoModels.Length; i++)
         {
-            if (tempCount == 3)
+            if (cnt == 3)
             {
-                tempCount = 0;
+                cnt = 0;
                 row += 4;
-                xpos = 1;
+                column = 1;
             }
 
-            printer.SetPrintPosition(xpos, row);
+            printer.SetPrintPosition(column, row);
             printer.SetTextFontSize(1.8f);
             printer.SetTextFontStyle(PrintLib.TextFontStyle.Bold);
             printer.PrintText(betInfoListModel.betInfoModels[i].pred_game, 0, 0, PrintLib.TextHorizAlignment.Left, PrintLib.TextVertAlignment.Top);
 
-            if (xpos == 1)
+            if (column == 1)
             {
-                xpos = 0;
+                column = 0;
             }
 
-            xpos += 7;
-            printer.SetPrintPosition(xpos, row);
+            column += 7;
+            printer.SetPrintPosition(column, row);
             printer.SetTextFontSize(1.8f);
             printer.SetTextFontStyle(PrintLib.TextFontStyle.Bold);
             printer.PrintText(betInfoListModel.betInfoModels[i].point, 0, 0, PrintLib.TextHorizAlignment.Left, PrintLib.TextVertAlignment.Top);
-            xpos += 7;
+            column += 7;
 
-            tempCount++;
+            cnt++;
         }
 
         row += 9;
