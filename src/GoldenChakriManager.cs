@@ -866,7 +866,7 @@ public class GoldenChakriManager : MonoBehaviour
 
     IEnumerator startNumberAnimation(int res)
     {
-        Image numberImages = numberImage[res];
+        Image numberImg = numberImage[res];
        
         int n= 0;
         bool isTriger = false;
@@ -880,18 +880,18 @@ public class GoldenChakriManager : MonoBehaviour
                 if (isTriger)
                 {
                     isTriger = false;
-                    numberImages.sprite = greenNumber;
+                    numberImg.sprite = greenNumber;
                 }
                 else
                 {
                     isTriger = true;
-                    numberImages.sprite = redNumber;
+                    numberImg.sprite = redNumber;
                 }
             }
             else
             {
                
-                numberImages.sprite = redNumber;
+                numberImg.sprite = redNumber;
                 n = 2;
             }
            
